@@ -1,0 +1,11 @@
+namespace QUARENEX.Mobiles.Enums
+{
+    /// <summary>
+    /// Values are explicit: Delivery = 0, Pickup = 1.
+    /// </summary>
+    public enum CustomerDeliveryType
+    {
+        Delivery = 0,
+        Pickup = 1
+    }
+}

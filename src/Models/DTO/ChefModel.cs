@@ -1,0 +1,7 @@
+namespace QUARENEX.Mobiles.Models.DTO
+{
+    public class ChefModel
+    {
+        public RecipeAuthorDetailsModel Chef { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace QUARENEX.Mobiles.Models.DTO
+{
+    public class RegisterResultModel
+    {
+        public UserRegistrationType Type { get; set; }
+        public string Error { get; set; }
+    }
+}
