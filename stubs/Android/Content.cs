@@ -1,0 +1,1 @@
+namespace Android.Content { public class Context { } }
