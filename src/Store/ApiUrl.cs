@@ -12,7 +12,7 @@ namespace QUARENEX.Mobiles.Store
             {
                 if (LocalStorage.Instance.ServerType == ServerType.Custom)
                 {
-                    return ServerUrl;
+                    return LocalStorage.Instance.CustomServerUrl;
                 }
                 else
                 {

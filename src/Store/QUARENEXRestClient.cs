@@ -213,7 +213,6 @@ namespace QUARENEX.Mobiles.Store
             {
                 clone.RequestUri = request.RequestUri;
                 clone.Base.Method = request.Base.Method;
-                clone.Resource = request.Resource;
             }
             catch (Exception)
             {

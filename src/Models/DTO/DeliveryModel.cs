@@ -16,7 +16,7 @@ namespace QUARENEX.Mobiles.Models.DTO
 		public string AddressValidatedOn { get; set; }
 		public List<string> AddressValidationMessage { get; set; }
 
-		public Quarenex.Commerce.Core.Domain.Orders.OrderStatus OrderStatusId { get; set; }
+		public OrderStatus OrderStatusId { get; set; }
 		public string DeliveryInstructions { get; set; }
 		
 		public string CustomerName { get; set; }

@@ -1,5 +1,4 @@
 using System;
-using Quarenex.Commerce.Core.Domain.PointsOfContact;
 
 namespace QUARENEX.Mobiles.Models.DTO
 {

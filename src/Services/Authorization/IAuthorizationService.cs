@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 
-using Xamarin.Auth;
 
 namespace QUARENEX.Mobiles.Services.Authorization
 {

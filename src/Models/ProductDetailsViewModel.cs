@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+
+namespace QUARENEX.Mobiles.Models
+{
+    /// <summary>
+    /// Product detail as the screens use it; the cart members are kept on the client and are not
+    /// mapped from the server.
+    /// </summary>
+    public class ProductDetailsViewModel
+    {
+        public bool InCart { get; set; }
+        public ProductBreadcrumbModel Breadcrumb { get; set; }
+        public IList<ProductVariantModel> ProductVariantModels { get; set; }
+
+        public class ProductBreadcrumbModel
+        {
+        }
+
+        public class ProductVariantModel
+        {
+            public decimal EstimatedInCart { get; set; }
+            public AddToCartModel AddToCart { get; set; }
+            public ProductVariantPriceModel ProductVariantPrice { get; set; }
+            public IList<ProductVariantAttributeModel> ProductVariantAttributes { get; set; }
+            public IList<TierPriceModel> TierPrices { get; set; }
+
+            public class AddToCartModel
+            {
+                public int CartQuantity { get; set; }
+                public int CartQuantityCase { get; set; }
+            }
+
+            public class ProductVariantPriceModel
+            {
+                public int CartQuantity { get; set; }
+                public int CartQuantityCase { get; set; }
+            }
+
+            public class ProductVariantAttributeModel
+            {
+                public IList<ProductVariantAttributeValueModel> Values { get; set; }
+                public HashSet<int> SelectedIndexes { get; set; } = new HashSet<int>();
+            }
+
+            public class ProductVariantAttributeValueModel
+            {
+                public string Name { get; set; }
+                public decimal PriceAdjustmentValue { get; set; }
+            }
+
+            public class TierPriceModel
+            {
+            }
+        }
+    }
+}
