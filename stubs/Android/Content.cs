@@ -55,3 +55,19 @@ namespace Android.Graphics
 {
     public struct Color { }
 }
+
+namespace Android.OS
+{
+    public class Bundle
+    {
+        readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        public void PutDouble(string key, double value) => _values[key] = value;
+        public void PutLong(string key, long value) => _values[key] = value;
+        public void PutString(string key, string value) => _values[key] = value;
+    }
+}
+
+namespace Android.Runtime
+{
+    public class GeneratedEnumAttribute : System.Attribute { }
+}

@@ -79,6 +79,7 @@ namespace QUARENEX.Mobiles.Models.DTO
     public enum DeliveryTripStatus
     {
         NEW = 0,
+        SELECTED = 5,
         LOADED = 10,
         INPROGRESS = 20,
         DONE = 30,
@@ -92,6 +93,7 @@ namespace QUARENEX.Mobiles.Models.DTO
     public enum Delivery_Status
     {
         NEW = 0,
+        SELECTED = 5,
         LOADED = 10,
         DELIVERED = 20,
         CANCELLED = 30,
