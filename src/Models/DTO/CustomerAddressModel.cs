@@ -19,6 +19,7 @@ namespace QUARENEX.Mobiles.Models.DTO
         public string ZipPostalCode { get; set; }
         public string PhoneNumber { get; set; }
         public int ServiceAreaId { get; set; }
+        public bool IsSelected { get; set; }
         public SelectList AvailableCountries { get; set; }
         public SelectList AvailableStates { get; set; }
 
