@@ -95,6 +95,7 @@ namespace QUARENEX.Mobiles.Models
         Cart,
         DeliverOn,
         CheckoutShipping,
-        CheckoutBilling, CheckoutOrder
+        CheckoutBilling, CheckoutOrder,
+        SelectNewAddress
     }
 }

@@ -260,7 +260,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 alert.SetTitle("PLEASE CONFIRM YOUR SELECTION");
 
                 // Shipping gets the "delivery" wording; every other type gets "pickup".
-                if (this.selectAddressFragment.selectedCustomerDeliveryType == DeliveryType.Shipping)
+                if (this.selectAddressFragment.selectedCustomerDeliveryType == CustomerDeliveryType.Shipping)
                 {
                     alert.SetMessage("You have selected a NEXT WEEK delivery date.  Would you like to proceed with your selection?");
                 }

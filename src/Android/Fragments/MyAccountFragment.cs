@@ -24,7 +24,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
         /// Set by callers before ChangeInformationFragment to choose the first section. Each button
         /// changes it after that.
         /// </summary>
-        public AccountInformationType SelectedInformationType;
+        public Enums.AccountInformationType SelectedInformationType;
         public bool ShowSpecificOrder;
         public int UpdatedOrderId;
 
@@ -120,70 +120,70 @@ namespace QUARENEX.Mobiles.Android.Fragments
         {
             // Selecting the section that is already shown does nothing, which avoids replacing the
             // fragment for no reason.
-            if (SelectedInformationType == AccountInformationType.CustomerInformation)
+            if (SelectedInformationType == Enums.AccountInformationType.CustomerInformation)
                 return;
 
-            SelectedInformationType = AccountInformationType.CustomerInformation;
+            SelectedInformationType = Enums.AccountInformationType.CustomerInformation;
 
             ChangeInformationFragment();
         }
 
         void BtnAddresses_Click(object sender, System.EventArgs e)
         {
-            if (SelectedInformationType == AccountInformationType.Addresses)
+            if (SelectedInformationType == Enums.AccountInformationType.Addresses)
                 return;
 
-            SelectedInformationType = AccountInformationType.Addresses;
+            SelectedInformationType = Enums.AccountInformationType.Addresses;
 
             ChangeInformationFragment();
         }
 
         void BtnCreditDebitCards_Click(object sender, System.EventArgs e)
         {
-            if (SelectedInformationType == AccountInformationType.CreditDebitCards)
+            if (SelectedInformationType == Enums.AccountInformationType.CreditDebitCards)
                 return;
 
-            SelectedInformationType = AccountInformationType.CreditDebitCards;
+            SelectedInformationType = Enums.AccountInformationType.CreditDebitCards;
 
             ChangeInformationFragment();
         }
 
         void BtnYourOrders_Click(object sender, System.EventArgs e)
         {
-            if (SelectedInformationType == AccountInformationType.YourOrders)
+            if (SelectedInformationType == Enums.AccountInformationType.YourOrders)
                 return;
 
-            SelectedInformationType = AccountInformationType.YourOrders;
+            SelectedInformationType = Enums.AccountInformationType.YourOrders;
 
             ChangeInformationFragment();
         }
 
         void BtnChangePassword_Click(object sender, System.EventArgs e)
         {
-            if (SelectedInformationType == AccountInformationType.ChangePassword)
+            if (SelectedInformationType == Enums.AccountInformationType.ChangePassword)
                 return;
 
-            SelectedInformationType = AccountInformationType.ChangePassword;
+            SelectedInformationType = Enums.AccountInformationType.ChangePassword;
 
             ChangeInformationFragment();
         }
 
         void BtnViewSubscription_Click(object sender, System.EventArgs e)
         {
-            if (SelectedInformationType == AccountInformationType.ViewSubscription)
+            if (SelectedInformationType == Enums.AccountInformationType.ViewSubscription)
                 return;
 
-            SelectedInformationType = AccountInformationType.ViewSubscription;
+            SelectedInformationType = Enums.AccountInformationType.ViewSubscription;
 
             ChangeInformationFragment();
         }
 
         void BtnStoreAccount_Click(object sender, System.EventArgs e)
         {
-            if (SelectedInformationType == AccountInformationType.StoreAccount)
+            if (SelectedInformationType == Enums.AccountInformationType.StoreAccount)
                 return;
 
-            SelectedInformationType = AccountInformationType.StoreAccount;
+            SelectedInformationType = Enums.AccountInformationType.StoreAccount;
 
             ChangeInformationFragment();
         }
@@ -202,22 +202,22 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 Fragment fragment = null;
                 switch (SelectedInformationType)
                 {
-                    case AccountInformationType.CustomerInformation:
+                    case Enums.AccountInformationType.CustomerInformation:
                         customerInformationActiveLine.Visibility = ViewStates.Visible;
 
                         fragment = new CustomerInformationFragment();
                         break;
-                    case AccountInformationType.Addresses:
+                    case Enums.AccountInformationType.Addresses:
                         addressesActiveLine.Visibility = ViewStates.Visible;
 
                         fragment = new AddressesFragment();
                         break;
-                    case AccountInformationType.CreditDebitCards:
+                    case Enums.AccountInformationType.CreditDebitCards:
                         creditDebitCardsActiveLine.Visibility = ViewStates.Visible;
 
                         fragment = new CreditDebitCardsFragment();
                         break;
-                    case AccountInformationType.YourOrders:
+                    case Enums.AccountInformationType.YourOrders:
                         yourOrdersActiveLine.Visibility = ViewStates.Visible;
 
                         fragment = new YourOrdersFragment();
@@ -228,17 +228,17 @@ namespace QUARENEX.Mobiles.Android.Fragments
                         // passed on, so later visits to orders open the normal list.
                         ShowSpecificOrder = false;
                         break;
-                    case AccountInformationType.ChangePassword:
+                    case Enums.AccountInformationType.ChangePassword:
                         changePasswordActiveLine.Visibility = ViewStates.Visible;
 
                         fragment = new ChangePasswordFragment();
                         break;
-                    case AccountInformationType.ViewSubscription:
+                    case Enums.AccountInformationType.ViewSubscription:
                         viewSubscriptionActiveLine.Visibility = ViewStates.Visible;
 
                         fragment = new ViewSubscriptionsFragment();
                         break;
-                    case AccountInformationType.StoreAccount:
+                    case Enums.AccountInformationType.StoreAccount:
                         storeAccountActiveLine.Visibility = ViewStates.Visible;
                         fragment = new StoreAccountFragment();
                         break;

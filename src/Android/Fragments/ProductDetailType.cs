@@ -6,6 +6,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
     public enum ProductDetailType
     {
         Product,
-        Recipe
+        Recipe,
+        Catalog
     }
 }
