@@ -14,7 +14,6 @@ using QUARENEX.Mobiles.Android.Fragments;
 using QUARENEX.Mobiles.Services.Contexts;
 using QUARENEX.Mobiles.Models.DTO;
 using QUARENEX.Mobiles.Store;
-using QUARENEX.Mobiles.Services.Services;
 using System.Timers;
 using QUARENEX.Mobiles.Android.Helpers;
 using Com.Bumptech.Glide.Request;

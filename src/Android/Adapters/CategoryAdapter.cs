@@ -124,10 +124,10 @@ namespace QUARENEX.Mobiles.Android.Adapters
 
                 if (item != null)
                 {
-                    if (!string.IsNullOrEmpty(item.ImageUrl))
+                    if (!string.IsNullOrEmpty(item.iU))
                     {
                         Glide.With(Application.Context)
-                               .Load(ImageHelper.GetImageUrl(item.ImageUrl))
+                               .Load(ImageHelper.GetImageUrl(item.iU))
                                .Listener(new MyImageListener() { imageView = holder.imgCategory })
                                .Apply(RequestOptions.PlaceholderOf(CustomThemes.Instance.PlaceHolder))
                                .Into(holder.imgCategory);
@@ -145,8 +145,8 @@ namespace QUARENEX.Mobiles.Android.Adapters
                         holder.imgCategory.Alpha = 1;
                     }
 
-                    holder.txtCategoryName.Text = item.Name;
-                    holder.txtYellowCategoryName.Text = item.Name;
+                    holder.txtCategoryName.Text = item.N;
+                    holder.txtYellowCategoryName.Text = item.N;
 
                     holder.imgCategory.Visibility = ViewStates.Visible;
                     // Both name views get the same text, but only the plain one is shown; the

@@ -1,14 +1,9 @@
 using Android.OS;
 using Android.Runtime;
-using Android.Support.V7.Widget;
 using Android.Views;
 
 using QUARENEX.Mobiles.Android.Adapters;
-using QUARENEX.Mobiles.Android.ExtensionMethods;
 using QUARENEX.Mobiles.Android.Fragments;
-using QUARENEX.Mobiles.Android.Models;
-using QUARENEX.Mobiles.Android.Utils;
-using QUARENEX.Mobiles.Services.Client.Exceptions;
 
 using Xamarin.Facebook;
 using Xamarin.Facebook.Login;

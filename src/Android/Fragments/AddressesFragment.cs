@@ -7,7 +7,6 @@ using QUARENEX.Mobiles.Android.Activities;
 using QUARENEX.Mobiles.Android.Adapters;
 using QUARENEX.Mobiles.Android.Custom;
 using QUARENEX.Mobiles.Android.Helpers;
-using QUARENEX.Mobiles.Dto.Models.Customers;
 using QUARENEX.Mobiles.Models;
 using QUARENEX.Mobiles.Models.DTO;
 using System;

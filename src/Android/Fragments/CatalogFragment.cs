@@ -13,10 +13,8 @@ using QUARENEX.Mobiles.Android.Activities;
 using QUARENEX.Mobiles.Android.Adapters;
 using QUARENEX.Mobiles.Android.Custom;
 using QUARENEX.Mobiles.Android.Helpers;
-using QUARENEX.Mobiles.Constants;
 using QUARENEX.Mobiles.Helpers;
 using QUARENEX.Mobiles.Models;
-using QUARENEX.Mobiles.Repositories;
 using QUARENEX.Mobiles.Services.Contexts;
 
 namespace QUARENEX.Mobiles.Android.Fragments

@@ -18,10 +18,7 @@ using AndroidX.Fragment.App;
 using AndroidX.ViewPager.Widget;
 using Plugin.CurrentActivity;
 
-using QUARENEX.Mobiles.Android.Services;
-using QUARENEX.Mobiles.Android.Services.Shared;
 using QUARENEX.Mobiles.Models.DTO;
-using QUARENEX.Mobiles.Android.Receivers;
 using System.Text.RegularExpressions;
 using Android.Runtime;
 using AndroidX.AppCompat.Widget;
@@ -30,7 +27,6 @@ using Android.Graphics;
 
 using QUARENEX.Mobiles.Android.Adapters;
 using AndroidX.RecyclerView.Widget;
-using QUARENEX.Mobiles.REST.API;
 using AndroidX.CardView.Widget;
 
 namespace QUARENEX.Mobiles.Android.Fragments

@@ -22,10 +22,7 @@ using AndroidX.Fragment.App;
 using AndroidX.ViewPager.Widget;
 using Plugin.CurrentActivity;
 
-using QUARENEX.Mobiles.Android.Services;
-using QUARENEX.Mobiles.Android.Services.Shared;
 using QUARENEX.Mobiles.Models.DTO;
-using QUARENEX.Mobiles.Android.Receivers;
 using Android.Runtime;
 using AndroidX.AppCompat.Widget;
 using AndroidX.AppCompat.App;
@@ -34,9 +31,6 @@ using Android.Graphics;
 using System.Linq;
 using QUARENEX.Mobiles.Android.Adapters;
 using AndroidX.RecyclerView.Widget;
-using QUARENEX.Mobiles.REST.API;
-using QUARENEX.Mobiles.Helpers.Extension;
-using QUARENEX.Mobiles.Android.Adapters.Shared;
 using Com.Ortiz.Touchview;
 
 using QUARENEX.Mobiles.Services;
@@ -44,7 +38,6 @@ using QUARENEX.Mobiles.Services.Contexts;
 
 using QUARENEX.Mobiles.Enums;
 using AndroidX.CardView.Widget;
-using QUARENEX.Mobiles.Models.Enums;
 
 namespace QUARENEX.Mobiles.Android.Fragments
 {

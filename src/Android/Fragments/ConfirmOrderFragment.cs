@@ -16,11 +16,10 @@ using QUARENEX.Mobiles.Android.Activities;
 using QUARENEX.Mobiles.Android.Adapters;
 using QUARENEX.Mobiles.Android.Custom;
 using QUARENEX.Mobiles.Android.Helpers;
-using QUARENEX.Mobiles.Exceptions;
 using QUARENEX.Mobiles.Helpers;
 using QUARENEX.Mobiles.Models;
 using QUARENEX.Mobiles.Models.DTO;
-using QUARENEX.Mobiles.Models.DTO.ShoppingCartModel;
+using static QUARENEX.Mobiles.Models.DTO.ShoppingCartModel;
 using QUARENEX.Mobiles.Services;
 using QUARENEX.Mobiles.Services.Contexts;
 

@@ -15,7 +15,6 @@ using QUARENEX.Mobiles.Android.Adapters;
 using QUARENEX.Mobiles.Enums;
 using QUARENEX.Mobiles.Models.DTO;
 using QUARENEX.Mobiles.Store;
-using QUARENEX.Mobiles.Android.Notifications;
 
 namespace QUARENEX.Mobiles.Android.Fragments
 {

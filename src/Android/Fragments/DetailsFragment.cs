@@ -15,7 +15,6 @@ using QUARENEX.Mobiles.Helpers;
 using QUARENEX.Mobiles.Store;
 using Android.Content.Res;
 using Android.Provider;
-using QUARENEX.Mobiles.Android.Notifications;
 using Android.Views.Animations;
 using AndroidX.ViewPager.Widget;
 

@@ -6,12 +6,10 @@ using Android.Views;
 using Android.Widget;
 using QUARENEX.Mobiles.Android.Activities;
 using QUARENEX.Mobiles.Android.Helpers;
-using QUARENEX.Mobiles.Boh.Extentions;
 using QUARENEX.Mobiles.Enums;
 using QUARENEX.Mobiles.Helpers;
 using QUARENEX.Mobiles.Models;
 using QUARENEX.Mobiles.Services.Contexts;
-using QUARENEX.Mobiles.Services.Storage;
 using QUARENEX.Mobiles.Store;
 
 namespace QUARENEX.Mobiles.Android.Fragments

@@ -8,7 +8,6 @@ using QUARENEX.Mobiles.Android.Activities;
 using QUARENEX.Mobiles.Android.Adapters;
 using QUARENEX.Mobiles.Android.Custom;
 using QUARENEX.Mobiles.Android.Helpers;
-using QUARENEX.Mobiles.Dto.Models.Store;
 using QUARENEX.Mobiles.Models;
 using QUARENEX.Mobiles.Store;
 using System;

@@ -12,10 +12,8 @@ using QUARENEX.Mobiles.Android.Activities;
 using QUARENEX.Mobiles.Android.Custom;
 using System.Text.RegularExpressions;
 using Android.Text;
-using QUARENEX.Mobiles.Android.Providers;
 using Plugin.StoreReview;
 using QUARENEX.Mobiles.Store;
-using QUARENEX.Mobiles.Store.Context;
 
 namespace QUARENEX.Mobiles.Android.Fragments
 {

@@ -9,7 +9,6 @@ using QUARENEX.Mobiles.Services.Contexts;
 using QUARENEX.Mobiles.Models;
 using QUARENEX.Mobiles.Android.Activities;
 using Android.Content.PM;
-using QUARENEX.Mobiles.Store.Context;
 using QUARENEX.Mobiles.Android.Adapters;
 using QUARENEX.Mobiles.Android.Custom;
 using QUARENEX.Mobiles.Models.DTO;

@@ -65,6 +65,7 @@ namespace QUARENEX.Mobiles.Services.Contexts
         public string CarouselCategoriesListLocations => _model?.CarouselCategoriesListLocations;
         public string CarouselProductsListLocations => _model?.CarouselProductsListLocations;
         public Models.PaymentConfig PaymentConfig => _model?.PaymentConfig;
+        public List<string> UserRoles => _model?.UserRoles;
 
         /// <summary>
         /// Server clock minus device clock at the last load, so UtcNow plus this gives the

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using Android.App;
+using Android.Content;
+using Android.Views;
+using Android.Widget;
+using Com.Bumptech.Glide;
+using Com.Bumptech.Glide.Request;
+using QUARENEX.Mobiles.Android.Custom;
+using QUARENEX.Mobiles.Android.Helpers;
+using QUARENEX.Mobiles.Helpers;
+using QUARENEX.Mobiles.Models;
+using QUARENEX.Mobiles.Models.DTO;
+
+namespace QUARENEX.Mobiles.Android.Adapters
+{
+    /// <summary>
+    /// Grid of the group's advertising banners (at most BannerViewModel.AdsBannerCount). A tap
+    /// opens the banner's link in the browser. The grid refreshes when the banners are reloaded.
+    /// </summary>
+    public class BannerAdapter : BaseAdapter<BannerDTO>
+    {
+        Context _context;
+        string _bannerGroup;
+
+        public BannerAdapter(Context context, string bannerGroup)
+        {
+            _context = context;
+            _bannerGroup = bannerGroup;
+            BannerViewModel.Instance.OnBannersListUpdated += (sender, model) =>
+            {
+                ((Activity)_context).RunOnUiThread(NotifyDataSetChanged);
+            };
+        }
+
+        private IList<BannerDTO> banners => BannerViewModel.Instance.GetBannersModel(_bannerGroup).imageBanners;
+
+        public override int Count => banners == null ? 0 : Math.Min(banners.Count, BannerViewModel.Instance.AdsBannerCount);
+
+        public override BannerDTO this[int position] => banners[position];
+
+        public override long GetItemId(int position)
+        {
+            return position;
+        }
+
+        public override View GetView(int position, View convertView, ViewGroup parent)
+        {
+            var imageView = convertView as ImageView ?? new ImageView(_context);
+            try
+            {
+                BannerDTO banner = this[position];
+                Glide.With(_context)
+                    .Load(ImageHelper.GetImageUrl(banner.ImageUrl))
+                    .Apply(RequestOptions.PlaceholderOf(CustomThemes.Instance.PlaceHolder))
+                    .Into(imageView);
+                imageView.Tag = position;
+                if (convertView == null)
+                {
+                    imageView.Click += (sender, e) => openBanner((int)((View)sender).Tag);
+                }
+            }
+            catch (Exception ex)
+            {
+                DialogHelper.ShowErrorDialog(_context, (Activity)_context, ex, "BannerAdapter.GetView");
+            }
+            return imageView;
+        }
+
+        private void openBanner(int position)
+        {
+            BannerDTO banner = this[position];
+            AnalyticsHelper.Instance.TrackBannerClick(banner.AdvertiserName, banner.Id.ToString(), banner.TargetHref);
+            if (!string.IsNullOrEmpty(banner.TargetHref))
+            {
+                _context.StartActivity(new Intent(Intent.ActionView, global::Android.Net.Uri.Parse(banner.TargetHref)));
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using Android.App;
+using Android.Content.Res;
+using Xamarin.Essentials;
+
+namespace QUARENEX.Mobiles.Android.Helpers
+{
+    public static class DeviceInfoFactory
+    {
+        /// <summary>
+        /// The versionName of the app's manifest, e.g. "1.0".
+        /// </summary>
+        public static string VersionName => AppInfo.VersionString;
+
+        /// <summary>
+        /// Large and extra-large screens count as tablets.
+        /// </summary>
+        public static bool IsTablet
+        {
+            get
+            {
+                var screenSize = Application.Context.Resources.Configuration.ScreenLayout & ScreenLayout.SizeMask;
+                return screenSize >= ScreenLayout.SizeLarge;
+            }
+        }
+    }
+}
