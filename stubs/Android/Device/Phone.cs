@@ -1,0 +1,535 @@
+// Part of the Android stand-in: the device API, holding the back stack and dialogs and playing the person with the phone.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+using Android.Webkit;
+using Android.Widget;
+using AndroidX.RecyclerView.Widget;
+
+namespace Android.Device
+{
+    public sealed class Phone
+    {
+        static Phone current;
+        internal static string DataDir = Path.GetFullPath(".device-data");
+        internal static readonly IBinder WindowToken = new WindowBinder();
+
+        internal readonly UiLoop Ui;
+        readonly List<Activity> stack = new List<Activity>();
+        readonly List<Dialog> dialogs = new List<Dialog>();
+        readonly List<string> log = new List<string>();
+        readonly List<string> sent = new List<string>();
+        readonly Dictionary<Activity, int> life = new Dictionary<Activity, int>();
+        readonly HashSet<Activity> stopped = new HashSet<Activity>();
+
+        public Phone(string dataDir)
+        {
+            DataDir = Path.GetFullPath(dataDir ?? ".device-data");
+            Directory.CreateDirectory(DataDir);
+            HttpWatch.Start();
+            Ui = new UiLoop(e => Report(e));
+            current = this;
+        }
+
+        internal static Phone Current => current ?? throw new InvalidOperationException("No device: create an Android.Device.Phone first.");
+
+        public TimeSpan QuietTime { get; set; } = TimeSpan.FromMilliseconds(150);
+
+        public TimeSpan TimeLimit { get; set; } = TimeSpan.FromSeconds(20);
+
+        public bool Ended { get; private set; }
+
+        public Activity TopActivity => Ui.Invoke(() => stack.LastOrDefault());
+
+        public Dialog OpenDialog => Ui.Invoke(() => dialogs.LastOrDefault());
+
+        // Intents the app sent to other apps (browser, store, maps), in order.
+        public IReadOnlyList<string> SentIntents => Ui.Invoke(() => sent.ToList());
+
+        internal static void Post(Action action)
+        {
+            if (current == null)
+                action();
+            else
+                current.Ui.Post(action);
+        }
+
+        internal void Log(string line)
+        {
+            lock (log)
+                log.Add(line);
+        }
+
+        internal void Report(Exception e)
+        {
+            if (e is TargetInvocationException t && t.InnerException != null)
+                e = t.InnerException;
+            var at = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).FirstOrDefault(l => !l.StartsWith("at Android.") && !l.StartsWith("at AndroidX.") && !l.StartsWith("at System."));
+            Log("error: " + e.GetType().FullName + ": " + e.Message + (at != null ? " (" + at + ")" : ""));
+        }
+
+        #region Start and commands
+
+        // As Android does: the [Application] class if the app has one, then the MainLauncher activity.
+        public string Start(Assembly app)
+        {
+            AppResources.Use(app);
+            return Do(() =>
+            {
+                var appType = app.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null && typeof(Application).IsAssignableFrom(t));
+                if (appType != null)
+                {
+                    var application = (Application)Activator.CreateInstance(appType);
+                    Application.Use(application);
+                    application.OnCreate();
+                }
+                var main = app.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
+                    ?? throw new InvalidOperationException("The app has no activity with MainLauncher = true.");
+                StartActivity(new Intent(Application.Context, main) { Action = Intent.ActionMain }, null, -1);
+            });
+        }
+
+        public string Run(string commandLine)
+        {
+            var line = (commandLine ?? "").Trim();
+            var space = line.IndexOf(' ');
+            var command = space < 0 ? line : line.Substring(0, space);
+            var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            var args = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            int N(int i) => args.Length > i ? int.Parse(args[i]) : 0;
+            switch (command)
+            {
+                case "":
+                    return "";
+                case "screen":
+                    return Screen();
+                case "tap":
+                    return Tap(args[0], N(1));
+                case "type":
+                    return Type(args[0], rest.Length > args[0].Length ? rest.Substring(args[0].Length + 1) : "");
+                case "item":
+                    return Item(args[0], N(1));
+                case "check":
+                    return Check(args[0], N(1));
+                case "dialog":
+                    return Dialog(rest);
+                case "web":
+                    return Web(args[0], args.Length > 1 ? args[1] : "");
+                case "back":
+                    return Back();
+                case "quit":
+                    Ended = true;
+                    return "bye";
+                default:
+                    return "unknown command: " + command + " (screen, tap ID [N], type ID TEXT, item ID N, check ID [N], dialog TEXT, web ID URL, back, quit)";
+            }
+        }
+
+        // Runs one action of the person on the UI thread, waits until the app is idle, and tells what happened.
+        string Do(Action action)
+        {
+            lock (log)
+                log.Clear();
+            try
+            {
+                Ui.Invoke(action);
+            }
+            catch (DeviceException e)
+            {
+                Log(e.Message);
+            }
+            catch (Exception e)
+            {
+                Report(e);
+            }
+            if (!Ui.WaitIdle(QuietTime, TimeLimit, () => dialogs.Count > 0))
+                Log("still busy after " + TimeLimit.TotalSeconds + " s");
+            lock (log)
+                return string.Join(Environment.NewLine, log);
+        }
+
+        public string Tap(string id, int n = 0) => Do(() =>
+        {
+            var view = Find(id, n);
+            if (!view.Enabled)
+                throw new DeviceException(id + " is disabled");
+            for (var v = view; v != null; v = v.ParentGroup)
+            {
+                if (v.ParentGroup is AdapterView list && list.Rows.Contains(v) && !(v is CompoundButton) && (v == view || !v.HasClickHandler))
+                {
+                    if (v.PerformClick())
+                        return;
+                    list.PerformItemClick(list.Rows.IndexOf(v));
+                    return;
+                }
+                if (v.PerformClick())
+                    return;
+            }
+            throw new DeviceException("tapping " + id + " does nothing");
+        });
+
+        // TEXT ending in \n also presses the keyboard's action key (EditorAction).
+        public string Type(string id, string text, int n = 0) => Do(() =>
+        {
+            var view = Find(id, n) as TextView ?? throw new DeviceException(id + " is not a text field");
+            if (!view.Enabled)
+                throw new DeviceException(id + " is disabled");
+            var submit = text.EndsWith("\\n");
+            view.RequestFocus();
+            Android.Views.InputMethods.InputMethodManager.Focused();
+            view.Text = submit ? text.Substring(0, text.Length - 2) : text;
+            if (submit)
+                view.OnEditorAction(view.ImeOptions == 0 ? Android.Views.InputMethods.ImeAction.Done : view.ImeOptions);
+        });
+
+        public string Item(string id, int n) => Do(() =>
+        {
+            var view = Find(id, 0);
+            if (view is AdapterView list)
+            {
+                if (n < 0 || n >= list.Count)
+                    throw new DeviceException(id + " has " + list.Count + " rows");
+                list.PerformItemClick(n);
+            }
+            else if (view is RecyclerView recycler)
+            {
+                var rows = recycler.Rows;
+                if (n < 0 || n >= rows.Count)
+                    throw new DeviceException(id + " has " + rows.Count + " rows");
+                if (!rows[n].PerformClick())
+                    throw new DeviceException("row " + n + " of " + id + " does nothing when tapped");
+            }
+            else
+                throw new DeviceException(id + " is not a list");
+        });
+
+        public string Check(string id, int n = 0) => Do(() =>
+        {
+            var view = Find(id, n) as CompoundButton ?? throw new DeviceException(id + " is not a check box, switch or radio button");
+            if (!view.Enabled)
+                throw new DeviceException(id + " is disabled");
+            view.PerformClick();
+        });
+
+        public string Dialog(string buttonText) => Do(() =>
+        {
+            var dialog = dialogs.LastOrDefault() ?? throw new DeviceException("no dialog is open");
+            if (dialog is AlertDialog alert)
+            {
+                var button = alert.Buttons.FirstOrDefault(b => string.Equals(b.Value.Text, buttonText, StringComparison.OrdinalIgnoreCase));
+                if (button.Value.Text != null)
+                {
+                    alert.Press(button.Key);
+                    return;
+                }
+            }
+            var view = Shown(dialog.ContentFrame).OfType<TextView>().FirstOrDefault(t => string.Equals(t.Text, buttonText, StringComparison.OrdinalIgnoreCase))
+                ?? throw new DeviceException("the dialog has no button " + buttonText);
+            view.PerformClick();
+        });
+
+        public string Web(string id, string url) => Do(() =>
+        {
+            var view = Find(id, 0) as WebView ?? throw new DeviceException(id + " is not a web view");
+            view.Navigate(url);
+        });
+
+        public string Back() => Do(() =>
+        {
+            var dialog = dialogs.LastOrDefault();
+            if (dialog != null)
+            {
+                if (!dialog.Cancelable)
+                    throw new DeviceException("the dialog cannot be cancelled");
+                dialog.Cancel();
+                Log("dialog cancelled");
+                return;
+            }
+            var top = stack.LastOrDefault() ?? throw new DeviceException("no activity");
+            top.OnBackPressed();
+        });
+
+        public T Find<T>(string id, int n = 0) where T : View => Ui.Invoke(() => (T)Find(id, n));
+
+        View Find(string id, int n)
+        {
+            var hash = id.IndexOf('#');
+            if (hash > 0)
+            {
+                n = int.Parse(id.Substring(hash + 1));
+                id = id.Substring(0, hash);
+            }
+            var idValue = AppResources.Id("Id", id);
+            if (idValue == 0)
+                throw new DeviceException("unknown id " + id);
+            var dialog = dialogs.LastOrDefault();
+            var root = dialog != null ? dialog.ContentFrame : stack.LastOrDefault()?.ContentFrame ?? throw new DeviceException("no activity");
+            var found = Shown(root).Where(v => v.Id == idValue).ToList();
+            if (n < found.Count)
+                return found[n];
+            throw new DeviceException(found.Count == 0 ? "no " + id + " on the " + (dialog != null ? "open dialog" : "screen") : "only " + found.Count + " views " + id);
+        }
+
+        static IEnumerable<View> Shown(View view)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                yield break;
+            yield return view;
+            foreach (var child in view.Children.ToList())
+                foreach (var v in Shown(child))
+                    yield return v;
+        }
+
+        sealed class DeviceException : Exception
+        {
+            public DeviceException(string message) : base(message)
+            {
+            }
+        }
+
+        #endregion
+
+        #region Screen
+
+        public string Screen() => Do(() =>
+        {
+        }) is var happened && happened.Length > 0 ? happened + Environment.NewLine + Ui.Invoke(Render) : Ui.Invoke(Render);
+
+        string Render()
+        {
+            var sb = new StringBuilder();
+            var top = stack.LastOrDefault();
+            if (top == null)
+                return "no activity (the app has ended)";
+            sb.AppendLine(top.GetType().Name);
+            Render(top.ContentFrame, 1, null, sb);
+            var dialog = dialogs.LastOrDefault();
+            if (dialog != null)
+            {
+                sb.AppendLine("dialog: " + dialog.Title);
+                if (dialog is AlertDialog alert)
+                {
+                    if (!string.IsNullOrEmpty(alert.MessageText))
+                        sb.AppendLine("  " + Escape(alert.MessageText));
+                    sb.AppendLine("  " + string.Join(" ", alert.Buttons.Values.Select(b => "[" + b.Text + "]")));
+                }
+                Render(dialog.ContentFrame, 1, null, sb);
+            }
+            return sb.ToString().TrimEnd();
+        }
+
+        static string Escape(string s) => s.Replace("\r", "").Replace("\n", "\\n");
+
+        void Render(View view, int depth, string prefix, StringBuilder sb)
+        {
+            if (view.Visibility != ViewStates.Visible)
+                return;
+            var line = Describe(view);
+            var print = prefix != null || view.Id != 0 || line.Length > 0 || view.HasClickHandler;
+            if (print)
+            {
+                sb.Append(' ', depth * 2).Append(prefix);
+                if (view.Id != 0)
+                    sb.Append(AppResources.Name("Id", view.Id)).Append(' ');
+                sb.Append(view.GetType().Name).Append(line).AppendLine(view.Enabled ? "" : " disabled");
+            }
+            var rows = view is AdapterView list ? list.Rows : view is RecyclerView recycler ? recycler.Rows : new List<View>();
+            var next = print ? depth + 1 : depth;
+            foreach (var child in view.Children.ToList())
+            {
+                var row = rows.IndexOf(child);
+                Render(child, next, row < 0 ? null : (view is AbsSpinner s && s.SelectedItemPosition == row ? "*" : "") + "[" + row + "] ", sb);
+            }
+        }
+
+        static string Describe(View view)
+        {
+            var s = new StringBuilder();
+            if (view is TextView t)
+            {
+                if (t.Text.Length > 0)
+                    s.Append(" \"").Append(Escape(t.Text)).Append('"');
+                else if (!string.IsNullOrEmpty(t.Hint))
+                    s.Append(" hint=\"").Append(Escape(t.Hint)).Append('"');
+                if (!string.IsNullOrEmpty(t.Error))
+                    s.Append(" error=\"").Append(Escape(t.Error)).Append('"');
+            }
+            if (view is CompoundButton c)
+                s.Append(c.Checked ? " [x]" : " [ ]");
+            if (view is AbsSpinner spinner)
+                s.Append(" selected=").Append(spinner.SelectedItemPosition);
+            if (view is WebView web)
+                s.Append(web.Data != null ? " html=\"" + Escape(Android.Text.Html.FromHtml(web.Data).ToString()) + "\"" : " url=" + web.Url);
+            if (view is AndroidX.ViewPager.Widget.ViewPager pager && pager.Adapter != null)
+                s.Append(" page ").Append(pager.CurrentItem).Append(" of ").Append(pager.Adapter.Count);
+            return s.ToString();
+        }
+
+        #endregion
+
+        #region Activities and dialogs
+
+        internal void StartActivity(Intent intent, Activity caller, int requestCode)
+        {
+            if (intent.Component == null)
+            {
+                var text = (intent.Action + " " + intent.Data).Trim();
+                lock (sent)
+                    sent.Add(text);
+                Log("sent to another app: " + text);
+                return;
+            }
+            Ui.Post(() => Launch(intent, caller, requestCode));
+        }
+
+        // Life: 1 created (or stopped), 2 started (or paused), 3 resumed, 0 destroyed.
+        void Move(Activity a, int target)
+        {
+            var state = life.GetValueOrDefault(a);
+            while (state < target)
+            {
+                if (state == 0)
+                    a.PerformCreate();
+                else if (state == 1)
+                    a.PerformStart(stopped.Contains(a));
+                else
+                    a.PerformResume();
+                life[a] = ++state;
+            }
+            while (state > target)
+            {
+                if (state == 3)
+                    a.PerformPause();
+                else if (state == 2)
+                {
+                    a.PerformStop();
+                    stopped.Add(a);
+                }
+                else
+                {
+                    life.Remove(a);
+                    stopped.Remove(a);
+                    a.PerformDestroy();
+                    return;
+                }
+                life[a] = --state;
+            }
+        }
+
+        void Launch(Intent intent, Activity caller, int requestCode)
+        {
+            var top = stack.LastOrDefault();
+            var flags = intent.Flags;
+            if (flags.HasFlag(ActivityFlags.ClearTop))
+            {
+                var existing = stack.LastOrDefault(a => a.GetType() == intent.Component && !a.IsFinishing);
+                if (existing != null)
+                {
+                    foreach (var above in stack.Skip(stack.IndexOf(existing) + 1).Reverse().ToList())
+                        Remove(above, false);
+                    if (flags.HasFlag(ActivityFlags.SingleTop))
+                    {
+                        Move(existing, 2);
+                        existing.PerformNewIntent(intent);
+                        Move(existing, 3);
+                        Log("brought back " + existing);
+                        return;
+                    }
+                    Remove(existing, false);
+                    top = stack.LastOrDefault();
+                }
+            }
+            else if (flags.HasFlag(ActivityFlags.SingleTop) && top != null && top.GetType() == intent.Component)
+            {
+                Move(top, 2);
+                top.PerformNewIntent(intent);
+                Move(top, 3);
+                return;
+            }
+            var activity = (Activity)Activator.CreateInstance(intent.Component);
+            activity.Intent = intent;
+            activity.NoHistory = intent.Component.GetCustomAttribute<ActivityAttribute>()?.NoHistory == true;
+            if (requestCode >= 0)
+            {
+                activity.Caller = caller;
+                activity.RequestCode = requestCode;
+            }
+            if (top != null)
+                Move(top, 2);
+            stack.Add(activity);
+            Log("started " + activity);
+            Move(activity, 1);
+            if (!activity.IsFinishing && stack.LastOrDefault() == activity)
+                Move(activity, 3);
+            if (top != null && stack.Contains(top))
+            {
+                Move(top, 1);
+                if (top.NoHistory)
+                {
+                    top.IsFinishing = true;
+                    Remove(top, false);
+                }
+            }
+        }
+
+        internal void Finish(Activity activity) => Ui.Post(() => Remove(activity, true));
+
+        internal void FinishAffinity(Activity activity)
+        {
+            foreach (var a in stack.Take(stack.IndexOf(activity) + 1))
+                a.IsFinishing = true;
+            Ui.Post(() =>
+            {
+                foreach (var a in stack.Take(stack.IndexOf(activity) + 1).Reverse().ToList())
+                    Remove(a, false);
+            });
+        }
+
+        void Remove(Activity activity, bool deliverResult)
+        {
+            if (!stack.Contains(activity))
+                return;
+            activity.IsFinishing = true;
+            var wasTop = stack.LastOrDefault() == activity;
+            Move(activity, Math.Min(2, life.GetValueOrDefault(activity)));
+            stack.Remove(activity);
+            foreach (var d in dialogs.Where(d => d.Context == activity).ToList())
+                d.Dismiss();
+            Log("finished " + activity);
+            var caller = deliverResult && activity.Caller != null && stack.Contains(activity.Caller) ? activity.Caller : null;
+            var next = stack.LastOrDefault();
+            if (wasTop && next != null)
+                Move(next, 2);
+            caller?.PerformActivityResult(activity.RequestCode, activity.ResultCode, activity.ResultData);
+            if (wasTop && next != null)
+                Move(next, 3);
+            Move(activity, 0);
+            if (stack.Count == 0)
+                Log("the app has no activity left");
+        }
+
+        internal void ShowDialog(Dialog dialog)
+        {
+            dialogs.Add(dialog);
+            var text = new StringBuilder("dialog: ").Append(dialog.Title);
+            if (dialog is AlertDialog alert)
+            {
+                if (!string.IsNullOrEmpty(alert.MessageText))
+                    text.Append(" | ").Append(Escape(alert.MessageText));
+                text.Append(" ").Append(string.Join(" ", alert.Buttons.Values.Select(b => "[" + b.Text + "]")));
+            }
+            Log(text.ToString().TrimEnd());
+        }
+
+        internal void DismissDialog(Dialog dialog) => dialogs.Remove(dialog);
+
+        #endregion
+    }
+}

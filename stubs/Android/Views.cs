@@ -1,0 +1,410 @@
+// Stand-in for Android.Views of Mono.Android: views that keep their state, the layout inflater, window, animations, input methods.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Content.Res;
+using Android.Device;
+using Android.Graphics;
+using Android.OS;
+using Android.Util;
+
+namespace Android.Views
+{
+    public enum ViewStates
+    {
+        Visible = 0,
+        Invisible = 4,
+        Gone = 8
+    }
+
+    public enum DescendantFocusability
+    {
+        BeforeDescendants = 0x20000,
+        AfterDescendants = 0x40000,
+        BlockDescendants = 0x60000
+    }
+
+    [Flags]
+    public enum WindowManagerFlags
+    {
+        KeepScreenOn = 0x80
+    }
+
+    public class View : Java.Lang.Object
+    {
+        internal object Host;
+        ViewTreeObserver observer;
+
+        public View(Context context)
+        {
+            Context = context;
+        }
+
+        public View(Context context, IAttributeSet attrs) : this(context)
+        {
+        }
+
+        public Context Context { get; }
+
+        public int Id { get; set; }
+
+        internal ViewGroup ParentGroup { get; set; }
+
+        public virtual ViewStates Visibility { get; set; }
+
+        public virtual bool Enabled { get; set; } = true;
+
+        public bool Focusable { get; set; }
+
+        public bool FocusableInTouchMode { get; set; }
+
+        public bool Clickable { get; set; }
+
+        public bool NestedScrollingEnabled { get; set; }
+
+        public DescendantFocusability DescendantFocusability { get; set; }
+
+        public float Alpha { get; set; } = 1;
+
+        public Java.Lang.Object Tag { get; set; }
+
+        public int ScrollX { get; private set; }
+
+        public int ScrollY { get; private set; }
+
+        public Resources Resources => Context.Resources;
+
+        public ViewGroup.LayoutParams LayoutParameters { get; set; } = new ViewGroup.LayoutParams(-1, -2);
+
+        internal int BackgroundResource { get; private set; }
+
+        internal Color? BackgroundColor { get; private set; }
+
+        internal View Root
+        {
+            get
+            {
+                var v = this;
+                while (v.ParentGroup != null)
+                    v = v.ParentGroup;
+                return v;
+            }
+        }
+
+        internal bool IsAttached => Root.Host != null;
+
+        // Shown on the screen: it and every parent up to an attached root are visible.
+        internal bool IsShown
+        {
+            get
+            {
+                for (var v = this; v != null; v = v.ParentGroup)
+                {
+                    if (v.Visibility != ViewStates.Visible)
+                        return false;
+                    if (v.ParentGroup == null)
+                        return v.Host != null;
+                }
+                return false;
+            }
+        }
+
+        public IBinder WindowToken => IsAttached ? Phone.WindowToken : null;
+
+        public ViewTreeObserver ViewTreeObserver => Root.observer ??= new ViewTreeObserver();
+
+        public event EventHandler Click;
+
+        public event EventHandler<TouchEventArgs> Touch;
+
+        internal bool HasClickHandler => Click != null;
+
+        public virtual bool PerformClick()
+        {
+            if (Click == null)
+                return false;
+            Click(this, EventArgs.Empty);
+            return true;
+        }
+
+        public View FindViewById(int id) => id == 0 ? null : Find(id);
+
+        public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
+
+        internal virtual View Find(int id) => Id == id ? this : null;
+
+        internal virtual IEnumerable<View> Children => Enumerable.Empty<View>();
+
+        public bool RequestFocus()
+        {
+            if (Root.Host is Android.App.Activity activity)
+                activity.CurrentFocus = this;
+            return true;
+        }
+
+        public void ClearFocus()
+        {
+            if (Root.Host is Android.App.Activity activity && activity.CurrentFocus == this)
+                activity.CurrentFocus = null;
+        }
+
+        public void GetHitRect(Rect outRect) => outRect.Set(0, 0, 0, 0);
+
+        public void GetLocationInWindow(int[] outLocation)
+        {
+            outLocation[0] = 0;
+            outLocation[1] = 0;
+        }
+
+        public void ScrollTo(int x, int y)
+        {
+            ScrollX = x;
+            ScrollY = y;
+        }
+
+        public void SetBackgroundColor(Color color) => BackgroundColor = color;
+
+        public void SetBackgroundResource(int resid) => BackgroundResource = resid;
+
+        public void StartAnimation(Android.Views.Animations.Animation animation)
+        {
+        }
+
+        public void ClearAnimation()
+        {
+        }
+
+        public override string ToString() => GetType().Name + (Id != 0 ? " " + AppResources.Name("Id", Id) : "");
+
+        public class TouchEventArgs : EventArgs
+        {
+            public TouchEventArgs(bool handled, MotionEvent e)
+            {
+                Handled = handled;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+
+            public MotionEvent Event { get; }
+        }
+    }
+
+    public abstract class ViewGroup : View
+    {
+        internal readonly List<View> Views = new List<View>();
+
+        protected ViewGroup(Context context) : base(context)
+        {
+        }
+
+        protected ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public int ChildCount => Views.Count;
+
+        internal override IEnumerable<View> Children => Views;
+
+        public View GetChildAt(int index) => index >= 0 && index < Views.Count ? Views[index] : null;
+
+        public virtual void AddView(View child) => AddView(child, -1);
+
+        public virtual void AddView(View child, int index)
+        {
+            if (child.ParentGroup != null)
+                throw new Java.Lang.IllegalArgumentException("The specified child already has a parent. You must call removeView() on the child's parent first.");
+            child.ParentGroup = this;
+            if (index < 0 || index > Views.Count)
+                Views.Add(child);
+            else
+                Views.Insert(index, child);
+        }
+
+        public virtual void RemoveView(View view)
+        {
+            if (Views.Remove(view))
+                view.ParentGroup = null;
+        }
+
+        public virtual void RemoveAllViews()
+        {
+            foreach (var v in Views)
+                v.ParentGroup = null;
+            Views.Clear();
+        }
+
+        internal override View Find(int id)
+        {
+            if (Id == id)
+                return this;
+            foreach (var child in Children.ToList())
+            {
+                var found = child.Find(id);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        public class LayoutParams : Java.Lang.Object
+        {
+            public const int MatchParent = -1;
+            public const int WrapContent = -2;
+
+            public LayoutParams(int width, int height)
+            {
+                Width = width;
+                Height = height;
+            }
+
+            public int Width;
+            public int Height;
+        }
+    }
+
+    public sealed class ViewTreeObserver : Java.Lang.Object
+    {
+        EventHandler globalLayout;
+
+        public event EventHandler GlobalLayout
+        {
+            add
+            {
+                globalLayout += value;
+                Phone.Current?.Ui.Post(() => globalLayout?.Invoke(this, EventArgs.Empty));
+            }
+            remove => globalLayout -= value;
+        }
+    }
+
+    public sealed class MotionEvent : Java.Lang.Object
+    {
+        public float GetX() => 0;
+
+        public float GetY() => 0;
+    }
+
+    public abstract class Window : Java.Lang.Object
+    {
+        internal WindowManagerFlags Flags;
+
+        internal static Window Create() => new PhoneWindow();
+
+        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
+
+        public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
+
+        public void SetBackgroundDrawableResource(int resId)
+        {
+        }
+
+        sealed class PhoneWindow : Window
+        {
+        }
+    }
+
+    public abstract class LayoutInflater : Java.Lang.Object
+    {
+        public static LayoutInflater From(Context context) => context is Android.App.Activity activity ? activity.LayoutInflater : new Inflater(context, null);
+
+        internal static LayoutInflater Create(Context context, AndroidX.Fragment.App.FragmentManager fragments) => new Inflater(context, fragments);
+
+        public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
+
+        public View Inflate(int resource, ViewGroup root, bool attachToRoot) => LayoutBuilder.Inflate((Inflater)this, resource, root, attachToRoot);
+
+        internal sealed class Inflater : LayoutInflater
+        {
+            internal readonly Context Context;
+            internal readonly AndroidX.Fragment.App.FragmentManager Fragments;
+
+            public Inflater(Context context, AndroidX.Fragment.App.FragmentManager fragments)
+            {
+                Context = context;
+                Fragments = fragments;
+            }
+        }
+    }
+}
+
+namespace Android.Views.Animations
+{
+    public abstract class Animation : Java.Lang.Object
+    {
+        internal sealed class Loaded : Animation
+        {
+        }
+    }
+
+    public class AnimationUtils : Java.Lang.Object
+    {
+        public static Animation LoadAnimation(Context context, int id) => new Animation.Loaded();
+    }
+}
+
+namespace Android.Views.InputMethods
+{
+    public enum HideSoftInputFlags
+    {
+        None = 0,
+        ImplicitOnly = 1
+    }
+
+    public enum ShowFlags
+    {
+        Implicit = 1,
+        Forced = 2
+    }
+
+    public enum ImeAction
+    {
+        Unspecified = 0,
+        None = 1,
+        Go = 2,
+        Search = 3,
+        Send = 4,
+        Next = 5,
+        Done = 6,
+        Previous = 7,
+        NextInputMethod = 0x8000000
+    }
+
+    // The keyboard is only drawn: it shows when an edit field is focused and hides when asked.
+    public sealed class InputMethodManager : Java.Lang.Object
+    {
+        static bool shown;
+
+        public bool IsAcceptingText => shown;
+
+        public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags)
+        {
+            var wasShown = shown;
+            shown = false;
+            return wasShown;
+        }
+
+        public bool ShowSoftInput(View view, ShowFlags flags)
+        {
+            shown = true;
+            return true;
+        }
+
+        internal static void Focused() => shown = true;
+    }
+}
+
+namespace Android.Views
+{
+    public class InflateException : Java.Lang.RuntimeException
+    {
+        public InflateException(string message) : base(message)
+        {
+        }
+
+        public InflateException(string message, Exception inner) : base(message + "")
+        {
+        }
+    }
+}
