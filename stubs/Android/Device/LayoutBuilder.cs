@@ -147,7 +147,7 @@ namespace Android.Device
             lock (types)
             {
                 if (types.Count == 0)
-                    foreach (var t in AppResources.App.GetTypes().Concat(typeof(View).Assembly.GetTypes()))
+                    foreach (var t in ViewAssemblies().SelectMany(a => a.GetTypes()))
                         if ((typeof(View).IsAssignableFrom(t) || typeof(AndroidX.Fragment.App.Fragment).IsAssignableFrom(t)) && !t.IsAbstract)
                             types.TryAdd(t.FullName.Replace('+', '.').ToLowerInvariant(), t);
                 var key = name.ToLowerInvariant();
@@ -159,6 +159,20 @@ namespace Android.Device
                     ?? types.Where(p => p.Key.EndsWith("." + key.Substring(key.LastIndexOf('.') + 1))).Select(p => p.Value).FirstOrDefault();
                 return found != null && baseType.IsAssignableFrom(found) ? found : null;
             }
+        }
+
+        // The app first, then the assemblies it references that build on this stand-in (SDK widgets), then the platform.
+        static IEnumerable<Assembly> ViewAssemblies()
+        {
+            var platform = typeof(View).Assembly;
+            yield return AppResources.App;
+            foreach (var name in AppResources.App.GetReferencedAssemblies())
+            {
+                var assembly = Assembly.Load(name);
+                if (assembly != platform && assembly.GetReferencedAssemblies().Any(r => r.Name == platform.GetName().Name))
+                    yield return assembly;
+            }
+            yield return platform;
         }
 
         sealed class Attributes : Java.Lang.Object, IAttributeSet
