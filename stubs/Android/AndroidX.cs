@@ -306,6 +306,8 @@ namespace AndroidX.Fragment.App
 
         public void CommitNow()
         {
+            if (manager.Activity.IsDestroyed || (manager.Parent != null && manager.Parent.State == 0))
+                return;
             foreach (var step in steps)
                 step();
             steps.Clear();

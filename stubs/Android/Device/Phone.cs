@@ -433,7 +433,7 @@ namespace Android.Device
                 if (existing != null)
                 {
                     foreach (var above in stack.Skip(stack.IndexOf(existing) + 1).Reverse().ToList())
-                        Remove(above, false);
+                        Remove(above, false, false);
                     if (flags.HasFlag(ActivityFlags.SingleTop))
                     {
                         Move(existing, 2);
@@ -442,7 +442,7 @@ namespace Android.Device
                         Log("brought back " + existing);
                         return;
                     }
-                    Remove(existing, false);
+                    Remove(existing, false, false);
                     top = stack.LastOrDefault();
                 }
             }
@@ -461,7 +461,7 @@ namespace Android.Device
                 activity.Caller = caller;
                 activity.RequestCode = requestCode;
             }
-            if (top != null)
+            if (top != null && life.GetValueOrDefault(top) > 2)
                 Move(top, 2);
             stack.Add(activity);
             Log("started " + activity);
@@ -474,7 +474,7 @@ namespace Android.Device
                 if (top.NoHistory)
                 {
                     top.IsFinishing = true;
-                    Remove(top, false);
+                    Remove(top, false, false);
                 }
             }
         }
@@ -488,16 +488,18 @@ namespace Android.Device
             Ui.Post(() =>
             {
                 foreach (var a in stack.Take(stack.IndexOf(activity) + 1).Reverse().ToList())
-                    Remove(a, false);
+                    Remove(a, false, false);
+                if (stack.Count > 0)
+                    Move(stack.Last(), 3);
             });
         }
 
-        void Remove(Activity activity, bool deliverResult)
+        void Remove(Activity activity, bool deliverResult, bool resumeNext = true)
         {
             if (!stack.Contains(activity))
                 return;
             activity.IsFinishing = true;
-            var wasTop = stack.LastOrDefault() == activity;
+            var wasTop = stack.LastOrDefault() == activity && resumeNext;
             Move(activity, Math.Min(2, life.GetValueOrDefault(activity)));
             stack.Remove(activity);
             foreach (var d in dialogs.Where(d => d.Context == activity).ToList())
