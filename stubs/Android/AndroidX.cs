@@ -500,11 +500,11 @@ namespace AndroidX.RecyclerView.Widget
         public void SetAdapter(Adapter adapter)
         {
             if (this.adapter != null)
-                this.adapter.Changed -= RequestLayout;
+                this.adapter.Changed -= ScheduleLayout;
             this.adapter = adapter;
             if (adapter != null)
-                adapter.Changed += RequestLayout;
-            RequestLayout();
+                adapter.Changed += ScheduleLayout;
+            ScheduleLayout();
         }
 
         public void SetLayoutManager(LayoutManager layout) => Layout = layout;
@@ -513,7 +513,7 @@ namespace AndroidX.RecyclerView.Widget
         {
         }
 
-        void RequestLayout()
+        void ScheduleLayout()
         {
             if (layoutPending)
                 return;

@@ -1,6 +1,7 @@
 // Stand-in for Android.App of Mono.Android: activities on the device's back stack, the application, dialogs.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -87,6 +88,8 @@ namespace Android.App
         public LayoutInflater LayoutInflater => inflater ??= LayoutInflater.Create(this, Fragments);
 
         internal virtual AndroidX.Fragment.App.FragmentManager Fragments => null;
+
+        public override Resources.Theme Theme => new Resources.Theme(GetType().GetCustomAttributes(typeof(ActivityAttribute), true).Cast<ActivityAttribute>().FirstOrDefault()?.Theme ?? AppResources.ApplicationTheme);
 
         public override string ToString() => GetType().Name;
 
@@ -264,6 +267,10 @@ namespace Android.App
 
         public void SetCancelable(bool flag) => Cancelable = flag;
 
+        public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => dismissListener = listener;
+
+        IDialogInterfaceOnDismissListener dismissListener;
+
         public void SetCanceledOnTouchOutside(bool cancel)
         {
         }
@@ -282,6 +289,7 @@ namespace Android.App
                 return;
             IsShowing = false;
             Phone.Current.DismissDialog(this);
+            dismissListener?.OnDismiss(this);
         }
 
         public void Cancel() => Dismiss();
@@ -342,9 +350,21 @@ namespace Android.App
                 return this;
             }
 
+            public Builder SetMessage(Java.Lang.ICharSequence message)
+            {
+                dialog.SetMessage(message);
+                return this;
+            }
+
             public Builder SetCancelable(bool cancelable)
             {
                 dialog.SetCancelable(cancelable);
+                return this;
+            }
+
+            public Builder SetOnDismissListener(IDialogInterfaceOnDismissListener onDismissListener)
+            {
+                dialog.SetOnDismissListener(onDismissListener);
                 return this;
             }
 

@@ -19,7 +19,11 @@ namespace Android.Content
 
         public virtual Android.Content.Res.Resources Resources => Android.Content.Res.Resources.App;
 
+        public virtual Android.Content.Res.Resources.Theme Theme => new Android.Content.Res.Resources.Theme(AppResources.ApplicationTheme);
+
         public virtual string PackageName => AppResources.PackageName;
+
+        public virtual Android.Content.PM.PackageManager PackageManager => new Android.Content.PM.PackageManager();
 
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferences.Open(name);
 
@@ -41,6 +45,11 @@ namespace Android.Content
     public interface IDialogInterface : Android.Runtime.IJavaObject
     {
         void Dismiss();
+    }
+
+    public interface IDialogInterfaceOnDismissListener : Android.Runtime.IJavaObject
+    {
+        void OnDismiss(IDialogInterface dialog);
     }
 
     public class DialogClickEventArgs : EventArgs
@@ -287,6 +296,37 @@ namespace Android.Content.PM
         ScreenSize = 0x400
     }
 
+    // Knows the one app installed here: its manifest's package, versionName and versionCode.
+    public class PackageManager : Java.Lang.Object
+    {
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+        {
+            if (packageName != AppResources.PackageName)
+                throw new NameNotFoundException(packageName);
+            return new PackageInfo { PackageName = packageName, VersionName = AppResources.Manifest("versionName"), VersionCode = int.TryParse(AppResources.Manifest("versionCode"), out var code) ? code : 0 };
+        }
+
+        public class NameNotFoundException : Java.Lang.Exception
+        {
+            public NameNotFoundException(string name) : base(name)
+            {
+            }
+        }
+    }
+
+    public class PackageInfo : Java.Lang.Object
+    {
+        public string PackageName;
+        public string VersionName;
+        public int VersionCode;
+    }
+
+    [Flags]
+    public enum PackageInfoFlags
+    {
+        None = 0
+    }
+
     public enum Permission
     {
         Denied = -1,
@@ -352,6 +392,26 @@ namespace Android.Content.Res
         public Drawable GetDrawable(int id) => new ResourceDrawable(id);
 
         public int GetColor(int id) => AppResources.GetColor(id);
+
+        // A theme resolves an attribute to the colour its style (or a parent style) gives it.
+        public sealed class Theme : Java.Lang.Object
+        {
+            readonly string style;
+
+            internal Theme(string style)
+            {
+                this.style = style;
+            }
+
+            public bool ResolveAttribute(int resid, Android.Util.TypedValue outValue, bool resolveRefs)
+            {
+                var color = AppResources.ThemeColor(style, resid);
+                if (color == null)
+                    return false;
+                outValue.Data = color.Value;
+                return true;
+            }
+        }
 
         public class NotFoundException : Java.Lang.RuntimeException
         {

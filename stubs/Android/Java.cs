@@ -148,6 +148,32 @@ namespace Java.Util.Regex
     }
 }
 
+namespace Java.Security
+{
+    public abstract class MessageDigest : Java.Lang.Object
+    {
+        public static MessageDigest GetInstance(string algorithm) => new Hashing(algorithm);
+
+        public abstract void Update(byte[] input);
+
+        public abstract byte[] Digest();
+
+        sealed class Hashing : MessageDigest
+        {
+            readonly System.Security.Cryptography.IncrementalHash hash;
+
+            public Hashing(string algorithm)
+            {
+                hash = System.Security.Cryptography.IncrementalHash.CreateHash(new System.Security.Cryptography.HashAlgorithmName(algorithm.Replace("-", "").ToUpperInvariant()));
+            }
+
+            public override void Update(byte[] input) => hash.AppendData(input);
+
+            public override byte[] Digest() => hash.GetHashAndReset();
+        }
+    }
+}
+
 namespace Android.Runtime
 {
     public interface IJavaObject

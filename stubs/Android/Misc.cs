@@ -84,6 +84,27 @@ namespace Android.Graphics
         public override string ToString() => "#" + argb.ToString("X8");
     }
 
+    // Only the size of a bitmap is kept.
+    public sealed class Bitmap : Java.Lang.Object
+    {
+        Bitmap(int width, int height)
+        {
+            Width = width;
+            Height = height;
+        }
+
+        public int Width { get; }
+
+        public int Height { get; }
+
+        public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height)
+        {
+            if (x < 0 || y < 0 || width <= 0 || height <= 0 || x + width > source.Width || y + height > source.Height)
+                throw new Java.Lang.IllegalArgumentException("x + width must be <= bitmap.width() and y + height must be <= bitmap.height()");
+            return new Bitmap(width, height);
+        }
+    }
+
     [Flags]
     public enum PaintFlags
     {
@@ -391,6 +412,12 @@ namespace Android.Util
         public int DensityDpi = 320;
         public int WidthPixels = 720;
         public int HeightPixels = 1280;
+    }
+
+    public class TypedValue : Java.Lang.Object
+    {
+        public int Data;
+        public int ResourceId;
     }
 
     public interface IAttributeSet : Android.Runtime.IJavaObject

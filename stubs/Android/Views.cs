@@ -25,6 +25,13 @@ namespace Android.Views
         BlockDescendants = 0x60000
     }
 
+    public enum MeasureSpecMode
+    {
+        Unspecified = 0,
+        Exactly = 0x40000000,
+        AtMost = unchecked((int)0x80000000)
+    }
+
     [Flags]
     public enum WindowManagerFlags
     {
@@ -60,6 +67,8 @@ namespace Android.Views
         public bool FocusableInTouchMode { get; set; }
 
         public bool Clickable { get; set; }
+
+        public bool Selected { get; set; }
 
         public bool NestedScrollingEnabled { get; set; }
 
@@ -159,8 +168,49 @@ namespace Android.Views
 
         public void ScrollTo(int x, int y)
         {
+            int oldX = ScrollX, oldY = ScrollY;
             ScrollX = x;
             ScrollY = y;
+            if (x != oldX || y != oldY)
+                OnScrollChanged(x, y, oldX, oldY);
+        }
+
+        protected virtual void OnScrollChanged(int l, int t, int oldl, int oldt)
+        {
+        }
+
+        // Nothing is drawn, so nothing is measured: sizes stay 0 and a layout request does nothing.
+        public virtual void RequestLayout()
+        {
+        }
+
+        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) => SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
+
+        protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
+        {
+            MeasuredWidth = measuredWidth;
+            MeasuredHeight = measuredHeight;
+        }
+
+        public int MeasuredWidth { get; private set; }
+
+        public int MeasuredHeight { get; private set; }
+
+        public int Width => 0;
+
+        public int Height => 0;
+
+        public int PaddingLeft => 0;
+
+        public int PaddingRight => 0;
+
+        public static class MeasureSpec
+        {
+            public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & 0x3FFFFFFF) | (int)mode;
+
+            public static int GetSize(int measureSpec) => measureSpec & 0x3FFFFFFF;
+
+            public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & unchecked((int)0xC0000000));
         }
 
         public void SetBackgroundColor(Color color) => BackgroundColor = color;

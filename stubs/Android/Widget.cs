@@ -69,6 +69,8 @@ namespace Android.Widget
 
         public void SetText(string text, BufferType type) => Text = text;
 
+        public void SetText(Java.Lang.ICharSequence text, BufferType type) => Text = text?.ToString();
+
         public void SetFilters(IInputFilter[] filters)
         {
             this.filters = filters ?? new IInputFilter[0];
@@ -85,6 +87,10 @@ namespace Android.Widget
         }
 
         public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom)
+        {
+        }
+
+        public void SetCompoundDrawablesWithIntrinsicBounds(Android.Graphics.Drawables.Drawable left, Android.Graphics.Drawables.Drawable top, Android.Graphics.Drawables.Drawable right, Android.Graphics.Drawables.Drawable bottom)
         {
         }
 
@@ -330,6 +336,8 @@ namespace Android.Widget
 
     public interface IAdapter : Android.Runtime.IJavaObject
     {
+        void RegisterDataSetObserver(Android.Database.DataSetObserver observer);
+        void UnregisterDataSetObserver(Android.Database.DataSetObserver observer);
         int Count { get; }
         bool IsEmpty { get; }
         Java.Lang.Object GetItem(int position);
@@ -348,7 +356,11 @@ namespace Android.Widget
 
     public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
     {
-        internal event Action Changed;
+        readonly List<Android.Database.DataSetObserver> observers = new List<Android.Database.DataSetObserver>();
+
+        public virtual void RegisterDataSetObserver(Android.Database.DataSetObserver observer) => observers.Add(observer);
+
+        public virtual void UnregisterDataSetObserver(Android.Database.DataSetObserver observer) => observers.Remove(observer);
 
         public abstract int Count { get; }
 
@@ -362,9 +374,9 @@ namespace Android.Widget
 
         public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
 
-        public virtual void NotifyDataSetChanged() => Changed?.Invoke();
+        public virtual void NotifyDataSetChanged() => observers.ToList().ForEach(o => o.OnChanged());
 
-        public virtual void NotifyDataSetInvalidated() => Changed?.Invoke();
+        public virtual void NotifyDataSetInvalidated() => observers.ToList().ForEach(o => o.OnInvalidated());
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
@@ -452,16 +464,31 @@ namespace Android.Widget
 
         internal void SetAdapterCore(IAdapter adapter)
         {
-            if (Core is BaseAdapter old)
-                old.Changed -= RequestLayout;
+            observer ??= new Observer(ScheduleLayout);
+            Core?.UnregisterDataSetObserver(observer);
             Core = adapter;
-            if (adapter is BaseAdapter changing)
-                changing.Changed += RequestLayout;
-            RequestLayout();
+            adapter?.RegisterDataSetObserver(observer);
+            ScheduleLayout();
+        }
+
+        Observer observer;
+
+        internal sealed class Observer : Android.Database.DataSetObserver
+        {
+            readonly Action changed;
+
+            public Observer(Action changed)
+            {
+                this.changed = changed;
+            }
+
+            public override void OnChanged() => changed();
+
+            public override void OnInvalidated() => changed();
         }
 
         // As on Android, rows are (re)made at the next layout pass, after the current callback.
-        internal void RequestLayout()
+        internal void ScheduleLayout()
         {
             if (layoutPending)
                 return;
@@ -603,12 +630,12 @@ namespace Android.Widget
         public void SetAdapter(IExpandableListAdapter adapter)
         {
             if (expandable is BaseExpandableListAdapter old)
-                old.Changed -= RequestLayout;
+                old.Changed -= ScheduleLayout;
             expandable = adapter;
             expanded.Clear();
             if (adapter is BaseExpandableListAdapter changing)
-                changing.Changed += RequestLayout;
-            RequestLayout();
+                changing.Changed += ScheduleLayout;
+            ScheduleLayout();
         }
 
         public IExpandableListAdapter ExpandableListAdapter => expandable;
@@ -616,14 +643,14 @@ namespace Android.Widget
         public bool ExpandGroup(int groupPos)
         {
             var added = expanded.Add(groupPos);
-            RequestLayout();
+            ScheduleLayout();
             return added;
         }
 
         public bool CollapseGroup(int groupPos)
         {
             var removed = expanded.Remove(groupPos);
-            RequestLayout();
+            ScheduleLayout();
             return removed;
         }
 
@@ -669,7 +696,7 @@ namespace Android.Widget
             {
                 if (!expanded.Remove(g))
                     expanded.Add(g);
-                RequestLayout();
+                ScheduleLayout();
             }
             else
                 ChildClick?.Invoke(this, new ChildClickEventArgs(this, Rows.ElementAtOrDefault(position), g, c, expandable.GetChildId(g, c)));
@@ -721,7 +748,7 @@ namespace Android.Widget
         public void SetSelection(int position)
         {
             SelectedItemPosition = position;
-            RequestLayout();
+            ScheduleLayout();
         }
 
         public void SetSelection(int position, bool animate) => SetSelection(position);
@@ -758,4 +785,18 @@ namespace Android.Widget
     }
 
     #endregion
+}
+
+namespace Android.Database
+{
+    public abstract class DataSetObserver : Java.Lang.Object
+    {
+        public virtual void OnChanged()
+        {
+        }
+
+        public virtual void OnInvalidated()
+        {
+        }
+    }
 }

@@ -18,6 +18,8 @@ namespace Android.Device
         static Dictionary<string, Dictionary<string, int>> ids;
         static Dictionary<string, string> values;
         static string packageName;
+        static string applicationTheme;
+        static Dictionary<string, XElement> styles;
 
         internal static Assembly App
         {
@@ -61,12 +63,18 @@ namespace Android.Device
                 var dir = Path.GetDirectoryName(app.Location);
                 folder = Path.Combine(dir, "Resources");
                 values = new Dictionary<string, string>();
+                styles = new Dictionary<string, XElement>();
                 if (Directory.Exists(Path.Combine(folder, "values")))
                     foreach (var file in Directory.GetFiles(Path.Combine(folder, "values"), "*.xml"))
                         foreach (var e in XDocument.Load(file).Root.Elements().Where(e => e.Attribute("name") != null))
-                            values[e.Name.LocalName + "/" + e.Attribute("name").Value] = e.Name.LocalName == "string" ? Unescape(e.Value) : e.Value.Trim();
+                            if (e.Name.LocalName == "style")
+                                styles[e.Attribute("name").Value] = e;
+                            else
+                                values[e.Name.LocalName + "/" + e.Attribute("name").Value] = e.Name.LocalName == "string" ? Unescape(e.Value) : e.Value.Trim();
                 var manifest = Path.Combine(dir, "Properties", "AndroidManifest.xml");
-                packageName = File.Exists(manifest) ? XDocument.Load(manifest).Root.Attribute("package")?.Value : app.GetName().Name;
+                var root = manifestRoot = File.Exists(manifest) ? XDocument.Load(manifest).Root : null;
+                packageName = root?.Attribute("package")?.Value ?? app.GetName().Name;
+                applicationTheme = root?.Element("application")?.Attribute(XName.Get("theme", "http://schemas.android.com/apk/res/android"))?.Value;
             }
         }
 
@@ -97,6 +105,43 @@ namespace Android.Device
                 var u when u.Length == 5 => ((char)Convert.ToInt32(u.Substring(1), 16)).ToString(),
                 var c => c
             });
+        }
+
+        static XElement manifestRoot;
+
+        internal static string Manifest(string androidAttribute)
+        {
+            Load();
+            return manifestRoot?.Attribute(XName.Get(androidAttribute, "http://schemas.android.com/apk/res/android"))?.Value;
+        }
+
+        internal static string ApplicationTheme
+        {
+            get
+            {
+                Load();
+                return applicationTheme;
+            }
+        }
+
+        // The colour a theme style gives an attribute, following parents (the parent attribute or the dotted name).
+        internal static int? ThemeColor(string style, int attrId)
+        {
+            Load();
+            var attr = Name("Attribute", attrId);
+            for (var name = style?.Replace("@style/", ""); !string.IsNullOrEmpty(name);)
+            {
+                if (!styles.TryGetValue(name, out var e))
+                    break;
+                var item = e.Elements("item").FirstOrDefault(i => (string)i.Attribute("name") == attr || (string)i.Attribute("name") == "android:" + attr);
+                if (item != null)
+                {
+                    var v = item.Value.Trim();
+                    return v.StartsWith("@color/") ? GetColor(Id("Color", v.Substring(7))) : v.StartsWith("#") ? Android.Graphics.Color.ParseColor(v) : (int?)null;
+                }
+                name = ((string)e.Attribute("parent"))?.Replace("@style/", "") ?? (name.Contains('.') ? name.Substring(0, name.LastIndexOf('.')) : null);
+            }
+            return null;
         }
 
         internal static string PackageName

@@ -145,3 +145,24 @@ namespace Com.Bumptech.Glide.Request.Target
         public ImageView View { get; }
     }
 }
+
+namespace Com.Bumptech.Glide.Load.Engine.BitmapRecycle
+{
+    public interface IBitmapPool : Android.Runtime.IJavaObject
+    {
+    }
+}
+
+namespace Com.Bumptech.Glide.Load.Resource.Bitmap
+{
+    public abstract class BitmapTransformation : Java.Lang.Object, ITransformation
+    {
+        protected BitmapTransformation()
+        {
+        }
+
+        protected abstract Android.Graphics.Bitmap Transform(Engine.BitmapRecycle.IBitmapPool pool, Android.Graphics.Bitmap toTransform, int outWidth, int outHeight);
+
+        public abstract void UpdateDiskCacheKey(Java.Security.MessageDigest messageDigest);
+    }
+}

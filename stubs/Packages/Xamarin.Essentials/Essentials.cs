@@ -14,6 +14,8 @@ namespace Xamarin.Essentials
     public static class AppInfo
     {
         public static string PackageName => Application.Context.PackageName;
+
+        public static string VersionString => Application.Context.PackageManager.GetPackageInfo(PackageName, Android.Content.PM.PackageInfoFlags.None).VersionName;
     }
 
     public readonly struct DisplayInfo
