@@ -104,6 +104,20 @@ namespace Android.Device
             var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
             var args = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             int N(int i) => args.Length > i ? int.Parse(args[i]) : 0;
+            if (args.Length == 0 && command != "screen" && command != "back" && command != "quit" && command != "")
+                return "usage: " + command + " needs an argument";
+            try
+            {
+                return Run(command, rest, args, N);
+            }
+            catch (FormatException)
+            {
+                return "usage: N must be a number";
+            }
+        }
+
+        string Run(string command, string rest, string[] args, Func<int, int> N)
+        {
             switch (command)
             {
                 case "":
@@ -160,17 +174,16 @@ namespace Android.Device
             var view = Find(id, n);
             if (!view.Enabled)
                 throw new DeviceException(id + " is disabled");
+            // As a touch: the view or the nearest parent that takes clicks; a list row without its own click is an item click.
             for (var v = view; v != null; v = v.ParentGroup)
             {
-                if (v.ParentGroup is AdapterView list && list.Rows.Contains(v) && !(v is CompoundButton) && (v == view || !v.HasClickHandler))
+                if (v.PerformClick() || v is CompoundButton)
+                    return;
+                if (v.ParentGroup is AdapterView list && list.Rows.Contains(v))
                 {
-                    if (v.PerformClick())
-                        return;
                     list.PerformItemClick(list.Rows.IndexOf(v));
                     return;
                 }
-                if (v.PerformClick())
-                    return;
             }
             throw new DeviceException("tapping " + id + " does nothing");
         });
@@ -520,11 +533,11 @@ namespace Android.Device
         internal void ShowDialog(Dialog dialog)
         {
             dialogs.Add(dialog);
-            var text = new StringBuilder("dialog: ").Append(dialog.Title);
+            var text = new StringBuilder("dialog:").Append(dialog.Title == null ? "" : " " + dialog.Title);
             if (dialog is AlertDialog alert)
             {
                 if (!string.IsNullOrEmpty(alert.MessageText))
-                    text.Append(" | ").Append(Escape(alert.MessageText));
+                    text.Append(dialog.Title == null ? " " : " | ").Append(Escape(alert.MessageText));
                 text.Append(" ").Append(string.Join(" ", alert.Buttons.Values.Select(b => "[" + b.Text + "]")));
             }
             Log(text.ToString().TrimEnd());
