@@ -104,7 +104,7 @@ namespace Android.Device
             var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
             var args = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             int N(int i) => args.Length > i ? int.Parse(args[i]) : 0;
-            if (args.Length == 0 && command != "screen" && command != "back" && command != "quit" && command != "")
+            if (args.Length == 0 && Array.IndexOf(new[] { "tap", "type", "item", "check", "dialog", "web" }, command) >= 0)
                 return "usage: " + command + " needs an argument";
             try
             {
@@ -311,9 +311,15 @@ namespace Android.Device
 
         #region Screen
 
-        public string Screen() => Do(() =>
+        // The top window once the app is idle, after anything that happened meanwhile.
+        public string Screen()
         {
-        }) is var happened && happened.Length > 0 ? happened + Environment.NewLine + Ui.Invoke(Render) : Ui.Invoke(Render);
+            var happened = Do(() =>
+            {
+            });
+            var screen = Ui.Invoke(Render);
+            return happened.Length > 0 ? happened + Environment.NewLine + screen : screen;
+        }
 
         string Render()
         {
@@ -326,7 +332,7 @@ namespace Android.Device
             var dialog = dialogs.LastOrDefault();
             if (dialog != null)
             {
-                sb.AppendLine("dialog: " + dialog.Title);
+                sb.AppendLine("dialog" + (dialog.Title != null ? ": " + dialog.Title : ""));
                 if (dialog is AlertDialog alert)
                 {
                     if (!string.IsNullOrEmpty(alert.MessageText))
