@@ -478,29 +478,30 @@ namespace Android.Webkit
 
         public void SetWebViewClient(WebViewClient client) => this.client = client;
 
-        // Script URLs run in the page; they leave the page as it is.
+        // Script URLs run in the page and leave it as it is; any other load finishes after the current callback.
         public void LoadUrl(string url)
         {
             if (url != null && url.StartsWith("javascript:"))
                 return;
-            Url = url;
-            Data = null;
+            Load(url, null);
         }
 
         public void LoadData(string data, string mimeType, string encoding) => LoadDataWithBaseURL(null, data, mimeType, encoding, null);
 
-        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => Load(baseUrl ?? "about:blank", data);
+
+        void Load(string url, string data)
         {
-            Url = baseUrl ?? "about:blank";
+            Url = url;
             Data = data;
+            Phone.Post(() => client?.OnPageFinished(this, url));
         }
 
+        // A link followed in the page: the client may take it over.
         internal void Navigate(string url)
         {
-            if (client != null && client.ShouldOverrideUrlLoading(this, new Request(url)))
-                return;
-            LoadUrl(url);
-            client?.OnPageFinished(this, url);
+            if (client == null || !client.ShouldOverrideUrlLoading(this, new Request(url)))
+                Load(url, null);
         }
 
         sealed class Request : Java.Lang.Object, IWebResourceRequest
