@@ -61,8 +61,6 @@ namespace AndroidX.Fragment.App
 
         public void StartActivity(Intent intent) => Activity.StartActivity(intent);
 
-        public void StartActivityForResult(Intent intent, int requestCode) => Activity.StartActivityForResult(intent, requestCode);
-
         public override string ToString() => GetType().Name;
 
         public virtual void OnAttach(Context context)

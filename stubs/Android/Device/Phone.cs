@@ -71,7 +71,7 @@ namespace Android.Device
         {
             if (e is TargetInvocationException t && t.InnerException != null)
                 e = t.InnerException;
-            var at = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).FirstOrDefault(l => !l.StartsWith("at Android.") && !l.StartsWith("at AndroidX.") && !l.StartsWith("at System."));
+            var at = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.Length > 0 && !l.StartsWith("at Android.") && !l.StartsWith("at AndroidX.") && !l.StartsWith("at System."));
             Log("error: " + e.GetType().FullName + ": " + e.Message + (at != null ? " (" + at + ")" : ""));
         }
 
