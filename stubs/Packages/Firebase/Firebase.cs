@@ -1,8 +1,6 @@
-// Stand-in for the Firebase bindings (Xamarin.Firebase.Common, .Analytics, .Iid): the app, its analytics events kept in memory, an instance id.
+// Stand-in for the Firebase bindings Xamarin.Firebase.Common and .Iid: the app and an instance id (analytics: FirebaseAnalytics.cs).
 using System;
-using System.Collections.Generic;
 using Android.Content;
-using Android.OS;
 
 namespace Firebase
 {
@@ -11,31 +9,6 @@ namespace Firebase
         static FirebaseApp instance;
 
         public static FirebaseApp InitializeApp(Context context) => instance ??= new FirebaseApp();
-    }
-}
-
-namespace Firebase.Analytics
-{
-    public sealed class FirebaseAnalytics : Java.Lang.Object
-    {
-        static readonly FirebaseAnalytics instance = new FirebaseAnalytics();
-        internal static readonly List<(string Name, Bundle Parameters)> Events = new List<(string, Bundle)>();
-        bool enabled = true;
-        long sessionTimeout = 1800000;
-
-        public static FirebaseAnalytics GetInstance(Context context) => instance;
-
-        public void SetAnalyticsCollectionEnabled(bool enabled) => this.enabled = enabled;
-
-        public void SetSessionTimeoutDuration(long milliseconds) => sessionTimeout = milliseconds;
-
-        public void LogEvent(string name, Bundle parameters)
-        {
-            if (!enabled)
-                return;
-            lock (Events)
-                Events.Add((name, parameters));
-        }
     }
 }
 
