@@ -54,7 +54,7 @@ namespace QUARENEX.Mobiles.Models.DTO
             public string AttributeInfo { get; set; }
             public string UnitPrice { get; set; }
             public string OldPrice { get; set; }
-            public string SubTotal { get; set; }
+            public decimal SubTotal { get; set; }
             public string SpecialPrice { get; set; }
             public bool IsSpecial { get; set; }
             public int Quantity { get; set; }

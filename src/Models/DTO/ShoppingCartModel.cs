@@ -26,7 +26,7 @@ namespace QUARENEX.Mobiles.Models.DTO
             public string AttributeInfo { get; set; }
             public string UnitPrice { get; set; }
             public string OldPrice { get; set; }
-            public string SubTotal { get; set; }
+            public decimal SubTotal { get; set; }
             public string SpecialPrice { get; set; }
             public bool IsSpecial { get; set; }
             public int Quantity { get; set; }
@@ -68,7 +68,7 @@ namespace QUARENEX.Mobiles.Models.DTO
         public string CardTotal { get; set; }
         public decimal CardTotalValue { get; set; }
         public string SelectedShippingMethod { get; set; }
-        public bool SubscriptionMode { get; set; }
+        public int SubscriptionMode { get; set; }
         public string SubscriptionPrice { get; set; }
         public bool RequiresShipping { get; set; }
     }

@@ -1,0 +1,135 @@
+using QUARENEX.Mobiles.Enums;
+using QUARENEX.Mobiles.Models;
+using QUARENEX.Mobiles.Models.DTO;
+using QUARENEX.Mobiles.Services.Authorization;
+using QUARENEX.Mobiles.Services.Contexts;
+using QUARENEX.Mobiles.Store;
+using Xunit;
+using static QUARENEX.Mobiles.Models.CheckoutViewModel;
+
+namespace QUARENEX.Mobiles.Tests;
+
+/// <summary>The jobs' calls through the app's client and view models, against ShopServer.</summary>
+[Collection("shop")]
+public class StoreJobsTests
+{
+    static async Task SignIn()
+    {
+        var result = await new AuthorizationService().SignInCustomer("customer@example.com", "customer123", false);
+        Assert.NotNull(result.Account);
+    }
+
+    static async Task FillCart(int storeProductId, int qty)
+    {
+        await StoreClient.Instance.DeleteAllCartItemsInCartAsync();
+        await StoreClient.Instance.AddStoreProductToCartAsync(storeProductId, qty, false, "");
+        await ClientShoppingCartViewModel.Instance.UpdateData();
+    }
+
+    static async Task<(DayTimeSlotsModel day, TimeSlotCellModel slot)> ChooseDelivery()
+    {
+        var delivery = DeliveryViewModel.Instance;
+        await delivery.GetSelectShippingAddresses(CustomerDeliveryType.Delivery);
+        await delivery.GetDeliverySettings(delivery.SelectedAddressId, -1);
+        var day = delivery.DeliverySettingsModel.TimeSlotsPresets.First(d => d.timeSlots.Any(s => s.IsActive));
+        return (day, day.timeSlots.First(s => s.IsActive));
+    }
+
+    [Fact]
+    public async Task SignInLoadsTheCustomerAndRefusesAWrongPassword()
+    {
+        var refused = await new AuthorizationService().SignInCustomer("customer@example.com", "wrong", false);
+        Assert.Null(refused.Account);
+        Assert.False(string.IsNullOrEmpty(refused.Message));
+
+        await SignIn();
+
+        Assert.True(WorkContext.Instance.IsAuthenticated);
+        Assert.Equal("customer@example.com", WorkContext.Instance.Customer.Email);
+        Assert.NotEmpty((await StoreClient.Instance.GetAddressesAsync()).Addresses);
+    }
+
+    [Fact]
+    public async Task CatalogListsACategoryAndASearch()
+    {
+        var pager = new sPagingModel { PageNumber = 1 };
+        var milk = new AjaxFilterParameters { new AjaxFilterParameterModel { Type = AjaxFilterParameterType.Category, Value1 = 21 } };
+
+        var category = await StoreClient.Instance.GetProductListAsync(pager, milk);
+        var search = await StoreClient.Instance.GetProductListAsync(pager, null, "cheddar");
+
+        Assert.Contains(category.productsList, p => p.N == "Whole Milk Gallon");
+        Assert.DoesNotContain(category.productsList, p => p.N == "Challah");
+        Assert.Equal("Cheddar Cheese 8 oz", Assert.Single(search.productsList).N);
+    }
+
+    [Fact]
+    public async Task AddedProductsComeBackInTheCart()
+    {
+        await SignIn();
+
+        await FillCart(1009, 2);
+        await StoreClient.Instance.AddStoreProductToCartAsync(1012, 1, false, "");
+        await ClientShoppingCartViewModel.Instance.UpdateData();
+
+        var cart = ClientShoppingCartViewModel.Instance;
+        Assert.Equal(2, cart.CartRenderModel.cart.cartItems.Single(x => x.storeProductId == 1009).quantity);
+        Assert.Contains(cart.CartRenderModel.cart.cartItems, x => x.storeProductId == 1012);
+        Assert.Equal(13.57m, cart.summaryCalculationModel.CartSubtotal);
+        Assert.Equal(new[] { "Cheese", "Milk" }, cart.Sections.Keys);
+    }
+
+    [Fact]
+    public async Task DeliverySlotIsBookedForTheChosenAddress()
+    {
+        await SignIn();
+        var (day, slot) = await ChooseDelivery();
+
+        await DeliveryViewModel.Instance.SetDeliveryDate(day.weekNumber, day.dayOfWeek, slot.TimeSlot.Id);
+
+        Assert.False(string.IsNullOrEmpty(DeliveryViewModel.Instance.DeliverySettingsModel.DeliveryDate));
+        Assert.Equal(CustomerDeliveryType.Delivery, WorkContext.Instance.Customer.CustomerDeliveryType);
+    }
+
+    [Fact]
+    public async Task CheckoutStepsPlaceAnOrderThatCanBeReordered()
+    {
+        await SignIn();
+        await FillCart(1012, 3);
+        var (day, slot) = await ChooseDelivery();
+        var checkout = new CheckoutViewModel();
+        await checkout.GetShippingForm();
+
+        Assert.True(await checkout.SaveShipping(new SaveShippingInfoModel
+        {
+            shippingAddressId = DeliveryViewModel.Instance.SelectedAddressId,
+            weekNumber = day.weekNumber,
+            dayOfWeek = day.dayOfWeek,
+            timeSlotId = slot.TimeSlot.Id,
+            customerDeliveryType = (int)CustomerDeliveryType.Delivery,
+            serviceAreaId = DeliveryViewModel.Instance.SelectedServiceAreaId
+        }));
+        Assert.Equal(ActiveStepType.ShippingMethod, checkout.CurrentStep);
+        var method = checkout.ShippingMethodModel.ShippingMethods.First();
+        Assert.True(await checkout.SaveShippingMethod($"{method.Name}___{method.ShippingRateComputationMethodSystemName}"));
+        Assert.Equal(ActiveStepType.PaymentInfo, checkout.CurrentStep);
+        Assert.True(await checkout.SavePaymentInformation(new CheckoutPaymentModel
+        {
+            creditCardId = checkout.CustomerCardListModel.CCList.First().Id,
+            billingAddressId = checkout.PaymentInfoModel.BilingAddresses.First().Id
+        }));
+        Assert.Equal(ActiveStepType.ConfirmOrder, checkout.CurrentStep);
+        Assert.True(await checkout.ConfirmOrder("", "", "", "Cheese night", "", "", checkout.paymentInfoJSON, "Android", ""));
+        Assert.Equal(ActiveStepType.OrderPlaced, checkout.CurrentStep);
+
+        var order = (await StoreClient.Instance.GetOrdersAsync()).Orders.Single(o => o.OrderName == "Cheese night");
+        var detail = await StoreClient.Instance.GetOrderDetailAsync(order.Id);
+        Assert.Equal(3, detail.ProductItems.Single(i => i.ProductName == "Cheddar Cheese 8 oz").Quantity);
+
+        await ClientShoppingCartViewModel.Instance.UpdateData();
+        Assert.Empty(ClientShoppingCartViewModel.Instance.CartRenderModel.cart.cartItems);
+        Assert.True(await StoreClient.Instance.Reorder(order.Id));
+        await ClientShoppingCartViewModel.Instance.UpdateData();
+        Assert.Equal(3, ClientShoppingCartViewModel.Instance.CartRenderModel.cart.cartItems.Single(x => x.storeProductId == 1012).quantity);
+    }
+}
