@@ -164,6 +164,7 @@ namespace QUARENEX.Mobiles.Store
 
         private void _client_OnFailed(object sender, EventArgs e)
         {
+            OnFailed?.Invoke(this, null);
         }
 
         /// <summary>
