@@ -1,0 +1,42 @@
+using System.Diagnostics;
+
+namespace QUARENEX.Mobiles.Tests;
+
+/// <summary>
+/// Runs the device program (stubs/Device) in its own process, as a fresh phone with an empty data folder, and
+/// returns what it printed for the commands. A process of its own gives the app's singletons a fresh start.
+/// </summary>
+static class DeviceRunner
+{
+    static string DeviceDll
+    {
+        get
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            var configuration = dir.Parent.Name;
+            while (!File.Exists(Path.Combine(dir.FullName, "QUARENEX.Mobiles.sln")))
+                dir = dir.Parent;
+            return Path.Combine(dir.FullName, "stubs", "Device", "bin", configuration, "net10.0", "Device.dll");
+        }
+    }
+
+    public static string Run(string server, params string[] commands)
+    {
+        var data = Directory.CreateTempSubdirectory("device-").FullName;
+        var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        foreach (var arg in new[] { DeviceDll, "--server", server, "--data", data })
+            start.ArgumentList.Add(arg);
+        using var device = Process.Start(start);
+        var output = device.StandardOutput.ReadToEndAsync();
+        foreach (var command in commands.Append("quit"))
+            device.StandardInput.WriteLine(command);
+        device.StandardInput.Close();
+        if (!device.WaitForExit(120_000))
+        {
+            device.Kill(true);
+            throw new TimeoutException("the device did not end: " + output.Result);
+        }
+        Directory.Delete(data, true);
+        return output.Result;
+    }
+}
