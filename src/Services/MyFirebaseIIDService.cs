@@ -11,7 +11,7 @@ namespace QUARENEX.Mobiles.Services
     /// Exported with the instance-ID action so that Firebase can deliver token-refresh callbacks to
     /// this service.
     /// </summary>
-    [Android.App.Service(Exported = true), Android.App.IntentFilter(new String[] { "com.google.firebase.INSTANCE_ID_EVENT" })]
+    [global::Android.App.Service(Exported = true), global::Android.App.IntentFilter(new String[] { "com.google.firebase.INSTANCE_ID_EVENT" })]
     public class MyFirebaseIIDService : FirebaseInstanceIdService
     {
         const string TAG = "MyFirebaseIIDService";

@@ -39,6 +39,23 @@ namespace Android.App
         public string Theme { get; set; }
     }
 
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ServiceAttribute : Attribute
+    {
+        public bool Exported { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions)
+        {
+            Actions = actions;
+        }
+
+        public string[] Actions { get; }
+    }
+
     public class Application : ContextWrapper
     {
         static Application current;
@@ -52,8 +69,42 @@ namespace Android.App
         }
     }
 
+    public enum StartCommandResult
+    {
+        StickyCompatibility = 0,
+        Sticky = 1,
+        NotSticky = 2
+    }
+
     public abstract class Service : ContextWrapper
     {
+        static readonly Dictionary<Type, Service> running = new Dictionary<Type, Service>();
+
+        internal static Service Get(Intent intent)
+        {
+            if (!running.TryGetValue(intent.Component, out var service))
+            {
+                service = (Service)Activator.CreateInstance(intent.Component);
+                running[intent.Component] = service;
+                service.OnCreate();
+            }
+            return service;
+        }
+
+        public virtual void OnCreate()
+        {
+        }
+
+        public virtual StartCommandResult OnStartCommand(Intent intent, [Android.Runtime.GeneratedEnum] StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
+
+        public abstract Android.OS.IBinder OnBind(Intent intent);
+    }
+
+    [Flags]
+    public enum StartCommandFlags
+    {
+        Redelivery = 1,
+        Retry = 2
     }
 
     public class Activity : ContextThemeWrapper

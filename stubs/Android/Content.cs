@@ -14,6 +14,7 @@ namespace Android.Content
     public abstract class Context : Java.Lang.Object
     {
         public const string InputMethodService = "input_method";
+        public const string LocationService = "location";
 
         public virtual Context ApplicationContext => Android.App.Application.Context;
 
@@ -29,13 +30,54 @@ namespace Android.Content
 
         public string GetString(int resId) => Resources.GetString(resId);
 
-        public virtual Java.Lang.Object GetSystemService(string name) => name == InputMethodService ? new Android.Views.InputMethods.InputMethodManager() : null;
+        public virtual Java.Lang.Object GetSystemService(string name) => name == InputMethodService ? new Android.Views.InputMethods.InputMethodManager()
+            : name == LocationService ? Android.Locations.LocationManager.Instance : null;
+
+        // Services run in the app's process: one instance per class, created on first start or bind.
+        public virtual ComponentName StartService(Intent service)
+        {
+            Android.App.Service.Get(service).OnStartCommand(service, 0, 0);
+            return new ComponentName(PackageName, service.Component.FullName);
+        }
+
+        public virtual bool BindService(Intent service, IServiceConnection conn, Bind flags)
+        {
+            var instance = Android.App.Service.Get(service);
+            var binder = instance.OnBind(service);
+            Phone.Current.Ui.Post(() => conn.OnServiceConnected(new ComponentName(PackageName, service.Component.FullName), binder));
+            return true;
+        }
 
         public virtual void StartActivity(Intent intent) => Phone.Current.StartActivity(intent, null, -1);
     }
 
     public class ContextWrapper : Context
     {
+    }
+
+    [Flags]
+    public enum Bind
+    {
+        None = 0,
+        AutoCreate = 1
+    }
+
+    public sealed class ComponentName : Java.Lang.Object
+    {
+        public ComponentName(string pkg, string cls)
+        {
+            PackageName = pkg;
+            ClassName = cls;
+        }
+
+        public string PackageName { get; }
+        public string ClassName { get; }
+    }
+
+    public interface IServiceConnection : Android.Runtime.IJavaObject
+    {
+        void OnServiceConnected(ComponentName name, Android.OS.IBinder service);
+        void OnServiceDisconnected(ComponentName name);
     }
 
     public class ContextThemeWrapper : ContextWrapper
@@ -452,6 +494,10 @@ namespace Android.OS
     }
 
     sealed class WindowBinder : Java.Lang.Object, IBinder
+    {
+    }
+
+    public class Binder : Java.Lang.Object, IBinder
     {
     }
 

@@ -544,6 +544,47 @@ namespace Android.Locations
         public double Altitude { get; set; }
         public float Speed { get; set; }
     }
+
+    public class LocationChangedEventArgs : EventArgs
+    {
+        public LocationChangedEventArgs(Location location)
+        {
+            Location = location;
+        }
+
+        public Location Location { get; }
+    }
+
+    public interface ILocationListener : Android.Runtime.IJavaObject
+    {
+        void OnLocationChanged(Location location);
+        void OnProviderDisabled(string provider);
+        void OnProviderEnabled(string provider);
+        void OnStatusChanged(string provider, [Android.Runtime.GeneratedEnum] Availability status, Android.OS.Bundle extras);
+    }
+
+    public enum Availability
+    {
+        OutOfService = 0,
+        TemporarilyUnavailable = 1,
+        Available = 2
+    }
+
+    // The device has no GPS: updates are registered, and no fix ever comes.
+    public class LocationManager : Java.Lang.Object
+    {
+        public const string GpsProvider = "gps";
+        public const string NetworkProvider = "network";
+
+        internal static readonly LocationManager Instance = new LocationManager();
+        readonly List<ILocationListener> listeners = new List<ILocationListener>();
+
+        public void RequestLocationUpdates(string provider, long minTime, float minDistance, ILocationListener listener) => listeners.Add(listener);
+
+        public void RemoveUpdates(ILocationListener listener) => listeners.Remove(listener);
+
+        public Location GetLastKnownLocation(string provider) => null;
+    }
 }
 
 namespace Android.Animation

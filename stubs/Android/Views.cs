@@ -179,6 +179,9 @@ namespace Android.Views
         {
         }
 
+        // The device sends no touches; a view that handles none answers false.
+        public virtual bool OnTouchEvent(MotionEvent e) => false;
+
         // Nothing is drawn, so nothing is measured: sizes stay 0 and a layout request does nothing.
         public virtual void RequestLayout()
         {
@@ -254,6 +257,8 @@ namespace Android.Views
         }
 
         public int ChildCount => Views.Count;
+
+        public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
 
         internal override IEnumerable<View> Children => Views;
 

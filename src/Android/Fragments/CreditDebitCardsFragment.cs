@@ -69,6 +69,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
                 gridCards = view.FindViewById<ExpandableGridView>(Resource.Id.gridCards);
                 gridCards.SetExpandedHeight(true);
+                gridCards.ItemClick += GridCards_ItemClick;
 
                 txtTitle = view.FindViewById<TextView>(Resource.Id.txtTitle);
                 txtNoCards = view.FindViewById<TextView>(Resource.Id.txtNoCards);

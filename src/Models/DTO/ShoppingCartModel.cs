@@ -68,7 +68,7 @@ namespace QUARENEX.Mobiles.Models.DTO
         public string CardTotal { get; set; }
         public decimal CardTotalValue { get; set; }
         public string SelectedShippingMethod { get; set; }
-        public bool SubscriptionMode { get; set; }
+        public int SubscriptionMode { get; set; }
         public string SubscriptionPrice { get; set; }
         public bool RequiresShipping { get; set; }
     }

@@ -23,6 +23,9 @@ namespace Firebase.Iid
 
     public class FirebaseInstanceIdService : Android.App.Service
     {
+        // Started by Firebase, never bound.
+        public override Android.OS.IBinder OnBind(Intent intent) => null;
+
         public virtual void OnTokenRefresh()
         {
         }
