@@ -96,6 +96,7 @@ namespace QUARENEX.Mobiles.Models
         DeliverOn,
         CheckoutShipping,
         CheckoutBilling, CheckoutOrder,
-        SelectNewAddress
+        // The address step of the Deliver On screen, under the name SelectAddressFragment uses.
+        SelectNewAddress = DeliverOn
     }
 }

@@ -468,8 +468,12 @@ namespace Android.Widget
             Core?.UnregisterDataSetObserver(observer);
             Core = adapter;
             adapter?.RegisterDataSetObserver(observer);
+            // As Android's setAdapter clears its recycler: the old rows are no convertView for the new adapter.
+            recyclerCleared = true;
             ScheduleLayout();
         }
+
+        bool recyclerCleared;
 
         Observer observer;
 
@@ -506,6 +510,9 @@ namespace Android.Widget
             foreach (var row in old)
                 row.ParentGroup = null;
             Rows.Clear();
+            if (recyclerCleared)
+                old.Clear();
+            recyclerCleared = false;
             for (int i = 0; i < RowCount; i++)
             {
                 var row = MakeRow(i, i < old.Count ? old[i] : null);

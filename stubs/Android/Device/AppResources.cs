@@ -182,7 +182,8 @@ namespace Android.Device
             return value;
         }
 
-        internal static string GetString(int id) => Value("string", "String", id);
+        // As Android's getText: a colour resource reads as its value, "#aarrggbb".
+        internal static string GetString(int id) => Name("Color", id).StartsWith("0x") ? Value("string", "String", id) : "#" + GetColor(id).ToString("x8");
 
         internal static int GetColor(int id)
         {
