@@ -103,6 +103,11 @@ namespace QUARENEX.Mobiles.Android.Activities
                 lstUserMenu.ItemClick += LstUserMenu_ItemClick;
 
                 lstDeliMenu = FindViewById<ListView>(Resource.Id.lstDeliMenu);
+                lstDeliMenu.ItemClick += (sender, e) =>
+                {
+                    hidePanels();
+                    _catalogFragment.AddParameter(DeliCatalogViewModel.Instance.Items[e.Position]);
+                };
                 DeliCatalogViewModel.Instance.OnDeliCatalogUpdated += DeliCatalogViewModel_OnDeliCatalogUpdated;
 
                 btnCart = FindViewById<Button>(Resource.Id.btnCart);

@@ -10,6 +10,7 @@ using QUARENEX.Mobiles.Android.Custom;
 using QUARENEX.Mobiles.Android.Fragments;
 using QUARENEX.Mobiles.Android.Helpers;
 using QUARENEX.Mobiles.Models;
+using QUARENEX.Mobiles.Store;
 
 namespace QUARENEX.Mobiles.Android.Adapters
 {
@@ -54,13 +55,37 @@ namespace QUARENEX.Mobiles.Android.Adapters
                     view.FindViewById<TextView>(Resource.Id.txtTitle).TextFormatted = StringHelper.GetHtml(recipe.Title);
                     view.FindViewById<TextView>(Resource.Id.txtServings).Text = $"Servings: {recipe.Servings}, {recipe.CookingTimeInMinutes} min";
                     view.FindViewById<TextView>(Resource.Id.txtDescription).TextFormatted = StringHelper.GetHtml(recipe.Description ?? string.Empty);
-                    view.FindViewById<TextView>(Resource.Id.txtIngredients).Text = string.Join("\n", _recipeHolder.Item.Ingredients.Select(x => x.Item.IngredientName));
+                    showIngredients(view);
                 }
                 catch (Exception ex)
                 {
                     DialogHelper.ShowErrorDialog(ParentActivity, ParentActivity, ex, "RecipeDetailAdapter.OnCreateView");
                 }
                 return view;
+            }
+
+            /// <summary>
+            /// The ingredients come with the recipe's details, asked for once per recipe.
+            /// </summary>
+            async void showIngredients(View view)
+            {
+                try
+                {
+                    var recipe = _recipeHolder.Item;
+                    if (!recipe.IsDetailsLoaded)
+                    {
+                        var catalog = await StoreClient.Instance.GetRecipesAsync(RecipeId: recipe.Catalog.Id);
+                        if (catalog?.RecipeDetails != null)
+                        {
+                            recipe.Details = catalog.RecipeDetails;
+                        }
+                    }
+                    view.FindViewById<TextView>(Resource.Id.txtIngredients).Text = string.Join("\n", recipe.Ingredients.Select(x => x.Item.IngredientName));
+                }
+                catch (Exception ex)
+                {
+                    DialogHelper.ShowErrorDialog(ParentActivity, ParentActivity, ex, "RecipeDetailAdapter.showIngredients");
+                }
             }
         }
     }
