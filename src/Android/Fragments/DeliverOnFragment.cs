@@ -292,7 +292,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
             {
                 // Colour taken from the theme attribute with this resource id and used for the
                 // enabled Save state.
-                Color hrftColor = GraphicsHelper.GetThemeColor(ParentActivity, Resource.Attribute.colorAccentAttr);
+                Color hrftColor = GraphicsHelper.GetThemeColor(ParentActivity, 2130903150);
 
                 btnSave.Enabled = true;
                 btnSave.SetBackgroundColor(hrftColor);

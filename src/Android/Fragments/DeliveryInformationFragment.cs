@@ -46,7 +46,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
             {
                 LoadingOverlay = view.FindViewById(Resource.Id.loadingLayoutId);
                 // Resolved by a raw numeric id rather than a Resource constant.
-                SclContent = view.FindViewById<UsefulScrollView>(Resource.Id.sclContent);
+                SclContent = view.FindViewById<UsefulScrollView>(2131231327);
                 SclContent.ScrollEventHandler += this.SclContent_ScrollChange;
                 InitClearFocus();
 
