@@ -539,14 +539,10 @@ namespace Android.Device
         internal void ShowDialog(Dialog dialog)
         {
             dialogs.Add(dialog);
-            var text = new StringBuilder("dialog:").Append(dialog.Title == null ? "" : " " + dialog.Title);
-            if (dialog is AlertDialog alert)
-            {
-                if (!string.IsNullOrEmpty(alert.MessageText))
-                    text.Append(dialog.Title == null ? " " : " | ").Append(Escape(alert.MessageText));
-                text.Append(" ").Append(string.Join(" ", alert.Buttons.Values.Select(b => "[" + b.Text + "]")));
-            }
-            Log(text.ToString().TrimEnd());
+            var alert = dialog as AlertDialog;
+            var text = string.Join(" | ", new[] { dialog.Title, alert?.MessageText }.Where(t => !string.IsNullOrEmpty(t)).Select(Escape));
+            var buttons = alert == null ? "" : string.Join(" ", alert.Buttons.Values.Select(b => "[" + b.Text + "]"));
+            Log(("dialog" + (text.Length > 0 ? ": " + text : "") + " " + buttons).TrimEnd());
         }
 
         internal void DismissDialog(Dialog dialog) => dialogs.Remove(dialog);
