@@ -505,13 +505,13 @@ namespace Android.OS
     {
         public bool Post(Java.Lang.IRunnable r)
         {
-            Phone.Current.Ui.Post(r.Run);
+            Phone.Current.Ui.RunOrPost(r.Run);
             return true;
         }
 
         public bool Post(Action action)
         {
-            Phone.Current.Ui.Post(action);
+            Phone.Current.Ui.RunOrPost(action);
             return true;
         }
     }
