@@ -77,6 +77,8 @@ public class StoreJobsTests
         Assert.Contains(cart.CartRenderModel.cart.cartItems, x => x.storeProductId == 1012);
         Assert.Equal(13.57m, cart.summaryCalculationModel.CartSubtotal);
         Assert.Equal(new[] { "Cheese", "Milk" }, cart.Sections.Keys);
+        Assert.False(string.IsNullOrEmpty(await cart.ApplyDiscountCoupon("NOPE")));
+        Assert.Null(cart.CartRenderModel.cart.CustomerCouponCode);
     }
 
     [Fact]
@@ -89,6 +91,11 @@ public class StoreJobsTests
 
         Assert.False(string.IsNullOrEmpty(DeliveryViewModel.Instance.DeliverySettingsModel.DeliveryDate));
         Assert.Equal(CustomerDeliveryType.Delivery, WorkContext.Instance.Customer.CustomerDeliveryType);
+
+        await DeliveryViewModel.Instance.SetDeliveryDate(-1, -1, -1);
+        Assert.Equal(string.Empty, DeliveryViewModel.Instance.DeliverySettingsModel.DeliveryDate);
+        await DeliveryViewModel.Instance.GetDeliverySettings();
+        Assert.True(DeliveryViewModel.Instance.DeliverySettingsModel.selectedTimeSlotId <= 0);
     }
 
     [Fact]
