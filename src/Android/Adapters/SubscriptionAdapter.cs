@@ -37,12 +37,17 @@ namespace QUARENEX.Mobiles.Android.Adapters
             RadioButton radioButton = convertView as RadioButton;
             if (radioButton == null)
             {
-                radioButton = new RadioButton(_context);
-                radioButton.Click += (sender, e) =>
+                radioButton = new RadioButton(_context) { Id = Resource.Id.rbSubscription };
+                // Checking another option selects it; the check set below for the selected one
+                // changes nothing.
+                radioButton.CheckedChange += (sender, e) =>
                 {
-                    var item = this[(int)((RadioButton)sender).Tag];
-                    _checkoutViewModel.UpdateSubscriptionsList(item.Subscription?.Id ?? -1);
-                    NotifyDataSetChanged();
+                    int id = this[(int)((RadioButton)sender).Tag].Subscription?.Id ?? -1;
+                    if (e.IsChecked && id != _checkoutViewModel.SelectedSubscription)
+                    {
+                        _checkoutViewModel.UpdateSubscriptionsList(id);
+                        NotifyDataSetChanged();
+                    }
                 };
             }
 
