@@ -82,19 +82,26 @@ namespace QUARENEX.Mobiles.Android.Fragments
         /// </summary>
         async void loadDetails()
         {
-            ProductViewModel product = _productItemHolder.Item;
-            if (product.IsDetailsLoaded)
+            try
             {
-                return;
-            }
+                ProductViewModel product = _productItemHolder.Item;
+                if (product.IsDetailsLoaded)
+                {
+                    return;
+                }
 
-            var parameters = new AjaxFilterParameters();
-            parameters.Add(new AjaxFilterParameterModel { Type = AjaxFilterParameterType.Product, Value1 = product.Catalog.Id, categoryId = 0 });
-            ProductDetailsViewModel details = await StoreClient.Instance.GetProductDetailsAsync(parameters.Json);
-            if (details != null)
+                var parameters = new AjaxFilterParameters();
+                parameters.Add(new AjaxFilterParameterModel { Type = AjaxFilterParameterType.Product, Value1 = product.Catalog.Id, categoryId = 0 });
+                ProductDetailsViewModel details = await StoreClient.Instance.GetProductDetailsAsync(parameters.Json);
+                if (details != null)
+                {
+                    product.Details = details;
+                    SyncCartData();
+                }
+            }
+            catch (Exception ex)
             {
-                product.Details = details;
-                SyncCartData();
+                DialogHelper.ShowErrorDialog(ParentActivity, ParentActivity, ex, "ProductDetailFragment.loadDetails");
             }
         }
 
@@ -155,7 +162,6 @@ namespace QUARENEX.Mobiles.Android.Fragments
                     return;
                 }
 
-                ShowLoadingOverlay();
                 await StoreClient.Instance.AddStoreProductToCartAsync(_productItemHolder.Item.Catalog.StoreProductId, 1, false, null);
                 await ClientShoppingCartViewModel.Instance.UpdateData();
                 SyncCartData();
@@ -163,10 +169,6 @@ namespace QUARENEX.Mobiles.Android.Fragments
             catch (Exception ex)
             {
                 DialogHelper.ShowErrorDialog(ParentActivity, ParentActivity, ex, "ProductDetailFragment.BtnAddToCart_Click");
-            }
-            finally
-            {
-                HideLoadingOverlay();
             }
         }
     }
