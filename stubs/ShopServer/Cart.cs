@@ -74,7 +74,7 @@ namespace ShopServer
             var selected = _st.AddressOf(c, c.AddressId) ?? c.Addresses.FirstOrDefault();
             return new
             {
-                ExistingAddresses = c.DeliveryType == 1 ? new List<object>() : c.Addresses.Select(a => AddressJson(c, a, a == selected)).ToList(),
+                ExistingAddresses = c.DeliveryType == 1 ? new List<object> { PickupLocation() } : c.Addresses.Select(a => AddressJson(c, a, a == selected)).ToList(),
                 NewAddress = AddressJson(c, null, false, true),
                 NewAddressPreselected = c.DeliveryType == 0 && c.Addresses.Count == 0,
                 defaultShippingAddressId = selected?.Id ?? 0,
@@ -84,6 +84,13 @@ namespace ShopServer
                 isDeliverOnSpecified = _st.HasSlot(c)
             };
         }
+
+        /// <summary>The store, as the one place to pick up from.</summary>
+        object PickupLocation() => new
+        {
+            Id = (int)S.Store["Id"], FirstName = (string)S.Store["StoreName"], Address1 = (string)S.Store["StoreAddress"], City = (string)S.Store["StoreLocation"],
+            PhoneNumber = (string)S.Store["StorePhone"], ServiceAreaId = S.ServiceAreas[0].Id, IsSelected = true
+        };
 
         /// <summary>Applies addressId / serviceAreaId / customerDeliveryType of a delivery request to the customer's selection.</summary>
         void SelectDelivery(Req r)

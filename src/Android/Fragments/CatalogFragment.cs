@@ -152,8 +152,9 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 recBestSeller = sellerFragment.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(Resource.Id.recBestSeller);
                 if (recBestSeller != null)
                 {
-                    // The carousel adapters are read from views the layout already set up. Null
-                    // here disables the best-seller refreshes.
+                    // The carousel adapters are set on the carousels here and then read back from
+                    // them. Null here disables the best-seller refreshes.
+                    recBestSeller.SetAdapter(new BestSellerAdapter(ParentActivity, Resource.Layout.tile_product, BestSellerViewModel.Instance.BestSellerProducts));
                     sellerAdapter = (BestSellerAdapter)recBestSeller.GetAdapter();
                 }
 
@@ -170,6 +171,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 bottomRecBestSeller = bottomSellerFragment.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(Resource.Id.recBestSeller);
                 if (bottomRecBestSeller != null)
                 {
+                    bottomRecBestSeller.SetAdapter(new BestSellerAdapter(ParentActivity, Resource.Layout.tile_product, BestSellerViewModel.Instance.BestSellerProducts));
                     bottomSellerAdapter = (BestSellerAdapter)bottomRecBestSeller.GetAdapter();
                 }
 
