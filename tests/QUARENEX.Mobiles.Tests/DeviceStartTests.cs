@@ -35,8 +35,10 @@ public class DeviceStartTests
         Assert.Contains("\"Cheese\"", subcategories);
         Assert.DoesNotContain("\"Produce\"", subcategories);
         var products = replies[4];
-        Assert.Contains("Whole Milk Gallon", products);
-        Assert.DoesNotContain("Cheddar", products);
+        // A product row of the grid, not of the best-seller carousel nested deeper.
+        const string row = "\n        txtProductName TextView ";
+        Assert.Contains(row + "\"Whole Milk Gallon\"", products);
+        Assert.DoesNotContain(row + "\"Cheddar Cheese 8 oz\"", products);
     }
 
     [Fact]
