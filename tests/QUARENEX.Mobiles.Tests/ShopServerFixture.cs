@@ -6,27 +6,35 @@ using Xunit;
 
 namespace QUARENEX.Mobiles.Tests;
 
-/// <summary>ShopServer in-process on a free loopback port, with the app's Custom server setting pointed at it.</summary>
-public sealed class ShopServerFixture : IAsyncLifetime
+/// <summary>A ShopServer of its own, in-process on a free loopback port, with its seeded state.</summary>
+public class ShopServerFixture : IAsyncLifetime
 {
     public WebApplication Server { get; private set; }
     public string Url { get; private set; }
 
-    public async Task InitializeAsync()
+    public virtual async Task InitializeAsync()
     {
         Server = ShopServerApp.Build(new[] { "--urls", "http://127.0.0.1:0" });
         await Server.StartAsync();
         Url = Server.Urls.First() + "/";
-        LocalStorage.Instance.ServerType = ServerType.Custom;
-        LocalStorage.Instance.CustomServerUrl = Url;
-        StoreClient.CreateInstance();
-        MapperConfiguration.Configure();
     }
 
     public async Task DisposeAsync() => await Server.StopAsync();
 }
 
+/// <summary>The server the in-process app talks to: the app's Custom server setting points at it.</summary>
+public sealed class AppShopServerFixture : ShopServerFixture
+{
+    public override async Task InitializeAsync()
+    {
+        await base.InitializeAsync();
+        LocalStorage.Instance.ServerType = ServerType.Custom;
+        LocalStorage.Instance.CustomServerUrl = Url;
+        MapperConfiguration.Configure();
+    }
+}
+
 [CollectionDefinition("shop")]
-public class ShopCollection : ICollectionFixture<ShopServerFixture>
+public class ShopCollection : ICollectionFixture<AppShopServerFixture>
 {
 }

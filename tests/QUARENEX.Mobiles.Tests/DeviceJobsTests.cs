@@ -1,0 +1,80 @@
+using Xunit;
+
+namespace QUARENEX.Mobiles.Tests;
+
+/// <summary>The app started on the device as a person starts it, against ShopServer.</summary>
+public class DeviceJobsTests : IClassFixture<ShopServerFixture>
+{
+    readonly ShopServerFixture _shop;
+
+    public DeviceJobsTests(ShopServerFixture shop) => _shop = shop;
+
+    /// <summary>A product row of the catalog grid, apart from the carousels' rows nested deeper.</summary>
+    const string GridRow = "\n        txtProductName TextView ";
+
+    /// <summary>What the device printed for each command, the start first.</summary>
+    static string[] Replies(string output) => output.ReplaceLineEndings("\n").Split("\n> ");
+
+    [Fact]
+    public void StartReachesTheMainScreenWithTheSeededCategories()
+    {
+        var replies = Replies(DeviceRunner.Run(_shop.Url, "screen"));
+
+        Assert.Contains("started MainActivity", replies[0]);
+        var screen = replies[1];
+        Assert.StartsWith("screen\nMainActivity", screen);
+        foreach (var category in new[] { "Produce", "Dairy", "Bakery", "Meat" })
+            Assert.Contains($"txtCategoryName TextView \"{category}\"", screen);
+    }
+
+    [Fact]
+    public void TappingACategoryListsItsSubCategoriesThenItsProducts()
+    {
+        var replies = Replies(DeviceRunner.Run(_shop.Url, "item gridCatalog 2", "screen", "item gridCatalog 1", "screen"));
+
+        var subcategories = replies[2];
+        Assert.Contains("\"Milk\"", subcategories);
+        Assert.Contains("\"Cheese\"", subcategories);
+        Assert.DoesNotContain("\"Produce\"", subcategories);
+        var products = replies[4];
+        Assert.Contains(GridRow + "\"Whole Milk Gallon\"", products);
+        Assert.DoesNotContain(GridRow + "\"Cheddar Cheese 8 oz\"", products);
+    }
+
+    [Fact]
+    public void UnreachableServerShowsTheAppsErrorDialog()
+    {
+        var output = DeviceRunner.Run("http://127.0.0.1:1/", "screen");
+
+        Assert.Contains("We Are Sorry", output);
+        Assert.Contains("Please check internet connection", output);
+    }
+
+    [Fact]
+    public void SearchSuggestsThenListsTheMatchingProducts()
+    {
+        var replies = Replies(DeviceRunner.Run(_shop.Url, "tap btnSearch", "type etSearch milk", "screen", "tap btnSeeAll", "screen"));
+
+        Assert.Contains("btnSeeAll Button \"See all 3 results\"", replies[3]);
+        foreach (var product in new[] { "Whole Milk Gallon", "2% Milk Half Gallon", "Almond Milk" })
+            Assert.Contains(GridRow + $"\"{product}\"", replies[5]);
+        Assert.DoesNotContain("category_item_layout", replies[5]);
+    }
+
+    [Fact]
+    public void SignedInCustomerBooksASlotAddsAProductAndSeesItInTheCart()
+    {
+        var replies = Replies(DeviceRunner.Run(_shop.Url,
+            "tap btnUserMenu", "item lstUserMenu 0", "type etTxtEmail customer@example.com", "type etPassword customer123", "tap btnLogin",
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0",
+            "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave", "tap btnAddToCart 0", "tap btnCart", "screen"));
+
+        Assert.Contains("finished LoginActivity", replies[5]);
+        Assert.Contains("started DeliverOnActivity", replies[8]);
+        Assert.Contains("finished DeliverOnActivity", replies[11]);
+        var cart = replies[14];
+        Assert.StartsWith("screen\nCartActivity", cart);
+        Assert.Contains("txt_deliver_on_value TextView \"", cart);
+        Assert.Contains("txtProductName TextView \"Whole Milk Gallon\"", cart);
+    }
+}
