@@ -114,13 +114,6 @@ namespace ShopServer
         public async Task Handle(HttpContext ctx)
         {
             var path = Uri.UnescapeDataString(ctx.Request.Path.Value ?? "").Trim('/');
-            // A retried request (after a 401) carries the whole first URL in its path; this server never answers 401, but keep such paths usable.
-            var embedded = path.LastIndexOf("://", StringComparison.Ordinal);
-            if (embedded >= 0)
-            {
-                var slash = path.IndexOf('/', embedded + 3);
-                path = slash < 0 ? "" : path[(slash + 1)..];
-            }
             if (path.StartsWith("images/", StringComparison.OrdinalIgnoreCase))
             {
                 await ServeImage(ctx, path);
