@@ -1,3 +1,4 @@
+using System.Net;
 using QUARENEX.Mobiles.Enums;
 using QUARENEX.Mobiles.Models;
 using QUARENEX.Mobiles.Models.DTO;
@@ -47,6 +48,23 @@ public class StoreJobsTests
         Assert.True(WorkContext.Instance.IsAuthenticated);
         Assert.Equal("customer@example.com", WorkContext.Instance.Customer.Email);
         Assert.NotEmpty((await StoreClient.Instance.GetAddressesAsync()).Addresses);
+    }
+
+    [Fact]
+    public async Task UnauthorizedReplyIsResentOnceToTheSameAddressAfterSigningInAgain()
+    {
+        Assert.NotNull((await new AuthorizationService().SignInCustomer("customer@example.com", "customer123", true)).Account);
+        var calls = 0;
+        var handler = new StubHandler(r => "[]", r => ++calls == 1 ? HttpStatusCode.Unauthorized : HttpStatusCode.OK);
+        var client = new StoreClient(handler);
+        var unauthorized = false;
+        client.OnUnauthorized += (s, e) => unauthorized = true;
+
+        Assert.NotNull(await client.GetCategoryTreeAsync());
+
+        Assert.Equal(2, handler.Requests.Count);
+        Assert.Equal(handler.Requests[0], handler.Requests[1]);
+        Assert.False(unauthorized);
     }
 
     [Fact]

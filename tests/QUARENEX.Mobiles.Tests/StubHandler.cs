@@ -7,15 +7,20 @@ namespace QUARENEX.Mobiles.Tests;
 class StubHandler : HttpMessageHandler
 {
     readonly Func<HttpRequestMessage, string> _answer;
+    readonly Func<HttpRequestMessage, HttpStatusCode> _status;
 
-    public StubHandler(Func<HttpRequestMessage, string> answer) => _answer = answer;
+    public StubHandler(Func<HttpRequestMessage, string> answer, Func<HttpRequestMessage, HttpStatusCode> status = null)
+    {
+        _answer = answer;
+        _status = status ?? (r => HttpStatusCode.OK);
+    }
 
     public List<string> Requests { get; } = new();
 
     protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
     {
         Requests.Add(request.RequestUri.PathAndQuery);
-        return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK)
+        return Task.FromResult(new HttpResponseMessage(_status(request))
         {
             Content = new StringContent(_answer(request), Encoding.UTF8, "application/json")
         });
