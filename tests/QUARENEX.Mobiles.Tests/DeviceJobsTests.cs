@@ -1,4 +1,5 @@
 using Xunit;
+using static QUARENEX.Mobiles.Tests.DeviceRunner;
 
 namespace QUARENEX.Mobiles.Tests;
 
@@ -8,12 +9,6 @@ public class DeviceJobsTests : IClassFixture<ShopServerFixture>
     readonly ShopServerFixture _shop;
 
     public DeviceJobsTests(ShopServerFixture shop) => _shop = shop;
-
-    /// <summary>A product row of the catalog grid, apart from the carousels' rows nested deeper.</summary>
-    const string GridRow = "\n        txtProductName TextView ";
-
-    /// <summary>What the device printed for each command, the start first.</summary>
-    static string[] Replies(string output) => output.ReplaceLineEndings("\n").Split("\n> ");
 
     [Fact]
     public void StartReachesTheMainScreenWithTheSeededCategories()

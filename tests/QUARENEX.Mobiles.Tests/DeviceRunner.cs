@@ -20,6 +20,12 @@ static class DeviceRunner
         }
     }
 
+    /// <summary>A product row of the catalog grid, apart from the carousels' rows nested deeper.</summary>
+    public const string GridRow = "\n        txtProductName TextView ";
+
+    /// <summary>What the device printed for each command, the start first.</summary>
+    public static string[] Replies(string output) => output.ReplaceLineEndings("\n").Split("\n> ");
+
     public static string Run(string server, params string[] commands)
     {
         var data = Directory.CreateTempSubdirectory("device-").FullName;
