@@ -1,0 +1,123 @@
+using Xunit;
+using static QUARENEX.Mobiles.Tests.DeviceRunner;
+
+namespace QUARENEX.Mobiles.Tests;
+
+/// <summary>The signed-in customer's jobs after the cart, and the information and settings pages, on the device.</summary>
+public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
+{
+    readonly ShopServerFixture _shop;
+
+    public DeviceAccountJobsTests(ShopServerFixture shop) => _shop = shop;
+
+    /// <summary>The customer signs in from the user menu (replies 1 to 5), then the commands follow.</summary>
+    static string[] AsCustomer(params string[] commands) => new[]
+    {
+        "tap btnUserMenu", "item lstUserMenu 0", "type etTxtEmail customer@example.com", "type etPassword customer123", "tap btnLogin",
+    }.Concat(commands).ToArray();
+
+    [Fact]
+    public async Task CheckoutFromTheCartPlacesTheOrderWhichTheCustomerThenCancels()
+    {
+        // A server of its own: the order and slot made here leave the class's server as seeded for the other tests.
+        var shop = new ShopServerFixture();
+        await shop.InitializeAsync();
+        try
+        {
+            var replies = Replies(Run(shop.Url, AsCustomer(
+                "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave",
+                "tap btnAddToCart 0", "tap btnAddToCart 0", "tap btnAddToCart 0", "tap btnCart", "tap btn_checkout", "tap btn_continue",
+                "tap btnContinue", "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1", "tap ConfirmOrderBtnPlaceOrder", "screen",
+                "dialog No, Thanks", "tap btnDetail", "tap btn_cancel", "dialog YES")));
+
+            Assert.Contains("started CheckoutActivity", replies[16]);
+            Assert.Contains("started ShippingMethodActivity", replies[17]);
+            Assert.Contains("started PaymentInformationActivity", replies[18]);
+            Assert.Contains("started ConfirmOrderActivity", replies[19]);
+            var placed = replies[22];
+            Assert.StartsWith("screen\nOrderPlacedActivity", placed);
+            Assert.Contains("Thank you! Your order #1003 has been placed for ", placed);
+            Assert.Contains("btnDetail Button \"View Order\"", placed);
+            Assert.Contains("started OrderDetailActivity", replies[24]);
+            Assert.Contains("Are you sure you would like to cancel your order?", replies[25]);
+            Assert.Contains("Order #1003 has been cancelled.", replies[26]);
+        }
+        finally
+        {
+            await shop.DisposeAsync();
+        }
+    }
+
+    [Fact]
+    public void YourOrdersListsTheOrdersOpensOneAndReordersItsItemsIntoTheCart()
+    {
+        var replies = Replies(Run(_shop.Url, AsCustomer(
+            "tap btnUserMenu", "item lstUserMenu 0", "tap btnYourOrders", "screen", "item lstOrders 1", "screen",
+            "tap btn_reorderOnly", "back", "screen")));
+
+        Assert.Contains("[0] TextView \"Order #1002 Today's order, ", replies[9]);
+        Assert.Contains("[1] TextView \"Order #1001 Last week's groceries, ", replies[9]);
+        var detail = replies[11];
+        Assert.Contains("txt_orderId TextView \"1001\"", detail);
+        foreach (var product in new[] { "Challah", "Cheddar Cheese 8 oz", "Whole Milk Gallon" })
+            Assert.Contains($"order_cell_name TextView \"{product}\"", detail);
+        Assert.Contains("started CartActivity", replies[12]);
+        var cart = replies[14];
+        Assert.StartsWith("screen\nCartActivity", cart);
+        foreach (var product in new[] { "Challah", "Cheddar Cheese 8 oz", "Whole Milk Gallon" })
+            Assert.Contains($"txtProductName TextView \"{product}\"", cart);
+    }
+
+    [Fact]
+    public void ChatAboutAnOrderListsTheSentMessage()
+    {
+        var replies = Replies(Run(_shop.Url, AsCustomer(
+            "tap btnUserMenu", "item lstUserMenu 0", "tap btnYourOrders", "item lstOrders 0", "tap btn_go_to_chat",
+            "type etChatMessage Please ring the bell", "tap btnChatSend", "screen")));
+
+        Assert.Contains("started ChatActivity", replies[10]);
+        var chat = replies[13];
+        Assert.StartsWith("screen\nChatActivity", chat);
+        Assert.Contains("chatMessages LinearLayout\n      TextView \"You, ", chat);
+        Assert.Contains("TextView \"Please ring the bell\"", chat);
+    }
+
+    [Fact]
+    public void AccountPagesShowTheCustomerAddressesCardsAndRefuseAWrongOldPassword()
+    {
+        var replies = Replies(Run(_shop.Url, AsCustomer(
+            "tap btnUserMenu", "item lstUserMenu 0", "screen", "tap btnAddresses", "screen", "tap btnCreditDebitCards", "screen",
+            "tap btnChangePassword", "type et_old_password wrong123", "type et_new_password newpass123",
+            "type et_confirm_password newpass123", "tap btn_change_password")));
+
+        Assert.Contains("etFirstName EditText \"Jane\"", replies[8]);
+        Assert.Contains("etCompanyAccountsEmail EditText \"customer@example.com\"", replies[8]);
+        Assert.Contains("txtAddress TextView \"12 Park Ave, Apt 4B, New York, New York, 10001\"", replies[10]);
+        Assert.Contains("txtAddress TextView \"400 W 86th St, New York, New York, 10024\"", replies[10]);
+        Assert.Contains("txtCardNumber TextView \"************1111 12/2030\"", replies[12]);
+        Assert.Contains("dialog: Old password doesn't match. [OK]", replies[17]);
+    }
+
+    [Fact]
+    public void FaqExpandsAQuestionToItsAnswerAndAboutUsShowsThePage()
+    {
+        var replies = Replies(Run(_shop.Url,
+            "tap btnUserMenu", "item lstUserMenu 8", "item lstFaq 0", "item lstFaq 1", "screen",
+            "back", "tap btnUserMenu", "item lstUserMenu 4", "screen"));
+
+        Assert.StartsWith("screen\nFaqActivity", replies[5]);
+        Assert.Contains("[1] TextView \"Can I change my order?\\nYes, until two hours before your delivery window.\"", replies[5]);
+        Assert.StartsWith("screen\nAboutUsActivity", replies[9]);
+        Assert.Contains("A family run kosher grocery serving the neighbourhood since 1987.", replies[9]);
+    }
+
+    [Fact]
+    public void SettingsShowTheCustomServerAndItsUrl()
+    {
+        var replies = Replies(Run(_shop.Url, "tap btnUserMenu", "item lstUserMenu 9", "screen"));
+
+        Assert.StartsWith("screen\nSettingsActivity", replies[3]);
+        Assert.Contains("*[5] TextView \"Custom\"", replies[3]);
+        Assert.Contains($"edtCustomServerUrl EditText \"{_shop.Url}\"", replies[3]);
+    }
+}
