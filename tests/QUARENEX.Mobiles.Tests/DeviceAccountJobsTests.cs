@@ -69,14 +69,15 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
     }
 
     [Fact]
-    public void ChatAboutAnOrderListsTheSentMessage()
+    public void ChatAboutAnOrderListsTheSentMessageWhenOpenedAgain()
     {
         var replies = Replies(Run(_shop.Url, AsCustomer(
             "tap btnUserMenu", "item lstUserMenu 0", "tap btnYourOrders", "item lstOrders 0", "tap btn_go_to_chat",
-            "type etChatMessage Please ring the bell", "tap btnChatSend", "screen")));
+            "type etChatMessage Please ring the bell", "tap btnChatSend", "back", "tap btn_go_to_chat", "screen")));
 
         Assert.Contains("started ChatActivity", replies[10]);
-        var chat = replies[13];
+        Assert.Contains("finished ChatActivity", replies[13]);
+        var chat = replies[15];
         Assert.StartsWith("screen\nChatActivity", chat);
         Assert.Contains("chatMessages LinearLayout\n      TextView \"You, ", chat);
         Assert.Contains("TextView \"Please ring the bell\"", chat);
