@@ -95,6 +95,8 @@ namespace QUARENEX.Mobiles.Android.Adapters
             imgProduct = itemView.FindViewById<ImageView>(Resource.Id.imgProduct);
             txtProductName = itemView.FindViewById<TextView>(Resource.Id.txtProductName);
             txtPrice = itemView.FindViewById<TextView>(Resource.Id.txtPrice);
+            // A carousel tile opens its product's page, where it is added to the cart.
+            itemView.FindViewById<Button>(Resource.Id.btnAddToCart).Visibility = ViewStates.Gone;
             itemView.Click += delegate
             {
                 listener.Invoke(AdapterPosition);

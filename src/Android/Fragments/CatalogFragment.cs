@@ -156,6 +156,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
                     // them. Null here disables the best-seller refreshes.
                     recBestSeller.SetAdapter(new BestSellerAdapter(ParentActivity, Resource.Layout.tile_product, BestSellerViewModel.Instance.BestSellerProducts));
                     sellerAdapter = (BestSellerAdapter)recBestSeller.GetAdapter();
+                    sellerAdapter.ItemClick += (sender, position) => ((MainActivity)ParentActivity).OpenProductDetail(sellerAdapter.GetHolders(), position);
                 }
 
                 var txtTitle = sellerFragment.FindViewById<TextView>(Resource.Id.txtTitle);
@@ -173,6 +174,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 {
                     bottomRecBestSeller.SetAdapter(new BestSellerAdapter(ParentActivity, Resource.Layout.tile_product, BestSellerViewModel.Instance.BestSellerProducts));
                     bottomSellerAdapter = (BestSellerAdapter)bottomRecBestSeller.GetAdapter();
+                    bottomSellerAdapter.ItemClick += (sender, position) => ((MainActivity)ParentActivity).OpenProductDetail(bottomSellerAdapter.GetHolders(), position);
                 }
 
                 recipeFragment = footerView.FindViewById<View>(Resource.Id.recipeCarouselFragment);
