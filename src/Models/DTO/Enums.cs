@@ -79,7 +79,6 @@ namespace QUARENEX.Mobiles.Models.DTO
     public enum DeliveryTripStatus
     {
         NEW = 0,
-        SELECTED = 5,
         LOADED = 10,
         INPROGRESS = 20,
         DONE = 30,
