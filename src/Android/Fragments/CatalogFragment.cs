@@ -152,11 +152,11 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 recBestSeller = sellerFragment.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(Resource.Id.recBestSeller);
                 if (recBestSeller != null)
                 {
-                    // The carousel adapters are set on the carousels here and then read back from
-                    // them. Null here disables the best-seller refreshes.
-                    recBestSeller.SetAdapter(new BestSellerAdapter(ParentActivity, Resource.Layout.tile_product, BestSellerViewModel.Instance.BestSellerProducts));
-                    sellerAdapter = (BestSellerAdapter)recBestSeller.GetAdapter();
+                    // The carousel adapters are made here; without a carousel view they stay null,
+                    // which disables the best-seller refreshes.
+                    sellerAdapter = new BestSellerAdapter(ParentActivity, Resource.Layout.tile_product, BestSellerViewModel.Instance.BestSellerProducts);
                     sellerAdapter.ItemClick += (sender, position) => ((MainActivity)ParentActivity).OpenProductDetail(sellerAdapter.GetHolders(), position);
+                    recBestSeller.SetAdapter(sellerAdapter);
                 }
 
                 var txtTitle = sellerFragment.FindViewById<TextView>(Resource.Id.txtTitle);
@@ -172,9 +172,9 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 bottomRecBestSeller = bottomSellerFragment.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(Resource.Id.recBestSeller);
                 if (bottomRecBestSeller != null)
                 {
-                    bottomRecBestSeller.SetAdapter(new BestSellerAdapter(ParentActivity, Resource.Layout.tile_product, BestSellerViewModel.Instance.BestSellerProducts));
-                    bottomSellerAdapter = (BestSellerAdapter)bottomRecBestSeller.GetAdapter();
+                    bottomSellerAdapter = new BestSellerAdapter(ParentActivity, Resource.Layout.tile_product, BestSellerViewModel.Instance.BestSellerProducts);
                     bottomSellerAdapter.ItemClick += (sender, position) => ((MainActivity)ParentActivity).OpenProductDetail(bottomSellerAdapter.GetHolders(), position);
+                    bottomRecBestSeller.SetAdapter(bottomSellerAdapter);
                 }
 
                 recipeFragment = footerView.FindViewById<View>(Resource.Id.recipeCarouselFragment);
