@@ -34,7 +34,7 @@ namespace QUARENEX.Mobiles.Android.Helpers
         /// </summary>
         public static void ShowErrorDialog(this Context context, Activity activity, Exception ex, string where)
         {
-            Console.WriteLine("Error in " + where + ": " + ex);
+            global::QUARENEX.Mobiles.Helpers.Logger.Instance.Exception(ex, where);
             trackError(ex, where);
 
             show(activity ?? context as Activity, builder => builder
@@ -100,7 +100,7 @@ namespace QUARENEX.Mobiles.Android.Helpers
                 }
                 catch (Exception ex)
                 {
-                    Console.WriteLine("DialogHelper: " + ex.Message);
+                    global::QUARENEX.Mobiles.Helpers.Logger.Instance.Exception(ex, "DialogHelper.show");
                 }
             });
         }

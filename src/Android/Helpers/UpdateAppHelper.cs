@@ -21,17 +21,8 @@ namespace QUARENEX.Mobiles.Android.Helpers
         {
             try
             {
-                // The splash calls this before its base OnCreate has made the client.
-                if (!StoreClient.HasInstance())
-                {
-                    Custom.TLS.AndroidCustomClientHandler noSSLHandler = new Custom.TLS.AndroidCustomClientHandler();
-                    noSSLHandler.AutomaticDecompression = System.Net.DecompressionMethods.GZip | System.Net.DecompressionMethods.Deflate;
-                    noSSLHandler.AllowAutoRedirect = false;
-                    StoreClient.CreateInstance(noSSLHandler);
-                }
-
-                // Callers subscribe to ContinueLoading after this call returns, so the event must
-                // never be raised before the first await yields.
+                // Callers subscribe to ContinueLoading after this call returns, and the splash calls
+                // this before its base OnCreate has made the client: yielding first lets both happen.
                 await Task.Yield();
 
                 AppVersionsModel versions = await StoreClient.Instance.GetAppVersions();
@@ -43,7 +34,7 @@ namespace QUARENEX.Mobiles.Android.Helpers
             }
             catch (Exception ex)
             {
-                Console.WriteLine("UpdateAppHelper.CheckUpdate: " + ex.Message);
+                global::QUARENEX.Mobiles.Helpers.Logger.Instance.Exception(ex, "UpdateAppHelper.CheckUpdate");
             }
 
             ContinueLoading?.Invoke(null, EventArgs.Empty);
