@@ -57,16 +57,8 @@ namespace QUARENEX.Mobiles.Android.Adapters
 
         string childText(AjaxFilterItemHolder holder)
         {
-            switch (holder)
-            {
-                case BrandItemHolder brand:
-                    return $"{brand.Item.Title} ({brand.Item.Count})";
-                case SpecialAttributeItemHolder attribute:
-                    return attribute.Item.SPAOptionTitle;
-                case ChefItemHolder chef:
-                    return chef.Item.Title;
-            }
-            return null;
+            var text = ProductCatalogViewModel.Instance.GetSelectedCategoryItemFromHolder(holder).Text;
+            return holder is BrandItemHolder brand ? $"{text} ({brand.Item.Count})" : text;
         }
     }
 }
