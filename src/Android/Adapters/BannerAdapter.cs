@@ -27,10 +27,21 @@ namespace QUARENEX.Mobiles.Android.Adapters
         {
             _context = context;
             _bannerGroup = bannerGroup;
-            BannerViewModel.Instance.OnBannersListUpdated += (sender, model) =>
+            BannerViewModel.Instance.OnBannersListUpdated += bannersUpdated;
+        }
+
+        /// <summary>
+        /// The view model outlives the screen, so a grid whose activity has finished stops listening.
+        /// </summary>
+        private void bannersUpdated(object sender, BannersModelDTO model)
+        {
+            var activity = (Activity)_context;
+            if (activity.IsFinishing)
             {
-                ((Activity)_context).RunOnUiThread(NotifyDataSetChanged);
-            };
+                BannerViewModel.Instance.OnBannersListUpdated -= bannersUpdated;
+                return;
+            }
+            activity.RunOnUiThread(NotifyDataSetChanged);
         }
 
         private IList<BannerDTO> banners => BannerViewModel.Instance.GetBannersModel(_bannerGroup).imageBanners;
