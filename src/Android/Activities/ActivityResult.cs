@@ -6,6 +6,6 @@ namespace QUARENEX.Mobiles.Android.Activities
     /// </summary>
     public enum ActivityResult
     {
-        DeliverOn = 42
+        DeliverOn = CartActivity.NORMAL_DELIVERON_REQUEST_CODE
     }
 }

@@ -166,9 +166,7 @@ namespace QUARENEX.Mobiles.Android.Activities
             base.OnNewIntent(intent);
             Intent = intent;
             HideSearchBar(false);
-            lstUserMenu.Visibility = ViewStates.Gone;
-            leftMenuLayout.Visibility = ViewStates.Gone;
-            lstDeliMenu.Visibility = ViewStates.Gone;
+            hidePanels();
         }
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
