@@ -68,7 +68,7 @@ namespace QUARENEX.Mobiles.Models
         public async Task UpdateData()
         {
             var content = await StoreClient.Instance.GetShoppingCartAsync();
-            var model = content == null ? null : JsonHelper.Deserialize<ClientShoppingCartRenderModel>(content);
+            var model = JsonHelper.Deserialize<ClientShoppingCartRenderModel>(content);
             if (model != null)
             {
                 SetCart(model);
@@ -155,7 +155,7 @@ namespace QUARENEX.Mobiles.Models
         public async Task<string> ApplyDiscountCoupon(string couponCode)
         {
             var content = await StoreClient.Instance.ApplyDiscountCoupon(couponCode);
-            var model = content == null ? null : JsonHelper.Deserialize<ClientShoppingCartRenderModel>(content);
+            var model = JsonHelper.Deserialize<ClientShoppingCartRenderModel>(content);
             if (model == null || model.cart == null)
             {
                 return "The coupon could not be applied now. Please try again later.";
@@ -172,7 +172,7 @@ namespace QUARENEX.Mobiles.Models
         public async Task<bool> RemoveDiscountCoupon()
         {
             var content = await StoreClient.Instance.RemoveDiscountCoupon();
-            var model = content == null ? null : JsonHelper.Deserialize<ClientShoppingCartRenderModel>(content);
+            var model = JsonHelper.Deserialize<ClientShoppingCartRenderModel>(content);
             if (model == null || model.cart == null)
             {
                 return false;
@@ -227,7 +227,7 @@ namespace QUARENEX.Mobiles.Models
         public async Task<string> ValidateOrderUpdateStatus()
         {
             var content = await StoreClient.Instance.ValidateOrderUpdateStatus();
-            var result = content == null ? null : JsonHelper.Deserialize<JsonOperationResult<int>>(content);
+            var result = JsonHelper.Deserialize<JsonOperationResult<int>>(content);
             if (result == null)
             {
                 return "The order update could not be checked. Please try again.";
@@ -264,7 +264,7 @@ namespace QUARENEX.Mobiles.Models
         /// </summary>
         void applyServerCart(string content)
         {
-            var model = content == null ? null : JsonHelper.Deserialize<ClientShoppingCartRenderModel>(content);
+            var model = JsonHelper.Deserialize<ClientShoppingCartRenderModel>(content);
             if (model == null)
             {
                 ServerCartItemUpdated?.Invoke(this, UPDATE_FAILED_MESSAGE);

@@ -169,7 +169,7 @@ namespace QUARENEX.Mobiles.Models
             }
 
             var content = await StoreClient.Instance.SetDeliveryDateAsync(weekNumber, dayOfWeek, timeSlotId, SelectedAddressId, SelectedServiceAreaId, (int)SelectedCustomerDeliveryType, settings != null && settings.isShipping);
-            var result = content == null ? null : JsonHelper.Deserialize<JsonOperationResult<string>>(content);
+            var result = JsonHelper.Deserialize<JsonOperationResult<string>>(content);
             var isBooked = result != null && result.Success;
 
             if (settings != null)

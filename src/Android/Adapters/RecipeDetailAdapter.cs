@@ -54,7 +54,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
                         .Into(view.FindViewById<ImageView>(Resource.Id.imgRecipe));
                     view.FindViewById<TextView>(Resource.Id.txtTitle).TextFormatted = StringHelper.GetHtml(recipe.Title);
                     view.FindViewById<TextView>(Resource.Id.txtServings).Text = $"Servings: {recipe.Servings}, {recipe.CookingTimeInMinutes} min";
-                    view.FindViewById<TextView>(Resource.Id.txtDescription).TextFormatted = StringHelper.GetHtml(recipe.Description ?? string.Empty);
+                    view.FindViewById<TextView>(Resource.Id.txtDescription).TextFormatted = StringHelper.GetHtml(recipe.Description);
                     showIngredients(view);
                 }
                 catch (Exception ex)

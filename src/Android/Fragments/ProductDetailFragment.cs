@@ -66,7 +66,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 txtPrice.Text = item.Price;
                 txtOriginalPrice.Text = item.OldPrice;
                 txtOriginalPrice.Visibility = string.IsNullOrEmpty(item.OldPrice) ? ViewStates.Gone : ViewStates.Visible;
-                txtDescription.TextFormatted = StringHelper.GetHtml(item.Description ?? string.Empty);
+                txtDescription.TextFormatted = StringHelper.GetHtml(item.Description);
 
                 SyncCartData();
                 loadDetails();
@@ -126,7 +126,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 }
 
                 var cart = ClientShoppingCartViewModel.Instance;
-                var cartItem = cart.CartRenderModel == null ? null : cart.ItemInCart(_productItemHolder.Item.Catalog.StoreProductId, false);
+                var cartItem = cart.ItemInCart(_productItemHolder.Item.Catalog.StoreProductId, false);
                 int quantity = cartItem?.quantity ?? 0;
                 txtInCart.Text = $"{quantity} in cart";
                 txtInCart.Visibility = quantity > 0 ? ViewStates.Visible : ViewStates.Gone;
