@@ -15,7 +15,7 @@ namespace Xamarin.Essentials
     {
         public static string PackageName => Application.Context.PackageName;
 
-        public static string VersionString => Application.Context.PackageManager.GetPackageInfo(PackageName, Android.Content.PM.PackageInfoFlags.None).VersionName;
+        public static string VersionString => Application.Context.PackageManager.GetPackageInfo(PackageName, global::Android.Content.PM.PackageInfoFlags.None).VersionName;
     }
 
     public readonly struct DisplayInfo

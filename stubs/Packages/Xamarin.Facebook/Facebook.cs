@@ -29,14 +29,14 @@ namespace Xamarin.Facebook
         public string UserId { get; internal set; }
     }
 
-    public interface IFacebookCallback : Android.Runtime.IJavaObject
+    public interface IFacebookCallback : global::Android.Runtime.IJavaObject
     {
         void OnCancel();
         void OnError(FacebookException p0);
         void OnSuccess(Java.Lang.Object p0);
     }
 
-    public interface ICallbackManager : Android.Runtime.IJavaObject
+    public interface ICallbackManager : global::Android.Runtime.IJavaObject
     {
         bool OnActivityResult(int requestCode, int resultCode, Intent data);
     }

@@ -5,7 +5,7 @@ namespace QUARENEX.Mobiles.Android.Custom.TLS
     /// <summary>
     /// The store API's HTTP handler; it accepts the server's certificate as given.
     /// </summary>
-    public class AndroidCustomClientHandler : HttpClientHandler
+    public class AndroidCustomClientHandler : Xamarin.Android.Net.AndroidClientHandler
     {
         public AndroidCustomClientHandler()
         {
