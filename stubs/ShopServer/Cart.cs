@@ -6,8 +6,8 @@ namespace ShopServer
         List<object> CartItems(Customer c) => c.Cart.Select(l =>
         {
             var p = _st.Product(l.ProductId);
-            var unit = _st.LinePrice(l, p, out var special);
-            var regular = p.Price * (l.ByCase && p.CaseQty > 0 ? p.CaseQty : 1);
+            var (unit, special) = (_st.LinePrice(l, p), p.SpecialPrice.HasValue);
+            var regular = p.Price * _st.CaseFactor(l.ByCase, p);
             var path = _st.Path(p.CategoryId);
             return (object)new
             {

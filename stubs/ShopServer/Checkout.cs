@@ -68,7 +68,7 @@ namespace ShopServer
         object ConfirmModel(Customer c)
         {
             var t = Totals(c);
-            var saved = c.Cart.Sum(l => { var p = _st.Product(l.ProductId); return (p.Price - p.UnitPrice) * l.Qty * (l.ByCase && p.CaseQty > 0 ? p.CaseQty : 1); }) + t.discount;
+            var saved = c.Cart.Sum(l => { var p = _st.Product(l.ProductId); return (p.Price - p.UnitPrice) * l.Qty * _st.CaseFactor(l.ByCase, p); }) + t.discount;
             var card = c.Cards.FirstOrDefault(k => k.Id == c.CardId);
             var warnings = _st.CartWarnings(c);
             if (!_st.HasSlot(c)) warnings.Add("The chosen time slot is no longer available. Please choose another one.");
@@ -81,7 +81,7 @@ namespace ShopServer
                     Items = c.Cart.Select(l =>
                     {
                         var p = _st.Product(l.ProductId);
-                        var unit = _st.LinePrice(l, p, out var special);
+                        var (unit, special) = (_st.LinePrice(l, p), p.SpecialPrice.HasValue);
                         return new
                         {
                             Id = l.CartId, ProductId = p.Id, ProductCategory = _st.Category(p.CategoryId)?.Name ?? "Other", ProductName = p.Name, AttributeInfo = l.Attr ?? "",
@@ -342,7 +342,7 @@ namespace ShopServer
                 if (o == null) return Fail("Order not found.");
                 if (!_st.CanChange(o)) return Fail($"Order #{o.Id} can no longer be cancelled.");
                 o.Status = 40;
-                foreach (var i in o.Items) _st.Product(i.ProductId).Stock += i.Qty * (i.ByCase ? Math.Max(1, _st.Product(i.ProductId).CaseQty) : 1);
+                _st.RestoreStock(o);
                 var owner = _st.FindCustomer(o.CustomerId);
                 if (owner != null && owner.Transactions.Any(t => t.OrderId == o.Id))
                 {

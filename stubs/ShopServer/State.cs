@@ -256,14 +256,12 @@ namespace ShopServer
 
         #region Cart and totals
 
-        public decimal LinePrice(CartLine l, Product p, out bool special)
-        {
-            special = p.SpecialPrice.HasValue;
-            var unit = p.UnitPrice * (l.ByCase && p.CaseQty > 0 ? p.CaseQty : 1);
-            return unit;
-        }
+        /// <summary>Units of stock in one item of a line: the case size when sold by the case.</summary>
+        public int CaseFactor(bool byCase, Product p) => byCase && p.CaseQty > 0 ? p.CaseQty : 1;
 
-        public decimal Subtotal(Customer c) => c.Cart.Sum(l => { var p = Product(l.ProductId); return p == null ? 0 : LinePrice(l, p, out _) * l.Qty; });
+        public decimal LinePrice(CartLine l, Product p) => p.UnitPrice * CaseFactor(l.ByCase, p);
+
+        public decimal Subtotal(Customer c) => c.Cart.Sum(l => { var p = Product(l.ProductId); return p == null ? 0 : LinePrice(l, p) * l.Qty; });
 
         public Coupon CouponOf(Customer c) => S.Coupons.FirstOrDefault(x => string.Equals(x.Code, c.Coupon, StringComparison.OrdinalIgnoreCase));
 
@@ -290,7 +288,7 @@ namespace ShopServer
             foreach (var l in c.Cart)
             {
                 var p = Product(l.ProductId);
-                var units = l.Qty * (l.ByCase && p.CaseQty > 0 ? p.CaseQty : 1);
+                var units = l.Qty * CaseFactor(l.ByCase, p);
                 if (units > p.Stock) w.Add($"{p.Name}: only {p.Stock} left in stock.");
                 if (p.LimitPerOrder > 0 && units > p.LimitPerOrder) w.Add($"{p.Name}: limit {p.LimitPerOrder} per order.");
             }
@@ -327,18 +325,18 @@ namespace ShopServer
             }
             else
             {
-                foreach (var i in order.Items) Product(i.ProductId).Stock += i.Qty;
+                RestoreStock(order);
             }
             order.Items = c.Cart.Select(l =>
             {
                 var p = Product(l.ProductId);
-                var unit = LinePrice(l, p, out var special);
-                p.Stock -= l.Qty * (l.ByCase && p.CaseQty > 0 ? p.CaseQty : 1);
+                var unit = LinePrice(l, p);
+                p.Stock -= l.Qty * CaseFactor(l.ByCase, p);
                 return new OrderItem
                 {
                     ProductId = p.Id, SPId = p.SPId, Qty = l.Qty, Name = p.Name, Category = Category(p.CategoryId)?.Name ?? "Other", Sku = p.Sku,
-                    Attr = l.Attr, Note = l.Note, UnitPrice = unit, RegularPrice = p.Price * (l.ByCase && p.CaseQty > 0 ? p.CaseQty : 1),
-                    SubTotal = unit * l.Qty, IsSpecial = special, ByCase = l.ByCase
+                    Attr = l.Attr, Note = l.Note, UnitPrice = unit, RegularPrice = p.Price * CaseFactor(l.ByCase, p),
+                    SubTotal = unit * l.Qty, IsSpecial = p.SpecialPrice.HasValue, ByCase = l.ByCase
                 };
             }).ToList();
             order.Subtotal = order.Items.Sum(i => i.SubTotal);
@@ -385,6 +383,16 @@ namespace ShopServer
             c.PendingCard = null;
             c.SubscriptionChoice = -1;
             return order;
+        }
+
+        /// <summary>Puts the stock an order took back on the shelf.</summary>
+        public void RestoreStock(Order o)
+        {
+            foreach (var i in o.Items)
+            {
+                var p = Product(i.ProductId);
+                p.Stock += i.Qty * CaseFactor(i.ByCase, p);
+            }
         }
 
         public bool CanChange(Order o) => o.Status == 10 && (o.SlotFrom == default || o.SlotFrom > DateTime.Now.AddHours(2));
