@@ -38,7 +38,7 @@ namespace ShopServer
             ShippingMethods = S.ShippingMethods.Where(m => m.Pickup == (c.DeliveryType == 1)).Select((m, i) => new
             {
                 ShippingRateComputationMethodSystemName = m.System, m.Name, m.Description,
-                Fee = Money(m.Pickup || _st.HasActiveSubscription(c) ? 0 : m.Fee + (S.ServiceAreas.FirstOrDefault(a => a.Id == c.ServiceAreaId)?.Fee ?? 0)),
+                Fee = Money(_st.ShippingFee(c, m)),
                 Selected = c.ShippingMethod == null ? i == 0 : m.Name == c.ShippingMethod
             }).ToList(),
             Warnings = new List<string>()
@@ -58,10 +58,10 @@ namespace ShopServer
             var sub = _st.Subtotal(c);
             var discount = _st.Discount(c, sub);
             var shipping = _st.ShippingFee(c);
-            var tax = Math.Round((sub - discount) * S.TaxRate, 2);
-            var subscription = c.SubscriptionChoice > 0 && !_st.HasActiveSubscription(c) ? (decimal?)S.Subscriptions.FirstOrDefault(x => (int)x["Id"] == c.SubscriptionChoice)?["Price"] ?? 0 : 0;
+            var tax = _st.Tax(sub, discount);
+            var subscription = ShopState.SubscriptionPrice(_st.ChosenSubscription(c));
             var total = sub - discount + shipping + tax + subscription;
-            var account = c.AllowStoreAccount ? Math.Max(0, Math.Min(total, c.CreditLimit + c.StoreAccountBalance)) : 0;
+            var account = _st.AccountShare(c, total);
             return (sub, discount, shipping, tax, subscription, total, account);
         }
 

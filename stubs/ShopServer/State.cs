@@ -274,13 +274,24 @@ namespace ShopServer
 
         public bool HasActiveSubscription(Customer c) => c.SubscriptionId > 0 && c.SubscriptionExpire > DateTime.Now;
 
-        public decimal ShippingFee(Customer c)
+        public decimal ShippingFee(Customer c) => ShippingFee(c, S.ShippingMethods.FirstOrDefault(x => x.Name == c.ShippingMethod));
+
+        public decimal ShippingFee(Customer c, ShippingMethod m)
         {
-            var m = S.ShippingMethods.FirstOrDefault(x => x.Name == c.ShippingMethod);
             if (m == null || m.Pickup || HasActiveSubscription(c)) return 0;
             var area = S.ServiceAreas.FirstOrDefault(a => a.Id == (AddressOf(c, c.ShipAddressId)?.ServiceAreaId ?? c.ServiceAreaId));
             return m.Fee + (area?.Fee ?? 0);
         }
+
+        public decimal Tax(decimal subtotal, decimal discount) => Math.Round((subtotal - discount) * S.TaxRate, 2);
+
+        /// <summary>The subscription chosen at checkout that the order will buy, if any.</summary>
+        public JObject ChosenSubscription(Customer c) => c.SubscriptionChoice > 0 && !HasActiveSubscription(c) ? S.Subscriptions.FirstOrDefault(x => (int)x["Id"] == c.SubscriptionChoice) : null;
+
+        public static decimal SubscriptionPrice(JObject sub) => (decimal?)sub?["Price"] ?? 0;
+
+        /// <summary>The part of a total the customer's store account can pay.</summary>
+        public decimal AccountShare(Customer c, decimal total) => c.AllowStoreAccount ? Math.Max(0, Math.Min(total, c.CreditLimit + c.StoreAccountBalance)) : 0;
 
         public List<string> CartWarnings(Customer c)
         {
@@ -355,24 +366,20 @@ namespace ShopServer
                 order.SlotId = c.SlotId;
             }
             fill?.Invoke(order);
-            order.Tax = Math.Round((order.Subtotal - order.Discount) * S.TaxRate, 2);
-            if (c.SubscriptionChoice > 0 && !HasActiveSubscription(c))
+            order.Tax = Tax(order.Subtotal, order.Discount);
+            if (ChosenSubscription(c) is JObject sub)
             {
-                var sub = S.Subscriptions.FirstOrDefault(x => (int)x["Id"] == c.SubscriptionChoice);
-                if (sub != null)
-                {
-                    c.SubscriptionId = c.SubscriptionChoice;
-                    c.SubscriptionStart = DateTime.Now;
-                    c.SubscriptionExpire = DateTime.Now.AddMonths((int)sub["PeriodinMonths"]);
-                    c.SubscriptionCanceled = false;
-                    order.SubscriptionFee = (decimal?)sub["Price"] ?? 0;
-                }
+                order.SubscriptionFee = SubscriptionPrice(sub);
+                c.SubscriptionId = c.SubscriptionChoice;
+                c.SubscriptionStart = DateTime.Now;
+                c.SubscriptionExpire = DateTime.Now.AddMonths((int)sub["PeriodinMonths"]);
+                c.SubscriptionCanceled = false;
             }
             if (c.AllowStoreAccount)
             {
                 c.StoreAccountBalance -= c.Transactions.Where(t => t.OrderId == order.Id).Sum(t => t.Amount);
                 c.Transactions.RemoveAll(t => t.OrderId == order.Id);
-                order.StoreAccountTotal = Math.Max(0, Math.Min(order.Total, c.CreditLimit + c.StoreAccountBalance));
+                order.StoreAccountTotal = AccountShare(c, order.Total);
                 c.StoreAccountBalance -= order.StoreAccountTotal;
                 if (order.StoreAccountTotal > 0) c.Transactions.Add(new Txn { CreatedOn = DateTime.Now, Amount = -order.StoreAccountTotal, Type = "Order charge", TypeValue = 10, OrderId = order.Id });
             }
