@@ -62,7 +62,7 @@ namespace ShopServer
 
         object SubscriptionModel(Customer c)
         {
-            var sub = S.Subscriptions.FirstOrDefault(x => (int)x["Id"] == c.SubscriptionId);
+            var sub = _st.Subscription(c.SubscriptionId);
             var active = _st.HasActiveSubscription(c);
             return new
             {
@@ -284,7 +284,7 @@ namespace ShopServer
                 wc["ServerUtc"] = DateTime.UtcNow;
                 wc["ImageCdnUrl"] = r.BaseUrl;
                 wc["RecipesImageCdnUrl"] = r.BaseUrl;
-                var sub = S.Subscriptions.FirstOrDefault(x => (int)x["Id"] == c.SubscriptionId);
+                var sub = _st.Subscription(c.SubscriptionId);
                 wc["ActiveSubscription"] = _st.HasActiveSubscription(c) && sub != null ? JObject.FromObject(new
                 {
                     ImageUrl = (string)sub["ImageUrl"], Name = (string)sub["Name"], PeriodinMonths = (int)sub["PeriodinMonths"], Price = (decimal)sub["Price"], isCanceled = c.SubscriptionCanceled,

@@ -185,7 +185,7 @@ namespace ShopServer
                 }
                 if (!_st.HasSlot(c)) return StepFail(c.DeliveryType == 1 ? "Please choose a pickup time." : "Please choose a delivery time.");
                 var sub = Int(r.Json, "subscriptionId", -1);
-                c.SubscriptionChoice = sub > 0 && Bool(r.Json, "IsSubscriptionEnabled") && S.Subscriptions.Any(x => (int)x["Id"] == sub) ? sub : -1;
+                c.SubscriptionChoice = sub > 0 && Bool(r.Json, "IsSubscriptionEnabled") && _st.Subscription(sub) != null ? sub : -1;
                 c.ShippingMethod = null;
                 c.Step = 1;
                 return Step("shipping_method", ShippingMethods(c));

@@ -285,8 +285,10 @@ namespace ShopServer
 
         public decimal Tax(decimal subtotal, decimal discount) => Math.Round((subtotal - discount) * S.TaxRate, 2);
 
+        public JObject Subscription(int id) => S.Subscriptions.FirstOrDefault(x => (int)x["Id"] == id);
+
         /// <summary>The subscription chosen at checkout that the order will buy, if any.</summary>
-        public JObject ChosenSubscription(Customer c) => c.SubscriptionChoice > 0 && !HasActiveSubscription(c) ? S.Subscriptions.FirstOrDefault(x => (int)x["Id"] == c.SubscriptionChoice) : null;
+        public JObject ChosenSubscription(Customer c) => c.SubscriptionChoice > 0 && !HasActiveSubscription(c) ? Subscription(c.SubscriptionChoice) : null;
 
         public static decimal SubscriptionPrice(JObject sub) => (decimal?)sub?["Price"] ?? 0;
 
