@@ -241,7 +241,7 @@ namespace ShopServer
                 var code = (r["discountcouponcode"] ?? "").Trim();
                 var cp = S.Coupons.FirstOrDefault(x => string.Equals(x.Code, code, StringComparison.OrdinalIgnoreCase));
                 if (cp == null) return CartRender(r.C, new[] { $"The coupon code \"{code}\" is not valid." });
-                if (_st.Subtotal(r.C) < cp.MinSubtotal) return CartRender(r.C, new[] { $"Coupon {cp.Code} needs a subtotal of {Money(cp.MinSubtotal)}." });
+                if (_st.Subtotal(r.C) < cp.MinSubtotal) return CartRender(r.C, new[] { ShopState.CouponShortfall(cp) });
                 r.C.Coupon = cp.Code;
                 return CartRender(r.C);
             });

@@ -295,6 +295,8 @@ namespace ShopServer
         /// <summary>The part of a total the customer's store account can pay.</summary>
         public decimal AccountShare(Customer c, decimal total) => c.AllowStoreAccount ? Math.Max(0, Math.Min(total, c.CreditLimit + c.StoreAccountBalance)) : 0;
 
+        public static string CouponShortfall(Coupon cp) => $"Coupon {cp.Code} needs a subtotal of {Shop.Money(cp.MinSubtotal)}.";
+
         public List<string> CartWarnings(Customer c)
         {
             var w = new List<string>();
@@ -306,9 +308,9 @@ namespace ShopServer
                 if (p.LimitPerOrder > 0 && units > p.LimitPerOrder) w.Add($"{p.Name}: limit {p.LimitPerOrder} per order.");
             }
             var sub = Subtotal(c);
-            if (c.Cart.Count > 0 && sub < S.MinSubtotal) w.Add($"Minimum order subtotal is {S.MinSubtotal:$0.00}; your subtotal is {sub:$0.00}.");
+            if (c.Cart.Count > 0 && sub < S.MinSubtotal) w.Add($"Minimum order subtotal is {Shop.Money(S.MinSubtotal)}; your subtotal is {Shop.Money(sub)}.");
             var cp = CouponOf(c);
-            if (cp != null && sub < cp.MinSubtotal) w.Add($"Coupon {cp.Code} needs a subtotal of {cp.MinSubtotal:$0.00}.");
+            if (cp != null && sub < cp.MinSubtotal) w.Add(CouponShortfall(cp));
             return w;
         }
 
