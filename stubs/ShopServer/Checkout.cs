@@ -93,7 +93,7 @@ namespace ShopServer
                     OrderReviewData = new
                     {
                         BillingAddress = AddressJson(c, _st.AddressOf(c, c.BillAddressId)), ShippingAddress = c.DeliveryType == 1 ? null : AddressJson(c, _st.AddressOf(c, c.ShipAddressId)),
-                        PickupAddress = c.DeliveryType == 1 ? StoreAddress() : null, PaymentMethod = card != null ? $"{card.Type} {card.Masked}" : "Store account", ShippingMethod = c.ShippingMethod,
+                        PickupAddress = c.DeliveryType == 1 ? PickupLocation() : null, PaymentMethod = card != null ? $"{card.Type} {card.Masked}" : "Store account", ShippingMethod = c.ShippingMethod,
                         DeliveryOnDate = _st.HasSlot(c) ? _st.SlotDate(c.Week, c.Day).ToString("ddd, MMM d", Inv) : null, DeliveryOnTime = SlotLabel(c.SlotId), CustomerDeliveryType = c.DeliveryType
                     }
                 },
@@ -109,8 +109,6 @@ namespace ShopServer
                 IsOnlyPickUpAllowed = !(bool)S.Store["IsAllowedDelivery"]
             };
         }
-
-        object StoreAddress() => new { Id = 0, FirstName = (string)S.Store["StoreName"], Address1 = (string)S.Store["StoreAddress"], City = (string)S.Store["StoreLocation"], PhoneNumber = (string)S.Store["StorePhone"] };
 
         object OrderJson(Order o)
         {
@@ -128,7 +126,7 @@ namespace ShopServer
                 CustomerDeliveryType = o.DeliveryType, OrderStatusId = o.Status, OrderStatus = ((OrderStatusName)o.Status).ToString(),
                 BillingAddress = o.BillingAddress == null ? null : AddressJson(_st.FindCustomer(o.CustomerId), o.BillingAddress),
                 ShippingAddress = o.ShippingAddress == null ? null : AddressJson(_st.FindCustomer(o.CustomerId), o.ShippingAddress),
-                PickupAddress = o.DeliveryType == 1 ? StoreAddress() : null,
+                PickupAddress = o.DeliveryType == 1 ? PickupLocation() : null,
                 ProductItems = o.Items.Select(i => new
                 {
                     i.ProductId, ProductCategories = i.Category, ProductName = i.Name, AttributeInfo = i.Attr ?? "", UnitPrice = Money(i.UnitPrice), Quantity = i.Qty, SubTotal = i.SubTotal,
