@@ -291,12 +291,12 @@ namespace ShopServer
                 return area != null ? Ok(area.Id, area.Name) : new { Success = false, Message = $"Sorry, we do not deliver to {r["zipCode"]} yet.", Data = 0 };
             });
 
-            On("POST", "Order/OrderUpdateJSON", r => StartOrderUpdate(r.C, _st.Orders.FirstOrDefault(o => o.Id == r.Int("orderId")), false));
+            On("POST", "Order/OrderUpdateJSON", r => StartOrderUpdate(r.C, _st.Order(r.Int("orderId")), false));
             On("POST", "ShoppingCart/AddMoreProductsToLastOrder", r => LastChangeableOrder(r.C) is Order o ? StartOrderUpdate(r.C, o, true) : new { success = false, error = "There is no order that can still be changed.", orderId = 0 });
 
             On("POST", "ShoppingCart/LastMinuteUpdateOrder", r =>
             {
-                var o = _st.Orders.FirstOrDefault(x => x.Id == r.C.UpdatingOrderId);
+                var o = _st.Order(r.C.UpdatingOrderId);
                 if (o == null) return new { success = false, error = "No order is being updated.", orderId = 0 };
                 if (!_st.CanChange(o)) return new { success = false, error = "This order can no longer be changed.", orderId = o.Id };
                 if (r.C.Cart.Count == 0) return new { success = false, error = "Your shopping cart is empty.", orderId = o.Id };
@@ -317,7 +317,7 @@ namespace ShopServer
 
             On("GET", "ShoppingCart/ValidateOrderUpdateStatus", r =>
             {
-                var o = _st.Orders.FirstOrDefault(x => x.Id == r.C.UpdatingOrderId);
+                var o = _st.Order(r.C.UpdatingOrderId);
                 if (o == null) return new { Success = true, Message = (string)null, Data = 0 };
                 return _st.CanChange(o) ? Ok(o.Id) : new { Success = false, Message = $"Order #{o.Id} can no longer be changed.", Data = o.Id };
             });

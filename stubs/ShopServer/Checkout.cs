@@ -138,7 +138,7 @@ namespace ShopServer
 
         enum OrderStatusName { Pending = 10, Processing = 20, Complete = 30, Cancelled = 40, Processed = 50, Charged = 60, InTransit = 70, Delivered = 80 }
 
-        Order MyOrder(Req r, string key = "orderId") => _st.Orders.FirstOrDefault(o => o.Id == r.Int(key) && (o.CustomerId == r.C.Id || r.C.IsAdmin));
+        Order MyOrder(Req r, string key = "orderId") => _st.Order(r.Int(key)) is Order o && (o.CustomerId == r.C.Id || r.C.IsAdmin) ? o : null;
 
         object MessageJson(Message m) => new
         {

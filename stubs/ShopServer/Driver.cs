@@ -33,7 +33,7 @@ namespace ShopServer
             var i = t.Deliveries.IndexOf(d);
             var from = i == 0 ? (string)S.Store["LatLng"] : t.Deliveries[i - 1].LatLng;
             var metres = Metres(from, d.LatLng);
-            var order = _st.Orders.FirstOrDefault(o => o.Id.ToString() == d.OrderId);
+            var order = OrderOf(d);
             return new
             {
                 d.TicketId, DeliveryTripId = t.Id, d.OrderId, d.ShippingAddress, AddressIsValid = LatLng(d.LatLng) != null, AddressValidatedOn = t.CreatedOn.ToString("g", Inv),
@@ -66,6 +66,7 @@ namespace ShopServer
             };
         }
 
+        Order OrderOf(Stop d) => _st.Orders.FirstOrDefault(o => o.Id.ToString() == d.OrderId);
         bool IsDriver(Req r) => r.C.IsDriver || r.C.IsAdmin;
         Trip CurrentTrip(int driverId) => S.Trips.Where(t => t.DriverId == driverId && t.Status < 30).OrderBy(t => t.CreatedOn).FirstOrDefault();
         IEnumerable<Trip> MyTrips(Req r) => S.Trips.Where(t => t.DriverId == r.C.Id || r.C.IsAdmin);
@@ -94,7 +95,7 @@ namespace ShopServer
                     t.StartedOn = DateTime.Now;
                     t.Status = 20;
                     foreach (var d in t.Deliveries.Where(d => d.Status == 0)) d.Status = 10;
-                    foreach (var o in _st.Orders.Where(o => t.Deliveries.Any(d => d.OrderId == o.Id.ToString()) && o.Status < 40)) o.Status = 70;
+                    foreach (var o in t.Deliveries.Select(OrderOf).Where(o => o?.Status < 40)) o.Status = 70;
                 }
                 return Ok(TripJson(t));
             });
@@ -115,7 +116,7 @@ namespace ShopServer
                 if (!StopStatus.TryGetValue(r["status"] ?? "", out var status) && !int.TryParse(r["status"], out status)) return Fail($"Unknown status {r["status"]}.");
                 d.Status = status;
                 if (status == 20 || status == 30) d.DeliveryTime = DateTime.Now.ToString("h:mm tt", Inv);
-                var order = _st.Orders.FirstOrDefault(o => o.Id.ToString() == d.OrderId);
+                var order = OrderOf(d);
                 if (order != null && status == 20) order.Status = 80;
                 return Ok(StopJson(t, d));
             });

@@ -332,7 +332,7 @@ namespace ShopServer
         /// <summary>Turns the customer's cart into an order (or into the order being updated) and empties the cart.</summary>
         public Order PlaceOrder(Customer c, Action<Order> fill)
         {
-            var order = c.UpdatingOrderId.HasValue ? Orders.FirstOrDefault(o => o.Id == c.UpdatingOrderId) : null;
+            var order = Order(c.UpdatingOrderId);
             if (order == null)
             {
                 order = new Order { Id = 1000 + Orders.Count + 1, CustomerId = c.Id, CreatedOn = DateTime.Now };
@@ -405,6 +405,8 @@ namespace ShopServer
                 p.Stock += i.Qty * CaseFactor(i.ByCase, p);
             }
         }
+
+        public Order Order(int? id) => Orders.FirstOrDefault(o => o.Id == id);
 
         public bool CanChange(Order o) => o.Status == 10 && (o.SlotFrom == default || o.SlotFrom > DateTime.Now.AddHours(2));
 
