@@ -158,9 +158,9 @@ namespace ShopServer
             On("POST", "Customer/PasswordRecoveryAjaxSend", r =>
             {
                 var c = ByEmail(r["Email"]);
-                if (c == null) return new { Success = false, Message = "Email not found.", Data = (object)null };
+                if (c == null) return Fail("Email not found.");
                 c.RecoveryToken = Guid.NewGuid().ToString("N");
-                return new { Success = true, Message = "Email with instructions has been sent to you.", Data = (object)null };
+                return Ok(null, "Email with instructions has been sent to you.");
             });
 
             On("GET", "country/GetStatesByCountryId", r =>

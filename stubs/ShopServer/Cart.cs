@@ -170,11 +170,13 @@ namespace ShopServer
             };
         }
 
+        static object UpdateReply(string error, int orderId) => new { success = error == null, error, orderId };
+
         /// <summary>Enters order update mode: the order's items come (back) into the cart, with its time slot.</summary>
         object StartOrderUpdate(Customer c, Order o, bool keepCart)
         {
-            if (o == null || o.CustomerId != c.Id) return new { success = false, error = "Order not found.", orderId = 0 };
-            if (!_st.CanChange(o)) return new { success = false, error = "This order can no longer be changed.", orderId = o.Id };
+            if (o == null || o.CustomerId != c.Id) return UpdateReply("Order not found.", 0);
+            if (!_st.CanChange(o)) return UpdateReply("This order can no longer be changed.", o.Id);
             if (!keepCart) c.Cart.Clear();
             foreach (var i in o.Items) _st.AddToCart(c, _st.Product(i.ProductId), i.Qty, i.ByCase, i.Attr, i.Note);
             c.UpdatingOrderId = o.Id;
@@ -188,7 +190,7 @@ namespace ShopServer
             }
             c.ShippingMethod = o.ShippingMethod;
             c.Coupon = o.Coupon;
-            return new { success = true, error = (string)null, orderId = o.Id };
+            return UpdateReply(null, o.Id);
         }
 
         void CartRoutes()
@@ -292,18 +294,18 @@ namespace ShopServer
             });
 
             On("POST", "Order/OrderUpdateJSON", r => StartOrderUpdate(r.C, _st.Order(r.Int("orderId")), false));
-            On("POST", "ShoppingCart/AddMoreProductsToLastOrder", r => LastChangeableOrder(r.C) is Order o ? StartOrderUpdate(r.C, o, true) : new { success = false, error = "There is no order that can still be changed.", orderId = 0 });
+            On("POST", "ShoppingCart/AddMoreProductsToLastOrder", r => LastChangeableOrder(r.C) is Order o ? StartOrderUpdate(r.C, o, true) : UpdateReply("There is no order that can still be changed.", 0));
 
             On("POST", "ShoppingCart/LastMinuteUpdateOrder", r =>
             {
                 var o = _st.Order(r.C.UpdatingOrderId);
-                if (o == null) return new { success = false, error = "No order is being updated.", orderId = 0 };
-                if (!_st.CanChange(o)) return new { success = false, error = "This order can no longer be changed.", orderId = o.Id };
-                if (r.C.Cart.Count == 0) return new { success = false, error = "Your shopping cart is empty.", orderId = o.Id };
+                if (o == null) return UpdateReply("No order is being updated.", 0);
+                if (!_st.CanChange(o)) return UpdateReply("This order can no longer be changed.", o.Id);
+                if (r.C.Cart.Count == 0) return UpdateReply("Your shopping cart is empty.", o.Id);
                 var keepSlot = !r.Bool("updateDateTime") || !_st.HasSlot(r.C);
                 var (from, to, slot) = (o.SlotFrom, o.SlotTo, o.SlotId);
                 _st.PlaceOrder(r.C, x => { if (keepSlot) (x.SlotFrom, x.SlotTo, x.SlotId) = (from, to, slot); });
-                return new { success = true, error = (string)null, orderId = o.Id };
+                return UpdateReply(null, o.Id);
             });
 
             On("POST", "ShoppingCart/LastMinuteOrderCancelUpdate", r =>
@@ -318,7 +320,7 @@ namespace ShopServer
             On("GET", "ShoppingCart/ValidateOrderUpdateStatus", r =>
             {
                 var o = _st.Order(r.C.UpdatingOrderId);
-                if (o == null) return new { Success = true, Message = (string)null, Data = 0 };
+                if (o == null) return Ok(0);
                 return _st.CanChange(o) ? Ok(o.Id) : new { Success = false, Message = $"Order #{o.Id} can no longer be changed.", Data = o.Id };
             });
         }

@@ -284,7 +284,7 @@ namespace ShopServer
             On("POST", "Catalog/IsAvailableZipCode", r =>
             {
                 var area = _st.AreaForZip(r["zipCode"]);
-                return area != null ? Ok(area.Name, $"We deliver to {r["zipCode"]} ({area.Name}).") : new { Success = false, Message = $"Sorry, we do not deliver to {r["zipCode"]} yet.", Data = (string)null };
+                return area != null ? Ok(area.Name, $"We deliver to {r["zipCode"]} ({area.Name}).") : Fail($"Sorry, we do not deliver to {r["zipCode"]} yet.");
             });
 
             On("GET", "faqservice/getfaqmodel", r => Ok(S.Faq));
