@@ -50,8 +50,10 @@ namespace ShopServer
             c.FirstName, c.LastName, c.Email, c.Address1, c.Address2, c.City, c.ZipPostalCode, PhoneNumber = c.Phone, c.CountryId, c.StateProvinceId, c.MobileCarrierId, TimeZoneId = c.TimeZone.ToString(),
             AvailableCountries = Countries(c.CountryId), AvailableStates = States(c.CountryId, c.StateProvinceId),
             AvailableMobileCarriers = SelectList(S.MobileCarriers.Select((m, i) => (m, i)), x => x.m, x => x.i.ToString(), c.MobileCarrierId.ToString()),
-            AvailableTimeZones = SelectList(new[] { -8, -7, -6, -5 }, z => $"(UTC{z:00}:00)", z => z.ToString(), c.TimeZone.ToString())
+            AvailableTimeZones = TimeZones(c.TimeZone.ToString())
         };
+
+        object TimeZones(string selected) => SelectList(new[] { -8, -7, -6, -5 }, z => $"(UTC{z:00}:00)", z => z.ToString(), selected);
 
         object PaymentInfoModel(Card k) => new
         {
@@ -94,7 +96,7 @@ namespace ShopServer
             On("GET", "customer/RegisterJSON", r => new
             {
                 FirstName = "", LastName = "", Email = "", Password = "", ConfirmPassword = "", Phone = "", ZipPostalCode = "", CountryId = S.Countries[0].Id, StateProvinceId = 0, TimeZoneId = "-5",
-                AvailableCountries = Countries(S.Countries[0].Id), AvailableStates = States(S.Countries[0].Id, 0), AvailableTimeZones = SelectList(new[] { -8, -7, -6, -5 }, z => $"(UTC{z:00}:00)", z => z.ToString(), "-5")
+                AvailableCountries = Countries(S.Countries[0].Id), AvailableStates = States(S.Countries[0].Id, 0), AvailableTimeZones = TimeZones("-5")
             });
 
             On("POST", "customer/RegisterJSON", r =>

@@ -178,7 +178,7 @@ namespace ShopServer
             if (o == null || o.CustomerId != c.Id) return UpdateReply("Order not found.", 0);
             if (!_st.CanChange(o)) return UpdateReply("This order can no longer be changed.", o.Id);
             if (!keepCart) c.Cart.Clear();
-            foreach (var i in o.Items) _st.AddToCart(c, _st.Product(i.ProductId), i.Qty, i.ByCase, i.Attr, i.Note);
+            _st.AddItems(c, o.Items, false);
             c.UpdatingOrderId = o.Id;
             c.DeliveryType = o.DeliveryType;
             if (o.ShippingAddress != null) c.AddressId = c.ShipAddressId = o.ShippingAddress.Id;

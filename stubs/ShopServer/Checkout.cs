@@ -136,6 +136,9 @@ namespace ShopServer
             };
         }
 
+        /// <summary>Why the cart cannot be checked out (empty, or its last warning); null when it can.</summary>
+        string CartBlocker(Customer c) => c.Cart.Count == 0 ? "Your shopping cart is empty." : _st.CartWarnings(c).LastOrDefault();
+
         enum OrderStatusName { Pending = 10, Processing = 20, Complete = 30, Cancelled = 40, Processed = 50, Charged = 60, InTransit = 70, Delivered = 80 }
 
         Order MyOrder(Req r, string key = "orderId") => _st.Order(r.Int(key)) is Order o && (o.CustomerId == r.C.Id || r.C.IsAdmin) ? o : null;
@@ -154,9 +157,7 @@ namespace ShopServer
             {
                 var c = r.C;
                 if (c.IsGuest) return StepFail("Please sign in to check out.");
-                var warnings = _st.CartWarnings(c);
-                if (c.Cart.Count == 0) return StepFail("Your shopping cart is empty.");
-                if (warnings.Count > 0) return StepFail(warnings[^1]);
+                if (CartBlocker(c) is string blocker) return StepFail(blocker);
                 var type = Int(r.Json, "customerDeliveryType", c.DeliveryType);
                 c.DeliveryType = type == 1 ? 1 : 0;
                 if (c.DeliveryType == 0)
@@ -244,9 +245,7 @@ namespace ShopServer
             {
                 var c = r.C;
                 if (c.Step < 3) return StepFail("Please enter the payment information first.");
-                var warnings = _st.CartWarnings(c);
-                if (c.Cart.Count == 0) return StepFail("Your shopping cart is empty.");
-                if (warnings.Count > 0) return StepFail(warnings[^1]);
+                if (CartBlocker(c) is string blocker) return StepFail(blocker);
                 if (!_st.HasSlot(c)) return StepFail("The chosen time slot is no longer available. Please choose another one.");
                 var order = _st.PlaceOrder(c, o =>
                 {
@@ -323,15 +322,7 @@ namespace ShopServer
             {
                 var o = MyOrder(r);
                 if (o == null) return "false";
-                var added = 0;
-                foreach (var i in o.Items)
-                {
-                    var p = _st.Product(i.ProductId);
-                    if (p == null || p.Stock <= 0) continue;
-                    _st.AddToCart(r.C, p, i.Qty, i.ByCase, i.Attr, i.Note);
-                    added++;
-                }
-                return added > 0 ? "true" : "false";
+                return _st.AddItems(r.C, o.Items, true) > 0 ? "true" : "false";
             });
 
             On("POST", "customer/CancelOrder", r =>

@@ -325,6 +325,14 @@ namespace ShopServer
             if (line.Qty <= 0) c.Cart.Remove(line);
         }
 
+        /// <summary>Puts order items back into the cart (with inStockOnly, only those in stock); returns how many went in.</summary>
+        public int AddItems(Customer c, IEnumerable<OrderItem> items, bool inStockOnly)
+        {
+            var fit = items.Select(i => (i, p: Product(i.ProductId))).Where(x => !inStockOnly || x.p?.Stock > 0).ToList();
+            foreach (var (i, p) in fit) AddToCart(c, p, i.Qty, i.ByCase, i.Attr, i.Note);
+            return fit.Count;
+        }
+
         #endregion
 
         #region Orders
