@@ -49,11 +49,13 @@ namespace ShopServer
 
         Order LastChangeableOrder(Customer c) => _st.Orders.Where(o => o.CustomerId == c.Id && _st.CanChange(o)).OrderByDescending(o => o.CreatedOn).FirstOrDefault();
 
+        Dictionary<int, string> _slotLabels;
+
         string SlotLabel(int slotId)
         {
-            var t = S.TimeSlots.FirstOrDefault(x => x.Id == slotId);
             static string h(int hr, int min) => $"{(hr % 12 == 0 ? 12 : hr % 12)}{(min > 0 ? ":" + min.ToString("00") : "")}{(hr < 12 ? "am" : "pm")}";
-            return t == null ? "" : $"{h(t.StartHr, t.StartMin)}-{h(t.EndHr, t.EndMin)}";
+            _slotLabels ??= S.TimeSlots.ToDictionary(t => t.Id, t => $"{h(t.StartHr, t.StartMin)}-{h(t.EndHr, t.EndMin)}");
+            return _slotLabels.GetValueOrDefault(slotId, "");
         }
 
         CartLine Line(Req r) => r.C.Cart.FirstOrDefault(l => l.CartId == r.Int("shoppingCartId"));

@@ -266,12 +266,12 @@ namespace ShopServer
                 var recipes = Str(r.Json, "locationType") == "1";
                 var passover = Str(r.Json, "filterMode") == "000001";
                 var sold = _st.Orders.SelectMany(o => o.Items).GroupBy(i => i.ProductId).ToDictionary(g => g.Key, g => g.Sum(i => i.Qty));
+                var data = recipes
+                    ? JsonConvert.SerializeObject(S.Recipes.OrderByDescending(x => x.Popularity).Select(Srm))
+                    : JsonConvert.SerializeObject(S.Products.Where(p => p.Stock > 0 && (!passover || p.Passover)).OrderByDescending(p => sold.GetValueOrDefault(p.Id)).ThenByDescending(p => p.SpecialPrice.HasValue).ThenBy(p => p.Id).Take(10).Select(p => Spm(r, p)));
                 var carousels = (G(r.Json, "locations") as JArray ?? new JArray()).Select(l => Str(l, "locationName")).Select(name => new
                 {
-                    Title = recipes ? "Shoppable recipes" : "Best sellers", LocationName = name,
-                    Data = recipes
-                        ? JsonConvert.SerializeObject(S.Recipes.OrderByDescending(x => x.Popularity).Select(Srm))
-                        : JsonConvert.SerializeObject(S.Products.Where(p => p.Stock > 0 && (!passover || p.Passover)).OrderByDescending(p => sold.GetValueOrDefault(p.Id)).ThenByDescending(p => p.SpecialPrice.HasValue).ThenBy(p => p.Id).Take(10).Select(p => Spm(r, p))),
+                    Title = recipes ? "Shoppable recipes" : "Best sellers", LocationName = name, Data = data,
                     CarouselType = recipes ? "Recipe" : "Product", DataType = recipes ? "sRM" : "sPM", PictureURLTemplate = r.BaseUrl,
                     DisplayItemsNumber = 4, LoadPagesNumber = 1, PreloadPagesNumber = 1, ScrollItemsNumber = 1
                 }).ToList();
