@@ -274,7 +274,6 @@ namespace ShopServer
                 var c = r.C;
                 var wc = (JObject)S.WorkContext.DeepClone();
                 var store = (JObject)S.Store.DeepClone();
-                store["IsEnabledForCurrentCustomer"] = true;
                 wc["SelectedStoreId"] = c.StoreId;
                 wc["Customer"] = JObject.FromObject(new
                 {

@@ -205,7 +205,6 @@ namespace ShopServer
             On("POST", "checkout/OpcSavePaymentMethodJSON", r =>
             {
                 if (r.C.Step < 2) return StepFail("Please choose a shipping method first.");
-                r.C.PaymentMethod = r["paymentmethod"] ?? r.C.PaymentMethod;
                 return Step("payment_info", PaymentInfo(r.C));
             });
 

@@ -167,7 +167,7 @@ namespace ShopServer
                 var number = (r["boxNumber"] ?? "").Trim();
                 if (number.Length == 0) return Fail("Box number is empty.");
                 var box = d.Boxes.FirstOrDefault(b => b.BoxNumber == number);
-                if (box == null) d.Boxes.Add(box = new Box { Id = _st.NextId(), DeliveryId = d.Id, BoxNumber = number });
+                if (box == null) d.Boxes.Add(box = new Box { Id = _st.NextId(), BoxNumber = number });
                 box.DriverId = r["driverId"];
                 box.IsDelivered = r.Bool("isDelivered");
                 box.GeoLocation = r["geolocation"];

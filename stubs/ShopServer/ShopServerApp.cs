@@ -10,11 +10,10 @@ namespace ShopServer
 {
     public static class ShopServerApp
     {
-        /// <summary>Builds the server; `--seed PATH` (or seedPath) picks another seed than seed.json next to the assembly.</summary>
-        public static WebApplication Build(string[] args) => Build(args, null);
-
-        public static WebApplication Build(string[] args, string seedPath)
+        /// <summary>Builds the server; `--seed PATH` picks another seed than seed.json next to the assembly.</summary>
+        public static WebApplication Build(string[] args)
         {
+            string seedPath = null;
             var rest = new List<string>(args ?? Array.Empty<string>());
             var i = rest.IndexOf("--seed");
             if (i >= 0 && i + 1 < rest.Count)
@@ -48,7 +47,6 @@ namespace ShopServer
         public int Int(string key, int def = 0) => int.TryParse(this[key], out var v) ? v : def;
         public bool Bool(string key) => bool.TryParse(this[key], out var b) && b;
         public string BaseUrl => $"{Ctx.Request.Scheme}://{Ctx.Request.Host}/";
-        public JToken J(string name) => Shop.G(Json, name);
 
         public static async Task<Req> Read(HttpContext ctx, ShopState st)
         {

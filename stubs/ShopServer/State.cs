@@ -77,7 +77,7 @@ namespace ShopServer
         public bool IsShipping;
         // checkout progress: 0 none, 1 shipping saved, 2 method saved, 3 payment saved
         public int Step, ShipAddressId, BillAddressId, CardId, SubscriptionChoice = -1;
-        public string ShippingMethod, PaymentMethod = "Payments.CreditCard";
+        public string ShippingMethod;
         public Card PendingCard;
         // subscription
         public int SubscriptionId;
@@ -108,11 +108,11 @@ namespace ShopServer
         public decimal Total => Subtotal - Discount + Shipping + Tax + ShopperTip + DriverTip + SubscriptionFee;
     }
 
-    public class Box { public int Id, DeliveryId; public string BoxNumber, DriverId, GeoLocation, DeliveryTime; public bool IsDelivered; }
+    public class Box { public int Id; public string BoxNumber, DriverId, GeoLocation, DeliveryTime; public bool IsDelivered; }
     public class Picture { public int Id, DeliveryId; public string ImageUrl; public byte[] Bytes; }
     public class Stop
     {
-        public int Id, TicketId, OrderStatusId = 70, Status, BoxesCount, CasesCount, Position, ServiceAreaId;
+        public int Id, TicketId, OrderStatusId = 70, Status, BoxesCount, CasesCount, ServiceAreaId;
         public string OrderId, ShippingAddress, CustomerName, CustomerPhone, DeliveryInstructions, LatLng, ServiceArea, DriverNote, DeliveryTime;
         public List<Box> Boxes = new();
         public List<Picture> Pictures = new();
