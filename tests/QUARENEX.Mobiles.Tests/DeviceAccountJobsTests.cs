@@ -10,12 +10,6 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
 
     public DeviceAccountJobsTests(ShopServerFixture shop) => _shop = shop;
 
-    /// <summary>The customer signs in from the user menu (replies 1 to 5), then the commands follow.</summary>
-    static string[] AsCustomer(params string[] commands) => new[]
-    {
-        "tap btnUserMenu", "item lstUserMenu 0", "type etTxtEmail customer@example.com", "type etPassword customer123", "tap btnLogin",
-    }.Concat(commands).ToArray();
-
     [Fact]
     public async Task CheckoutFromTheCartPlacesTheOrderWhichTheCustomerThenCancels()
     {

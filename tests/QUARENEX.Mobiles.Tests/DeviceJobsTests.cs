@@ -13,7 +13,7 @@ public class DeviceJobsTests : IClassFixture<ShopServerFixture>
     [Fact]
     public void StartReachesTheMainScreenWithTheSeededCategories()
     {
-        var replies = Replies(DeviceRunner.Run(_shop.Url, "screen"));
+        var replies = Replies(Run(_shop.Url, "screen"));
 
         Assert.Contains("started MainActivity", replies[0]);
         var screen = replies[1];
@@ -25,7 +25,7 @@ public class DeviceJobsTests : IClassFixture<ShopServerFixture>
     [Fact]
     public void TappingACategoryListsItsSubCategoriesThenItsProducts()
     {
-        var replies = Replies(DeviceRunner.Run(_shop.Url, "item gridCatalog 2", "screen", "item gridCatalog 1", "screen"));
+        var replies = Replies(Run(_shop.Url, "item gridCatalog 2", "screen", "item gridCatalog 1", "screen"));
 
         var subcategories = replies[2];
         Assert.Contains("\"Milk\"", subcategories);
@@ -39,7 +39,7 @@ public class DeviceJobsTests : IClassFixture<ShopServerFixture>
     [Fact]
     public void UnreachableServerShowsTheAppsErrorDialog()
     {
-        var output = DeviceRunner.Run("http://127.0.0.1:1/", "screen");
+        var output = Run("http://127.0.0.1:1/", "screen");
 
         Assert.Contains("We Are Sorry", output);
         Assert.Contains("Please check internet connection", output);
@@ -48,7 +48,7 @@ public class DeviceJobsTests : IClassFixture<ShopServerFixture>
     [Fact]
     public void SearchSuggestsThenListsTheMatchingProducts()
     {
-        var replies = Replies(DeviceRunner.Run(_shop.Url, "tap btnSearch", "type etSearch milk", "screen", "tap btnSeeAll", "screen"));
+        var replies = Replies(Run(_shop.Url, "tap btnSearch", "type etSearch milk", "screen", "tap btnSeeAll", "screen"));
 
         Assert.Contains("btnSeeAll Button \"See all 3 results\"", replies[3]);
         foreach (var product in new[] { "Whole Milk Gallon", "2% Milk Half Gallon", "Almond Milk" })
@@ -59,10 +59,9 @@ public class DeviceJobsTests : IClassFixture<ShopServerFixture>
     [Fact]
     public void SignedInCustomerBooksASlotAddsAProductAndSeesItInTheCart()
     {
-        var replies = Replies(DeviceRunner.Run(_shop.Url,
-            "tap btnUserMenu", "item lstUserMenu 0", "type etTxtEmail customer@example.com", "type etPassword customer123", "tap btnLogin",
+        var replies = Replies(Run(_shop.Url, AsCustomer(
             "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0",
-            "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave", "tap btnAddToCart 0", "tap btnCart", "screen"));
+            "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave", "tap btnAddToCart 0", "tap btnCart", "screen")));
 
         Assert.Contains("finished LoginActivity", replies[5]);
         Assert.Contains("started DeliverOnActivity", replies[8]);

@@ -8,16 +8,15 @@ namespace QUARENEX.Mobiles.Tests;
 /// </summary>
 static class DeviceRunner
 {
-    static string DeviceDll
+    static readonly string DeviceDll = FindDeviceDll();
+
+    static string FindDeviceDll()
     {
-        get
-        {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            var configuration = dir.Parent.Name;
-            while (!File.Exists(Path.Combine(dir.FullName, "QUARENEX.Mobiles.sln")))
-                dir = dir.Parent;
-            return Path.Combine(dir.FullName, "stubs", "Device", "bin", configuration, "net10.0", "Device.dll");
-        }
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        var configuration = dir.Parent.Name;
+        while (!File.Exists(Path.Combine(dir.FullName, "QUARENEX.Mobiles.sln")))
+            dir = dir.Parent;
+        return Path.Combine(dir.FullName, "stubs", "Device", "bin", configuration, "net10.0", "Device.dll");
     }
 
     /// <summary>A product row of the catalog grid, apart from the carousels' rows nested deeper.</summary>
@@ -25,6 +24,12 @@ static class DeviceRunner
 
     /// <summary>What the device printed for each command, the start first.</summary>
     public static string[] Replies(string output) => output.ReplaceLineEndings("\n").Split("\n> ");
+
+    /// <summary>The customer signs in from the user menu (replies 1 to 5), then the commands follow.</summary>
+    public static string[] AsCustomer(params string[] commands) => new[]
+    {
+        "tap btnUserMenu", "item lstUserMenu 0", "type etTxtEmail customer@example.com", "type etPassword customer123", "tap btnLogin",
+    }.Concat(commands).ToArray();
 
     public static string Run(string server, params string[] commands)
     {

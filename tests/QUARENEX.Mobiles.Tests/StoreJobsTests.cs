@@ -14,9 +14,9 @@ namespace QUARENEX.Mobiles.Tests;
 [Collection("shop")]
 public class StoreJobsTests
 {
-    static async Task SignIn()
+    static async Task SignIn(bool isRemember = false)
     {
-        var result = await new AuthorizationService().SignInCustomer("customer@example.com", "customer123", false);
+        var result = await new AuthorizationService().SignInCustomer("customer@example.com", "customer123", isRemember);
         Assert.NotNull(result.Account);
     }
 
@@ -53,7 +53,7 @@ public class StoreJobsTests
     [Fact]
     public async Task UnauthorizedReplyIsResentOnceToTheSameAddressAfterSigningInAgain()
     {
-        Assert.NotNull((await new AuthorizationService().SignInCustomer("customer@example.com", "customer123", true)).Account);
+        await SignIn(true);
         var calls = 0;
         var handler = new StubHandler(r => "[]", r => ++calls == 1 ? HttpStatusCode.Unauthorized : HttpStatusCode.OK);
         var client = new StoreClient(handler);
