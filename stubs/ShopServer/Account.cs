@@ -50,8 +50,10 @@ namespace ShopServer
             c.FirstName, c.LastName, c.Email, c.Address1, c.Address2, c.City, c.ZipPostalCode, PhoneNumber = c.Phone, c.CountryId, c.StateProvinceId, c.MobileCarrierId, TimeZoneId = c.TimeZone.ToString(),
             AvailableCountries = Countries(c.CountryId), AvailableStates = States(c.CountryId, c.StateProvinceId),
             AvailableMobileCarriers = SelectList(S.MobileCarriers.Select((m, i) => (m, i)), x => x.m, x => x.i.ToString(), c.MobileCarrierId.ToString()),
-            AvailableTimeZones = SelectList(new[] { -8, -7, -6, -5 }, z => $"(UTC{z:00}:00)", z => z.ToString(), c.TimeZone.ToString())
+            AvailableTimeZones = TimeZones(c.TimeZone.ToString())
         };
+
+        object TimeZones(string selected) => SelectList(new[] { -8, -7, -6, -5 }, z => $"(UTC{z:00}:00)", z => z.ToString(), selected);
 
         object PaymentInfoModel(Card k) => new
         {
@@ -62,7 +64,7 @@ namespace ShopServer
 
         object SubscriptionModel(Customer c)
         {
-            var sub = S.Subscriptions.FirstOrDefault(x => (int)x["Id"] == c.SubscriptionId);
+            var sub = _st.Subscription(c.SubscriptionId);
             var active = _st.HasActiveSubscription(c);
             return new
             {
@@ -94,7 +96,7 @@ namespace ShopServer
             On("GET", "customer/RegisterJSON", r => new
             {
                 FirstName = "", LastName = "", Email = "", Password = "", ConfirmPassword = "", Phone = "", ZipPostalCode = "", CountryId = S.Countries[0].Id, StateProvinceId = 0, TimeZoneId = "-5",
-                AvailableCountries = Countries(S.Countries[0].Id), AvailableStates = States(S.Countries[0].Id, 0), AvailableTimeZones = SelectList(new[] { -8, -7, -6, -5 }, z => $"(UTC{z:00}:00)", z => z.ToString(), "-5")
+                AvailableCountries = Countries(S.Countries[0].Id), AvailableStates = States(S.Countries[0].Id, 0), AvailableTimeZones = TimeZones("-5")
             });
 
             On("POST", "customer/RegisterJSON", r =>
@@ -158,9 +160,9 @@ namespace ShopServer
             On("POST", "Customer/PasswordRecoveryAjaxSend", r =>
             {
                 var c = ByEmail(r["Email"]);
-                if (c == null) return new { Success = false, Message = "Email not found.", Data = (object)null };
+                if (c == null) return Fail("Email not found.");
                 c.RecoveryToken = Guid.NewGuid().ToString("N");
-                return new { Success = true, Message = "Email with instructions has been sent to you.", Data = (object)null };
+                return Ok(null, "Email with instructions has been sent to you.");
             });
 
             On("GET", "country/GetStatesByCountryId", r =>
@@ -272,7 +274,6 @@ namespace ShopServer
                 var c = r.C;
                 var wc = (JObject)S.WorkContext.DeepClone();
                 var store = (JObject)S.Store.DeepClone();
-                store["IsEnabledForCurrentCustomer"] = true;
                 wc["SelectedStoreId"] = c.StoreId;
                 wc["Customer"] = JObject.FromObject(new
                 {
@@ -284,7 +285,7 @@ namespace ShopServer
                 wc["ServerUtc"] = DateTime.UtcNow;
                 wc["ImageCdnUrl"] = r.BaseUrl;
                 wc["RecipesImageCdnUrl"] = r.BaseUrl;
-                var sub = S.Subscriptions.FirstOrDefault(x => (int)x["Id"] == c.SubscriptionId);
+                var sub = _st.Subscription(c.SubscriptionId);
                 wc["ActiveSubscription"] = _st.HasActiveSubscription(c) && sub != null ? JObject.FromObject(new
                 {
                     ImageUrl = (string)sub["ImageUrl"], Name = (string)sub["Name"], PeriodinMonths = (int)sub["PeriodinMonths"], Price = (decimal)sub["Price"], isCanceled = c.SubscriptionCanceled,

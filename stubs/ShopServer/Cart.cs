@@ -6,8 +6,8 @@ namespace ShopServer
         List<object> CartItems(Customer c) => c.Cart.Select(l =>
         {
             var p = _st.Product(l.ProductId);
-            var unit = _st.LinePrice(l, p, out var special);
-            var regular = p.Price * (l.ByCase && p.CaseQty > 0 ? p.CaseQty : 1);
+            var (unit, special) = (_st.LinePrice(l, p), p.SpecialPrice.HasValue);
+            var regular = p.Price * _st.CaseFactor(l.ByCase, p);
             var path = _st.Path(p.CategoryId);
             return (object)new
             {
@@ -49,11 +49,13 @@ namespace ShopServer
 
         Order LastChangeableOrder(Customer c) => _st.Orders.Where(o => o.CustomerId == c.Id && _st.CanChange(o)).OrderByDescending(o => o.CreatedOn).FirstOrDefault();
 
+        Dictionary<int, string> _slotLabels;
+
         string SlotLabel(int slotId)
         {
-            var t = S.TimeSlots.FirstOrDefault(x => x.Id == slotId);
             static string h(int hr, int min) => $"{(hr % 12 == 0 ? 12 : hr % 12)}{(min > 0 ? ":" + min.ToString("00") : "")}{(hr < 12 ? "am" : "pm")}";
-            return t == null ? "" : $"{h(t.StartHr, t.StartMin)}-{h(t.EndHr, t.EndMin)}";
+            _slotLabels ??= S.TimeSlots.ToDictionary(t => t.Id, t => $"{h(t.StartHr, t.StartMin)}-{h(t.EndHr, t.EndMin)}");
+            return _slotLabels.GetValueOrDefault(slotId, "");
         }
 
         CartLine Line(Req r) => r.C.Cart.FirstOrDefault(l => l.CartId == r.Int("shoppingCartId"));
@@ -170,13 +172,15 @@ namespace ShopServer
             };
         }
 
+        static object UpdateReply(string error, int orderId) => new { success = error == null, error, orderId };
+
         /// <summary>Enters order update mode: the order's items come (back) into the cart, with its time slot.</summary>
         object StartOrderUpdate(Customer c, Order o, bool keepCart)
         {
-            if (o == null || o.CustomerId != c.Id) return new { success = false, error = "Order not found.", orderId = 0 };
-            if (!_st.CanChange(o)) return new { success = false, error = "This order can no longer be changed.", orderId = o.Id };
+            if (o == null || o.CustomerId != c.Id) return UpdateReply("Order not found.", 0);
+            if (!_st.CanChange(o)) return UpdateReply("This order can no longer be changed.", o.Id);
             if (!keepCart) c.Cart.Clear();
-            foreach (var i in o.Items) _st.AddToCart(c, _st.Product(i.ProductId), i.Qty, i.ByCase, i.Attr, i.Note);
+            _st.AddItems(c, o.Items, false);
             c.UpdatingOrderId = o.Id;
             c.DeliveryType = o.DeliveryType;
             if (o.ShippingAddress != null) c.AddressId = c.ShipAddressId = o.ShippingAddress.Id;
@@ -188,7 +192,7 @@ namespace ShopServer
             }
             c.ShippingMethod = o.ShippingMethod;
             c.Coupon = o.Coupon;
-            return new { success = true, error = (string)null, orderId = o.Id };
+            return UpdateReply(null, o.Id);
         }
 
         void CartRoutes()
@@ -241,7 +245,7 @@ namespace ShopServer
                 var code = (r["discountcouponcode"] ?? "").Trim();
                 var cp = S.Coupons.FirstOrDefault(x => string.Equals(x.Code, code, StringComparison.OrdinalIgnoreCase));
                 if (cp == null) return CartRender(r.C, new[] { $"The coupon code \"{code}\" is not valid." });
-                if (_st.Subtotal(r.C) < cp.MinSubtotal) return CartRender(r.C, new[] { $"Coupon {cp.Code} needs a subtotal of {Money(cp.MinSubtotal)}." });
+                if (_st.Subtotal(r.C) < cp.MinSubtotal) return CartRender(r.C, new[] { ShopState.CouponShortfall(cp) });
                 r.C.Coupon = cp.Code;
                 return CartRender(r.C);
             });
@@ -291,19 +295,19 @@ namespace ShopServer
                 return area != null ? Ok(area.Id, area.Name) : new { Success = false, Message = $"Sorry, we do not deliver to {r["zipCode"]} yet.", Data = 0 };
             });
 
-            On("POST", "Order/OrderUpdateJSON", r => StartOrderUpdate(r.C, _st.Orders.FirstOrDefault(o => o.Id == r.Int("orderId")), false));
-            On("POST", "ShoppingCart/AddMoreProductsToLastOrder", r => LastChangeableOrder(r.C) is Order o ? StartOrderUpdate(r.C, o, true) : new { success = false, error = "There is no order that can still be changed.", orderId = 0 });
+            On("POST", "Order/OrderUpdateJSON", r => StartOrderUpdate(r.C, _st.Order(r.Int("orderId")), false));
+            On("POST", "ShoppingCart/AddMoreProductsToLastOrder", r => LastChangeableOrder(r.C) is Order o ? StartOrderUpdate(r.C, o, true) : UpdateReply("There is no order that can still be changed.", 0));
 
             On("POST", "ShoppingCart/LastMinuteUpdateOrder", r =>
             {
-                var o = _st.Orders.FirstOrDefault(x => x.Id == r.C.UpdatingOrderId);
-                if (o == null) return new { success = false, error = "No order is being updated.", orderId = 0 };
-                if (!_st.CanChange(o)) return new { success = false, error = "This order can no longer be changed.", orderId = o.Id };
-                if (r.C.Cart.Count == 0) return new { success = false, error = "Your shopping cart is empty.", orderId = o.Id };
+                var o = _st.Order(r.C.UpdatingOrderId);
+                if (o == null) return UpdateReply("No order is being updated.", 0);
+                if (!_st.CanChange(o)) return UpdateReply("This order can no longer be changed.", o.Id);
+                if (r.C.Cart.Count == 0) return UpdateReply("Your shopping cart is empty.", o.Id);
                 var keepSlot = !r.Bool("updateDateTime") || !_st.HasSlot(r.C);
                 var (from, to, slot) = (o.SlotFrom, o.SlotTo, o.SlotId);
                 _st.PlaceOrder(r.C, x => { if (keepSlot) (x.SlotFrom, x.SlotTo, x.SlotId) = (from, to, slot); });
-                return new { success = true, error = (string)null, orderId = o.Id };
+                return UpdateReply(null, o.Id);
             });
 
             On("POST", "ShoppingCart/LastMinuteOrderCancelUpdate", r =>
@@ -317,8 +321,8 @@ namespace ShopServer
 
             On("GET", "ShoppingCart/ValidateOrderUpdateStatus", r =>
             {
-                var o = _st.Orders.FirstOrDefault(x => x.Id == r.C.UpdatingOrderId);
-                if (o == null) return new { Success = true, Message = (string)null, Data = 0 };
+                var o = _st.Order(r.C.UpdatingOrderId);
+                if (o == null) return Ok(0);
                 return _st.CanChange(o) ? Ok(o.Id) : new { Success = false, Message = $"Order #{o.Id} can no longer be changed.", Data = o.Id };
             });
         }

@@ -38,7 +38,7 @@ namespace ShopServer
             ShippingMethods = S.ShippingMethods.Where(m => m.Pickup == (c.DeliveryType == 1)).Select((m, i) => new
             {
                 ShippingRateComputationMethodSystemName = m.System, m.Name, m.Description,
-                Fee = Money(m.Pickup || _st.HasActiveSubscription(c) ? 0 : m.Fee + (S.ServiceAreas.FirstOrDefault(a => a.Id == c.ServiceAreaId)?.Fee ?? 0)),
+                Fee = Money(_st.ShippingFee(c, m)),
                 Selected = c.ShippingMethod == null ? i == 0 : m.Name == c.ShippingMethod
             }).ToList(),
             Warnings = new List<string>()
@@ -58,17 +58,17 @@ namespace ShopServer
             var sub = _st.Subtotal(c);
             var discount = _st.Discount(c, sub);
             var shipping = _st.ShippingFee(c);
-            var tax = Math.Round((sub - discount) * S.TaxRate, 2);
-            var subscription = c.SubscriptionChoice > 0 && !_st.HasActiveSubscription(c) ? (decimal?)S.Subscriptions.FirstOrDefault(x => (int)x["Id"] == c.SubscriptionChoice)?["Price"] ?? 0 : 0;
+            var tax = _st.Tax(sub, discount);
+            var subscription = ShopState.SubscriptionPrice(_st.ChosenSubscription(c));
             var total = sub - discount + shipping + tax + subscription;
-            var account = c.AllowStoreAccount ? Math.Max(0, Math.Min(total, c.CreditLimit + c.StoreAccountBalance)) : 0;
+            var account = _st.AccountShare(c, total);
             return (sub, discount, shipping, tax, subscription, total, account);
         }
 
         object ConfirmModel(Customer c)
         {
             var t = Totals(c);
-            var saved = c.Cart.Sum(l => { var p = _st.Product(l.ProductId); return (p.Price - p.UnitPrice) * l.Qty * (l.ByCase && p.CaseQty > 0 ? p.CaseQty : 1); }) + t.discount;
+            var saved = c.Cart.Sum(l => { var p = _st.Product(l.ProductId); return (p.Price - p.UnitPrice) * l.Qty * _st.CaseFactor(l.ByCase, p); }) + t.discount;
             var card = c.Cards.FirstOrDefault(k => k.Id == c.CardId);
             var warnings = _st.CartWarnings(c);
             if (!_st.HasSlot(c)) warnings.Add("The chosen time slot is no longer available. Please choose another one.");
@@ -81,7 +81,7 @@ namespace ShopServer
                     Items = c.Cart.Select(l =>
                     {
                         var p = _st.Product(l.ProductId);
-                        var unit = _st.LinePrice(l, p, out var special);
+                        var (unit, special) = (_st.LinePrice(l, p), p.SpecialPrice.HasValue);
                         return new
                         {
                             Id = l.CartId, ProductId = p.Id, ProductCategory = _st.Category(p.CategoryId)?.Name ?? "Other", ProductName = p.Name, AttributeInfo = l.Attr ?? "",
@@ -93,7 +93,7 @@ namespace ShopServer
                     OrderReviewData = new
                     {
                         BillingAddress = AddressJson(c, _st.AddressOf(c, c.BillAddressId)), ShippingAddress = c.DeliveryType == 1 ? null : AddressJson(c, _st.AddressOf(c, c.ShipAddressId)),
-                        PickupAddress = c.DeliveryType == 1 ? StoreAddress() : null, PaymentMethod = card != null ? $"{card.Type} {card.Masked}" : "Store account", ShippingMethod = c.ShippingMethod,
+                        PickupAddress = c.DeliveryType == 1 ? PickupLocation() : null, PaymentMethod = card != null ? $"{card.Type} {card.Masked}" : "Store account", ShippingMethod = c.ShippingMethod,
                         DeliveryOnDate = _st.HasSlot(c) ? _st.SlotDate(c.Week, c.Day).ToString("ddd, MMM d", Inv) : null, DeliveryOnTime = SlotLabel(c.SlotId), CustomerDeliveryType = c.DeliveryType
                     }
                 },
@@ -109,8 +109,6 @@ namespace ShopServer
                 IsOnlyPickUpAllowed = !(bool)S.Store["IsAllowedDelivery"]
             };
         }
-
-        object StoreAddress() => new { Id = 0, FirstName = (string)S.Store["StoreName"], Address1 = (string)S.Store["StoreAddress"], City = (string)S.Store["StoreLocation"], PhoneNumber = (string)S.Store["StorePhone"] };
 
         object OrderJson(Order o)
         {
@@ -128,7 +126,7 @@ namespace ShopServer
                 CustomerDeliveryType = o.DeliveryType, OrderStatusId = o.Status, OrderStatus = ((OrderStatusName)o.Status).ToString(),
                 BillingAddress = o.BillingAddress == null ? null : AddressJson(_st.FindCustomer(o.CustomerId), o.BillingAddress),
                 ShippingAddress = o.ShippingAddress == null ? null : AddressJson(_st.FindCustomer(o.CustomerId), o.ShippingAddress),
-                PickupAddress = o.DeliveryType == 1 ? StoreAddress() : null,
+                PickupAddress = o.DeliveryType == 1 ? PickupLocation() : null,
                 ProductItems = o.Items.Select(i => new
                 {
                     i.ProductId, ProductCategories = i.Category, ProductName = i.Name, AttributeInfo = i.Attr ?? "", UnitPrice = Money(i.UnitPrice), Quantity = i.Qty, SubTotal = i.SubTotal,
@@ -138,9 +136,12 @@ namespace ShopServer
             };
         }
 
+        /// <summary>Why the cart cannot be checked out (empty, or its last warning); null when it can.</summary>
+        string CartBlocker(Customer c) => c.Cart.Count == 0 ? "Your shopping cart is empty." : _st.CartWarnings(c).LastOrDefault();
+
         enum OrderStatusName { Pending = 10, Processing = 20, Complete = 30, Cancelled = 40, Processed = 50, Charged = 60, InTransit = 70, Delivered = 80 }
 
-        Order MyOrder(Req r, string key = "orderId") => _st.Orders.FirstOrDefault(o => o.Id == r.Int(key) && (o.CustomerId == r.C.Id || r.C.IsAdmin));
+        Order MyOrder(Req r, string key = "orderId") => _st.Order(r.Int(key)) is Order o && (o.CustomerId == r.C.Id || r.C.IsAdmin) ? o : null;
 
         object MessageJson(Message m) => new
         {
@@ -156,9 +157,7 @@ namespace ShopServer
             {
                 var c = r.C;
                 if (c.IsGuest) return StepFail("Please sign in to check out.");
-                var warnings = _st.CartWarnings(c);
-                if (c.Cart.Count == 0) return StepFail("Your shopping cart is empty.");
-                if (warnings.Count > 0) return StepFail(warnings[^1]);
+                if (CartBlocker(c) is string blocker) return StepFail(blocker);
                 var type = Int(r.Json, "customerDeliveryType", c.DeliveryType);
                 c.DeliveryType = type == 1 ? 1 : 0;
                 if (c.DeliveryType == 0)
@@ -185,7 +184,7 @@ namespace ShopServer
                 }
                 if (!_st.HasSlot(c)) return StepFail(c.DeliveryType == 1 ? "Please choose a pickup time." : "Please choose a delivery time.");
                 var sub = Int(r.Json, "subscriptionId", -1);
-                c.SubscriptionChoice = sub > 0 && Bool(r.Json, "IsSubscriptionEnabled") && S.Subscriptions.Any(x => (int)x["Id"] == sub) ? sub : -1;
+                c.SubscriptionChoice = sub > 0 && Bool(r.Json, "IsSubscriptionEnabled") && _st.Subscription(sub) != null ? sub : -1;
                 c.ShippingMethod = null;
                 c.Step = 1;
                 return Step("shipping_method", ShippingMethods(c));
@@ -206,7 +205,6 @@ namespace ShopServer
             On("POST", "checkout/OpcSavePaymentMethodJSON", r =>
             {
                 if (r.C.Step < 2) return StepFail("Please choose a shipping method first.");
-                r.C.PaymentMethod = r["paymentmethod"] ?? r.C.PaymentMethod;
                 return Step("payment_info", PaymentInfo(r.C));
             });
 
@@ -246,9 +244,7 @@ namespace ShopServer
             {
                 var c = r.C;
                 if (c.Step < 3) return StepFail("Please enter the payment information first.");
-                var warnings = _st.CartWarnings(c);
-                if (c.Cart.Count == 0) return StepFail("Your shopping cart is empty.");
-                if (warnings.Count > 0) return StepFail(warnings[^1]);
+                if (CartBlocker(c) is string blocker) return StepFail(blocker);
                 if (!_st.HasSlot(c)) return StepFail("The chosen time slot is no longer available. Please choose another one.");
                 var order = _st.PlaceOrder(c, o =>
                 {
@@ -325,15 +321,7 @@ namespace ShopServer
             {
                 var o = MyOrder(r);
                 if (o == null) return "false";
-                var added = 0;
-                foreach (var i in o.Items)
-                {
-                    var p = _st.Product(i.ProductId);
-                    if (p == null || p.Stock <= 0) continue;
-                    _st.AddToCart(r.C, p, i.Qty, i.ByCase, i.Attr, i.Note);
-                    added++;
-                }
-                return added > 0 ? "true" : "false";
+                return _st.AddItems(r.C, o.Items, true) > 0 ? "true" : "false";
             });
 
             On("POST", "customer/CancelOrder", r =>
@@ -342,7 +330,7 @@ namespace ShopServer
                 if (o == null) return Fail("Order not found.");
                 if (!_st.CanChange(o)) return Fail($"Order #{o.Id} can no longer be cancelled.");
                 o.Status = 40;
-                foreach (var i in o.Items) _st.Product(i.ProductId).Stock += i.Qty * (i.ByCase ? Math.Max(1, _st.Product(i.ProductId).CaseQty) : 1);
+                _st.RestoreStock(o);
                 var owner = _st.FindCustomer(o.CustomerId);
                 if (owner != null && owner.Transactions.Any(t => t.OrderId == o.Id))
                 {

@@ -77,7 +77,7 @@ namespace ShopServer
         public bool IsShipping;
         // checkout progress: 0 none, 1 shipping saved, 2 method saved, 3 payment saved
         public int Step, ShipAddressId, BillAddressId, CardId, SubscriptionChoice = -1;
-        public string ShippingMethod, PaymentMethod = "Payments.CreditCard";
+        public string ShippingMethod;
         public Card PendingCard;
         // subscription
         public int SubscriptionId;
@@ -108,11 +108,11 @@ namespace ShopServer
         public decimal Total => Subtotal - Discount + Shipping + Tax + ShopperTip + DriverTip + SubscriptionFee;
     }
 
-    public class Box { public int Id, DeliveryId; public string BoxNumber, DriverId, GeoLocation, DeliveryTime; public bool IsDelivered; }
+    public class Box { public int Id; public string BoxNumber, DriverId, GeoLocation, DeliveryTime; public bool IsDelivered; }
     public class Picture { public int Id, DeliveryId; public string ImageUrl; public byte[] Bytes; }
     public class Stop
     {
-        public int Id, TicketId, OrderStatusId = 70, Status, BoxesCount, CasesCount, Position, ServiceAreaId;
+        public int Id, TicketId, OrderStatusId = 70, Status, BoxesCount, CasesCount, ServiceAreaId;
         public string OrderId, ShippingAddress, CustomerName, CustomerPhone, DeliveryInstructions, LatLng, ServiceArea, DriverNote, DeliveryTime;
         public List<Box> Boxes = new();
         public List<Picture> Pictures = new();
@@ -256,14 +256,12 @@ namespace ShopServer
 
         #region Cart and totals
 
-        public decimal LinePrice(CartLine l, Product p, out bool special)
-        {
-            special = p.SpecialPrice.HasValue;
-            var unit = p.UnitPrice * (l.ByCase && p.CaseQty > 0 ? p.CaseQty : 1);
-            return unit;
-        }
+        /// <summary>Units of stock in one item of a line: the case size when sold by the case.</summary>
+        public int CaseFactor(bool byCase, Product p) => byCase && p.CaseQty > 0 ? p.CaseQty : 1;
 
-        public decimal Subtotal(Customer c) => c.Cart.Sum(l => { var p = Product(l.ProductId); return p == null ? 0 : LinePrice(l, p, out _) * l.Qty; });
+        public decimal LinePrice(CartLine l, Product p) => p.UnitPrice * CaseFactor(l.ByCase, p);
+
+        public decimal Subtotal(Customer c) => c.Cart.Sum(l => { var p = Product(l.ProductId); return p == null ? 0 : LinePrice(l, p) * l.Qty; });
 
         public Coupon CouponOf(Customer c) => S.Coupons.FirstOrDefault(x => string.Equals(x.Code, c.Coupon, StringComparison.OrdinalIgnoreCase));
 
@@ -276,13 +274,28 @@ namespace ShopServer
 
         public bool HasActiveSubscription(Customer c) => c.SubscriptionId > 0 && c.SubscriptionExpire > DateTime.Now;
 
-        public decimal ShippingFee(Customer c)
+        public decimal ShippingFee(Customer c) => ShippingFee(c, S.ShippingMethods.FirstOrDefault(x => x.Name == c.ShippingMethod));
+
+        public decimal ShippingFee(Customer c, ShippingMethod m)
         {
-            var m = S.ShippingMethods.FirstOrDefault(x => x.Name == c.ShippingMethod);
             if (m == null || m.Pickup || HasActiveSubscription(c)) return 0;
             var area = S.ServiceAreas.FirstOrDefault(a => a.Id == (AddressOf(c, c.ShipAddressId)?.ServiceAreaId ?? c.ServiceAreaId));
             return m.Fee + (area?.Fee ?? 0);
         }
+
+        public decimal Tax(decimal subtotal, decimal discount) => Math.Round((subtotal - discount) * S.TaxRate, 2);
+
+        public JObject Subscription(int id) => S.Subscriptions.FirstOrDefault(x => (int)x["Id"] == id);
+
+        /// <summary>The subscription chosen at checkout that the order will buy, if any.</summary>
+        public JObject ChosenSubscription(Customer c) => c.SubscriptionChoice > 0 && !HasActiveSubscription(c) ? Subscription(c.SubscriptionChoice) : null;
+
+        public static decimal SubscriptionPrice(JObject sub) => (decimal?)sub?["Price"] ?? 0;
+
+        /// <summary>The part of a total the customer's store account can pay.</summary>
+        public decimal AccountShare(Customer c, decimal total) => c.AllowStoreAccount ? Math.Max(0, Math.Min(total, c.CreditLimit + c.StoreAccountBalance)) : 0;
+
+        public static string CouponShortfall(Coupon cp) => $"Coupon {cp.Code} needs a subtotal of {Shop.Money(cp.MinSubtotal)}.";
 
         public List<string> CartWarnings(Customer c)
         {
@@ -290,14 +303,14 @@ namespace ShopServer
             foreach (var l in c.Cart)
             {
                 var p = Product(l.ProductId);
-                var units = l.Qty * (l.ByCase && p.CaseQty > 0 ? p.CaseQty : 1);
+                var units = l.Qty * CaseFactor(l.ByCase, p);
                 if (units > p.Stock) w.Add($"{p.Name}: only {p.Stock} left in stock.");
                 if (p.LimitPerOrder > 0 && units > p.LimitPerOrder) w.Add($"{p.Name}: limit {p.LimitPerOrder} per order.");
             }
             var sub = Subtotal(c);
-            if (c.Cart.Count > 0 && sub < S.MinSubtotal) w.Add($"Minimum order subtotal is {S.MinSubtotal:$0.00}; your subtotal is {sub:$0.00}.");
+            if (c.Cart.Count > 0 && sub < S.MinSubtotal) w.Add($"Minimum order subtotal is {Shop.Money(S.MinSubtotal)}; your subtotal is {Shop.Money(sub)}.");
             var cp = CouponOf(c);
-            if (cp != null && sub < cp.MinSubtotal) w.Add($"Coupon {cp.Code} needs a subtotal of {cp.MinSubtotal:$0.00}.");
+            if (cp != null && sub < cp.MinSubtotal) w.Add(CouponShortfall(cp));
             return w;
         }
 
@@ -312,6 +325,14 @@ namespace ShopServer
             if (line.Qty <= 0) c.Cart.Remove(line);
         }
 
+        /// <summary>Puts order items back into the cart (with inStockOnly, only those in stock); returns how many went in.</summary>
+        public int AddItems(Customer c, IEnumerable<OrderItem> items, bool inStockOnly)
+        {
+            var fit = items.Select(i => (i, p: Product(i.ProductId))).Where(x => !inStockOnly || x.p?.Stock > 0).ToList();
+            foreach (var (i, p) in fit) AddToCart(c, p, i.Qty, i.ByCase, i.Attr, i.Note);
+            return fit.Count;
+        }
+
         #endregion
 
         #region Orders
@@ -319,7 +340,7 @@ namespace ShopServer
         /// <summary>Turns the customer's cart into an order (or into the order being updated) and empties the cart.</summary>
         public Order PlaceOrder(Customer c, Action<Order> fill)
         {
-            var order = c.UpdatingOrderId.HasValue ? Orders.FirstOrDefault(o => o.Id == c.UpdatingOrderId) : null;
+            var order = Order(c.UpdatingOrderId);
             if (order == null)
             {
                 order = new Order { Id = 1000 + Orders.Count + 1, CustomerId = c.Id, CreatedOn = DateTime.Now };
@@ -327,18 +348,18 @@ namespace ShopServer
             }
             else
             {
-                foreach (var i in order.Items) Product(i.ProductId).Stock += i.Qty;
+                RestoreStock(order);
             }
             order.Items = c.Cart.Select(l =>
             {
                 var p = Product(l.ProductId);
-                var unit = LinePrice(l, p, out var special);
-                p.Stock -= l.Qty * (l.ByCase && p.CaseQty > 0 ? p.CaseQty : 1);
+                var unit = LinePrice(l, p);
+                p.Stock -= l.Qty * CaseFactor(l.ByCase, p);
                 return new OrderItem
                 {
                     ProductId = p.Id, SPId = p.SPId, Qty = l.Qty, Name = p.Name, Category = Category(p.CategoryId)?.Name ?? "Other", Sku = p.Sku,
-                    Attr = l.Attr, Note = l.Note, UnitPrice = unit, RegularPrice = p.Price * (l.ByCase && p.CaseQty > 0 ? p.CaseQty : 1),
-                    SubTotal = unit * l.Qty, IsSpecial = special, ByCase = l.ByCase
+                    Attr = l.Attr, Note = l.Note, UnitPrice = unit, RegularPrice = p.Price * CaseFactor(l.ByCase, p),
+                    SubTotal = unit * l.Qty, IsSpecial = p.SpecialPrice.HasValue, ByCase = l.ByCase
                 };
             }).ToList();
             order.Subtotal = order.Items.Sum(i => i.SubTotal);
@@ -357,24 +378,20 @@ namespace ShopServer
                 order.SlotId = c.SlotId;
             }
             fill?.Invoke(order);
-            order.Tax = Math.Round((order.Subtotal - order.Discount) * S.TaxRate, 2);
-            if (c.SubscriptionChoice > 0 && !HasActiveSubscription(c))
+            order.Tax = Tax(order.Subtotal, order.Discount);
+            if (ChosenSubscription(c) is JObject sub)
             {
-                var sub = S.Subscriptions.FirstOrDefault(x => (int)x["Id"] == c.SubscriptionChoice);
-                if (sub != null)
-                {
-                    c.SubscriptionId = c.SubscriptionChoice;
-                    c.SubscriptionStart = DateTime.Now;
-                    c.SubscriptionExpire = DateTime.Now.AddMonths((int)sub["PeriodinMonths"]);
-                    c.SubscriptionCanceled = false;
-                    order.SubscriptionFee = (decimal?)sub["Price"] ?? 0;
-                }
+                order.SubscriptionFee = SubscriptionPrice(sub);
+                c.SubscriptionId = c.SubscriptionChoice;
+                c.SubscriptionStart = DateTime.Now;
+                c.SubscriptionExpire = DateTime.Now.AddMonths((int)sub["PeriodinMonths"]);
+                c.SubscriptionCanceled = false;
             }
             if (c.AllowStoreAccount)
             {
                 c.StoreAccountBalance -= c.Transactions.Where(t => t.OrderId == order.Id).Sum(t => t.Amount);
                 c.Transactions.RemoveAll(t => t.OrderId == order.Id);
-                order.StoreAccountTotal = Math.Max(0, Math.Min(order.Total, c.CreditLimit + c.StoreAccountBalance));
+                order.StoreAccountTotal = AccountShare(c, order.Total);
                 c.StoreAccountBalance -= order.StoreAccountTotal;
                 if (order.StoreAccountTotal > 0) c.Transactions.Add(new Txn { CreatedOn = DateTime.Now, Amount = -order.StoreAccountTotal, Type = "Order charge", TypeValue = 10, OrderId = order.Id });
             }
@@ -386,6 +403,18 @@ namespace ShopServer
             c.SubscriptionChoice = -1;
             return order;
         }
+
+        /// <summary>Puts the stock an order took back on the shelf.</summary>
+        public void RestoreStock(Order o)
+        {
+            foreach (var i in o.Items)
+            {
+                var p = Product(i.ProductId);
+                p.Stock += i.Qty * CaseFactor(i.ByCase, p);
+            }
+        }
+
+        public Order Order(int? id) => Orders.FirstOrDefault(o => o.Id == id);
 
         public bool CanChange(Order o) => o.Status == 10 && (o.SlotFrom == default || o.SlotFrom > DateTime.Now.AddHours(2));
 
