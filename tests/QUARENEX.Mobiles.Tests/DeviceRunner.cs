@@ -39,13 +39,15 @@ static class DeviceRunner
             start.ArgumentList.Add(arg);
         using var device = Process.Start(start);
         var output = device.StandardOutput.ReadToEndAsync();
+        // The app logs its errors there; a pipe nobody reads would stall the device once full.
+        var errors = device.StandardError.ReadToEndAsync();
         foreach (var command in commands.Append("quit"))
             device.StandardInput.WriteLine(command);
         device.StandardInput.Close();
         if (!device.WaitForExit(120_000))
         {
             device.Kill(true);
-            throw new TimeoutException("the device did not end: " + output.Result);
+            throw new TimeoutException("the device did not end: " + output.Result + errors.Result);
         }
         Directory.Delete(data, true);
         return output.Result;
