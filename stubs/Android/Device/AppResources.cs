@@ -20,6 +20,8 @@ namespace Android.Device
         static string packageName;
         static string applicationTheme;
         static Dictionary<string, XElement> styles;
+        static Dictionary<string, string> layoutFiles;
+        static Dictionary<int, XElement> layouts;
 
         internal static Assembly App
         {
@@ -71,6 +73,11 @@ namespace Android.Device
                                 styles[e.Attribute("name").Value] = e;
                             else
                                 values[e.Name.LocalName + "/" + e.Attribute("name").Value] = e.Name.LocalName == "string" ? Unescape(e.Value) : e.Value.Trim();
+                layoutFiles = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                layouts = new Dictionary<int, XElement>();
+                if (Directory.Exists(Path.Combine(folder, "layout")))
+                    foreach (var file in Directory.GetFiles(Path.Combine(folder, "layout"), "*.xml"))
+                        layoutFiles.TryAdd(Path.GetFileNameWithoutExtension(file), file);
                 var manifest = Path.Combine(dir, "Properties", "AndroidManifest.xml");
                 var root = manifestRoot = File.Exists(manifest) ? XDocument.Load(manifest).Root : null;
                 packageName = root?.Attribute("package")?.Value ?? app.GetName().Name;
@@ -210,11 +217,14 @@ namespace Android.Device
         {
             var name = Name("Layout", id);
             Load();
-            var dir = Path.Combine(folder, "layout");
-            var file = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.xml").FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)) : null;
-            if (file == null)
-                throw new Android.Content.Res.Resources.NotFoundException("Layout " + name + " not found in " + dir);
-            return XDocument.Load(file).Root;
+            lock (gate)
+            {
+                if (layouts.TryGetValue(id, out var root))
+                    return root;
+                if (name == null || !layoutFiles.TryGetValue(name, out var file))
+                    throw new Android.Content.Res.Resources.NotFoundException("Layout " + name + " not found in " + Path.Combine(folder, "layout"));
+                return layouts[id] = XDocument.Load(file).Root;
+            }
         }
     }
 }

@@ -17,9 +17,11 @@ namespace Android.Device
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
         static readonly string[] platformNamespaces = { "Android.Widget.", "Android.Views.", "Android.Webkit." };
 
-        internal static View Inflate(LayoutInflater.Inflater inflater, int resource, ViewGroup root, bool attachToRoot)
+        internal static View Inflate(LayoutInflater.Inflater inflater, int resource, ViewGroup root, bool attachToRoot) =>
+            Inflate(inflater, AppResources.Layout(resource), root, attachToRoot);
+
+        static View Inflate(LayoutInflater.Inflater inflater, XElement xml, ViewGroup root, bool attachToRoot)
         {
-            var xml = AppResources.Layout(resource);
             if (xml.Name.LocalName == "merge")
             {
                 if (root == null || !attachToRoot)
@@ -62,12 +64,13 @@ namespace Android.Device
                 {
                     var layout = e.Attribute("layout")?.Value ?? "";
                     var id = AppResources.Id("Layout", layout.Substring(layout.IndexOf('/') + 1));
-                    if (AppResources.Layout(id).Name.LocalName == "merge")
+                    var xml = AppResources.Layout(id);
+                    if (xml.Name.LocalName == "merge")
                     {
-                        Inflate(inflater, id, parent, true);
+                        Inflate(inflater, xml, parent, true);
                         return null;
                     }
-                    var view = Inflate(inflater, id, parent, false);
+                    var view = Inflate(inflater, xml, parent, false);
                     if (Attr(e, "id") != null)
                         view.Id = ParseId(Attr(e, "id"));
                     if (Attr(e, "visibility") != null)
