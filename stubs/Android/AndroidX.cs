@@ -397,7 +397,6 @@ namespace AndroidX.ViewPager.Widget
         PagerAdapter adapter;
         int current;
         readonly Dictionary<int, Java.Lang.Object> items = new Dictionary<int, Java.Lang.Object>();
-        bool populatePending;
 
         public ViewPager(Context context) : base(context)
         {
@@ -414,7 +413,7 @@ namespace AndroidX.ViewPager.Widget
             {
                 if (adapter != null)
                 {
-                    adapter.Changed -= RequestPopulate;
+                    adapter.Changed -= ScheduleLayout;
                     foreach (var item in items.ToList())
                         adapter.DestroyItem(this, item.Key, item.Value);
                     items.Clear();
@@ -422,8 +421,8 @@ namespace AndroidX.ViewPager.Widget
                 adapter = value;
                 current = 0;
                 if (adapter != null)
-                    adapter.Changed += RequestPopulate;
-                RequestPopulate();
+                    adapter.Changed += ScheduleLayout;
+                ScheduleLayout();
             }
         }
 
@@ -436,21 +435,12 @@ namespace AndroidX.ViewPager.Widget
         public void SetCurrentItem(int item, bool smoothScroll)
         {
             current = adapter == null ? 0 : Math.Max(0, Math.Min(item, adapter.Count - 1));
-            RequestPopulate();
-        }
-
-        void RequestPopulate()
-        {
-            if (populatePending)
-                return;
-            populatePending = true;
-            Phone.Post(Populate);
+            ScheduleLayout();
         }
 
         // At layout only the current page is made; the others are destroyed.
-        void Populate()
+        internal override void Layout()
         {
-            populatePending = false;
             if (adapter == null)
                 return;
             foreach (var item in items.Where(i => i.Key != current || i.Key >= adapter.Count).ToList())
@@ -473,7 +463,6 @@ namespace AndroidX.RecyclerView.Widget
 
         Adapter adapter;
         readonly List<ViewHolder> holders = new List<ViewHolder>();
-        bool layoutPending;
 
         public RecyclerView(Context context) : base(context)
         {
@@ -487,7 +476,7 @@ namespace AndroidX.RecyclerView.Widget
 
         public int ScrollState => ScrollStateIdle;
 
-        internal LayoutManager Layout { get; private set; }
+        internal LayoutManager Manager { get; private set; }
 
         internal override IEnumerable<View> Children => Views.Concat(holders.Select(h => h.ItemView));
 
@@ -505,25 +494,13 @@ namespace AndroidX.RecyclerView.Widget
             ScheduleLayout();
         }
 
-        public void SetLayoutManager(LayoutManager layout) => Layout = layout;
+        public void SetLayoutManager(LayoutManager layout) => Manager = layout;
 
         public void ScrollToPosition(int position)
         {
         }
 
-        void ScheduleLayout()
-        {
-            if (layoutPending)
-                return;
-            layoutPending = true;
-            Phone.Post(() =>
-            {
-                layoutPending = false;
-                Bind();
-            });
-        }
-
-        void Bind()
+        internal override void Layout()
         {
             foreach (var h in holders)
                 h.ItemView.ParentGroup = null;
@@ -533,8 +510,7 @@ namespace AndroidX.RecyclerView.Widget
                 var holder = adapter.OnCreateViewHolder(this, adapter.GetItemViewType(i));
                 holder.AdapterPosition = i;
                 adapter.OnBindViewHolder(holder, i);
-                holder.ItemView.ParentGroup?.RemoveView(holder.ItemView);
-                holder.ItemView.ParentGroup = this;
+                AttachRow(holder.ItemView);
                 holders.Add(holder);
             }
         }

@@ -290,6 +290,32 @@ namespace Android.Views
             Views.Clear();
         }
 
+        bool layoutPending;
+
+        // As on Android, a layout asked for is done once, at the next pass after the current callback.
+        internal void ScheduleLayout()
+        {
+            if (layoutPending)
+                return;
+            layoutPending = true;
+            Phone.Post(() =>
+            {
+                layoutPending = false;
+                Layout();
+            });
+        }
+
+        internal virtual void Layout()
+        {
+        }
+
+        // A row an adapter made becomes this group's child, leaving any parent it had.
+        internal void AttachRow(View row)
+        {
+            row.ParentGroup?.RemoveView(row);
+            row.ParentGroup = this;
+        }
+
         internal override View Find(int id)
         {
             if (Id == id)

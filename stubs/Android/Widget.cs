@@ -436,7 +436,6 @@ namespace Android.Widget
 
         internal IAdapter Core;
         internal readonly List<View> Rows = new List<View>();
-        bool layoutPending;
 
         protected AdapterView(Context context) : base(context)
         {
@@ -492,19 +491,7 @@ namespace Android.Widget
         }
 
         // As on Android, rows are (re)made at the next layout pass, after the current callback.
-        internal void ScheduleLayout()
-        {
-            if (layoutPending)
-                return;
-            layoutPending = true;
-            Phone.Post(() =>
-            {
-                layoutPending = false;
-                Layout();
-            });
-        }
-
-        internal virtual void Layout()
+        internal override void Layout()
         {
             var old = Rows.ToList();
             foreach (var row in old)
@@ -518,8 +505,7 @@ namespace Android.Widget
                 var row = MakeRow(i, i < old.Count ? old[i] : null);
                 if (row == null)
                     continue;
-                row.ParentGroup?.RemoveView(row);
-                row.ParentGroup = this;
+                AttachRow(row);
                 Rows.Add(row);
             }
         }
