@@ -140,7 +140,9 @@ namespace Android.App
 
         internal virtual AndroidX.Fragment.App.FragmentManager Fragments => null;
 
-        public override Resources.Theme Theme => new Resources.Theme(GetType().GetCustomAttributes(typeof(ActivityAttribute), true).Cast<ActivityAttribute>().FirstOrDefault()?.Theme ?? AppResources.ApplicationTheme);
+        Resources.Theme theme;
+
+        public override Resources.Theme Theme => theme ??= new Resources.Theme(GetType().GetCustomAttributes(typeof(ActivityAttribute), true).Cast<ActivityAttribute>().FirstOrDefault()?.Theme ?? AppResources.ApplicationTheme);
 
         public override string ToString() => GetType().Name;
 
