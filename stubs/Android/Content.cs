@@ -493,10 +493,6 @@ namespace Android.OS
     {
     }
 
-    sealed class WindowBinder : Java.Lang.Object, IBinder
-    {
-    }
-
     public class Binder : Java.Lang.Object, IBinder
     {
     }

@@ -103,22 +103,6 @@ namespace Android.Views
 
         internal bool IsAttached => Root.Host != null;
 
-        // Shown on the screen: it and every parent up to an attached root are visible.
-        internal bool IsShown
-        {
-            get
-            {
-                for (var v = this; v != null; v = v.ParentGroup)
-                {
-                    if (v.Visibility != ViewStates.Visible)
-                        return false;
-                    if (v.ParentGroup == null)
-                        return v.Host != null;
-                }
-                return false;
-            }
-        }
-
         public IBinder WindowToken => IsAttached ? Phone.WindowToken : null;
 
         public ViewTreeObserver ViewTreeObserver => Root.observer ??= new ViewTreeObserver();

@@ -19,13 +19,14 @@ namespace Android.Device
     {
         static Phone current;
         internal static string DataDir = Path.GetFullPath(".device-data");
-        internal static readonly IBinder WindowToken = new WindowBinder();
+        internal static readonly IBinder WindowToken = new Android.OS.Binder();
+        static readonly TimeSpan QuietTime = TimeSpan.FromMilliseconds(150);
+        static readonly TimeSpan TimeLimit = TimeSpan.FromSeconds(20);
 
         internal readonly UiLoop Ui;
         readonly List<Activity> stack = new List<Activity>();
         readonly List<Dialog> dialogs = new List<Dialog>();
         readonly List<string> log = new List<string>();
-        readonly List<string> sent = new List<string>();
         readonly Dictionary<Activity, int> life = new Dictionary<Activity, int>();
         readonly HashSet<Activity> stopped = new HashSet<Activity>();
 
@@ -40,18 +41,7 @@ namespace Android.Device
 
         internal static Phone Current => current ?? throw new InvalidOperationException("No device: create an Android.Device.Phone first.");
 
-        public TimeSpan QuietTime { get; set; } = TimeSpan.FromMilliseconds(150);
-
-        public TimeSpan TimeLimit { get; set; } = TimeSpan.FromSeconds(20);
-
         public bool Ended { get; private set; }
-
-        public Activity TopActivity => Ui.Invoke(() => stack.LastOrDefault());
-
-        public Dialog OpenDialog => Ui.Invoke(() => dialogs.LastOrDefault());
-
-        // Intents the app sent to other apps (browser, store, maps), in order.
-        public IReadOnlyList<string> SentIntents => Ui.Invoke(() => sent.ToList());
 
         internal static void Post(Action action)
         {
@@ -269,8 +259,6 @@ namespace Android.Device
             top.OnBackPressed();
         });
 
-        public T Find<T>(string id, int n = 0) where T : View => Ui.Invoke(() => (T)Find(id, n));
-
         View Find(string id, int n)
         {
             var hash = id.IndexOf('#');
@@ -400,8 +388,6 @@ namespace Android.Device
             if (intent.Component == null)
             {
                 var text = (intent.Action + " " + intent.Data).Trim();
-                lock (sent)
-                    sent.Add(text);
                 Log("sent to another app: " + text);
                 return;
             }
