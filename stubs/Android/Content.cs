@@ -179,10 +179,10 @@ namespace Android.Content
         public Intent PutExtra(string name, double value) => Put(name, value);
         public Intent PutExtra(string name, string value) => Put(name, value);
 
-        public bool GetBooleanExtra(string name, bool defaultValue) => extras != null && extras.Values.TryGetValue(name, out var v) && v is bool b ? b : defaultValue;
-        public int GetIntExtra(string name, int defaultValue) => extras != null && extras.Values.TryGetValue(name, out var v) && v is int i ? i : defaultValue;
-        public long GetLongExtra(string name, long defaultValue) => extras != null && extras.Values.TryGetValue(name, out var v) && v is long l ? l : defaultValue;
-        public double GetDoubleExtra(string name, double defaultValue) => extras != null && extras.Values.TryGetValue(name, out var v) && v is double d ? d : defaultValue;
+        public bool GetBooleanExtra(string name, bool defaultValue) => extras?.Get(name, defaultValue) ?? defaultValue;
+        public int GetIntExtra(string name, int defaultValue) => extras?.Get(name, defaultValue) ?? defaultValue;
+        public long GetLongExtra(string name, long defaultValue) => extras?.Get(name, defaultValue) ?? defaultValue;
+        public double GetDoubleExtra(string name, double defaultValue) => extras?.Get(name, defaultValue) ?? defaultValue;
         public string GetStringExtra(string name) => extras?.GetString(name);
 
         public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
@@ -476,9 +476,11 @@ namespace Android.OS
 
         public ICollection<string> KeySet() => Values.Keys.ToList();
 
-        public string GetString(string key) => Values.TryGetValue(key, out var v) ? v as string : null;
+        internal T Get<T>(string key, T defaultValue) => Values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
 
-        public int GetInt(string key) => Values.TryGetValue(key, out var v) && v is int i ? i : 0;
+        public string GetString(string key) => Get<string>(key, null);
+
+        public int GetInt(string key) => Get(key, 0);
 
         public void PutString(string key, string value) => Put(key, value);
         public void PutInt(string key, int value) => Put(key, value);
