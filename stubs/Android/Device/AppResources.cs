@@ -144,7 +144,7 @@ namespace Android.Device
                 if (item != null)
                 {
                     var v = item.Value.Trim();
-                    return v.StartsWith("@color/") ? GetColor(Id("Color", v.Substring(7))) : v.StartsWith("#") ? Android.Graphics.Color.ParseColor(v) : (int?)null;
+                    return v.StartsWith("@color/") || v.StartsWith("#") ? ColorValue(v) : (int?)null;
                 }
                 name = ((string)e.Attribute("parent"))?.Replace("@style/", "") ?? (name.Contains('.') ? name.Substring(0, name.LastIndexOf('.')) : null);
             }
@@ -192,11 +192,10 @@ namespace Android.Device
         // As Android's getText: a colour resource reads as its value, "#aarrggbb".
         internal static string GetString(int id) => Name("Color", id).StartsWith("0x") ? Value("string", "String", id) : "#" + GetColor(id).ToString("x8");
 
-        internal static int GetColor(int id)
-        {
-            var v = Value("color", "Color", id);
-            return v.StartsWith("@color/") ? GetColor(Id("Color", v.Substring(7))) : Android.Graphics.Color.ParseColor(v);
-        }
+        internal static int GetColor(int id) => ColorValue(Value("color", "Color", id));
+
+        // A colour value as resources write it: a reference to another colour resource, or a colour Color.ParseColor reads.
+        static int ColorValue(string v) => v.StartsWith("@color/") ? GetColor(Id("Color", v.Substring(7))) : Android.Graphics.Color.ParseColor(v);
 
         internal static float GetDimension(int id)
         {
