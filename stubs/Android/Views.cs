@@ -304,7 +304,7 @@ namespace Android.Views
         {
             if (Id == id)
                 return this;
-            foreach (var child in Children.ToList())
+            foreach (var child in Children)
             {
                 var found = child.Find(id);
                 if (found != null)
@@ -338,7 +338,7 @@ namespace Android.Views
             add
             {
                 globalLayout += value;
-                Phone.Current?.Ui.Post(() => globalLayout?.Invoke(this, EventArgs.Empty));
+                Phone.Post(() => globalLayout?.Invoke(this, EventArgs.Empty));
             }
             remove => globalLayout -= value;
         }

@@ -162,8 +162,7 @@ namespace Android.Device
         public string Tap(string id, int n = 0) => Do(() =>
         {
             var view = Find(id, n);
-            if (!view.Enabled)
-                throw new DeviceException(id + " is disabled");
+            NeedEnabled(view, id);
             // As a touch: the view or the nearest parent that takes clicks; a list row without its own click is an item click.
             for (var v = view; v != null; v = v.ParentGroup)
             {
@@ -182,8 +181,7 @@ namespace Android.Device
         public string Type(string id, string text, int n = 0) => Do(() =>
         {
             var view = Find(id, n) as TextView ?? throw new DeviceException(id + " is not a text field");
-            if (!view.Enabled)
-                throw new DeviceException(id + " is disabled");
+            NeedEnabled(view, id);
             var submit = text.EndsWith("\\n");
             view.RequestFocus();
             Android.Views.InputMethods.InputMethodManager.Focused();
@@ -216,8 +214,7 @@ namespace Android.Device
         public string Check(string id, int n = 0) => Do(() =>
         {
             var view = Find(id, n) as CompoundButton ?? throw new DeviceException(id + " is not a check box, switch or radio button");
-            if (!view.Enabled)
-                throw new DeviceException(id + " is disabled");
+            NeedEnabled(view, id);
             view.PerformClick();
         });
 
@@ -283,9 +280,15 @@ namespace Android.Device
             if (view.Visibility != ViewStates.Visible)
                 yield break;
             yield return view;
-            foreach (var child in view.Children.ToList())
+            foreach (var child in view.Children)
                 foreach (var v in Shown(child))
                     yield return v;
+        }
+
+        static void NeedEnabled(View view, string id)
+        {
+            if (!view.Enabled)
+                throw new DeviceException(id + " is disabled");
         }
 
         sealed class DeviceException : Exception
@@ -325,7 +328,7 @@ namespace Android.Device
                 {
                     if (!string.IsNullOrEmpty(alert.MessageText))
                         sb.AppendLine("  " + Escape(alert.MessageText));
-                    sb.AppendLine("  " + string.Join(" ", alert.Buttons.Values.Select(b => "[" + b.Text + "]")));
+                    sb.AppendLine("  " + Buttons(alert));
                 }
                 Render(dialog.ContentFrame, 1, null, sb);
             }
@@ -333,6 +336,8 @@ namespace Android.Device
         }
 
         static string Escape(string s) => s.Replace("\r", "").Replace("\n", "\\n");
+
+        static string Buttons(AlertDialog alert) => string.Join(" ", alert.Buttons.Values.Select(b => "[" + b.Text + "]"));
 
         void Render(View view, int depth, string prefix, StringBuilder sb)
         {
@@ -349,7 +354,7 @@ namespace Android.Device
             }
             var rows = view is AdapterView list ? list.Rows : view is RecyclerView recycler ? recycler.Rows : new List<View>();
             var next = print ? depth + 1 : depth;
-            foreach (var child in view.Children.ToList())
+            foreach (var child in view.Children)
             {
                 var row = rows.IndexOf(child);
                 Render(child, next, row < 0 ? null : (view is AbsSpinner s && s.SelectedItemPosition == row ? "*" : "") + "[" + row + "] ", sb);
@@ -428,6 +433,14 @@ namespace Android.Device
             }
         }
 
+        // A SingleTop activity already there gets the intent instead of a new instance.
+        void BringBack(Activity activity, Intent intent)
+        {
+            Move(activity, 2);
+            activity.PerformNewIntent(intent);
+            Move(activity, 3);
+        }
+
         void Launch(Intent intent, Activity caller, int requestCode)
         {
             var top = stack.LastOrDefault();
@@ -441,9 +454,7 @@ namespace Android.Device
                         Remove(above, false, false);
                     if (flags.HasFlag(ActivityFlags.SingleTop))
                     {
-                        Move(existing, 2);
-                        existing.PerformNewIntent(intent);
-                        Move(existing, 3);
+                        BringBack(existing, intent);
                         Log("brought back " + existing);
                         return;
                     }
@@ -453,9 +464,7 @@ namespace Android.Device
             }
             else if (flags.HasFlag(ActivityFlags.SingleTop) && top != null && top.GetType() == intent.Component)
             {
-                Move(top, 2);
-                top.PerformNewIntent(intent);
-                Move(top, 3);
+                BringBack(top, intent);
                 return;
             }
             var activity = (Activity)Activator.CreateInstance(intent.Component);
@@ -527,7 +536,7 @@ namespace Android.Device
             dialogs.Add(dialog);
             var alert = dialog as AlertDialog;
             var text = string.Join(" | ", new[] { dialog.Title, alert?.MessageText }.Where(t => !string.IsNullOrEmpty(t)).Select(Escape));
-            var buttons = alert == null ? "" : string.Join(" ", alert.Buttons.Values.Select(b => "[" + b.Text + "]"));
+            var buttons = alert == null ? "" : Buttons(alert);
             Log(("dialog" + (text.Length > 0 ? ": " + text : "") + " " + buttons).TrimEnd());
         }
 
