@@ -53,6 +53,9 @@ namespace AndroidX.Fragment.App
 
         public FragmentManager ChildFragmentManager => children ??= new FragmentManager(Activity, this);
 
+        // The child manager if one was made (a search need not make one).
+        internal FragmentManager MadeChildFragmentManager => children;
+
         public Resources Resources => Activity?.Resources ?? Resources.App;
 
         public LayoutInflater LayoutInflater => LayoutInflater.Create(Activity, ChildFragmentManager);
@@ -206,9 +209,9 @@ namespace AndroidX.Fragment.App
             for (int i = added.Count - 1; i >= 0; i--)
                 if (added[i].ContainerId == id)
                     return added[i];
-            foreach (var f in added.ToList())
+            foreach (var f in added)
             {
-                var nested = f.ChildFragmentManager.FindFragmentById(id);
+                var nested = f.MadeChildFragmentManager?.FindFragmentById(id);
                 if (nested != null)
                     return nested;
             }
