@@ -687,9 +687,8 @@ namespace Android.Widget
             var (g, c) = flat[position];
             if (c < 0)
             {
-                if (!expanded.Remove(g))
-                    expanded.Add(g);
-                ScheduleLayout();
+                if (!CollapseGroup(g))
+                    ExpandGroup(g);
             }
             else
                 ChildClick?.Invoke(this, new ChildClickEventArgs(this, Rows.ElementAtOrDefault(position), g, c, expandable.GetChildId(g, c)));

@@ -11,6 +11,7 @@ namespace Android.Device
 {
     static class AppResources
     {
+        internal static readonly XNamespace AndroidNamespace = "http://schemas.android.com/apk/res/android";
         static readonly object gate = new object();
         static Assembly app;
         static string folder;
@@ -81,7 +82,7 @@ namespace Android.Device
                 var manifest = Path.Combine(dir, "Properties", "AndroidManifest.xml");
                 var root = manifestRoot = File.Exists(manifest) ? XDocument.Load(manifest).Root : null;
                 packageName = root?.Attribute("package")?.Value ?? app.GetName().Name;
-                applicationTheme = root?.Element("application")?.Attribute(XName.Get("theme", "http://schemas.android.com/apk/res/android"))?.Value;
+                applicationTheme = root?.Element("application")?.Attribute(AndroidNamespace + "theme")?.Value;
             }
         }
 
@@ -119,7 +120,7 @@ namespace Android.Device
         internal static string Manifest(string androidAttribute)
         {
             Load();
-            return manifestRoot?.Attribute(XName.Get(androidAttribute, "http://schemas.android.com/apk/res/android"))?.Value;
+            return manifestRoot?.Attribute(AndroidNamespace + androidAttribute)?.Value;
         }
 
         internal static string ApplicationTheme

@@ -13,8 +13,8 @@ namespace Android.Device
 {
     static class LayoutBuilder
     {
-        static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+        static readonly Dictionary<Type, (ConstructorInfo withAttrs, ConstructorInfo plain)> constructors = new Dictionary<Type, (ConstructorInfo, ConstructorInfo)>();
         static readonly string[] platformNamespaces = { "Android.Widget.", "Android.Views.", "Android.Webkit." };
 
         internal static View Inflate(LayoutInflater.Inflater inflater, int resource, ViewGroup root, bool attachToRoot) =>
@@ -46,7 +46,7 @@ namespace Android.Device
             }
         }
 
-        static string Attr(XElement e, string name) => e.Attribute(android + name)?.Value;
+        static string Attr(XElement e, string name) => e.Attribute(AppResources.AndroidNamespace + name)?.Value;
 
         static int ParseId(string value)
         {
@@ -104,14 +104,17 @@ namespace Android.Device
 
         static View Create(Type type, Context context, IAttributeSet attrs)
         {
-            var withAttrs = type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
+            (ConstructorInfo withAttrs, ConstructorInfo plain) c;
+            lock (constructors)
+                if (!constructors.TryGetValue(type, out c))
+                    constructors[type] = c = (type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) }), type.GetConstructor(new[] { typeof(Context) }));
             try
             {
-                if (withAttrs != null)
-                    return (View)withAttrs.Invoke(new object[] { context, attrs });
-                var plain = type.GetConstructor(new[] { typeof(Context) })
-                    ?? throw new InflateException("Binary XML: error inflating class " + type.FullName + ": no (Context, IAttributeSet) constructor");
-                return (View)plain.Invoke(new object[] { context });
+                if (c.withAttrs != null)
+                    return (View)c.withAttrs.Invoke(new object[] { context, attrs });
+                if (c.plain == null)
+                    throw new InflateException("Binary XML: error inflating class " + type.FullName + ": no (Context, IAttributeSet) constructor");
+                return (View)c.plain.Invoke(new object[] { context });
             }
             catch (TargetInvocationException ex)
             {
@@ -157,9 +160,13 @@ namespace Android.Device
                 Type found = null;
                 if (!key.Contains('.'))
                     found = platformNamespaces.Select(ns => types.GetValueOrDefault(ns.ToLowerInvariant() + key)).FirstOrDefault(t => t != null);
-                found ??= types.GetValueOrDefault(key)
-                    ?? types.Where(p => p.Key.EndsWith("." + key.Substring(key.LastIndexOf('.') + 1))).Select(p => p.Value).FirstOrDefault(t => t.Assembly != typeof(View).Assembly)
-                    ?? types.Where(p => p.Key.EndsWith("." + key.Substring(key.LastIndexOf('.') + 1))).Select(p => p.Value).FirstOrDefault();
+                found ??= types.GetValueOrDefault(key);
+                if (found == null)
+                {
+                    var suffix = "." + key.Substring(key.LastIndexOf('.') + 1);
+                    var matches = types.Where(p => p.Key.EndsWith(suffix)).Select(p => p.Value).ToList();
+                    found = matches.FirstOrDefault(t => t.Assembly != typeof(View).Assembly) ?? matches.FirstOrDefault();
+                }
                 return found != null && baseType.IsAssignableFrom(found) ? found : null;
             }
         }
