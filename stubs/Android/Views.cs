@@ -103,22 +103,6 @@ namespace Android.Views
 
         internal bool IsAttached => Root.Host != null;
 
-        // Shown on the screen: it and every parent up to an attached root are visible.
-        internal bool IsShown
-        {
-            get
-            {
-                for (var v = this; v != null; v = v.ParentGroup)
-                {
-                    if (v.Visibility != ViewStates.Visible)
-                        return false;
-                    if (v.ParentGroup == null)
-                        return v.Host != null;
-                }
-                return false;
-            }
-        }
-
         public IBinder WindowToken => IsAttached ? Phone.WindowToken : null;
 
         public ViewTreeObserver ViewTreeObserver => Root.observer ??= new ViewTreeObserver();
@@ -290,11 +274,37 @@ namespace Android.Views
             Views.Clear();
         }
 
+        bool layoutPending;
+
+        // As on Android, a layout asked for is done once, at the next pass after the current callback.
+        internal void ScheduleLayout()
+        {
+            if (layoutPending)
+                return;
+            layoutPending = true;
+            Phone.Post(() =>
+            {
+                layoutPending = false;
+                Layout();
+            });
+        }
+
+        internal virtual void Layout()
+        {
+        }
+
+        // A row an adapter made becomes this group's child, leaving any parent it had.
+        internal void AttachRow(View row)
+        {
+            row.ParentGroup?.RemoveView(row);
+            row.ParentGroup = this;
+        }
+
         internal override View Find(int id)
         {
             if (Id == id)
                 return this;
-            foreach (var child in Children.ToList())
+            foreach (var child in Children)
             {
                 var found = child.Find(id);
                 if (found != null)
@@ -328,7 +338,7 @@ namespace Android.Views
             add
             {
                 globalLayout += value;
-                Phone.Current?.Ui.Post(() => globalLayout?.Invoke(this, EventArgs.Empty));
+                Phone.Post(() => globalLayout?.Invoke(this, EventArgs.Empty));
             }
             remove => globalLayout -= value;
         }

@@ -11,6 +11,7 @@ namespace Android.Device
 {
     static class AppResources
     {
+        internal static readonly XNamespace AndroidNamespace = "http://schemas.android.com/apk/res/android";
         static readonly object gate = new object();
         static Assembly app;
         static string folder;
@@ -20,6 +21,8 @@ namespace Android.Device
         static string packageName;
         static string applicationTheme;
         static Dictionary<string, XElement> styles;
+        static Dictionary<string, string> layoutFiles;
+        static Dictionary<int, XElement> layouts;
 
         internal static Assembly App
         {
@@ -71,10 +74,15 @@ namespace Android.Device
                                 styles[e.Attribute("name").Value] = e;
                             else
                                 values[e.Name.LocalName + "/" + e.Attribute("name").Value] = e.Name.LocalName == "string" ? Unescape(e.Value) : e.Value.Trim();
+                layoutFiles = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                layouts = new Dictionary<int, XElement>();
+                if (Directory.Exists(Path.Combine(folder, "layout")))
+                    foreach (var file in Directory.GetFiles(Path.Combine(folder, "layout"), "*.xml"))
+                        layoutFiles.TryAdd(Path.GetFileNameWithoutExtension(file), file);
                 var manifest = Path.Combine(dir, "Properties", "AndroidManifest.xml");
                 var root = manifestRoot = File.Exists(manifest) ? XDocument.Load(manifest).Root : null;
                 packageName = root?.Attribute("package")?.Value ?? app.GetName().Name;
-                applicationTheme = root?.Element("application")?.Attribute(XName.Get("theme", "http://schemas.android.com/apk/res/android"))?.Value;
+                applicationTheme = root?.Element("application")?.Attribute(AndroidNamespace + "theme")?.Value;
             }
         }
 
@@ -112,7 +120,7 @@ namespace Android.Device
         internal static string Manifest(string androidAttribute)
         {
             Load();
-            return manifestRoot?.Attribute(XName.Get(androidAttribute, "http://schemas.android.com/apk/res/android"))?.Value;
+            return manifestRoot?.Attribute(AndroidNamespace + androidAttribute)?.Value;
         }
 
         internal static string ApplicationTheme
@@ -137,7 +145,7 @@ namespace Android.Device
                 if (item != null)
                 {
                     var v = item.Value.Trim();
-                    return v.StartsWith("@color/") ? GetColor(Id("Color", v.Substring(7))) : v.StartsWith("#") ? Android.Graphics.Color.ParseColor(v) : (int?)null;
+                    return v.StartsWith("@color/") || v.StartsWith("#") ? ColorValue(v) : (int?)null;
                 }
                 name = ((string)e.Attribute("parent"))?.Replace("@style/", "") ?? (name.Contains('.') ? name.Substring(0, name.LastIndexOf('.')) : null);
             }
@@ -185,11 +193,10 @@ namespace Android.Device
         // As Android's getText: a colour resource reads as its value, "#aarrggbb".
         internal static string GetString(int id) => Name("Color", id).StartsWith("0x") ? Value("string", "String", id) : "#" + GetColor(id).ToString("x8");
 
-        internal static int GetColor(int id)
-        {
-            var v = Value("color", "Color", id);
-            return v.StartsWith("@color/") ? GetColor(Id("Color", v.Substring(7))) : Android.Graphics.Color.ParseColor(v);
-        }
+        internal static int GetColor(int id) => ColorValue(Value("color", "Color", id));
+
+        // A colour value as resources write it: a reference to another colour resource, or a colour Color.ParseColor reads.
+        static int ColorValue(string v) => v.StartsWith("@color/") ? GetColor(Id("Color", v.Substring(7))) : Android.Graphics.Color.ParseColor(v);
 
         internal static float GetDimension(int id)
         {
@@ -210,11 +217,14 @@ namespace Android.Device
         {
             var name = Name("Layout", id);
             Load();
-            var dir = Path.Combine(folder, "layout");
-            var file = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.xml").FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)) : null;
-            if (file == null)
-                throw new Android.Content.Res.Resources.NotFoundException("Layout " + name + " not found in " + dir);
-            return XDocument.Load(file).Root;
+            lock (gate)
+            {
+                if (layouts.TryGetValue(id, out var root))
+                    return root;
+                if (name == null || !layoutFiles.TryGetValue(name, out var file))
+                    throw new Android.Content.Res.Resources.NotFoundException("Layout " + name + " not found in " + Path.Combine(folder, "layout"));
+                return layouts[id] = XDocument.Load(file).Root;
+            }
         }
     }
 }
