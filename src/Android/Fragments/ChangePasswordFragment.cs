@@ -18,6 +18,7 @@ using AndroidX.Fragment.App;
 using AndroidX.ViewPager.Widget;
 using Plugin.CurrentActivity;
 
+using QUARENEX.Mobiles.Android.Services;
 using QUARENEX.Mobiles.Models.DTO;
 using System.Text.RegularExpressions;
 using Android.Runtime;

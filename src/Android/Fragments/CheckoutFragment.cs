@@ -22,6 +22,7 @@ using AndroidX.Fragment.App;
 using AndroidX.ViewPager.Widget;
 using Plugin.CurrentActivity;
 
+using QUARENEX.Mobiles.Android.Services;
 using QUARENEX.Mobiles.Models.DTO;
 using Android.Runtime;
 using AndroidX.AppCompat.Widget;
