@@ -87,7 +87,7 @@ namespace QUARENEX.Mobiles.Store
                 {
                     // The cache is cleared before the new type is saved, so data fetched from the
                     // old server is not reused against the new one.
-                    StoreClient.Instance?.CleanFullCache();
+                    StoreClient.Instance.CleanFullCache();
                     _serverType = value;
                     SimpleStorage?.Put<ServerType>(SERVER_URL_KEY, _serverType);
                 }

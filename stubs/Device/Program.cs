@@ -1,6 +1,7 @@
 // Stand-in for the Android host and the person holding the phone: starts the app and runs the commands read from standard input.
 using System;
 using Android.Device;
+using PerpetualEngine.Storage;
 using QUARENEX.Mobiles.Store;
 
 namespace QUARENEX.Mobiles.Device
@@ -27,9 +28,10 @@ namespace QUARENEX.Mobiles.Device
             var phone = new Phone(data);
             if (server != null)
             {
-                // The app's own Custom server setting, as a tester would set it.
-                LocalStorage.Instance.ServerType = ServerType.Custom;
-                LocalStorage.Instance.CustomServerUrl = server;
+                // The app's own Custom server setting, written where the app keeps it, as a tester would with adb.
+                var settings = SimpleStorage.EditGroup("MobileStore");
+                settings.Put("ServerUrl", ServerType.Custom);
+                settings.Put("CustomServerUrl", server);
             }
             Console.WriteLine(phone.Start(typeof(LocalStorage).Assembly));
 
