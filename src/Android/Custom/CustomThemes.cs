@@ -57,7 +57,7 @@ namespace QUARENEX.Mobiles.Android.Custom
             /// </summary>
             public int BannersHeight(Context context, int gridColumns)
             {
-                return context.Resources.DisplayMetrics.WidthPixels / Math.Max(gridColumns, 1);
+                return context.Resources.DisplayMetrics.WidthPixels / gridColumns;
             }
         }
 

@@ -44,7 +44,7 @@ namespace QUARENEX.Mobiles.Android.Custom
             set { base.Adapter = value == null ? null : new HeaderFooterAdapter(this, value); }
         }
 
-        private int columns => Math.Max(NumColumns, 1);
+        private int columns => NumColumns;
 
         /// <summary>
         /// Wraps the app's adapter: header rows, then its items padded to a full row, then footer
