@@ -435,7 +435,6 @@ namespace QUARENEX.Mobiles.Android.Activities
             if (workContext.IsAuthenticated)
             {
                 userMenuItems.Add(UserMenuType.MyAccount);
-                userMenuItems.Add(UserMenuType.ExpressReorder);
                 if (workContext.UserRoles != null && workContext.UserRoles.Any(role => role.IndexOf("driver", StringComparison.OrdinalIgnoreCase) >= 0))
                 {
                     userMenuItems.Add(UserMenuType.DeliveryMan);
@@ -451,8 +450,25 @@ namespace QUARENEX.Mobiles.Android.Activities
             {
                 userMenuItems.Add(UserMenuType.SelectStore);
             }
-            userMenuItems.AddRange(new[] { UserMenuType.DeliMenu, UserMenuType.AboutUs, UserMenuType.ContactUs,
-                UserMenuType.DeliveryInformation, UserMenuType.Kashrus, UserMenuType.FAQ, UserMenuType.Settings });
+            if (workContext.ShowDeliMenu)
+            {
+                userMenuItems.Add(UserMenuType.DeliMenu);
+            }
+            if (workContext.ShowAboutUs)
+            {
+                userMenuItems.Add(UserMenuType.AboutUs);
+            }
+            userMenuItems.Add(UserMenuType.ContactUs);
+            userMenuItems.Add(UserMenuType.DeliveryInformation);
+            if (workContext.ShowKashrus)
+            {
+                userMenuItems.Add(UserMenuType.Kashrus);
+            }
+            if (workContext.ShowFaq)
+            {
+                userMenuItems.Add(UserMenuType.FAQ);
+            }
+            userMenuItems.Add(UserMenuType.Settings);
 
             lstUserMenu.Adapter = new UserMenuAdapter(this, Resource.Layout.user_menu_item, userMenuItems);
             lstUserMenu.Visibility = ViewStates.Visible;
@@ -476,9 +492,6 @@ namespace QUARENEX.Mobiles.Android.Activities
                         break;
                     case UserMenuType.MyAccount:
                         openMyAccount(Enums.AccountInformationType.CustomerInformation);
-                        break;
-                    case UserMenuType.ExpressReorder:
-                        openMyAccount(Enums.AccountInformationType.YourOrders);
                         break;
                     case UserMenuType.DeliverOn:
                         OpenDeliverOn();

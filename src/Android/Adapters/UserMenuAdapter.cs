@@ -84,7 +84,6 @@ namespace QUARENEX.Mobiles.Android.Adapters
                 case UserMenuType.Register: return "Register";
                 case UserMenuType.DeliveryMan: return "Delivery Man";
                 case UserMenuType.MyAccount: return "My Account";
-                case UserMenuType.ExpressReorder: return "Express Reorder";
                 case UserMenuType.DeliverOn: return "Delivery / Pickup Time";
                 case UserMenuType.SelectStore: return "Select Store";
                 case UserMenuType.AboutUs: return "About Us";

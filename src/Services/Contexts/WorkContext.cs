@@ -56,6 +56,10 @@ namespace QUARENEX.Mobiles.Services.Contexts
         public bool ShowSlider => _model?.ShowSlider ?? false;
         public bool ShowBestSeller => _model?.ShowBestSeller ?? false;
         public bool ShowShoppableRecipes => _model?.ShowShoppableRecipes ?? false;
+        public bool ShowDeliMenu => _model?.ShowDeliMenu ?? false;
+        public bool ShowAboutUs => _model?.ShowAboutUs ?? false;
+        public bool ShowKashrus => _model?.ShowKashrus ?? false;
+        public bool ShowFaq => _model?.ShowFaq ?? false;
         public bool IsMetric => _model?.IsMetric ?? false;
         public bool DisplayStockQtyLeft => _model?.DisplayStockQtyLeft ?? false;
         public string ImageCdnUrl => _model?.ImageCdnUrl;
