@@ -570,7 +570,7 @@ namespace Android.Locations
         Available = 2
     }
 
-    // The device has no GPS: updates are registered, and no fix ever comes.
+    // The device has no GPS: the fixes come from the device's gps command.
     public class LocationManager : Java.Lang.Object
     {
         public const string GpsProvider = "gps";
@@ -582,6 +582,8 @@ namespace Android.Locations
         public void RequestLocationUpdates(string provider, long minTime, float minDistance, ILocationListener listener) => listeners.Add(listener);
 
         public void RemoveUpdates(ILocationListener listener) => listeners.Remove(listener);
+
+        internal void Fix(Location location) => new List<ILocationListener>(listeners).ForEach(l => l.OnLocationChanged(location));
 
         public Location GetLastKnownLocation(string provider) => null;
     }

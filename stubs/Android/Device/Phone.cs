@@ -1,6 +1,7 @@
 // Part of the Android stand-in: the device API, holding the back stack and dialogs and playing the person with the phone.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -126,13 +127,15 @@ namespace Android.Device
                     return Dialog(rest);
                 case "web":
                     return Web(args[0], args.Length > 1 ? args[1] : "");
+                case "gps":
+                    return args.Length < 2 ? "usage: gps LAT LNG" : Gps(double.Parse(args[0], CultureInfo.InvariantCulture), double.Parse(args[1], CultureInfo.InvariantCulture));
                 case "back":
                     return Back();
                 case "quit":
                     Ended = true;
                     return "bye";
                 default:
-                    return "unknown command: " + command + " (screen, tap ID [N], type ID TEXT, item ID N, check ID [N], dialog TEXT, web ID URL, back, quit)";
+                    return "unknown command: " + command + " (screen, tap ID [N], type ID TEXT, item ID N, check ID [N], dialog TEXT, web ID URL, gps LAT LNG, back, quit)";
             }
         }
 
@@ -240,6 +243,10 @@ namespace Android.Device
             var view = Find(id, 0) as WebView ?? throw new DeviceException(id + " is not a web view");
             view.Navigate(url);
         });
+
+        // A GPS fix at that place, standing still, for the apps listening to the location service.
+        public string Gps(double latitude, double longitude) => Do(() =>
+            Android.Locations.LocationManager.Instance.Fix(new Android.Locations.Location(Android.Locations.LocationManager.GpsProvider) { Latitude = latitude, Longitude = longitude }));
 
         public string Back() => Do(() =>
         {
