@@ -31,12 +31,17 @@ namespace QUARENEX.Mobiles.Android
         }
 
         /// <summary>
-        /// Starts the location service and binds to it; later calls, while bound, do nothing.
+        /// Starts the location service and binds to it; later calls, once bound, raise
+        /// LocationServiceConnected again for the screens that subscribed since.
         /// </summary>
         public static void StartLocationService()
         {
             if (locationServiceConnection != null)
             {
+                if (locationServiceConnection.Binder != null)
+                {
+                    Current?.LocationServiceConnected?.Invoke(locationServiceConnection, new ServiceConnectedEventArgs { Binder = locationServiceConnection.Binder });
+                }
                 return;
             }
 

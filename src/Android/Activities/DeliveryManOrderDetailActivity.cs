@@ -39,14 +39,27 @@ namespace QUARENEX.Mobiles.Android.Activities
             initControls();
 
             //bind location service
-            App.Current.LocationServiceConnected += (object sender, ServiceConnectedEventArgs e) =>
-            {
-                global::Android.Util.Log.Debug("DeliveryManOrderDetailActivity", "ServiceConnected Event Raised");
-                //notifies us of location changes from the system
-                App.Current.LocationService.LocationChanged += HandleLocationChanged;
-            };
+            App.Current.LocationServiceConnected += App_LocationServiceConnected;
 
             Window.SetFlags(WindowManagerFlags.KeepScreenOn, WindowManagerFlags.KeepScreenOn);
+        }
+
+        void App_LocationServiceConnected(object sender, ServiceConnectedEventArgs e)
+        {
+            global::Android.Util.Log.Debug("DeliveryManOrderDetailActivity", "ServiceConnected Event Raised");
+            //notifies us of location changes from the system, once however often the event is raised
+            App.Current.LocationService.LocationChanged -= HandleLocationChanged;
+            App.Current.LocationService.LocationChanged += HandleLocationChanged;
+        }
+
+        protected override void OnDestroy()
+        {
+            App.Current.LocationServiceConnected -= App_LocationServiceConnected;
+            if (App.Current.LocationService != null)
+            {
+                App.Current.LocationService.LocationChanged -= HandleLocationChanged;
+            }
+            base.OnDestroy();
         }
 
         void initControls()
