@@ -36,7 +36,7 @@ namespace ShopServer
             var order = OrderOf(d);
             return new
             {
-                d.TicketId, DeliveryTripId = t.Id, d.OrderId, d.ShippingAddress, AddressIsValid = LatLng(d.LatLng) != null, AddressValidatedOn = t.CreatedOn.ToString("g", Inv),
+                d.TicketId, DeliveryTripId = t.Id, d.OrderId, d.OfflineOrderId, d.ShippingAddress, AddressIsValid = LatLng(d.LatLng) != null, AddressValidatedOn = t.CreatedOn.ToString("g", Inv),
                 AddressValidationMessage = LatLng(d.LatLng) != null ? new List<string>() : new List<string> { "The address could not be located." },
                 OrderStatusId = order?.Status ?? d.OrderStatusId, d.DeliveryInstructions, d.CustomerName, d.CustomerPhone, d.Id, StatusId = d.Status,
                 AndroidNavigationUrl = $"google.navigation:q={d.LatLng}", WebNavigationUrl = $"https://maps.google.com/maps?daddr={Uri.EscapeDataString(d.ShippingAddress ?? "")}",
@@ -149,7 +149,8 @@ namespace ShopServer
             On("POST", "DeliveryService/SetDeliveryManPositions", r =>
             {
                 if (!IsDriver(r)) return Fail(notDriver);
-                var t = CurrentTrip(r.C.Id);
+                // The way back to the store, after the trip is stopped, is the latest trip's too.
+                var t = CurrentTrip(r.C.Id) ?? S.Trips.LastOrDefault(x => x.DriverId == r.C.Id);
                 if (t == null) return Fail("There is no delivery trip.");
                 var items = r.Json is JArray a ? a : r.Json?.Children<JProperty>().Select(p => p.Value).OfType<JArray>().FirstOrDefault() ?? new JArray();
                 foreach (var p in items.Where(p => LatLng(Str(p, "latlng")) != null))

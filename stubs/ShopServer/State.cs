@@ -113,7 +113,7 @@ namespace ShopServer
     public class Stop
     {
         public int Id, TicketId, OrderStatusId = 70, Status, BoxesCount, CasesCount, ServiceAreaId;
-        public string OrderId, ShippingAddress, CustomerName, CustomerPhone, DeliveryInstructions, LatLng, ServiceArea, DriverNote, DeliveryTime;
+        public string OrderId, OfflineOrderId, ShippingAddress, CustomerName, CustomerPhone, DeliveryInstructions, LatLng, ServiceArea, DriverNote, DeliveryTime;
         public List<Box> Boxes = new();
         public List<Picture> Pictures = new();
     }
