@@ -118,7 +118,7 @@ namespace QUARENEX.Mobiles.Models
             await _storeClient.StopDelivery(DeliveryTripId);
         }
 
-        public async void NavigateToDeliveryAddress(int deliveryId)
+        public async Task NavigateToDeliveryAddress(int deliveryId)
         {
             var result = await _storeClient.NavigateToDeliveryAddress(deliveryId);
         }
