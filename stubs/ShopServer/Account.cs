@@ -73,6 +73,40 @@ namespace ShopServer
             };
         }
 
+        /// <summary>Registers a customer from the form's fields; returns the error text, or null with the new customer.</summary>
+        string Register(Func<string, string> get, out Customer c)
+        {
+            c = null;
+            string email = get("Email")?.Trim(), password = get("Password"), confirm = get("ConfirmPassword");
+            string error = !ValidEmail(email) ? "Please enter a valid email address." : ByEmail(email) != null ? "The specified email already exists."
+                : (password ?? "").Length < 6 ? "The password must have at least 6 characters." : confirm != null && confirm != password ? "The password and confirmation password do not match."
+                : string.IsNullOrWhiteSpace(get("FirstName")) ? "Please enter your first name." : null;
+            if (error != null) return error;
+            c = new Customer
+            {
+                Id = _st.NextId(), Email = email, Password = password, FirstName = get("FirstName"), LastName = get("LastName"), Phone = get("Phone") ?? get("PhoneNumber"),
+                ZipPostalCode = get("ZipPostalCode"), CountryId = int.TryParse(get("CountryId"), out var country) ? country : S.Countries[0].Id, StateProvinceId = int.TryParse(get("StateProvinceId"), out var state) ? state : 0
+            };
+            S.Customers.Add(c);
+            return null;
+        }
+
+        /// <summary>The web register page: its form, posted back here, registers the customer and redirects to the success page.</summary>
+        object RegisterPage(Req r, string path)
+        {
+            if (path.EndsWith("success", StringComparison.OrdinalIgnoreCase)) return "<html><body><p>Thank you for registering.</p></body></html>";
+            var fields = new[] { ("FirstName", "first name"), ("LastName", "last name"), ("Email", "email"), ("Password", "password"), ("ConfirmPassword", "password confirmation") };
+            string error = null;
+            if (r.Ctx.Request.Method == "POST")
+            {
+                var empty = fields.FirstOrDefault(f => string.IsNullOrWhiteSpace(r[f.Item1]));
+                lock (_st.Lock) error = empty.Item1 != null ? $"Please enter your {empty.Item2}." : Register(k => r[k], out _);
+                if (error == null) return $"<html><head><meta http-equiv=\"refresh\" content=\"0;url={r.BaseUrl}{path}-success\"></head><body></body></html>";
+            }
+            var inputs = fields.Select(f => $"<input name=\"{f.Item1}\" type=\"{(f.Item1.Contains("Password") ? "password" : "text")}\" value=\"{(f.Item1.Contains("Password") ? "" : System.Net.WebUtility.HtmlEncode(r[f.Item1] ?? ""))}\"/>");
+            return $"<html><body><p>{System.Net.WebUtility.HtmlEncode(error)}</p><form method=\"post\">{string.Concat(inputs)}<button type=\"submit\">Register</button></form></body></html>";
+        }
+
         object AddressEdit(Customer c, Address a, string error = null) => new { Address = AddressJson(c, a, false, true), Error = error, isError = error != null };
 
         void AccountRoutes()
@@ -101,18 +135,8 @@ namespace ShopServer
 
             On("POST", "customer/RegisterJSON", r =>
             {
-                var j = r.Json;
-                string email = Str(j, "Email")?.Trim(), password = Str(j, "Password"), confirm = Str(j, "ConfirmPassword");
-                string error = !ValidEmail(email) ? "Please enter a valid email address." : ByEmail(email) != null ? "The specified email already exists."
-                    : (password ?? "").Length < 6 ? "The password must have at least 6 characters." : confirm != null && confirm != password ? "The password and confirmation password do not match."
-                    : string.IsNullOrWhiteSpace(Str(j, "FirstName")) ? "Please enter your first name." : null;
+                var error = Register(k => Str(r.Json, k), out var c);
                 if (error != null) return new { Type = 1, Error = error };
-                var c = new Customer
-                {
-                    Id = _st.NextId(), Email = email, Password = password, FirstName = Str(j, "FirstName"), LastName = Str(j, "LastName"), Phone = Str(j, "Phone") ?? Str(j, "PhoneNumber"),
-                    ZipPostalCode = Str(j, "ZipPostalCode"), CountryId = Int(j, "CountryId", S.Countries[0].Id), StateProvinceId = Int(j, "StateProvinceId")
-                };
-                S.Customers.Add(c);
                 return new { Type = 1, Error = (string)null, access_token = SignInAs(r, c), token_type = "bearer", expires_in = 1209599 };
             });
 

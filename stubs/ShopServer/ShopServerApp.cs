@@ -134,6 +134,10 @@ namespace ShopServer
             {
                 result = ContactPage(req, path);
             }
+            else if (path.EndsWith("register-app", StringComparison.OrdinalIgnoreCase) || path.EndsWith("register-app-success", StringComparison.OrdinalIgnoreCase))
+            {
+                result = RegisterPage(req, path);
+            }
             else
             {
                 result = new Reply(404, Fail($"No route {ctx.Request.Method} {path}"));

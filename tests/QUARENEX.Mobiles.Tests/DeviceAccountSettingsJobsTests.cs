@@ -1,0 +1,33 @@
+using System.Text.RegularExpressions;
+using Xunit;
+using static QUARENEX.Mobiles.Tests.DeviceRunner;
+
+namespace QUARENEX.Mobiles.Tests;
+
+/// <summary>Registering, the account's cards, the store choice and the admin's settings, on the device.</summary>
+public class DeviceAccountSettingsJobsTests : IClassFixture<ShopServerFixture>
+{
+    readonly ShopServerFixture _shop;
+
+    public DeviceAccountSettingsJobsTests(ShopServerFixture shop) => _shop = shop;
+
+    [Fact]
+    public async Task RegisterPageSuccessReturnsToLoginWhereTheNewCustomerSignsIn()
+    {
+        // The person's form on the register page: the web view stand-in shows no page, so the test posts it.
+        using var http = new HttpClient();
+        var form = new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["FirstName"] = "Rita", ["LastName"] = "Reader", ["Email"] = "rita@example.com", ["Password"] = "rita123", ["ConfirmPassword"] = "rita123",
+        });
+        var posted = await (await http.PostAsync(_shop.Url + "greenfield/register-app", form)).Content.ReadAsStringAsync();
+        var success = Regex.Match(posted, "url=([^\"]+)").Groups[1].Value;
+
+        var replies = Replies(Run(_shop.Url, "tap btnUserMenu", "item lstUserMenu 1", "screen", "web wv_content " + success,
+            "dialog OK", "type etTxtEmail rita@example.com", "type etPassword rita123", "tap btnLogin"));
+
+        Assert.EndsWith("wv_content WebView url=" + _shop.Url + "/greenfield/register-app", replies[3]);
+        Assert.Contains("dialog: Registration successful.", replies[4]);
+        Assert.Contains("finished LoginActivity", replies[8]);
+    }
+}
