@@ -266,10 +266,8 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
 					// The spinners are filled only after the model is loaded, so the stored ids
 					// can be matched to list positions.
-					showCountries();
 					showStates();
 					showContacts();
-					detailLayout.Visibility = ViewStates.Visible;
 				}
 			}
 			catch (Exception ex)
