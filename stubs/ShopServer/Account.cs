@@ -6,6 +6,9 @@ namespace ShopServer
 {
     public partial class Shop
     {
+        /// <summary>The card each customer last opened for editing: the edit form posts its fields without the card's id.</summary>
+        readonly Dictionary<int, int> _editingCard = new();
+
         static bool ValidEmail(string email) => !string.IsNullOrWhiteSpace(email) && System.Text.RegularExpressions.Regex.IsMatch(email.Trim(), @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
 
         Customer ByEmail(string email) => S.Customers.FirstOrDefault(c => string.Equals(c.Email, email?.Trim(), StringComparison.OrdinalIgnoreCase));
@@ -242,7 +245,12 @@ namespace ShopServer
 
             On("POST", "customer/CardsJSON", r => new { CCList = r.C.Cards.Select(k => CardJson(r.C, k)).ToList(), StoreCreditCardData = true });
             On("GET", "customer/CardAddJSON", r => PaymentInfoModel(null));
-            On("POST", "customer/CardsGetJSON", r => PaymentInfoModel(r.C.Cards.FirstOrDefault(k => k.Id == r.Int("ccId"))));
+            On("POST", "customer/CardsGetJSON", r =>
+            {
+                var k = r.C.Cards.FirstOrDefault(x => x.Id == r.Int("ccId"));
+                if (k != null) _editingCard[r.C.Id] = k.Id;
+                return PaymentInfoModel(k);
+            });
 
             On("POST", "customer/CardAddJSON", r =>
             {
@@ -256,7 +264,7 @@ namespace ShopServer
 
             On("POST", "customer/CardsEditJSON", r =>
             {
-                var k = r.C.Cards.FirstOrDefault(x => x.Id == Int(r.Json, "Id"));
+                var k = r.C.Cards.FirstOrDefault(x => x.Id == Int(r.Json, "Id", _editingCard.GetValueOrDefault(r.C.Id)));
                 if (k == null) return "Card not found.";
                 var number = Str(r.Json, "CardNumber");
                 var edited = new Card { Id = k.Id, Holder = Str(r.Json, "CardholderName") ?? k.Holder, Number = string.IsNullOrEmpty(number) || number.Contains('*') ? k.Number : number, Cvv = Str(r.Json, "CardCode"), Type = Str(r.Json, "CreditCardType") ?? k.Type, ExpireMonth = Str(r.Json, "ExpireMonth") ?? k.ExpireMonth, ExpireYear = Str(r.Json, "ExpireYear") ?? k.ExpireYear };

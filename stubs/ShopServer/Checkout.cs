@@ -18,8 +18,8 @@ namespace ShopServer
         object CardJson(Customer c, Card k) => new { k.Id, CustomerId = c.Id, CCHolder = k.Holder, CCType = k.Type, CCNumber = k.Masked, CCExpirationMonth = k.ExpireMonth, CCExpirationYear = k.ExpireYear };
 
         object CardTypes(string selected) => SelectList(S.CardTypes, t => t, t => t, selected);
-        object Months(string selected) => SelectList(Enumerable.Range(1, 12), m => m.ToString("00"), m => m.ToString(), selected);
-        object Years(string selected) => SelectList(Enumerable.Range(DateTime.Today.Year, 12), y => y.ToString(), y => y.ToString(), selected);
+        object Months(string selected) => SelectList(Enumerable.Range(0, 13), m => m == 0 ? "Month" : m.ToString("00"), m => m.ToString(), selected);
+        object Years(string selected) => SelectList(Enumerable.Range(DateTime.Today.Year, 12).Prepend(0), y => y == 0 ? "Year" : y.ToString(), y => y.ToString(), selected);
 
         static string ValidateCard(Card k)
         {

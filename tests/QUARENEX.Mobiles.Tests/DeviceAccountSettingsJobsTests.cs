@@ -30,4 +30,18 @@ public class DeviceAccountSettingsJobsTests : IClassFixture<ShopServerFixture>
         Assert.Contains("dialog: Registration successful.", replies[4]);
         Assert.Contains("finished LoginActivity", replies[8]);
     }
+
+    [Fact]
+    public void EditedCardIsSavedWithItsNewExpiryThenDeletedFromItsForm()
+    {
+        var replies = Replies(Run(_shop.Url, AsCustomer(
+            "tap btnUserMenu", "item lstUserMenu 0", "tap btnCreditDebitCards", "item gridCards 0", "type etSecurityCode 123",
+            "item spnExpireMonth 1", "item spnExpireYear 2", "tap btnSave", "screen", "item gridCards 0", "tap btnDelete", "screen")));
+
+        Assert.Contains($"txtCardNumber TextView \"************1111 1/{DateTime.Today.Year + 1}\"", replies[14]);
+        var deleted = replies[17];
+        Assert.Contains("txtTitle TextView \"Manage Cards\"", deleted);
+        Assert.DoesNotContain("txtCardNumber", deleted);
+        Assert.DoesNotContain("newCardFragment", deleted);
+    }
 }

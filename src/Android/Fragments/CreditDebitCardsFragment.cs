@@ -59,11 +59,12 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 BtnMoveTop.Click += BtnMoveTop_Click;
 
                 // The child fragment must be declared in content_my_cards with this id. It starts
-                // hidden and reports its save calls back through the two events below.
+                // hidden and reports its save and delete calls back through the events below.
                 newCardFragment = ChildFragmentManager.FindFragmentById(Resource.Id.newCardFragment) as NewCardFragment;
                 newCardFragment.View.Visibility = ViewStates.Gone;
                 newCardFragment.OnCardCallStarted += OnCardCallStarted;
                 newCardFragment.OnCardSaved += OnCardSaved;
+                newCardFragment.OnCardDeleted += OnCardDeleted;
 
                 cardsLayout = view.FindViewById<LinearLayout>(Resource.Id.cardsLayout);
 

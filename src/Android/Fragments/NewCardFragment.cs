@@ -80,6 +80,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
                 btnDelete.Click += BtnDelete_Click;
                 btnAddCard.Click += BtnAddCard_Click;
+                view.FindViewById<Button>(Resource.Id.btnSave).Click += BtnSave_Click;
 
             }
             catch (Exception ex)
