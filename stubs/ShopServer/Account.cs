@@ -171,7 +171,6 @@ namespace ShopServer
             {
                 if (r.C.IsGuest) return Fail("Please sign in.");
                 S.Customers.Remove(r.C);
-                foreach (var t in _st.Tokens.Where(t => t.Value == r.C.Id).Select(t => t.Key).ToList()) _st.Tokens.Remove(t);
                 return Ok((string)null, "Your account has been deleted.");
             });
 

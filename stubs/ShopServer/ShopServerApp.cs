@@ -42,6 +42,8 @@ namespace ShopServer
         public IFormFileCollection Files;
         public Customer C;
         public string Token;
+        /// <summary>The request carries a bearer token this server did not issue (as after its restart).</summary>
+        public bool Unissued;
 
         public string this[string key] => Form.TryGetValue(key, out var v) ? v : Ctx.Request.Query[key].FirstOrDefault();
         public int Int(string key, int def = 0) => int.TryParse(this[key], out var v) ? v : def;
@@ -82,6 +84,7 @@ namespace ShopServer
             }
             lock (st.Lock)
             {
+                r.Unissued = r.Token != null && !st.Tokens.ContainsKey(r.Token);
                 r.C = r.Token != null && st.Tokens.TryGetValue(r.Token, out var id) ? st.FindCustomer(id) ?? st.Guest : st.Guest;
             }
             return r;
@@ -119,7 +122,12 @@ namespace ShopServer
             }
             var req = await Req.Read(ctx, _st);
             object result;
-            if (_routes.TryGetValue(ctx.Request.Method + " " + path, out var handler))
+            if (req.Unissued && !path.Equals("token", StringComparison.OrdinalIgnoreCase))
+            {
+                // The app signs in again with a remembered account and resends the request.
+                result = new Reply(401, Fail("Please sign in again."));
+            }
+            else if (_routes.TryGetValue(ctx.Request.Method + " " + path, out var handler))
             {
                 try
                 {
