@@ -304,14 +304,13 @@ namespace ShopServer
             {
                 var c = r.C;
                 var wc = (JObject)S.WorkContext.DeepClone();
-                var store = (JObject)S.Store.DeepClone();
                 wc["SelectedStoreId"] = c.StoreId;
                 wc["Customer"] = JObject.FromObject(new
                 {
                     c.Email, c.Phone, Name = c.FirstName, c.FullName, c.Id, SelectedDeliveryDate = _st.HasSlot(c) ? _st.SlotTimes(c.Week, c.Day, c.SlotId).from : (DateTime?)null,
                     c.IsGuest, c.IsAdmin, c.IsAppTester, CustomerDeliveryType = c.DeliveryType
                 });
-                wc["Stores"] = new JArray(store);
+                wc["Stores"] = new JArray(_st.Stores.Select(s => s.DeepClone()));
                 wc["UserRoles"] = new JArray(c.Roles);
                 wc["ServerUtc"] = DateTime.UtcNow;
                 wc["ImageCdnUrl"] = r.BaseUrl;
@@ -328,7 +327,7 @@ namespace ShopServer
             On("POST", "multistore/SaveStoreSettings", r =>
             {
                 var id = r.Int("storeId");
-                if (id != (int)S.Store["Id"]) return new { StoreId = -1, RedirectUrl = (string)null };
+                if (!_st.Stores.Any(s => (int)s["Id"] == id)) return new { StoreId = -1, RedirectUrl = (string)null };
                 r.C.StoreId = id;
                 return new { StoreId = id, RedirectUrl = "" };
             });

@@ -60,7 +60,7 @@ namespace ShopServer
             var set = only?.ToHashSet();
             var optionGroups = f.Options.GroupBy(o => S.SpecAttributes.FirstOrDefault(a => a.Options.Any(x => x.Id == o))?.Id ?? 0).ToList();
             return S.Products.Where(p =>
-                (set == null || set.Contains(p.Id)) &&
+                (set == null || set.Contains(p.Id)) && _st.Carries(r.C, p) &&
                 (f.Product == null || p.Id == f.Product) &&
                 (f.Category == null || f.Category == 0 || _st.InCategory(p, f.Category.Value)) &&
                 (skipBrands || f.Brands.Count == 0 || f.Brands.Contains(p.BrandId)) &&
@@ -268,7 +268,7 @@ namespace ShopServer
                 var sold = _st.Orders.SelectMany(o => o.Items).GroupBy(i => i.ProductId).ToDictionary(g => g.Key, g => g.Sum(i => i.Qty));
                 var data = recipes
                     ? JsonConvert.SerializeObject(S.Recipes.OrderByDescending(x => x.Popularity).Select(Srm))
-                    : JsonConvert.SerializeObject(S.Products.Where(p => p.Stock > 0 && (!passover || p.Passover)).OrderByDescending(p => sold.GetValueOrDefault(p.Id)).ThenByDescending(p => p.SpecialPrice.HasValue).ThenBy(p => p.Id).Take(10).Select(p => Spm(r, p)));
+                    : JsonConvert.SerializeObject(S.Products.Where(p => p.Stock > 0 && (!passover || p.Passover) && _st.Carries(r.C, p)).OrderByDescending(p => sold.GetValueOrDefault(p.Id)).ThenByDescending(p => p.SpecialPrice.HasValue).ThenBy(p => p.Id).Take(10).Select(p => Spm(r, p)));
                 var carousels = (G(r.Json, "locations") as JArray ?? new JArray()).Select(l => Str(l, "locationName")).Select(name => new
                 {
                     Title = recipes ? "Shoppable recipes" : "Best sellers", LocationName = name, Data = data,

@@ -131,6 +131,8 @@ namespace ShopServer
     public class Seed
     {
         public JObject Store, WorkContext, Pages, AppVersions, Tips, CandleLighting;
+        /// <summary>The stores besides Store, each with the product ids it does not carry (NotCarried).</summary>
+        public List<JObject> OtherStores = new();
         public string GitInfo;
         public decimal MinSubtotal, TaxRate;
         public int PageSize = 20;
@@ -212,6 +214,9 @@ namespace ShopServer
         }
 
         public Customer FindCustomer(int id) => S.Customers.FirstOrDefault(c => c.Id == id);
+
+        public IEnumerable<JObject> Stores => S.OtherStores.Prepend(S.Store);
+        public bool Carries(Customer c, Product p) => !(Stores.FirstOrDefault(s => (int)s["Id"] == c.StoreId)?["NotCarried"]?.Values<int>().Contains(p.Id) ?? false);
 
         public string IssueToken(Customer c)
         {

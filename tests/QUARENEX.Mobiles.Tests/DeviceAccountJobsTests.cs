@@ -97,8 +97,8 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
     public void FaqExpandsAQuestionToItsAnswerAndAboutUsShowsThePage()
     {
         var replies = Replies(Run(_shop.Url,
-            "tap btnUserMenu", "item lstUserMenu 8", "item lstFaq 0", "item lstFaq 1", "screen",
-            "back", "tap btnUserMenu", "item lstUserMenu 4", "screen"));
+            "tap btnUserMenu", "item lstUserMenu 9", "item lstFaq 0", "item lstFaq 1", "screen",
+            "back", "tap btnUserMenu", "item lstUserMenu 5", "screen"));
 
         Assert.StartsWith("screen\nFaqActivity", replies[5]);
         Assert.Contains("[1] TextView \"Can I change my order?\\nYes, until two hours before your delivery window.\"", replies[5]);
@@ -109,7 +109,7 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
     [Fact]
     public void SettingsShowTheCustomServerAndItsUrl()
     {
-        var replies = Replies(Run(_shop.Url, "tap btnUserMenu", "item lstUserMenu 9", "screen"));
+        var replies = Replies(Run(_shop.Url, "tap btnUserMenu", "item lstUserMenu 10", "screen"));
 
         Assert.StartsWith("screen\nSettingsActivity", replies[3]);
         Assert.Contains("*[5] TextView \"Custom\"", replies[3]);

@@ -44,4 +44,16 @@ public class DeviceAccountSettingsJobsTests : IClassFixture<ShopServerFixture>
         Assert.DoesNotContain("txtCardNumber", deleted);
         Assert.DoesNotContain("newCardFragment", deleted);
     }
+
+    [Fact]
+    public void SelectingTheSecondStoreListsItsOwnAssortment()
+    {
+        var replies = Replies(Run(_shop.Url, AsCustomer(
+            "tap btnUserMenu", "item lstUserMenu 3", "tap btnStoreName 1", "item gridCatalog 2", "item gridCatalog 1", "screen")));
+
+        Assert.Contains("started SelectStoreActivity", replies[7]);
+        Assert.Contains("finished SelectStoreActivity", replies[8]);
+        Assert.Contains(GridRow + "\"Whole Milk Gallon\"", replies[11]);
+        Assert.DoesNotContain(GridRow + "\"Almond Milk\"", replies[11]);
+    }
 }
