@@ -355,7 +355,7 @@ namespace ShopServer
                 foreach (var key in new[] { "CurrentAndroidVersion", "CurrentIOSVersion", "MinimumAndroidVersion", "MinimumIOSVersion" })
                 {
                     var value = r[key];
-                    if (!string.IsNullOrWhiteSpace(value) && !Version.TryParse(value, out _)) return Ok($"\"{value}\" is not a version number.");
+                    if (!string.IsNullOrWhiteSpace(value) && !int.TryParse(value, out _)) return Ok($"\"{value}\" is not a whole number.");
                     if (!string.IsNullOrWhiteSpace(value)) S.AppVersions[key] = value;
                 }
                 return Ok("");

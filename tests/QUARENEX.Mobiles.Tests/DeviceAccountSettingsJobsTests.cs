@@ -56,4 +56,27 @@ public class DeviceAccountSettingsJobsTests : IClassFixture<ShopServerFixture>
         Assert.Contains(GridRow + "\"Whole Milk Gallon\"", replies[11]);
         Assert.DoesNotContain(GridRow + "\"Almond Milk\"", replies[11]);
     }
+
+    [Fact]
+    public async Task AdminSetsAMinimumVersionAboveTheAppsAndTheNextStartAsksForAnUpdate()
+    {
+        // A server of its own: the raised minimum would stop the other tests' starts.
+        var shop = new ShopServerFixture();
+        await shop.InitializeAsync();
+        try
+        {
+            var replies = Replies(Run(shop.Url, "tap btnUserMenu", "item lstUserMenu 0", "type etTxtEmail admin@example.com", "type etPassword admin123",
+                "tap btnLogin", "tap btnUserMenu", "item lstUserMenu 10", "type edtMinVersion 2", "tap btnSave"));
+            var restart = Run(shop.Url, "screen");
+
+            Assert.Contains("started SettingsActivity", replies[7]);
+            Assert.Contains("dialog: Success saved.", replies[9]);
+            Assert.Contains("dialog: Update required", restart);
+            Assert.DoesNotContain("started MainActivity", restart);
+        }
+        finally
+        {
+            await shop.DisposeAsync();
+        }
+    }
 }

@@ -1,4 +1,5 @@
 using Android.App;
+using Android.Content.PM;
 using Android.Content.Res;
 using Xamarin.Essentials;
 
@@ -10,6 +11,11 @@ namespace QUARENEX.Mobiles.Android.Helpers
         /// The versionName of the app's manifest, e.g. "1.0".
         /// </summary>
         public static string VersionName => AppInfo.VersionString;
+
+        /// <summary>
+        /// The versionCode of the app's manifest, the whole number the store's app versions are.
+        /// </summary>
+        public static int VersionCode => Application.Context.PackageManager.GetPackageInfo(AppInfo.PackageName, PackageInfoFlags.None).VersionCode;
 
         /// <summary>
         /// Large and extra-large screens count as tablets.

@@ -10,8 +10,9 @@ using AlertDialog = Android.App.AlertDialog;
 namespace QUARENEX.Mobiles.Android.Helpers
 {
     /// <summary>
-    /// Start-up version check: an app older than the store's minimum Android version gets a
-    /// dialog that only leads to the app's store page; otherwise ContinueLoading is raised.
+    /// Start-up version check: an app whose version code is below the store's minimum Android
+    /// version (a whole number) gets a dialog that only leads to the app's store page; otherwise
+    /// ContinueLoading is raised.
     /// </summary>
     public static class UpdateAppHelper
     {
@@ -26,7 +27,7 @@ namespace QUARENEX.Mobiles.Android.Helpers
                 await Task.Yield();
 
                 AppVersionsModel versions = await StoreClient.Instance.GetAppVersions();
-                if (versions != null && isOlder(DeviceInfoFactory.VersionName, versions.MinimumAndroidVersion))
+                if (versions != null && int.TryParse(versions.MinimumAndroidVersion, out int minimum) && DeviceInfoFactory.VersionCode < minimum)
                 {
                     activity.RunOnUiThread(() => showForcedUpdateDialog(activity));
                     return;
@@ -38,21 +39,6 @@ namespace QUARENEX.Mobiles.Android.Helpers
             }
 
             ContinueLoading?.Invoke(null, EventArgs.Empty);
-        }
-
-        /// <summary>
-        /// Missing parts count as 0, so "1.0" is not older than "1.0.0".
-        /// </summary>
-        private static bool isOlder(string version, string minimumVersion)
-        {
-            return Version.TryParse(version, out Version current)
-                && Version.TryParse(minimumVersion, out Version minimum)
-                && normalize(current) < normalize(minimum);
-        }
-
-        private static Version normalize(Version v)
-        {
-            return new Version(v.Major, v.Minor, Math.Max(v.Build, 0), Math.Max(v.Revision, 0));
         }
 
         private static void showForcedUpdateDialog(BaseActivity activity)
