@@ -6,6 +6,9 @@ namespace ShopServer
 {
     public partial class Shop
     {
+        /// <summary>The card each customer last opened for editing: the edit form posts its fields without the card's id.</summary>
+        readonly Dictionary<int, int> _editingCard = new();
+
         static bool ValidEmail(string email) => !string.IsNullOrWhiteSpace(email) && System.Text.RegularExpressions.Regex.IsMatch(email.Trim(), @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
 
         Customer ByEmail(string email) => S.Customers.FirstOrDefault(c => string.Equals(c.Email, email?.Trim(), StringComparison.OrdinalIgnoreCase));
@@ -73,6 +76,40 @@ namespace ShopServer
             };
         }
 
+        /// <summary>Registers a customer from the form's fields; returns the error text, or null with the new customer.</summary>
+        string Register(Func<string, string> get, out Customer c)
+        {
+            c = null;
+            string email = get("Email")?.Trim(), password = get("Password"), confirm = get("ConfirmPassword");
+            string error = !ValidEmail(email) ? "Please enter a valid email address." : ByEmail(email) != null ? "The specified email already exists."
+                : (password ?? "").Length < 6 ? "The password must have at least 6 characters." : confirm != null && confirm != password ? "The password and confirmation password do not match."
+                : string.IsNullOrWhiteSpace(get("FirstName")) ? "Please enter your first name." : null;
+            if (error != null) return error;
+            c = new Customer
+            {
+                Id = _st.NextId(), Email = email, Password = password, FirstName = get("FirstName"), LastName = get("LastName"), Phone = get("Phone") ?? get("PhoneNumber"),
+                ZipPostalCode = get("ZipPostalCode"), CountryId = int.TryParse(get("CountryId"), out var country) ? country : S.Countries[0].Id, StateProvinceId = int.TryParse(get("StateProvinceId"), out var state) ? state : 0
+            };
+            S.Customers.Add(c);
+            return null;
+        }
+
+        /// <summary>The web register page: its form, posted back here, registers the customer and redirects to the success page.</summary>
+        object RegisterPage(Req r, string path)
+        {
+            if (path.EndsWith("success", StringComparison.OrdinalIgnoreCase)) return "<html><body><p>Thank you for registering.</p></body></html>";
+            var fields = new[] { ("FirstName", "first name"), ("LastName", "last name"), ("Email", "email"), ("Password", "password"), ("ConfirmPassword", "password confirmation") };
+            string error = null;
+            if (r.Ctx.Request.Method == "POST")
+            {
+                var empty = fields.FirstOrDefault(f => string.IsNullOrWhiteSpace(r[f.Item1]));
+                lock (_st.Lock) error = empty.Item1 != null ? $"Please enter your {empty.Item2}." : Register(k => r[k], out _);
+                if (error == null) return $"<html><head><meta http-equiv=\"refresh\" content=\"0;url={r.BaseUrl}{path}-success\"></head><body></body></html>";
+            }
+            var inputs = fields.Select(f => $"<input name=\"{f.Item1}\" type=\"{(f.Item1.Contains("Password") ? "password" : "text")}\" value=\"{(f.Item1.Contains("Password") ? "" : System.Net.WebUtility.HtmlEncode(r[f.Item1] ?? ""))}\"/>");
+            return $"<html><body><p>{System.Net.WebUtility.HtmlEncode(error)}</p><form method=\"post\">{string.Concat(inputs)}<button type=\"submit\">Register</button></form></body></html>";
+        }
+
         object AddressEdit(Customer c, Address a, string error = null) => new { Address = AddressJson(c, a, false, true), Error = error, isError = error != null };
 
         void AccountRoutes()
@@ -101,18 +138,8 @@ namespace ShopServer
 
             On("POST", "customer/RegisterJSON", r =>
             {
-                var j = r.Json;
-                string email = Str(j, "Email")?.Trim(), password = Str(j, "Password"), confirm = Str(j, "ConfirmPassword");
-                string error = !ValidEmail(email) ? "Please enter a valid email address." : ByEmail(email) != null ? "The specified email already exists."
-                    : (password ?? "").Length < 6 ? "The password must have at least 6 characters." : confirm != null && confirm != password ? "The password and confirmation password do not match."
-                    : string.IsNullOrWhiteSpace(Str(j, "FirstName")) ? "Please enter your first name." : null;
+                var error = Register(k => Str(r.Json, k), out var c);
                 if (error != null) return new { Type = 1, Error = error };
-                var c = new Customer
-                {
-                    Id = _st.NextId(), Email = email, Password = password, FirstName = Str(j, "FirstName"), LastName = Str(j, "LastName"), Phone = Str(j, "Phone") ?? Str(j, "PhoneNumber"),
-                    ZipPostalCode = Str(j, "ZipPostalCode"), CountryId = Int(j, "CountryId", S.Countries[0].Id), StateProvinceId = Int(j, "StateProvinceId")
-                };
-                S.Customers.Add(c);
                 return new { Type = 1, Error = (string)null, access_token = SignInAs(r, c), token_type = "bearer", expires_in = 1209599 };
             });
 
@@ -144,7 +171,6 @@ namespace ShopServer
             {
                 if (r.C.IsGuest) return Fail("Please sign in.");
                 S.Customers.Remove(r.C);
-                foreach (var t in _st.Tokens.Where(t => t.Value == r.C.Id).Select(t => t.Key).ToList()) _st.Tokens.Remove(t);
                 return Ok((string)null, "Your account has been deleted.");
             });
 
@@ -218,7 +244,12 @@ namespace ShopServer
 
             On("POST", "customer/CardsJSON", r => new { CCList = r.C.Cards.Select(k => CardJson(r.C, k)).ToList(), StoreCreditCardData = true });
             On("GET", "customer/CardAddJSON", r => PaymentInfoModel(null));
-            On("POST", "customer/CardsGetJSON", r => PaymentInfoModel(r.C.Cards.FirstOrDefault(k => k.Id == r.Int("ccId"))));
+            On("POST", "customer/CardsGetJSON", r =>
+            {
+                var k = r.C.Cards.FirstOrDefault(x => x.Id == r.Int("ccId"));
+                if (k != null) _editingCard[r.C.Id] = k.Id;
+                return PaymentInfoModel(k);
+            });
 
             On("POST", "customer/CardAddJSON", r =>
             {
@@ -232,7 +263,7 @@ namespace ShopServer
 
             On("POST", "customer/CardsEditJSON", r =>
             {
-                var k = r.C.Cards.FirstOrDefault(x => x.Id == Int(r.Json, "Id"));
+                var k = r.C.Cards.FirstOrDefault(x => x.Id == Int(r.Json, "Id", _editingCard.GetValueOrDefault(r.C.Id)));
                 if (k == null) return "Card not found.";
                 var number = Str(r.Json, "CardNumber");
                 var edited = new Card { Id = k.Id, Holder = Str(r.Json, "CardholderName") ?? k.Holder, Number = string.IsNullOrEmpty(number) || number.Contains('*') ? k.Number : number, Cvv = Str(r.Json, "CardCode"), Type = Str(r.Json, "CreditCardType") ?? k.Type, ExpireMonth = Str(r.Json, "ExpireMonth") ?? k.ExpireMonth, ExpireYear = Str(r.Json, "ExpireYear") ?? k.ExpireYear };
@@ -273,14 +304,13 @@ namespace ShopServer
             {
                 var c = r.C;
                 var wc = (JObject)S.WorkContext.DeepClone();
-                var store = (JObject)S.Store.DeepClone();
                 wc["SelectedStoreId"] = c.StoreId;
                 wc["Customer"] = JObject.FromObject(new
                 {
                     c.Email, c.Phone, Name = c.FirstName, c.FullName, c.Id, SelectedDeliveryDate = _st.HasSlot(c) ? _st.SlotTimes(c.Week, c.Day, c.SlotId).from : (DateTime?)null,
                     c.IsGuest, c.IsAdmin, c.IsAppTester, CustomerDeliveryType = c.DeliveryType
                 });
-                wc["Stores"] = new JArray(store);
+                wc["Stores"] = new JArray(_st.Stores.Select(s => s.DeepClone()));
                 wc["UserRoles"] = new JArray(c.Roles);
                 wc["ServerUtc"] = DateTime.UtcNow;
                 wc["ImageCdnUrl"] = r.BaseUrl;
@@ -297,7 +327,7 @@ namespace ShopServer
             On("POST", "multistore/SaveStoreSettings", r =>
             {
                 var id = r.Int("storeId");
-                if (id != (int)S.Store["Id"]) return new { StoreId = -1, RedirectUrl = (string)null };
+                if (!_st.Stores.Any(s => (int)s["Id"] == id)) return new { StoreId = -1, RedirectUrl = (string)null };
                 r.C.StoreId = id;
                 return new { StoreId = id, RedirectUrl = "" };
             });
@@ -325,7 +355,7 @@ namespace ShopServer
                 foreach (var key in new[] { "CurrentAndroidVersion", "CurrentIOSVersion", "MinimumAndroidVersion", "MinimumIOSVersion" })
                 {
                     var value = r[key];
-                    if (!string.IsNullOrWhiteSpace(value) && !Version.TryParse(value, out _)) return Ok($"\"{value}\" is not a version number.");
+                    if (!string.IsNullOrWhiteSpace(value) && !int.TryParse(value, out _)) return Ok($"\"{value}\" is not a whole number.");
                     if (!string.IsNullOrWhiteSpace(value)) S.AppVersions[key] = value;
                 }
                 return Ok("");
