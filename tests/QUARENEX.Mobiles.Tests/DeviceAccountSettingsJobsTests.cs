@@ -49,7 +49,7 @@ public class DeviceAccountSettingsJobsTests : IClassFixture<ShopServerFixture>
     public void SelectingTheSecondStoreListsItsOwnAssortment()
     {
         var replies = Replies(Run(_shop.Url, AsCustomer(
-            "tap btnUserMenu", "item lstUserMenu 3", "tap btnStoreName 1", "item gridCatalog 2", "item gridCatalog 1", "screen")));
+            "tap btnUserMenu", "item lstUserMenu 2", "tap btnStoreName 1", "item gridCatalog 2", "item gridCatalog 1", "screen")));
 
         Assert.Contains("started SelectStoreActivity", replies[7]);
         Assert.Contains("finished SelectStoreActivity", replies[8]);
@@ -66,7 +66,7 @@ public class DeviceAccountSettingsJobsTests : IClassFixture<ShopServerFixture>
         try
         {
             var replies = Replies(Run(shop.Url, "tap btnUserMenu", "item lstUserMenu 0", "type etTxtEmail admin@example.com", "type etPassword admin123",
-                "tap btnLogin", "tap btnUserMenu", "item lstUserMenu 10", "type edtMinVersion 2", "tap btnSave"));
+                "tap btnLogin", "tap btnUserMenu", "item lstUserMenu 9", "type edtMinVersion 2", "tap btnSave"));
             var restart = Run(shop.Url, "screen");
 
             Assert.Contains("started SettingsActivity", replies[7]);

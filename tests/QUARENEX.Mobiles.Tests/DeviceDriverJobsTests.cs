@@ -16,7 +16,7 @@ public class DeviceDriverJobsTests
             return Replies(Run(shop.Url, new[]
             {
                 "tap btnUserMenu", "item lstUserMenu 0", "type etTxtEmail driver@example.com", "type etPassword driver123", "tap btnLogin",
-                "tap btnUserMenu", "item lstUserMenu 2",
+                "tap btnUserMenu", "item lstUserMenu 1",
             }.Concat(commands).ToArray()));
         }
         finally
