@@ -3,7 +3,12 @@ namespace ShopServer
 {
     public partial class Shop
     {
-        List<object> CartItems(Customer c) => c.Cart.Select(l =>
+        string CategoryName(Product p) => _st.Category(p.CategoryId)?.Name ?? "Other";
+
+        /// <summary>The cart's lines grouped by category, the categories by name, as the app's cart sections are.</summary>
+        IEnumerable<CartLine> ByCategory(Customer c) => c.Cart.OrderBy(l => CategoryName(_st.Product(l.ProductId)), StringComparer.InvariantCultureIgnoreCase);
+
+        List<object> CartItems(Customer c) => ByCategory(c).Select(l =>
         {
             var p = _st.Product(l.ProductId);
             var (unit, special) = (_st.LinePrice(l, p), p.SpecialPrice.HasValue);
@@ -11,7 +16,7 @@ namespace ShopServer
             var path = _st.Path(p.CategoryId);
             return (object)new
             {
-                cartId = l.CartId, storeProductId = p.SPId, categoryName = _st.Category(p.CategoryId)?.Name ?? "Other", defaultProductName = p.Name, productName = p.Name,
+                cartId = l.CartId, storeProductId = p.SPId, categoryName = CategoryName(p), defaultProductName = p.Name, productName = p.Name,
                 unitReguliarPrice = regular, limitPerOrder = (decimal)p.LimitPerOrder, unitSpecialPrice = special ? unit : (decimal?)null,
                 IsDiscount = special, quantity = l.Qty, weightUnit = "lb", byWeight = p.ByWeight, weightReguliarPrice = p.ByWeight ? p.Price : 0m,
                 weightSpecialsPrice = p.ByWeight && special ? p.SpecialPrice : null, BMP = "B", isCaseMode = l.ByCase, caseQty = p.CaseQty, PictureUrl = p.Picture, Link = $"p/{p.Id}",

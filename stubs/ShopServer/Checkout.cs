@@ -78,13 +78,13 @@ namespace ShopServer
                 Warnings = warnings,
                 ShoppingCartModel = new
                 {
-                    Items = c.Cart.Select(l =>
+                    Items = ByCategory(c).Select(l =>
                     {
                         var p = _st.Product(l.ProductId);
                         var (unit, special) = (_st.LinePrice(l, p), p.SpecialPrice.HasValue);
                         return new
                         {
-                            Id = l.CartId, ProductId = p.Id, ProductCategory = _st.Category(p.CategoryId)?.Name ?? "Other", ProductName = p.Name, AttributeInfo = l.Attr ?? "",
+                            Id = l.CartId, ProductId = p.Id, ProductCategory = CategoryName(p), ProductName = p.Name, AttributeInfo = l.Attr ?? "",
                             UnitPrice = Money(unit), UnitPriceValue = unit, SubTotal = unit * l.Qty, SubTotalValue = unit * l.Qty, OldPrice = special ? Money(p.Price) : null,
                             LimitPerOrder = p.LimitPerOrder, p.Sku, CustomerNote = l.Note, IsSpecial = special, SpecialPrice = special ? Money(unit) : null, SpecialPriceValue = special ? unit : 0m,
                             Quantity = l.Qty, PictureUrl = p.Picture

@@ -20,21 +20,22 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
         {
             var replies = Replies(Run(shop.Url, AsCustomer(
                 "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave",
-                "tap btnAddToCart 0", "tap btnAddToCart 0", "tap btnAddToCart 0", "tap btnCart", "tap btn_checkout", "tap btn_continue",
+                "tap btnAddToCart 0", "tap btnHome", "item gridCatalog 3", "tap btnAddToCart 0", "tap btnHome", "item gridCatalog 2", "item gridCatalog 1",
+                "tap btnAddToCart 1", "tap btnCart", "tap btn_checkout", "tap btn_continue",
                 "tap btnContinue", "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1", "tap ConfirmOrderBtnPlaceOrder", "screen",
                 "dialog No, Thanks", "tap btnDetail", "tap btn_cancel", "dialog YES")));
 
-            Assert.Contains("started CheckoutActivity", replies[16]);
-            Assert.Contains("started ShippingMethodActivity", replies[17]);
-            Assert.Contains("started PaymentInformationActivity", replies[18]);
-            Assert.Contains("started ConfirmOrderActivity", replies[19]);
-            var placed = replies[22];
+            Assert.Contains("started CheckoutActivity", replies[21]);
+            Assert.Contains("started ShippingMethodActivity", replies[22]);
+            Assert.Contains("started PaymentInformationActivity", replies[23]);
+            Assert.Contains("started ConfirmOrderActivity", replies[24]);
+            var placed = replies[27];
             Assert.StartsWith("screen\nOrderPlacedActivity", placed);
             Assert.Contains("Thank you! Your order #1003 has been placed for ", placed);
             Assert.Contains("btnDetail Button \"View Order\"", placed);
-            Assert.Contains("started OrderDetailActivity", replies[24]);
-            Assert.Contains("Are you sure you would like to cancel your order?", replies[25]);
-            Assert.Contains("Order #1003 has been cancelled.", replies[26]);
+            Assert.Contains("started OrderDetailActivity", replies[29]);
+            Assert.Contains("Are you sure you would like to cancel your order?", replies[30]);
+            Assert.Contains("Order #1003 has been cancelled.", replies[31]);
         }
         finally
         {
