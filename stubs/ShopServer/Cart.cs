@@ -20,7 +20,7 @@ namespace ShopServer
                 unitReguliarPrice = regular, limitPerOrder = (decimal)p.LimitPerOrder, unitSpecialPrice = special ? unit : (decimal?)null,
                 IsDiscount = special, quantity = l.Qty, weightUnit = "lb", byWeight = p.ByWeight, weightReguliarPrice = p.ByWeight ? p.Price : 0m,
                 weightSpecialsPrice = p.ByWeight && special ? p.SpecialPrice : null, BMP = "B", isCaseMode = l.ByCase, caseQty = p.CaseQty, PictureUrl = p.Picture, Link = $"p/{p.Id}",
-                Attr = l.Attr, customerNote = l.Note, CategoriesPath = string.Join("/", path.Select(x => x.Id)), CategoriesNamePath = string.Join(" > ", path.Select(x => x.Name)),
+                Attr = l.Attr, customerNote = l.Note, CategoriesPath = string.Join(",", path.Select(x => x.Id)), CategoriesNamePath = string.Join(" / ", path.Select(x => x.Name)),
                 ProductId = p.Id, stockQty = (int?)p.Stock,
                 itemCalculationModel = new { HasSpecialPrice = special, IsSpecialPriceApplied = special, RegularPrice = regular, SpecialPrice = special ? unit : 0m, Subtotal = unit * l.Qty, WeightPrice = p.ByWeight ? unit : 0m },
                 AvailableByCutoff = true

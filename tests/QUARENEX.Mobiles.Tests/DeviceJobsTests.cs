@@ -57,11 +57,12 @@ public class DeviceJobsTests : IClassFixture<ShopServerFixture>
     }
 
     [Fact]
-    public void SignedInCustomerBooksASlotAddsAProductAndSeesItInTheCart()
+    public void SignedInCustomerBooksASlotAddsAProductSeesItInTheCartAndOpensItsProduct()
     {
         var replies = Replies(Run(_shop.Url, AsCustomer(
             "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0",
-            "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave", "tap btnAddToCart 0", "tap btnCart", "screen")));
+            "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave", "tap btnAddToCart 0", "tap btnCart", "screen",
+            "tap txtProductName 0", "screen")));
 
         Assert.Contains("finished LoginActivity", replies[5]);
         Assert.Contains("started DeliverOnActivity", replies[8]);
@@ -70,5 +71,9 @@ public class DeviceJobsTests : IClassFixture<ShopServerFixture>
         Assert.StartsWith("screen\nCartActivity", cart);
         Assert.Contains("txt_deliver_on_value TextView \"", cart);
         Assert.Contains("txtProductName TextView \"Whole Milk Gallon\"", cart);
+        Assert.Contains("finished CartActivity", replies[15]);
+        var product = replies[16];
+        Assert.Contains("txtName TextView \"Milk\"", product);
+        Assert.Contains("txtDescription TextView \"Fresh whole milk, one gallon.\"", product);
     }
 }
