@@ -151,9 +151,10 @@ namespace QUARENEX.Mobiles.Models
         /// Books week, day and slot for the current address and area. The day the server confirms
         /// becomes DeliverySettingsModel.DeliveryDate, which stays empty when it refuses; the
         /// settings are then reloaded for the booked day. All -1 clears the booking, except for a
-        /// COOP delivery, whose fixed date the server books for -1.
+        /// COOP delivery, whose fixed date the server books for -1. Returns null, or the server's
+        /// reason when it refuses.
         /// </summary>
-        public async Task SetDeliveryDate(int weekNumber, int dayOfWeek, int timeSlotId)
+        public async Task<string> SetDeliveryDate(int weekNumber, int dayOfWeek, int timeSlotId)
         {
             var settings = DeliverySettingsModel;
             var isCoop = settings != null && settings.IsCOOP;
@@ -165,7 +166,7 @@ namespace QUARENEX.Mobiles.Models
                 {
                     settings.DeliveryDate = string.Empty;
                 }
-                return;
+                return null;
             }
 
             var content = await StoreClient.Instance.SetDeliveryDateAsync(weekNumber, dayOfWeek, timeSlotId, SelectedAddressId, SelectedServiceAreaId, (int)SelectedCustomerDeliveryType, settings != null && settings.isShipping);
@@ -184,7 +185,9 @@ namespace QUARENEX.Mobiles.Models
                     WorkContext.Instance.Customer.CustomerDeliveryType = SelectedCustomerDeliveryType;
                 }
                 await GetDeliverySettings();
+                return null;
             }
+            return result?.Message ?? "The time slot could not be booked. Please try again.";
         }
 
         public void DeliveryChange()

@@ -191,7 +191,7 @@ namespace ShopServer
                 var error = ReadAddress(k => Str(G(r.Json, "Address"), k), a);
                 if (error != null) return AddressEdit(r.C, a, error);
                 r.C.Addresses.Add(a);
-                if (r.C.AddressId == 0) (r.C.AddressId, r.C.ServiceAreaId) = (a.Id, a.ServiceAreaId);
+                (r.C.AddressId, r.C.ServiceAreaId) = (a.Id, a.ServiceAreaId);
                 return AddressEdit(r.C, a);
             });
 

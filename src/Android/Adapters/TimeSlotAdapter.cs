@@ -10,7 +10,8 @@ using QUARENEX.Mobiles.Models.DTO;
 namespace QUARENEX.Mobiles.Android.Adapters
 {
     /// <summary>
-    /// The time slots of one day; the slot chosen in the delivery settings shows as selected.
+    /// The time slots of one day; the slot chosen in the delivery settings shows as selected, a
+    /// closed or full one as disabled.
     /// </summary>
     public class TimeSlotAdapter : BaseAdapter<TimeSlotCellModel>
     {
@@ -57,6 +58,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
                     && settings.selectedDayOfWeek == _dayTimeSlots.dayOfWeek && settings.selectedTimeSlotId == slot.Id;
 
                 holder.txtTime.Text = slot.Duration;
+                holder.txtTime.Enabled = slot.IsActive;
                 holder.imgSelected.Visibility = selected ? ViewStates.Visible : ViewStates.Invisible;
                 holder.imgDeselected.Visibility = selected ? ViewStates.Invisible : ViewStates.Visible;
             }

@@ -433,8 +433,12 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
                     ((TimeSlotAdapter)gridTimeSlot.Adapter).NotifyDataSetChanged();
 
-                    await _deliveryViewModel.SetDeliveryDate(_deliverySettingsModel.selectedWeekNumber, _deliverySettingsModel.selectedDayOfWeek, _deliverySettingsModel.selectedTimeSlotId);
+                    var refusal = await _deliveryViewModel.SetDeliveryDate(_deliverySettingsModel.selectedWeekNumber, _deliverySettingsModel.selectedDayOfWeek, _deliverySettingsModel.selectedTimeSlotId);
                     updateDeliverySettings();
+                    if (refusal != null)
+                    {
+                        DialogHelper.ShowNormalDialog(ParentActivity, refusal);
+                    }
                 }
             }
             catch (Exception ex)
