@@ -93,11 +93,17 @@ namespace ShopServer
         }
 
         /// <summary>The store, as the one place to pick up from.</summary>
-        object PickupLocation() => new
+        object PickupLocation()
         {
-            Id = (int)S.Store["Id"], FirstName = (string)S.Store["StoreName"], Address1 = (string)S.Store["StoreAddress"], City = (string)S.Store["StoreLocation"],
-            PhoneNumber = (string)S.Store["StorePhone"], ServiceAreaId = S.ServiceAreas[0].Id, IsSelected = true
-        };
+            // "City, ST 12345"
+            var location = ((string)S.Store["StoreLocation"]).Split(", ");
+            var stateZip = location[^1].Split(' ');
+            return new
+            {
+                Id = (int)S.Store["Id"], FirstName = (string)S.Store["StoreName"], Address1 = (string)S.Store["StoreAddress"], City = location[0],
+                StateProvinceName = stateZip[0], ZipPostalCode = stateZip[^1], PhoneNumber = (string)S.Store["StorePhone"], ServiceAreaId = S.ServiceAreas[0].Id, IsSelected = true
+            };
+        }
 
         /// <summary>Applies addressId / serviceAreaId / customerDeliveryType of a delivery request to the customer's selection.</summary>
         void SelectDelivery(Req r)

@@ -278,7 +278,7 @@ namespace ShopServer
 
         public decimal ShippingFee(Customer c, ShippingMethod m)
         {
-            if (m == null || m.Pickup || HasActiveSubscription(c)) return 0;
+            if (m == null || m.Pickup || HasActiveSubscription(c) || ChosenSubscription(c) != null) return 0;
             var area = S.ServiceAreas.FirstOrDefault(a => a.Id == (AddressOf(c, c.ShipAddressId)?.ServiceAreaId ?? c.ServiceAreaId));
             return m.Fee + (area?.Fee ?? 0);
         }
