@@ -307,7 +307,15 @@ namespace ShopServer
             });
 
             On("POST", "Order/OrderUpdateJSON", r => StartOrderUpdate(r.C, _st.Order(r.Int("orderId")), false));
-            On("POST", "ShoppingCart/AddMoreProductsToLastOrder", r => LastChangeableOrder(r.C) is Order o ? StartOrderUpdate(r.C, o, true) : UpdateReply("There is no order that can still be changed.", 0));
+            On("POST", "ShoppingCart/AddMoreProductsToLastOrder", r =>
+            {
+                if (LastChangeableOrder(r.C) is not Order o) return UpdateReply("There is no order that can still be changed.", 0);
+                if (r.C.Cart.Count == 0) return UpdateReply("Your shopping cart is empty.", o.Id);
+                var (from, to, slot) = (o.SlotFrom, o.SlotTo, o.SlotId);
+                StartOrderUpdate(r.C, o, true);
+                _st.PlaceOrder(r.C, x => (x.SlotFrom, x.SlotTo, x.SlotId) = (from, to, slot));
+                return UpdateReply(null, o.Id);
+            });
 
             On("POST", "ShoppingCart/LastMinuteUpdateOrder", r =>
             {

@@ -3,12 +3,38 @@ using static QUARENEX.Mobiles.Tests.DeviceRunner;
 
 namespace QUARENEX.Mobiles.Tests;
 
-/// <summary>The cart's jobs on the device.</summary>
+/// <summary>The cart's coupon and the changes to a placed order, on the device.</summary>
 public class DeviceCartJobsTests : IClassFixture<ShopServerFixture>
 {
     readonly ShopServerFixture _shop;
 
     public DeviceCartJobsTests(ShopServerFixture shop) => _shop = shop;
+
+    /// <summary>
+    /// The customer signs in and orders three Almond Milk for delivery tomorrow, 9am-12pm, as order #1003 (replies 1 to
+    /// 23), then the commands follow on the main screen.
+    /// </summary>
+    static string[] AfterAnOrder(params string[] commands) => AsCustomer(new[]
+    {
+        "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 2", "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave",
+        "tap btnAddToCart 2", "tap btnAddToCart 2", "tap btnAddToCart 2", "tap btnCart", "tap btn_checkout", "tap btn_continue", "tap btnContinue",
+        "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1", "tap ConfirmOrderBtnPlaceOrder", "dialog No, Thanks", "tap btnContinue",
+    }.Concat(commands).ToArray());
+
+    /// <summary>Runs the commands against a server of their own, so the order made leaves the class's server as seeded.</summary>
+    static async Task<string[]> OnAServerOfTheirOwn(string[] commands)
+    {
+        var shop = new ShopServerFixture();
+        await shop.InitializeAsync();
+        try
+        {
+            return Replies(Run(shop.Url, commands));
+        }
+        finally
+        {
+            await shop.DisposeAsync();
+        }
+    }
 
     [Fact]
     public void ACouponUnderItsMinimumIsRefusedWithTheReasonShown()
@@ -20,5 +46,22 @@ public class DeviceCartJobsTests : IClassFixture<ShopServerFixture>
         var cart = replies[16];
         Assert.Contains("txt_coupon_status TextView \"Coupon FIVEOFF needs a subtotal of $40.00.\"", cart);
         Assert.DoesNotContain("btn_remove", cart);
+    }
+
+    [Fact]
+    public async Task AddingTheCartToTheLastOrderPutsItsProductsInThatOrderAtItsTime()
+    {
+        var replies = await OnAServerOfTheirOwn(AfterAnOrder(
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 1", "item recDeliverDate 1", "item gridTimeSlot 1", "tap btnSave",
+            "tap btnAddToCart 1", "tap btnCart", "tap btn_add_to_last_order", "tap btnDetail", "screen"));
+
+        Assert.Contains("started OrderUpdatedActivity", replies[32]);
+        var detail = replies[34];
+        Assert.Contains("txt_orderId TextView \"1003\"", detail);
+        Assert.Contains("order_cell_name TextView \"2% Milk Half Gallon\"", detail);
+        Assert.Contains("order_cell_name TextView \"Almond Milk\"", detail);
+        Assert.Contains(" 9am-12pm\"", detail);
+        Assert.DoesNotContain("txt_shopper_tip", detail);
+        Assert.DoesNotContain("txt_storeAccountTotal", detail);
     }
 }
