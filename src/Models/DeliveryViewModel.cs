@@ -102,8 +102,8 @@ namespace QUARENEX.Mobiles.Models
         }
 
         /// <summary>
-        /// Reloads the settings for the choice the server keeps for the customer, falling back to
-        /// the current choice when it has none.
+        /// Reloads the settings for the choice the server keeps for the customer, whose delivery
+        /// type the titles then read, falling back to the current choice when it has none.
         /// </summary>
         public async Task GetDeliverySettingsWithPreValues()
         {
@@ -115,6 +115,10 @@ namespace QUARENEX.Mobiles.Models
             }
 
             SelectedCustomerDeliveryType = (CustomerDeliveryType)current.SelectedDeliveryType;
+            if (WorkContext.Instance.Customer != null)
+            {
+                WorkContext.Instance.Customer.CustomerDeliveryType = SelectedCustomerDeliveryType;
+            }
             await GetDeliverySettings(current.SelectedAddressId, current.SelectedServiceAreaId);
         }
 

@@ -64,4 +64,19 @@ public class DeviceCartJobsTests : IClassFixture<ShopServerFixture>
         Assert.DoesNotContain("txt_shopper_tip", detail);
         Assert.DoesNotContain("txt_storeAccountTotal", detail);
     }
+
+    [Fact]
+    public async Task UpdatingADeliveryOrderAfterBookingAPickupSaysDeliverAndSavesTheOrder()
+    {
+        var replies = await OnAServerOfTheirOwn(AfterAnOrder(
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 2", "tap btnPickupAddress", "item recDeliverDate 1", "item gridTimeSlot 0",
+            "tap btnSave", "tap btnUserMenu", "item lstUserMenu 0", "tap btnYourOrders", "item lstOrders 0", "tap btn_update", "screen",
+            "tap btn_update_order"));
+
+        Assert.Contains("started CartActivity", replies[35]);
+        var cart = replies[36];
+        Assert.Contains("txt_deliver_title TextView \"Deliver Tomorrow:\"", cart);
+        Assert.Contains("btn_update_order Button \"Update Order\"\n", cart);
+        Assert.Contains("started OrderUpdatedActivity", replies[37]);
+    }
 }
