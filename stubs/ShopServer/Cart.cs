@@ -3,7 +3,12 @@ namespace ShopServer
 {
     public partial class Shop
     {
-        List<object> CartItems(Customer c) => c.Cart.Select(l =>
+        string CategoryName(Product p) => _st.Category(p.CategoryId)?.Name ?? "Other";
+
+        /// <summary>The cart's lines grouped by category, the categories by name, as the app's cart sections are.</summary>
+        IEnumerable<CartLine> ByCategory(Customer c) => c.Cart.OrderBy(l => CategoryName(_st.Product(l.ProductId)), StringComparer.InvariantCultureIgnoreCase);
+
+        List<object> CartItems(Customer c) => ByCategory(c).Select(l =>
         {
             var p = _st.Product(l.ProductId);
             var (unit, special) = (_st.LinePrice(l, p), p.SpecialPrice.HasValue);
@@ -11,11 +16,11 @@ namespace ShopServer
             var path = _st.Path(p.CategoryId);
             return (object)new
             {
-                cartId = l.CartId, storeProductId = p.SPId, categoryName = _st.Category(p.CategoryId)?.Name ?? "Other", defaultProductName = p.Name, productName = p.Name,
+                cartId = l.CartId, storeProductId = p.SPId, categoryName = CategoryName(p), defaultProductName = p.Name, productName = p.Name,
                 unitReguliarPrice = regular, limitPerOrder = (decimal)p.LimitPerOrder, unitSpecialPrice = special ? unit : (decimal?)null,
                 IsDiscount = special, quantity = l.Qty, weightUnit = "lb", byWeight = p.ByWeight, weightReguliarPrice = p.ByWeight ? p.Price : 0m,
                 weightSpecialsPrice = p.ByWeight && special ? p.SpecialPrice : null, BMP = "B", isCaseMode = l.ByCase, caseQty = p.CaseQty, PictureUrl = p.Picture, Link = $"p/{p.Id}",
-                Attr = l.Attr, customerNote = l.Note, CategoriesPath = string.Join("/", path.Select(x => x.Id)), CategoriesNamePath = string.Join(" > ", path.Select(x => x.Name)),
+                Attr = l.Attr, customerNote = l.Note, CategoriesPath = string.Join(",", path.Select(x => x.Id)), CategoriesNamePath = string.Join(" / ", path.Select(x => x.Name)),
                 ProductId = p.Id, stockQty = (int?)p.Stock,
                 itemCalculationModel = new { HasSpecialPrice = special, IsSpecialPriceApplied = special, RegularPrice = regular, SpecialPrice = special ? unit : 0m, Subtotal = unit * l.Qty, WeightPrice = p.ByWeight ? unit : 0m },
                 AvailableByCutoff = true
@@ -88,11 +93,17 @@ namespace ShopServer
         }
 
         /// <summary>The store, as the one place to pick up from.</summary>
-        object PickupLocation() => new
+        object PickupLocation()
         {
-            Id = (int)S.Store["Id"], FirstName = (string)S.Store["StoreName"], Address1 = (string)S.Store["StoreAddress"], City = (string)S.Store["StoreLocation"],
-            PhoneNumber = (string)S.Store["StorePhone"], ServiceAreaId = S.ServiceAreas[0].Id, IsSelected = true
-        };
+            // "City, ST 12345"
+            var location = ((string)S.Store["StoreLocation"]).Split(", ");
+            var stateZip = location[^1].Split(' ');
+            return new
+            {
+                Id = (int)S.Store["Id"], FirstName = (string)S.Store["StoreName"], Address1 = (string)S.Store["StoreAddress"], City = location[0],
+                StateProvinceName = stateZip[0], ZipPostalCode = stateZip[^1], PhoneNumber = (string)S.Store["StorePhone"], ServiceAreaId = S.ServiceAreas[0].Id, IsSelected = true
+            };
+        }
 
         /// <summary>Applies addressId / serviceAreaId / customerDeliveryType of a delivery request to the customer's selection.</summary>
         void SelectDelivery(Req r)
@@ -296,7 +307,15 @@ namespace ShopServer
             });
 
             On("POST", "Order/OrderUpdateJSON", r => StartOrderUpdate(r.C, _st.Order(r.Int("orderId")), false));
-            On("POST", "ShoppingCart/AddMoreProductsToLastOrder", r => LastChangeableOrder(r.C) is Order o ? StartOrderUpdate(r.C, o, true) : UpdateReply("There is no order that can still be changed.", 0));
+            On("POST", "ShoppingCart/AddMoreProductsToLastOrder", r =>
+            {
+                if (LastChangeableOrder(r.C) is not Order o) return UpdateReply("There is no order that can still be changed.", 0);
+                if (r.C.Cart.Count == 0) return UpdateReply("Your shopping cart is empty.", o.Id);
+                var (from, to, slot) = (o.SlotFrom, o.SlotTo, o.SlotId);
+                StartOrderUpdate(r.C, o, true);
+                _st.PlaceOrder(r.C, x => (x.SlotFrom, x.SlotTo, x.SlotId) = (from, to, slot));
+                return UpdateReply(null, o.Id);
+            });
 
             On("POST", "ShoppingCart/LastMinuteUpdateOrder", r =>
             {

@@ -78,13 +78,13 @@ namespace ShopServer
                 Warnings = warnings,
                 ShoppingCartModel = new
                 {
-                    Items = c.Cart.Select(l =>
+                    Items = ByCategory(c).Select(l =>
                     {
                         var p = _st.Product(l.ProductId);
                         var (unit, special) = (_st.LinePrice(l, p), p.SpecialPrice.HasValue);
                         return new
                         {
-                            Id = l.CartId, ProductId = p.Id, ProductCategory = _st.Category(p.CategoryId)?.Name ?? "Other", ProductName = p.Name, AttributeInfo = l.Attr ?? "",
+                            Id = l.CartId, ProductId = p.Id, ProductCategory = CategoryName(p), ProductName = p.Name, AttributeInfo = l.Attr ?? "",
                             UnitPrice = Money(unit), UnitPriceValue = unit, SubTotal = unit * l.Qty, SubTotalValue = unit * l.Qty, OldPrice = special ? Money(p.Price) : null,
                             LimitPerOrder = p.LimitPerOrder, p.Sku, CustomerNote = l.Note, IsSpecial = special, SpecialPrice = special ? Money(unit) : null, SpecialPriceValue = special ? unit : 0m,
                             Quantity = l.Qty, PictureUrl = p.Picture
@@ -118,8 +118,8 @@ namespace ShopServer
                 o.Id, CreatedOnString = o.CreatedOn.ToString("MM/dd/yyyy h:mm tt", Inv), OrderName = o.Name, o.PaymentMethod, o.ShippingMethod,
                 DeliverOn = o.SlotId > 0 ? $"{o.SlotFrom.ToString("ddd, MMM d", Inv)} {SlotLabel(o.SlotId)}" : "Not specified",
                 OrderSubtotalWithoutSavings = Money(o.Items.Sum(i => i.RegularPrice * i.Qty)), OrderSubtotal = Money(o.Subtotal), Tax = Money(o.Tax), OrderTotal = Money(o.Total),
-                StoreAccountTotal = Money(o.StoreAccountTotal), CardTotal = Money(o.Total - o.StoreAccountTotal), OrderShipping = Money(o.Shipping),
-                PersonalShopperTip = Money(o.ShopperTip), DriverTip = Money(o.DriverTip), OutOfStockProductOption = o.OutOfStockOption,
+                StoreAccountTotal = o.StoreAccountTotal > 0 ? Money(o.StoreAccountTotal) : null, CardTotal = Money(o.Total - o.StoreAccountTotal), OrderShipping = Money(o.Shipping),
+                PersonalShopperTip = o.ShopperTip > 0 ? Money(o.ShopperTip) : null, DriverTip = o.DriverTip > 0 ? Money(o.DriverTip) : null, OutOfStockProductOption = o.OutOfStockOption,
                 SpecialInstruction = WebUtility.HtmlEncode(o.SpecialInstruction ?? ""), DeliveryInstructions = WebUtility.HtmlEncode(o.DeliveryInstructions ?? ""),
                 OrderSubTotalDiscount = o.Discount > 0 ? Money(o.Discount) : null, YouSave = saved > 0 ? Money(saved) : null,
                 DisplayViewReceipt = true, CanChangeOrder = _st.CanChange(o), IsReOrderAllowed = true, IsChatAllowed = o.Status < 40, CanCancel = _st.CanChange(o),
