@@ -11,12 +11,15 @@ using QUARENEX.Mobiles.Android.Helpers;
 using QUARENEX.Mobiles.Helpers;
 using QUARENEX.Mobiles.Models;
 using QUARENEX.Mobiles.Models.DTO;
+using QUARENEX.Mobiles.Services.UrlParser;
+using QUARENEX.Mobiles.Store;
 
 namespace QUARENEX.Mobiles.Android.Adapters
 {
     /// <summary>
     /// Grid of the group's advertising banners (at most BannerViewModel.AdsBannerCount). A tap
-    /// opens the banner's link in the browser. The grid refreshes when the banners are reloaded.
+    /// opens the banner's link as a slide's: a catalog page in the app, any other in the browser.
+    /// The grid refreshes when the banners are reloaded.
     /// </summary>
     public class BannerAdapter : BaseAdapter<BannerDTO>
     {
@@ -57,7 +60,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            var imageView = convertView as ImageView ?? new ImageView(_context);
+            var imageView = convertView as ImageView ?? (ImageView)LayoutInflater.From(_context).Inflate(Resource.Layout.item_banner, parent, false);
             try
             {
                 BannerDTO banner = this[position];
@@ -78,13 +81,34 @@ namespace QUARENEX.Mobiles.Android.Adapters
             return imageView;
         }
 
-        private void openBanner(int position)
+        /// <summary>
+        /// The link is resolved once, as SliderViewModel resolves a slide's, and opened as a slide.
+        /// </summary>
+        private async void openBanner(int position)
         {
-            BannerDTO banner = this[position];
-            AnalyticsHelper.Instance.TrackBannerClick(banner.AdvertiserName, banner.Id.ToString(), banner.TargetHref);
-            if (!string.IsNullOrEmpty(banner.TargetHref))
+            try
             {
-                _context.StartActivity(new Intent(Intent.ActionView, global::Android.Net.Uri.Parse(banner.TargetHref)));
+                BannerDTO banner = this[position];
+                if (banner.Holders == null)
+                {
+                    var parser = new UrlParser(banner.TargetHref);
+                    var holders = new List<AjaxFilterItemHolder>();
+                    if (parser.FilterParams.Count > 0)
+                    {
+                        var fParams = JsonHelper.Deserialize<AFParramsModel>(await StoreClient.Instance.GetParamsListAsync(parser.AjaxFilterParameters.Json));
+                        if (fParams != null)
+                        {
+                            holders.AddRange(parser.GetAjaxFilterItemHolders(fParams));
+                        }
+                    }
+                    banner.IsInternal = holders.Count > 0;
+                    banner.Holders = holders;
+                }
+                SliderAdapter.OpenSlide(_context, banner);
+            }
+            catch (Exception ex)
+            {
+                DialogHelper.ShowErrorDialog(_context, (Activity)_context, ex, "BannerAdapter.openBanner");
             }
         }
     }

@@ -7,6 +7,7 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Com.Bumptech.Glide;
 using Com.Bumptech.Glide.Request;
+using QUARENEX.Mobiles.Android.Activities;
 using QUARENEX.Mobiles.Android.Custom;
 using QUARENEX.Mobiles.Android.Helpers;
 using QUARENEX.Mobiles.Helpers;
@@ -19,7 +20,6 @@ namespace QUARENEX.Mobiles.Android.Adapters
      **/
     public class BestSellerAdapter : RecyclerView.Adapter
     {
-        public event EventHandler<int> ItemClick;
         Context _context;
         LayoutInflater _layoutInflater;
         int _layoutResourceId;
@@ -39,11 +39,6 @@ namespace QUARENEX.Mobiles.Android.Adapters
         public void SetHolders(ObservableCollection<ProductItemHolder> holders)
         {
             _holders = holders;
-        }
-
-        public ObservableCollection<ProductItemHolder> GetHolders()
-        {
-            return _holders;
         }
 
         public override int ItemCount => _holders == null ? 0 : _holders.Count;
@@ -79,8 +74,8 @@ namespace QUARENEX.Mobiles.Android.Adapters
             if (_holders != null && position >= 0 && position < _holders.Count)
             {
                 AnalyticsHelper.Instance.TrackProductCarouselClick(_holders[position].Item.Catalog.Name);
+                ((MainActivity)_context).OpenProductDetail(_holders, position);
             }
-            ItemClick?.Invoke(this, position);
         }
     }
 

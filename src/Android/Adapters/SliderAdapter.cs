@@ -41,7 +41,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
 
         public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
         {
-            var imageView = new ImageView(_context);
+            var imageView = (ImageView)LayoutInflater.From(_context).Inflate(Resource.Layout.item_banner, container, false);
             BannerDTO slide = _sliders[position];
 
             Glide.With(_context)
@@ -49,7 +49,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
                 .Apply(RequestOptions.PlaceholderOf(CustomThemes.Instance.PlaceHolder))
                 .Into(imageView);
 
-            imageView.Click += (sender, e) => openSlide(slide);
+            imageView.Click += (sender, e) => OpenSlide(_context, slide);
             container.AddView(imageView);
             return imageView;
         }
@@ -59,7 +59,10 @@ namespace QUARENEX.Mobiles.Android.Adapters
             container.RemoveView((View)@object);
         }
 
-        private void openSlide(BannerDTO slide)
+        /// <summary>
+        /// Also opens the banners' links, once BannerAdapter has resolved them as slides are.
+        /// </summary>
+        public static void OpenSlide(Context _context, BannerDTO slide)
         {
             try
             {
@@ -70,6 +73,13 @@ namespace QUARENEX.Mobiles.Android.Adapters
                     if (slide.Holders[0].Parameter.Type == AjaxFilterParameterType.DeliMenu)
                     {
                         ((MainActivity)_context).OpenDeliMenu(slide.Holders[0]);
+                        return;
+                    }
+                    // The recipe catalog is loaded by its own view model, which AddParameters
+                    // leaves alone.
+                    if (slide.Holders[0].Parameter.Type == AjaxFilterParameterType.RecipeCatalog)
+                    {
+                        ((MainActivity)_context)._catalogFragment.GetRecipes();
                         return;
                     }
 
@@ -84,7 +94,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
             }
             catch (Exception ex)
             {
-                DialogHelper.ShowErrorDialog(_context, (Activity)_context, ex, "SliderAdapter.openSlide");
+                DialogHelper.ShowErrorDialog(_context, (Activity)_context, ex, "SliderAdapter.OpenSlide");
             }
         }
     }

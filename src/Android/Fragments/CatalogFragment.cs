@@ -152,11 +152,9 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 recBestSeller = sellerFragment.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(Resource.Id.recBestSeller);
                 if (recBestSeller != null)
                 {
-                    // The carousel adapters are made here; without a carousel view they stay null,
-                    // which disables the best-seller refreshes.
-                    sellerAdapter = new BestSellerAdapter(ParentActivity, Resource.Layout.tile_product, BestSellerViewModel.Instance.BestSellerProducts);
-                    sellerAdapter.ItemClick += (sender, position) => ((MainActivity)ParentActivity).OpenProductDetail(sellerAdapter.GetHolders(), position);
-                    recBestSeller.SetAdapter(sellerAdapter);
+                    // The carousel adapters are read from views the layout already set up. Null
+                    // here disables the best-seller refreshes.
+                    sellerAdapter = (BestSellerAdapter)recBestSeller.GetAdapter();
                 }
 
                 var txtTitle = sellerFragment.FindViewById<TextView>(Resource.Id.txtTitle);
@@ -172,9 +170,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 bottomRecBestSeller = bottomSellerFragment.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(Resource.Id.recBestSeller);
                 if (bottomRecBestSeller != null)
                 {
-                    bottomSellerAdapter = new BestSellerAdapter(ParentActivity, Resource.Layout.tile_product, BestSellerViewModel.Instance.BestSellerProducts);
-                    bottomSellerAdapter.ItemClick += (sender, position) => ((MainActivity)ParentActivity).OpenProductDetail(bottomSellerAdapter.GetHolders(), position);
-                    bottomRecBestSeller.SetAdapter(bottomSellerAdapter);
+                    bottomSellerAdapter = (BestSellerAdapter)bottomRecBestSeller.GetAdapter();
                 }
 
                 recipeFragment = footerView.FindViewById<View>(Resource.Id.recipeCarouselFragment);

@@ -207,6 +207,13 @@ namespace Android.Device
                 if (!rows[n].PerformClick())
                     throw new DeviceException("row " + n + " of " + id + " does nothing when tapped");
             }
+            else if (view is AndroidX.ViewPager.Widget.ViewPager pager && pager.Adapter != null)
+            {
+                // A swipe to page n.
+                if (n < 0 || n >= pager.Adapter.Count)
+                    throw new DeviceException(id + " has " + pager.Adapter.Count + " pages");
+                pager.CurrentItem = n;
+            }
             else
                 throw new DeviceException(id + " is not a list");
         });

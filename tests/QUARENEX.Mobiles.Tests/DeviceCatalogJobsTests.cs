@@ -1,0 +1,25 @@
+using Xunit;
+using static QUARENEX.Mobiles.Tests.DeviceRunner;
+
+namespace QUARENEX.Mobiles.Tests;
+
+/// <summary>The catalog's promotions, specials, favorites, product and recipe pages and the scanner, on the device.</summary>
+public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
+{
+    readonly ShopServerFixture _shop;
+
+    public DeviceCatalogJobsTests(ShopServerFixture shop) => _shop = shop;
+
+    [Fact]
+    public void HomeSlideAndCategoryBannerOpenTheirPagesInTheApp()
+    {
+        var replies = Replies(Run(_shop.Url, "item carousel 2", "tap imgBanner", "screen", "tap btnHome", "item gridCatalog 2", "tap imgBanner 1", "screen"));
+
+        Assert.Contains("txtName TextView \"Recipes\"", replies[3]);
+        Assert.Contains("txtTitle TextView \"Apple Crumble\"", replies[3]);
+        var meat = replies[7];
+        Assert.Contains("txtName TextView \"Meat\"", meat);
+        Assert.Contains(GridRow + "\"Beef Brisket\"", meat);
+        Assert.DoesNotContain("sent to another app", replies[6]);
+    }
+}
