@@ -877,6 +877,8 @@ namespace QUARENEX.Mobiles.Models
         {
             ClearSpecialsAndFavoritesParams();
             Parameters.Add(new AjaxFilterParameterModel { Type = AjaxFilterParameterType.Filter, Value1 = 1, categoryId = 0 });
+            // Its breadcrumb is the level that Back leaves, as a slide's "specials" link has one.
+            _selectedItems.Add(new SelectedCategoryItem { Text = "Specials", Value = "1", Selected = true, Type = AjaxFilterParameterType.Filter });
             UpdateData();
         }
 
@@ -884,6 +886,7 @@ namespace QUARENEX.Mobiles.Models
         {
             ClearSpecialsAndFavoritesParams();
             Parameters.Add(new AjaxFilterParameterModel { Type = AjaxFilterParameterType.Filter, Value1 = 2, categoryId = 0 });
+            _selectedItems.Add(new SelectedCategoryItem { Text = "Favorites", Value = "2", Selected = true, Type = AjaxFilterParameterType.Filter });
             UpdateData();
         }
 

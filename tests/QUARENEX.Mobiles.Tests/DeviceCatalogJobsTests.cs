@@ -22,4 +22,24 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
         Assert.Contains(GridRow + "\"Beef Brisket\"", meat);
         Assert.DoesNotContain("sent to another app", replies[6]);
     }
+
+    [Fact]
+    public void BackKeyLeavesTheWeeklySpecials()
+    {
+        var replies = Replies(Run(_shop.Url, "tap btnSpecials", "screen", "back", "screen"));
+
+        Assert.Contains(GridRow + "\"Chocolate Babka\"", replies[2]);
+        Assert.DoesNotContain(GridRow + "\"Challah\"", replies[2]);
+        Assert.Contains("txtCategoryName TextView \"Dairy\"", replies[4]);
+    }
+
+    [Fact]
+    public void BackButtonLeavesTheCustomersFavorites()
+    {
+        var replies = Replies(Run(_shop.Url, AsCustomer("tap btnFavorites", "screen", "tap btnBack", "screen")));
+
+        Assert.Contains(GridRow + "\"Whole Milk Gallon\"", replies[7]);
+        Assert.DoesNotContain(GridRow + "\"Almond Milk\"", replies[7]);
+        Assert.Contains("txtCategoryName TextView \"Dairy\"", replies[9]);
+    }
 }

@@ -130,6 +130,7 @@ namespace QUARENEX.Mobiles.Android.Activities
                 btnSpecials.Click += (sender, e) =>
                 {
                     hidePanels();
+                    UpdateBottomButtons(0);
                     _catalogFragment.GetSpecials();
                 };
                 btnFavorites = FindViewById<Button>(Resource.Id.btnFavorites);
@@ -536,6 +537,8 @@ namespace QUARENEX.Mobiles.Android.Activities
                 OpenLogin();
                 return;
             }
+            // The catalog leaves the bottom buttons to these two pages' own buttons.
+            UpdateBottomButtons(0);
             _catalogFragment.GetFavorites();
         }
 
