@@ -7,7 +7,7 @@ namespace ShopServer
         {
             var p = _st.Product(l.ProductId);
             var (unit, special) = (_st.LinePrice(l, p), p.SpecialPrice.HasValue);
-            var regular = p.Price * _st.CaseFactor(l.ByCase, p);
+            var regular = (p.Price + _st.AttrPrice(p, l.Attr)) * _st.CaseFactor(l.ByCase, p);
             var path = _st.Path(p.CategoryId);
             return (object)new
             {

@@ -80,7 +80,7 @@ namespace ShopServer
             {
                 p.Id, p.SPId, N = p.Name, D = p.Description, nU = $"p/{p.Id}", iU = p.Picture ?? "", riU = special ? "images/ribbons/special.png" : null, riD = special ? "special" : null,
                 iS = p.Stock > 0 ? 1 : 0, P = Money(p.UnitPrice), O = special ? Money(p.Price) : p.OldPrice.HasValue ? Money(p.OldPrice.Value) : null,
-                iW = p.ByWeight, SP = special, CQ = inCart > 0 ? inCart : (int?)null,
+                iW = p.ByWeight, SP = special, CQ = inCart > 0 ? inCart : (int?)null, hPO = p.Attributes.Count > 0, COTM = p.CutoffHours > 0 ? p.CutoffHours : (int?)null,
                 SPR = special ? 1 : 0, P_v = p.UnitPrice, CN = _st.Category(p.CategoryId)?.Name, CC = p.CaseQty > 0 ? p.CaseQty : (int?)null,
                 StcQ = p.Stock, Active = p.Stock > 0
             };
@@ -88,12 +88,12 @@ namespace ShopServer
 
         object Scm(Category c, int selected = 0) => new
         {
-            c.Id, pId = c.ParentId, N = c.Name, tI = c.Name, aT = c.Name, D = c.Description, nU = $"c/{c.Id}", iU = c.Picture, iS = c.Id == selected ? 1 : 0
+            c.Id, pId = c.ParentId, N = c.Name, tI = c.Name, aT = c.Name, D = c.Description, nU = c.Url ?? $"c/{c.Id}", iU = c.Picture, iS = c.Id == selected ? 1 : 0
         };
 
         object TreeItem(Category c) => new
         {
-            c.Id, pId = c.ParentId, N = c.Name, tI = c.Name, aT = c.Name, D = c.Description, nU = $"c/{c.Id}", iU = c.Picture,
+            c.Id, pId = c.ParentId, N = c.Name, tI = c.Name, aT = c.Name, D = c.Description, nU = c.Url ?? $"c/{c.Id}", iU = c.Picture,
             List = _st.Children(c.Id).Select(TreeItem).ToList()
         };
 
@@ -117,6 +117,11 @@ namespace ShopServer
             bannerGroup = new { Id = 1, Name = group, Priority = 0, IsActive = true, BannerWith = 1080f, BannerHeight = 400f }
         };
 
+        /// <summary>The first open delivery slot that starts at or after the given time, as "Monday 12/15 9am-12pm".</summary>
+        string FirstSlotFrom(DateTime earliest) => (from w in Enumerable.Range(0, 3) from d in Enumerable.Range(0, 7) from t in S.TimeSlots
+            let start = _st.SlotTimes(w, d, t.Id).Item1 where start >= earliest && _st.SlotOpen(w, d, t.Id) orderby start
+            select $"{start.ToString("dddd M/d", Inv)} {SlotLabel(t.Id)}").FirstOrDefault();
+
         void CatalogRoutes()
         {
             On("GET", "AjaxFilter/GetCategoryTreeJSON", r => _st.Children(0).Select(TreeItem).ToList());
@@ -125,8 +130,9 @@ namespace ShopServer
             {
                 var f = ReadFilter(r);
                 var cat = f.Category is > 0 ? _st.Category(f.Category.Value) : null;
-                var children = _st.Children(cat?.Id ?? 0).ToList();
+                var children = _st.Children(cat?.Id ?? 0).Where(c => !f.Passover || S.Products.Any(p => p.Passover && _st.InCategory(p, c.Id))).ToList();
                 var hasChild = children.Count > 0 && !f.Narrowed;
+                var cutoff = hasChild ? 0 : Products(r, f).Select(p => p.CutoffHours).DefaultIfEmpty().Max();
                 var all = hasChild ? new List<Product>() : Products(r, f).ToList();
                 int pageNumber = r.Int("pageNumber", -1), pageSize = r.Int("pageSize", S.PageSize);
                 var page = pageNumber < 0 ? all : all.Skip(pageNumber * pageSize).Take(pageSize).ToList();
@@ -145,9 +151,10 @@ namespace ShopServer
                     mode = r["filterMode"],
                     CCI = CartItems(r.C),
                     isOutOfStock = all.Count > 0 && all.All(p => p.Stock <= 0),
-                    CurrentCutoffTime = 0,
+                    CurrentCutoffTime = cutoff,
                     DeliveryOnSet = _st.HasSlot(r.C),
-                    CutoffTimeEnough = true
+                    CutoffTimeEnough = !_st.HasSlot(r.C) || _st.SlotTimes(r.C.Week, r.C.Day, r.C.SlotId).from >= DateTime.Now.AddHours(cutoff),
+                    MaxAvailableTime = cutoff > 0 ? FirstSlotFrom(DateTime.Now.AddHours(cutoff)) : null
                 };
             });
 
@@ -171,8 +178,8 @@ namespace ShopServer
                 {
                     Model = new
                     {
-                        parentCategoryId = cat?.Id ?? 0, parentSuportMultiselect = 0, ParentCategoryTitle = cat?.Name ?? "All",
-                        BreadCrumbs = cat == null ? new List<object>() : _st.Path(cat.Id).Select(c => AfCategory(c, selected)).ToList(),
+                        parentCategoryId = cat?.ParentId ?? 0, parentSuportMultiselect = 0, ParentCategoryTitle = cat?.Name ?? "Home",
+                        BreadCrumbs = new[] { new Category { Name = "Home" } }.Concat(cat == null ? new List<Category>() : _st.Path(cat.Id)).Select(c => AfCategory(c, selected)).ToList(),
                         Selected = cat == null ? new List<object>() : new List<object> { AfCategory(cat, selected) },
                         List = list.Select(c => AfCategory(c, selected)).ToList(),
                         ScrollItemsNumber = 10, IsSpecials = f.Specials
@@ -235,6 +242,7 @@ namespace ShopServer
                 return Ok(new
                 {
                     p.Id, Name = p.Name, ShortDescription = p.Description, FullDescription = p.Description, SeName = $"p/{p.Id}",
+                    ProductTemplate = p.Attributes.Count > 0 ? 6 : p.CaseQty > 0 ? 4 : p.ByWeight ? 3 : 1,
                     DefaultPictureModel = picture, PictureModels = new[] { picture },
                     ProductSpecifications = S.SpecAttributes.SelectMany(a => a.Options.Where(o => p.Options.Contains(o.Id)).Select(o => new { SpecificationAttributeId = a.Id, SpecificationAttributeName = a.Name, SpecificationAttributeOption = o.Name })).ToList(),
                     Breadcrumb = new { CategoryBreadcrumb = _st.Path(p.CategoryId).Select(c => new { c.Id, c.Name, SeName = $"c/{c.Id}", c.Description }).ToList() },
@@ -244,7 +252,8 @@ namespace ShopServer
                         {
                             Id = p.SPId, p.Name, p.Sku, StockQuantity = p.Stock, IsByWeight = p.ByWeight, CaseQty = p.CaseQty,
                             ProductVariantPrice = new { OldPrice = p.SpecialPrice.HasValue ? Money(p.Price) : null, Price = Money(p.UnitPrice), PriceValue = p.UnitPrice, CartQuantity = inCart },
-                            AddToCartModel = new { ProductVariantId = p.SPId, EnteredQuantity = 1, CartQuantity = inCart }
+                            AddToCart = new { ProductVariantId = p.SPId, EnteredQuantity = 1, CartQuantity = inCart },
+                            ProductVariantAttributes = p.Attributes.Select(a => new { a.Name, Values = a.Values.Select(v => new { v.Name, PriceAdjustmentValue = v.PriceAdjustment }).ToList() }).ToList()
                         }
                     }
                 });

@@ -4,21 +4,26 @@ using Newtonsoft.Json.Linq;
 
 namespace ShopServer
 {
-    public class Category { public int Id, ParentId; public string Name, Description, Picture; }
+    public class Category { public int Id, ParentId; public string Name, Description, Picture, Url; }
     public class Brand { public int Id; public string Name; }
     public class SpecOption { public int Id; public string Name; }
     public class SpecAttribute { public int Id; public string Name; public List<SpecOption> Options = new(); }
 
     public class Product
     {
-        public int Id, SPId, CategoryId, BrandId, Stock = 100, CaseQty, LimitPerOrder;
+        public int Id, SPId, CategoryId, BrandId, Stock = 100, CaseQty, LimitPerOrder, CutoffHours;
         public string Name, Description, Picture, Sku;
         public decimal Price;
         public decimal? OldPrice, SpecialPrice;
         public bool ByWeight, Passover;
         public List<int> Options = new();
+        public List<VariantAttribute> Attributes = new();
         public decimal UnitPrice => SpecialPrice ?? Price;
     }
+
+    /// <summary>A choice the customer makes on the product page (e.g. a topping), each value with its price adjustment.</summary>
+    public class VariantAttribute { public string Name; public List<AttributeValue> Values = new(); }
+    public class AttributeValue { public string Name; public decimal PriceAdjustment; }
 
     public class Ingredient { public int Id; public string Name; public List<int> ProductIds = new(); }
     public class Recipe
@@ -259,7 +264,11 @@ namespace ShopServer
         /// <summary>Units of stock in one item of a line: the case size when sold by the case.</summary>
         public int CaseFactor(bool byCase, Product p) => byCase && p.CaseQty > 0 ? p.CaseQty : 1;
 
-        public decimal LinePrice(CartLine l, Product p) => p.UnitPrice * CaseFactor(l.ByCase, p);
+        public decimal LinePrice(CartLine l, Product p) => (p.UnitPrice + AttrPrice(p, l.Attr)) * CaseFactor(l.ByCase, p);
+
+        /// <summary>What the attribute values an attr text names ("Topping: Sesame, Raisin; Size: Large") add to the price.</summary>
+        public decimal AttrPrice(Product p, string attr) => (attr ?? "").Split(';').Select(part => part.Split(':', 2)).Where(x => x.Length == 2)
+            .Sum(x => p.Attributes.FirstOrDefault(a => a.Name == x[0].Trim())?.Values.Where(v => x[1].Split(',').Select(n => n.Trim()).Contains(v.Name)).Sum(v => v.PriceAdjustment) ?? 0);
 
         public decimal Subtotal(Customer c) => c.Cart.Sum(l => { var p = Product(l.ProductId); return p == null ? 0 : LinePrice(l, p) * l.Qty; });
 

@@ -42,4 +42,35 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
         Assert.DoesNotContain(GridRow + "\"Almond Milk\"", replies[7]);
         Assert.Contains("txtCategoryName TextView \"Dairy\"", replies[9]);
     }
+
+    [Fact]
+    public void DrawerStartsAtHomeAndItsBackGoesUpOneLevel()
+    {
+        var replies = Replies(Run(_shop.Url, "item gridCatalog 2", "item gridCatalog 2", "tap btnMenu", "screen", "tap btnParentCategory", "screen"));
+
+        var drawer = replies[4];
+        Assert.Contains("txtMenu TextView \"Home\"", drawer);
+        Assert.DoesNotContain("txtMenu TextView \"Produce\"", drawer);
+        Assert.Contains("txtParentCategory TextView \"Cheese\"", drawer);
+        Assert.Contains("txtCategoryName TextView \"Milk\"", replies[6]);
+    }
+
+    [Fact]
+    public void PassoverModeListsOnlyCategoriesWithPassoverProducts()
+    {
+        var replies = Replies(Run(_shop.Url, "tap BtnPassover", "screen", "item gridCatalog 2", "screen"));
+
+        Assert.DoesNotContain("\"Bakery\"", replies[2]);
+        Assert.Contains("txtCategoryName TextView \"Milk\"", replies[4]);
+        Assert.DoesNotContain("\"Cheese\"", replies[4]);
+    }
+
+    [Fact]
+    public void BakeryShowsItsPreOrderNoticeAndTheDeliCategoryOpensTheDeliMenu()
+    {
+        var replies = Replies(Run(_shop.Url, "item gridCatalog 3", "screen", "tap btnHome", "item gridCatalog 5", "screen"));
+
+        Assert.Contains("txtSiteMessage TextView \"Bakery items require pre-order 2 days in advance", replies[2]);
+        Assert.Contains("txtName TextView \"Shabbos Menu\"", replies[5]);
+    }
 }
