@@ -38,6 +38,12 @@ namespace QUARENEX.Mobiles.Models
         /// </summary>
         public Dictionary<string, List<ClientShoppingCartItem>> Sections { get; private set; }
 
+        /// <summary>
+        /// Whether the cart has come from the server since the last clear (a load, a change, an
+        /// add).
+        /// </summary>
+        public bool IsLoaded { get; private set; }
+
         #endregion
 
         #region Events
@@ -80,6 +86,7 @@ namespace QUARENEX.Mobiles.Models
             CartRenderModel = new ClientShoppingCartRenderModel();
             Sections = new Dictionary<string, List<ClientShoppingCartItem>>();
             summaryCalculationModel = new SummaryCalculationModel();
+            IsLoaded = false;
         }
 
         /// <summary>
@@ -109,6 +116,31 @@ namespace QUARENEX.Mobiles.Models
         public ClientShoppingCartItem ItemInCart(int storeProductId, bool isCaseMode)
         {
             return CartRenderModel.cart?.cartItems?.FirstOrDefault(x => x.storeProductId == storeProductId && x.isCaseMode == isCaseMode);
+        }
+
+        /// <summary>
+        /// All of a store product in the cart, whether by the case or with attributes.
+        /// </summary>
+        public int QuantityInCart(int storeProductId)
+        {
+            return CartRenderModel.cart?.cartItems?.Where(x => x.storeProductId == storeProductId).Sum(x => x.quantity) ?? 0;
+        }
+
+        /// <summary>
+        /// Adds a store product and takes the cart the server answers with. Returns null when the
+        /// product went in, otherwise the server's reason (e.g. out of stock).
+        /// </summary>
+        public async Task<string> AddToCart(int storeProductId, int qty, bool byCase, string attr)
+        {
+            var before = QuantityInCart(storeProductId);
+            var model = JsonHelper.Deserialize<ClientShoppingCartRenderModel>(await StoreClient.Instance.AddStoreProductToCartAsync(storeProductId, qty, byCase, attr));
+            if (model == null)
+            {
+                return UPDATE_FAILED_MESSAGE;
+            }
+
+            SetCart(model);
+            return QuantityInCart(storeProductId) > before ? null : model.Warnings?.FirstOrDefault() ?? UPDATE_FAILED_MESSAGE;
         }
 
         public async Task UpdateQty(int cartId, int qty)
@@ -255,6 +287,7 @@ namespace QUARENEX.Mobiles.Models
                 model.cart.cartItems = new List<ClientShoppingCartItem>();
             }
             CartRenderModel = model;
+            IsLoaded = true;
             GetSortedShoppingCartItemSections();
             PrepareCalculationsModel();
         }

@@ -8,6 +8,10 @@ namespace QUARENEX.Mobiles.Models
     /// </summary>
     public class ProductDetailsViewModel
     {
+        /// <summary>
+        /// How the page is drawn: with attributes to choose, by the case, or with quantity and price.
+        /// </summary>
+        public ProductTemplate ProductTemplate { get; set; }
         public bool InCart { get; set; }
         public ProductBreadcrumbModel Breadcrumb { get; set; }
         public IList<ProductVariantModel> ProductVariantModels { get; set; }
@@ -38,6 +42,7 @@ namespace QUARENEX.Mobiles.Models
 
             public class ProductVariantAttributeModel
             {
+                public string Name { get; set; }
                 public IList<ProductVariantAttributeValueModel> Values { get; set; }
                 public HashSet<int> SelectedIndexes { get; set; } = new HashSet<int>();
             }

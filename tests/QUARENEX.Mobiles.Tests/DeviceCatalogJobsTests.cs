@@ -73,4 +73,33 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
         Assert.Contains("txtSiteMessage TextView \"Bakery items require pre-order 2 days in advance", replies[2]);
         Assert.Contains("txtName TextView \"Shabbos Menu\"", replies[5]);
     }
+
+    [Fact]
+    public void ProductPageDrawsItsTemplateAndClosesWhenTheCatalogGoesHome()
+    {
+        var replies = Replies(Run(_shop.Url, "item gridCatalog 3", "item gridCatalog 1", "check chbBtn 1", "tap btnPlus", "screen", "tap btnHome", "screen"));
+
+        var challah = replies[5];
+        Assert.Contains("TextView \"Topping\"", challah);
+        Assert.Contains("chbBtn CheckBox \"Sesame [+$0.50]\" [x]", challah);
+        Assert.Contains("txtPrice TextView \"$6.49\"", challah);
+        Assert.Contains("txtQuantity TextView \"2\"", challah);
+        Assert.DoesNotContain("detailsLayout", replies[7]);
+    }
+
+    [Fact]
+    public void CustomerAddsTheChosenToppingAndQuantityAndIsToldWhatIsOutOfStock()
+    {
+        var replies = Replies(Run(_shop.Url, AsCustomer(
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave",
+            "tap btnHome", "item gridCatalog 3", "screen", "tap btnAddToCart 0", "check chbBtn 1", "tap btnPlus", "tap btnAddToCart 4", "screen",
+            "tap btnCart", "screen", "back", "tap btnHome", "item gridCatalog 1", "item gridCatalog 2", "tap btnAddToCart 3")));
+
+        Assert.Contains("btnAddToCart Button \"Select\"", replies[14]);
+        var added = replies[19];
+        Assert.Contains("txtInCart TextView \"2 in cart\"", added);
+        Assert.Contains("chbBtn CheckBox \"Sesame [+$0.50]\" [x]", added);
+        Assert.Contains("txt_total_price TextView \"$12.98\"", replies[21]);
+        Assert.Contains("dialog: Organic Baby Spinach is out of stock.", replies[26]);
+    }
 }

@@ -105,7 +105,7 @@ namespace QUARENEX.Mobiles.Android.Activities
                 lstDeliMenu = FindViewById<ListView>(Resource.Id.lstDeliMenu);
                 lstDeliMenu.ItemClick += (sender, e) =>
                 {
-                    hidePanels();
+                    leavePage();
                     _catalogFragment.AddParameter(DeliCatalogViewModel.Instance.Items[e.Position]);
                 };
                 DeliCatalogViewModel.Instance.OnDeliCatalogUpdated += DeliCatalogViewModel_OnDeliCatalogUpdated;
@@ -123,13 +123,13 @@ namespace QUARENEX.Mobiles.Android.Activities
                 btnBack = FindViewById<Button>(Resource.Id.btnBack);
                 btnBack.Click += (sender, e) =>
                 {
-                    hidePanels();
+                    leavePage();
                     _catalogFragment.GoBack();
                 };
                 btnSpecials = FindViewById<Button>(Resource.Id.btnSpecials);
                 btnSpecials.Click += (sender, e) =>
                 {
-                    hidePanels();
+                    leavePage();
                     UpdateBottomButtons(0);
                     _catalogFragment.GetSpecials();
                 };
@@ -138,7 +138,7 @@ namespace QUARENEX.Mobiles.Android.Activities
                 btnRecipes = FindViewById<Button>(Resource.Id.btnRecipes);
                 btnRecipes.Click += (sender, e) =>
                 {
-                    hidePanels();
+                    leavePage();
                     _catalogFragment.GetRecipes();
                 };
 
@@ -147,6 +147,18 @@ namespace QUARENEX.Mobiles.Android.Activities
             catch (Exception ex)
             {
                 DialogHelper.ShowErrorDialog(this, this, ex, "MainActivity.initControls");
+            }
+        }
+
+        /// <summary>
+        /// Back from the cart screen, the tiles and the open product show the cart as it is now.
+        /// </summary>
+        protected override void OnResume()
+        {
+            base.OnResume();
+            if (ClientShoppingCartViewModel.Instance.IsLoaded)
+            {
+                UpdateWithCart();
             }
         }
 
@@ -317,27 +329,42 @@ namespace QUARENEX.Mobiles.Android.Activities
             }
         }
 
+        /// <summary>
+        /// The cart has changed: the listed products' quantities in it onto their tiles, and the
+        /// open product page's.
+        /// </summary>
+        public void UpdateWithCart()
+        {
+            foreach (var holder in ProductCatalogViewModel.Instance.Catalog.Products)
+            {
+                int inCart = ClientShoppingCartViewModel.Instance.QuantityInCart(holder.Item.Catalog.StoreProductId);
+                holder.Item.Catalog.CartQuantity = inCart > 0 ? inCart : (int?)null;
+            }
+            _catalogFragment.UpdateProductListWithCart();
+            detailsFragment?.UpdateProductDetailWithCart();
+        }
+
         public void BreadCrumbMenuClicked(AjaxFilterParameterModel parameter)
         {
-            hidePanels();
+            leavePage();
             _catalogFragment.GotoCategory(parameter.Type == AjaxFilterParameterType.Category ? parameter.Value1 : 0);
         }
 
         public void ParentCategoryClicked(int parentCategoryId)
         {
-            hidePanels();
+            leavePage();
             _catalogFragment.GotoCategory(parentCategoryId);
         }
 
         public void MenuClicked(NavigationMenuCategoryItemHolder item)
         {
-            hidePanels();
+            leavePage();
             _catalogFragment.AddParameter(item);
         }
 
         public void RecipeMenuClicked(RecipeNavigationMenuCategoryItemHolder item)
         {
-            hidePanels();
+            leavePage();
             _catalogFragment.GotoRecipeCategory(item);
         }
         #endregion
@@ -531,7 +558,7 @@ namespace QUARENEX.Mobiles.Android.Activities
 
         private void BtnFavorites_Click(object sender, EventArgs e)
         {
-            hidePanels();
+            leavePage();
             if (!WorkContext.Instance.IsAuthenticated)
             {
                 OpenLogin();
@@ -544,7 +571,7 @@ namespace QUARENEX.Mobiles.Android.Activities
 
         private void goHome()
         {
-            hidePanels();
+            leavePage();
             HideSearchBar(true);
             _catalogFragment.ClearData();
         }
@@ -614,6 +641,15 @@ namespace QUARENEX.Mobiles.Android.Activities
             leftMenuLayout.Visibility = ViewStates.Gone;
             lstUserMenu.Visibility = ViewStates.Gone;
             lstDeliMenu.Visibility = ViewStates.Gone;
+        }
+
+        /// <summary>
+        /// The catalog goes elsewhere: the panels over it close, the product or recipe page too.
+        /// </summary>
+        private void leavePage()
+        {
+            hidePanels();
+            detailsLayout.Visibility = ViewStates.Gone;
         }
 
         private void dismissKeyboard()

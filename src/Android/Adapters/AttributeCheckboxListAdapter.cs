@@ -4,6 +4,7 @@ using Android.Views;
 using Android.Content;
 using System.Collections.Generic;
 using QUARENEX.Mobiles.Models;
+using static QUARENEX.Mobiles.Android.Activities.ProductDetailActivity;
 using static QUARENEX.Mobiles.Models.ProductDetailsViewModel.ProductVariantModel;
 
 namespace QUARENEX.Mobiles.Android.Adapters

@@ -6,13 +6,13 @@ using Android.Views;
 using Android.Widget;
 using Com.Bumptech.Glide;
 using Com.Bumptech.Glide.Request;
+using QUARENEX.Mobiles.Android.Activities;
 using QUARENEX.Mobiles.Android.Custom;
 using QUARENEX.Mobiles.Android.Fragments;
 using QUARENEX.Mobiles.Android.Helpers;
 using QUARENEX.Mobiles.Helpers;
 using QUARENEX.Mobiles.Models;
 using QUARENEX.Mobiles.Services.Contexts;
-using QUARENEX.Mobiles.Store;
 using Object = Java.Lang.Object;
 
 namespace QUARENEX.Mobiles.Android.Adapters
@@ -72,6 +72,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
                     holder.imgProduct = convertView.FindViewById<ImageView>(Resource.Id.imgProduct);
                     holder.txtProductName = convertView.FindViewById<TextView>(Resource.Id.txtProductName);
                     holder.txtPrice = convertView.FindViewById<TextView>(Resource.Id.txtPrice);
+                    holder.txtInCart = convertView.FindViewById<TextView>(Resource.Id.txtInCart);
                     holder.btnAddToCart = convertView.FindViewById<Button>(Resource.Id.btnAddToCart);
 
                     // The handlers read holder.position when tapped, so a recycled tile acts on
@@ -99,7 +100,14 @@ namespace QUARENEX.Mobiles.Android.Adapters
                     .Into(holder.imgProduct);
 
                 holder.txtProductName.TextFormatted = StringHelper.GetHtml(item.Name);
-                holder.txtPrice.Text = item.Price;
+                holder.txtPrice.Text = item.IsByWeight ? item.Price + " / lb" : item.Price;
+                holder.txtInCart.Text = $"{item.CartQuantity} in cart";
+                holder.txtInCart.Visibility = item.CartQuantity > 0 ? ViewStates.Visible : ViewStates.Gone;
+
+                // A product with options is added from its page, where they are chosen.
+                item.ShowSelect = item.HasProductOptions;
+                item.ShowAddToCart = !item.ShowSelect;
+                holder.btnAddToCart.Text = item.ShowSelect ? "Select" : "Add to Cart";
             }
             catch (Exception ex)
             {
@@ -135,8 +143,12 @@ namespace QUARENEX.Mobiles.Android.Adapters
                     return;
                 }
 
-                await StoreClient.Instance.AddStoreProductToCartAsync(item.StoreProductId, 1, false, null);
-                await ClientShoppingCartViewModel.Instance.UpdateData();
+                string warnings = await ClientShoppingCartViewModel.Instance.AddToCart(item.StoreProductId, 1, false, null);
+                if (warnings != null)
+                {
+                    DialogHelper.ShowNormalDialog(_context, warnings);
+                }
+                ((MainActivity)_context).UpdateWithCart();
             }
             catch (Exception ex)
             {
@@ -149,6 +161,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
             public ImageView imgProduct { get; set; }
             public TextView txtProductName { get; set; }
             public TextView txtPrice { get; set; }
+            public TextView txtInCart { get; set; }
             public Button btnAddToCart { get; set; }
             public int position { get; set; }
         }

@@ -7,6 +7,7 @@ namespace QUARENEX.Mobiles.Models.DTO
     /// </summary>
     public class ProductDetailsModel
     {
+        public ProductTemplate ProductTemplate { get; set; }
         public ProductBreadcrumbModel Breadcrumb { get; set; }
         public IList<ProductVariantModel> ProductVariantModels { get; set; }
 
@@ -31,6 +32,7 @@ namespace QUARENEX.Mobiles.Models.DTO
 
             public class ProductVariantAttributeModel
             {
+                public string Name { get; set; }
                 public IList<ProductVariantAttributeValueModel> Values { get; set; }
             }
 
