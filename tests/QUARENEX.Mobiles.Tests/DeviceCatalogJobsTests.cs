@@ -102,4 +102,17 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
         Assert.Contains("txt_total_price TextView \"$12.98\"", replies[21]);
         Assert.Contains("dialog: Organic Baby Spinach is out of stock.", replies[26]);
     }
+
+    [Fact]
+    public void RecipeListsItsIngredientsAndATappedOneShowsItsProducts()
+    {
+        var replies = Replies(Run(_shop.Url, "tap btnRecipes", "item gridCatalog 3", "screen", "tap txtIngredient 1", "screen"));
+
+        Assert.Contains("txtIngredient TextView \"Tomatoes\"", replies[3]);
+        Assert.Contains("txtIngredient TextView \"Baby spinach\"", replies[3]);
+        var tomatoes = replies[5];
+        Assert.Contains("txtName TextView \"Tomatoes\"", tomatoes);
+        Assert.Contains(GridRow + "\"Tomatoes on the Vine\"", tomatoes);
+        Assert.DoesNotContain(GridRow + "\"Romaine Lettuce\"", tomatoes);
+    }
 }

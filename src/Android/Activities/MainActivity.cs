@@ -291,6 +291,17 @@ namespace QUARENEX.Mobiles.Android.Activities
         }
 
         /// <summary>
+        /// A recipe's ingredient: its products in the catalog, under the recipe's and the
+        /// ingredient's breadcrumbs.
+        /// </summary>
+        public void ShowIngredient(RecipeProductItemHolder recipe, RecipeIngredientItemHolder ingredient)
+        {
+            leavePage();
+            _catalogFragment.ShowLoadingOverlay();
+            ProductCatalogViewModel.Instance.AddParameters(new List<AjaxFilterItemHolder> { recipe, ingredient });
+        }
+
+        /// <summary>
         /// Shows the store's deli menus; the list arrives from the server.
         /// </summary>
         public void OpenDeliMenu(AjaxFilterItemHolder holder)

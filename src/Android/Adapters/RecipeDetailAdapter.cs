@@ -6,6 +6,7 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using Com.Bumptech.Glide;
 using Com.Bumptech.Glide.Request;
+using QUARENEX.Mobiles.Android.Activities;
 using QUARENEX.Mobiles.Android.Custom;
 using QUARENEX.Mobiles.Android.Fragments;
 using QUARENEX.Mobiles.Android.Helpers;
@@ -65,7 +66,8 @@ namespace QUARENEX.Mobiles.Android.Adapters
             }
 
             /// <summary>
-            /// The ingredients come with the recipe's details, asked for once per recipe.
+            /// The ingredients come with the recipe's details, asked for once per recipe; a tapped
+            /// one shows its products in the catalog.
             /// </summary>
             async void showIngredients(View view)
             {
@@ -80,7 +82,14 @@ namespace QUARENEX.Mobiles.Android.Adapters
                             recipe.Details = catalog.RecipeDetails;
                         }
                     }
-                    view.FindViewById<TextView>(Resource.Id.txtIngredients).Text = string.Join("\n", recipe.Ingredients.Select(x => x.Item.IngredientName));
+                    var layoutIngredients = view.FindViewById<LinearLayout>(Resource.Id.layoutIngredients);
+                    foreach (var ingredient in recipe.Ingredients)
+                    {
+                        var txtIngredient = (TextView)LayoutInflater.From(ParentActivity).Inflate(Resource.Layout.item_ingredient, layoutIngredients, false);
+                        txtIngredient.Text = ingredient.Item.IngredientName;
+                        txtIngredient.Click += (sender, e) => ((MainActivity)ParentActivity).ShowIngredient(_recipeHolder, ingredient);
+                        layoutIngredients.AddView(txtIngredient);
+                    }
                 }
                 catch (Exception ex)
                 {
