@@ -134,6 +134,11 @@ namespace ShopServer
                 var hasChild = children.Count > 0 && !f.Narrowed;
                 var cutoff = hasChild ? 0 : Products(r, f).Select(p => p.CutoffHours).DefaultIfEmpty().Max();
                 var all = hasChild ? new List<Product>() : Products(r, f).ToList();
+                // A scanned code is a product's barcode (its SKU): an exact match, which is left out, and "out of stock", when none is in stock.
+                var scanned = r["isScanned"] == "True";
+                if (scanned) all.RemoveAll(p => !string.Equals(p.Sku, f.Search, StringComparison.OrdinalIgnoreCase));
+                var outOfStock = all.Count > 0 && all.All(p => p.Stock <= 0);
+                if (scanned) all.RemoveAll(p => p.Stock <= 0);
                 int pageNumber = r.Int("pageNumber", -1), pageSize = r.Int("pageSize", S.PageSize);
                 var page = pageNumber < 0 ? all : all.Skip(pageNumber * pageSize).Take(pageSize).ToList();
                 return new
@@ -150,7 +155,7 @@ namespace ShopServer
                     search = f.Search,
                     mode = r["filterMode"],
                     CCI = CartItems(r.C),
-                    isOutOfStock = all.Count > 0 && all.All(p => p.Stock <= 0),
+                    isOutOfStock = outOfStock,
                     CurrentCutoffTime = cutoff,
                     DeliveryOnSet = _st.HasSlot(r.C),
                     CutoffTimeEnough = !_st.HasSlot(r.C) || _st.SlotTimes(r.C.Week, r.C.Day, r.C.SlotId).from >= DateTime.Now.AddHours(cutoff),

@@ -115,4 +115,15 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
         Assert.Contains(GridRow + "\"Tomatoes on the Vine\"", tomatoes);
         Assert.DoesNotContain(GridRow + "\"Romaine Lettuce\"", tomatoes);
     }
+
+    [Fact]
+    public void ScannedBarcodeOpensItsProductOrTellsWhyNot()
+    {
+        var replies = Replies(Run(_shop.Url, "tap btnSearch", "tap btnScan", "scan SKU-1009", "screen",
+            "tap btnSearch", "tap btnScan", "scan SKU-1008", "dialog OK", "tap btnSearch", "tap btnScan", "scan 0123456789"));
+
+        Assert.Contains("detailPager NonSwipeableViewPager page 0 of 1\n        imgProduct ImageView\n        txtProductName TextView \"Whole Milk Gallon\"", replies[4]);
+        Assert.Contains("dialog: Product is out of stock", replies[7]);
+        Assert.Contains("dialog: Product not found", replies[11]);
+    }
 }

@@ -17,6 +17,7 @@ using QUARENEX.Mobiles.Enums;
 using QUARENEX.Mobiles.Helpers;
 using QUARENEX.Mobiles.Models;
 using QUARENEX.Mobiles.Services.Contexts;
+using ZXing.Mobile;
 
 namespace QUARENEX.Mobiles.Android.Activities
 {
@@ -37,7 +38,7 @@ namespace QUARENEX.Mobiles.Android.Activities
         private LeftMenuFragment _leftMenuFragment;
 
         private View leftMenuLayout, searchLayout, detailsLayout;
-        private ImageButton btnMenu, btnSearch, btnUserMenu;
+        private ImageButton btnMenu, btnSearch, btnScan, btnUserMenu;
         private Button btnSeeAll, btnCart, btnHome, btnBack, btnSpecials, btnFavorites, btnRecipes, btnPrevDetail, btnNextDetail;
         private EditText etSearch;
         private ListView lstSearchResult, lstUserMenu, lstDeliMenu;
@@ -56,6 +57,7 @@ namespace QUARENEX.Mobiles.Android.Activities
             base.OnCreate(savedInstanceState);
 
             SetContentView(Resource.Layout.activity_main);
+            MobileBarcodeScanner.Initialize(Application);
 
             initControls();
         }
@@ -90,6 +92,8 @@ namespace QUARENEX.Mobiles.Android.Activities
                 etSearch.ImeOptions = ImeAction.Search;
                 etSearch.TextChanged += EtSearch_TextChanged;
                 etSearch.EditorAction += EtSearch_EditorAction;
+                btnScan = FindViewById<ImageButton>(Resource.Id.btnScan);
+                btnScan.Click += BtnScan_Click;
 
                 lstSearchResult = FindViewById<ListView>(Resource.Id.lstSearchResult);
                 lstSearchResult.ItemClick += (sender, e) => OpenProductDetail(searchProducts, e.Position);
@@ -433,6 +437,30 @@ namespace QUARENEX.Mobiles.Android.Activities
             detailsLayout.Visibility = ViewStates.Gone;
             ProductCatalogViewModel.Instance.IsSeeAll = true;
             _catalogFragment.SearchWithQuery(query, false);
+        }
+
+        /// <summary>
+        /// The camera reads a product's barcode, which the catalog looks up as a scan: one product
+        /// opens its page, none tells "not found" or "out of stock".
+        /// </summary>
+        private async void BtnScan_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                var result = await new MobileBarcodeScanner().Scan();
+                if (result == null || string.IsNullOrEmpty(result.Text))
+                {
+                    return;
+                }
+
+                HideSearchBar(true);
+                leavePage();
+                _catalogFragment.SearchWithQuery(result.Text, true);
+            }
+            catch (Exception ex)
+            {
+                DialogHelper.ShowErrorDialog(this, this, ex, "MainActivity.BtnScan_Click");
+            }
         }
 
         private void SearchResultViewModel_OnSearchResultUpdated(SearchResultViewModel searchResult)

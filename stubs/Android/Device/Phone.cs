@@ -94,7 +94,7 @@ namespace Android.Device
             var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
             var args = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             int N(int i) => args.Length > i ? int.Parse(args[i]) : 0;
-            if (args.Length == 0 && Array.IndexOf(new[] { "tap", "type", "item", "check", "dialog", "web" }, command) >= 0)
+            if (args.Length == 0 && Array.IndexOf(new[] { "tap", "type", "item", "check", "dialog", "web", "scan" }, command) >= 0)
                 return "usage: " + command + " needs an argument";
             try
             {
@@ -126,13 +126,15 @@ namespace Android.Device
                     return Dialog(rest);
                 case "web":
                     return Web(args[0], args.Length > 1 ? args[1] : "");
+                case "scan":
+                    return Do(() => Camera.Show(rest));
                 case "back":
                     return Back();
                 case "quit":
                     Ended = true;
                     return "bye";
                 default:
-                    return "unknown command: " + command + " (screen, tap ID [N], type ID TEXT, item ID N, check ID [N], dialog TEXT, web ID URL, back, quit)";
+                    return "unknown command: " + command + " (screen, tap ID [N], type ID TEXT, item ID N, check ID [N], dialog TEXT, web ID URL, scan CODE, back, quit)";
             }
         }
 
@@ -153,7 +155,7 @@ namespace Android.Device
             {
                 Report(e);
             }
-            if (!Ui.WaitIdle(QuietTime, TimeLimit, () => dialogs.Count > 0))
+            if (!Ui.WaitIdle(QuietTime, TimeLimit, () => dialogs.Count > 0 || Camera.Waiting))
                 Log("still busy after " + TimeLimit.TotalSeconds + " s");
             lock (log)
                 return string.Join(Environment.NewLine, log);
