@@ -17,6 +17,7 @@ using QUARENEX.Mobiles.Enums;
 using QUARENEX.Mobiles.Helpers;
 using QUARENEX.Mobiles.Models;
 using QUARENEX.Mobiles.Services.Contexts;
+using ZXing.Mobile;
 
 namespace QUARENEX.Mobiles.Android.Activities
 {
@@ -37,7 +38,7 @@ namespace QUARENEX.Mobiles.Android.Activities
         private LeftMenuFragment _leftMenuFragment;
 
         private View leftMenuLayout, searchLayout, detailsLayout;
-        private ImageButton btnMenu, btnSearch, btnUserMenu;
+        private ImageButton btnMenu, btnSearch, btnScan, btnUserMenu;
         private Button btnSeeAll, btnCart, btnHome, btnBack, btnSpecials, btnFavorites, btnRecipes, btnPrevDetail, btnNextDetail;
         private EditText etSearch;
         private ListView lstSearchResult, lstUserMenu, lstDeliMenu;
@@ -56,6 +57,7 @@ namespace QUARENEX.Mobiles.Android.Activities
             base.OnCreate(savedInstanceState);
 
             SetContentView(Resource.Layout.activity_main);
+            MobileBarcodeScanner.Initialize(Application);
 
             initControls();
         }
@@ -90,6 +92,8 @@ namespace QUARENEX.Mobiles.Android.Activities
                 etSearch.ImeOptions = ImeAction.Search;
                 etSearch.TextChanged += EtSearch_TextChanged;
                 etSearch.EditorAction += EtSearch_EditorAction;
+                btnScan = FindViewById<ImageButton>(Resource.Id.btnScan);
+                btnScan.Click += BtnScan_Click;
 
                 lstSearchResult = FindViewById<ListView>(Resource.Id.lstSearchResult);
                 lstSearchResult.ItemClick += (sender, e) => OpenProductDetail(searchProducts, e.Position);
@@ -105,7 +109,7 @@ namespace QUARENEX.Mobiles.Android.Activities
                 lstDeliMenu = FindViewById<ListView>(Resource.Id.lstDeliMenu);
                 lstDeliMenu.ItemClick += (sender, e) =>
                 {
-                    hidePanels();
+                    leavePage();
                     _catalogFragment.AddParameter(DeliCatalogViewModel.Instance.Items[e.Position]);
                 };
                 DeliCatalogViewModel.Instance.OnDeliCatalogUpdated += DeliCatalogViewModel_OnDeliCatalogUpdated;
@@ -123,13 +127,14 @@ namespace QUARENEX.Mobiles.Android.Activities
                 btnBack = FindViewById<Button>(Resource.Id.btnBack);
                 btnBack.Click += (sender, e) =>
                 {
-                    hidePanels();
+                    leavePage();
                     _catalogFragment.GoBack();
                 };
                 btnSpecials = FindViewById<Button>(Resource.Id.btnSpecials);
                 btnSpecials.Click += (sender, e) =>
                 {
-                    hidePanels();
+                    leavePage();
+                    UpdateBottomButtons(0);
                     _catalogFragment.GetSpecials();
                 };
                 btnFavorites = FindViewById<Button>(Resource.Id.btnFavorites);
@@ -137,7 +142,7 @@ namespace QUARENEX.Mobiles.Android.Activities
                 btnRecipes = FindViewById<Button>(Resource.Id.btnRecipes);
                 btnRecipes.Click += (sender, e) =>
                 {
-                    hidePanels();
+                    leavePage();
                     _catalogFragment.GetRecipes();
                 };
 
@@ -146,6 +151,18 @@ namespace QUARENEX.Mobiles.Android.Activities
             catch (Exception ex)
             {
                 DialogHelper.ShowErrorDialog(this, this, ex, "MainActivity.initControls");
+            }
+        }
+
+        /// <summary>
+        /// Back from the cart screen, the tiles and the open product show the cart as it is now.
+        /// </summary>
+        protected override void OnResume()
+        {
+            base.OnResume();
+            if (ClientShoppingCartViewModel.Instance.IsLoaded)
+            {
+                UpdateWithCart();
             }
         }
 
@@ -278,6 +295,17 @@ namespace QUARENEX.Mobiles.Android.Activities
         }
 
         /// <summary>
+        /// A recipe's ingredient: its products in the catalog, under the recipe's and the
+        /// ingredient's breadcrumbs.
+        /// </summary>
+        public void ShowIngredient(RecipeProductItemHolder recipe, RecipeIngredientItemHolder ingredient)
+        {
+            leavePage();
+            _catalogFragment.ShowLoadingOverlay();
+            ProductCatalogViewModel.Instance.AddParameters(new List<AjaxFilterItemHolder> { recipe, ingredient });
+        }
+
+        /// <summary>
         /// Shows the store's deli menus; the list arrives from the server.
         /// </summary>
         public void OpenDeliMenu(AjaxFilterItemHolder holder)
@@ -316,27 +344,42 @@ namespace QUARENEX.Mobiles.Android.Activities
             }
         }
 
+        /// <summary>
+        /// The cart has changed: the listed products' quantities in it onto their tiles, and the
+        /// open product page's.
+        /// </summary>
+        public void UpdateWithCart()
+        {
+            foreach (var holder in ProductCatalogViewModel.Instance.Catalog.Products)
+            {
+                int inCart = ClientShoppingCartViewModel.Instance.QuantityInCart(holder.Item.Catalog.StoreProductId);
+                holder.Item.Catalog.CartQuantity = inCart > 0 ? inCart : (int?)null;
+            }
+            _catalogFragment.UpdateProductListWithCart();
+            detailsFragment?.UpdateProductDetailWithCart();
+        }
+
         public void BreadCrumbMenuClicked(AjaxFilterParameterModel parameter)
         {
-            hidePanels();
+            leavePage();
             _catalogFragment.GotoCategory(parameter.Type == AjaxFilterParameterType.Category ? parameter.Value1 : 0);
         }
 
         public void ParentCategoryClicked(int parentCategoryId)
         {
-            hidePanels();
+            leavePage();
             _catalogFragment.GotoCategory(parentCategoryId);
         }
 
         public void MenuClicked(NavigationMenuCategoryItemHolder item)
         {
-            hidePanels();
+            leavePage();
             _catalogFragment.AddParameter(item);
         }
 
         public void RecipeMenuClicked(RecipeNavigationMenuCategoryItemHolder item)
         {
-            hidePanels();
+            leavePage();
             _catalogFragment.GotoRecipeCategory(item);
         }
         #endregion
@@ -394,6 +437,30 @@ namespace QUARENEX.Mobiles.Android.Activities
             detailsLayout.Visibility = ViewStates.Gone;
             ProductCatalogViewModel.Instance.IsSeeAll = true;
             _catalogFragment.SearchWithQuery(query, false);
+        }
+
+        /// <summary>
+        /// The camera reads a product's barcode, which the catalog looks up as a scan: one product
+        /// opens its page, none tells "not found" or "out of stock".
+        /// </summary>
+        private async void BtnScan_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                var result = await new MobileBarcodeScanner().Scan();
+                if (result == null || string.IsNullOrEmpty(result.Text))
+                {
+                    return;
+                }
+
+                HideSearchBar(true);
+                leavePage();
+                _catalogFragment.SearchWithQuery(result.Text, true);
+            }
+            catch (Exception ex)
+            {
+                DialogHelper.ShowErrorDialog(this, this, ex, "MainActivity.BtnScan_Click");
+            }
         }
 
         private void SearchResultViewModel_OnSearchResultUpdated(SearchResultViewModel searchResult)
@@ -543,18 +610,20 @@ namespace QUARENEX.Mobiles.Android.Activities
 
         private void BtnFavorites_Click(object sender, EventArgs e)
         {
-            hidePanels();
+            leavePage();
             if (!WorkContext.Instance.IsAuthenticated)
             {
                 OpenLogin();
                 return;
             }
+            // The catalog leaves the bottom buttons to these two pages' own buttons.
+            UpdateBottomButtons(0);
             _catalogFragment.GetFavorites();
         }
 
         private void goHome()
         {
-            hidePanels();
+            leavePage();
             HideSearchBar(true);
             _catalogFragment.ClearData();
         }
@@ -624,6 +693,15 @@ namespace QUARENEX.Mobiles.Android.Activities
             leftMenuLayout.Visibility = ViewStates.Gone;
             lstUserMenu.Visibility = ViewStates.Gone;
             lstDeliMenu.Visibility = ViewStates.Gone;
+        }
+
+        /// <summary>
+        /// The catalog goes elsewhere: the panels over it close, the product or recipe page too.
+        /// </summary>
+        private void leavePage()
+        {
+            hidePanels();
+            detailsLayout.Visibility = ViewStates.Gone;
         }
 
         private void dismissKeyboard()

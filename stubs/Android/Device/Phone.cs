@@ -95,7 +95,7 @@ namespace Android.Device
             var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
             var args = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             int N(int i) => args.Length > i ? int.Parse(args[i]) : 0;
-            if (args.Length == 0 && Array.IndexOf(new[] { "tap", "type", "item", "check", "dialog", "web" }, command) >= 0)
+            if (args.Length == 0 && Array.IndexOf(new[] { "tap", "type", "item", "check", "dialog", "web", "scan" }, command) >= 0)
                 return "usage: " + command + " needs an argument";
             try
             {
@@ -129,13 +129,15 @@ namespace Android.Device
                     return Web(args[0], args.Length > 1 ? args[1] : "");
                 case "gps":
                     return args.Length < 2 ? "usage: gps LAT LNG" : Gps(double.Parse(args[0], CultureInfo.InvariantCulture), double.Parse(args[1], CultureInfo.InvariantCulture));
+                case "scan":
+                    return Do(() => Camera.Show(rest));
                 case "back":
                     return Back();
                 case "quit":
                     Ended = true;
                     return "bye";
                 default:
-                    return "unknown command: " + command + " (screen, tap ID [N], type ID TEXT, item ID N, check ID [N], dialog TEXT, web ID URL, gps LAT LNG, back, quit)";
+                    return "unknown command: " + command + " (screen, tap ID [N], type ID TEXT, item ID N, check ID [N], dialog TEXT, web ID URL, gps LAT LNG, scan CODE, back, quit)";
             }
         }
 
@@ -156,7 +158,7 @@ namespace Android.Device
             {
                 Report(e);
             }
-            if (!Ui.WaitIdle(QuietTime, TimeLimit, () => dialogs.Count > 0))
+            if (!Ui.WaitIdle(QuietTime, TimeLimit, () => dialogs.Count > 0 || Camera.Waiting))
                 Log("still busy after " + TimeLimit.TotalSeconds + " s");
             lock (log)
                 return string.Join(Environment.NewLine, log);
@@ -209,6 +211,13 @@ namespace Android.Device
                     throw new DeviceException(id + " has " + rows.Count + " rows");
                 if (!rows[n].PerformClick())
                     throw new DeviceException("row " + n + " of " + id + " does nothing when tapped");
+            }
+            else if (view is AndroidX.ViewPager.Widget.ViewPager pager && pager.Adapter != null)
+            {
+                // A swipe to page n.
+                if (n < 0 || n >= pager.Adapter.Count)
+                    throw new DeviceException(id + " has " + pager.Adapter.Count + " pages");
+                pager.CurrentItem = n;
             }
             else
                 throw new DeviceException(id + " is not a list");

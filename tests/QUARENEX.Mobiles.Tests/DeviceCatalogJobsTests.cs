@@ -1,0 +1,129 @@
+using Xunit;
+using static QUARENEX.Mobiles.Tests.DeviceRunner;
+
+namespace QUARENEX.Mobiles.Tests;
+
+/// <summary>The catalog's promotions, specials, favorites, product and recipe pages and the scanner, on the device.</summary>
+public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
+{
+    readonly ShopServerFixture _shop;
+
+    public DeviceCatalogJobsTests(ShopServerFixture shop) => _shop = shop;
+
+    [Fact]
+    public void HomeSlideAndCategoryBannerOpenTheirPagesInTheApp()
+    {
+        var replies = Replies(Run(_shop.Url, "item carousel 2", "tap imgBanner", "screen", "tap btnHome", "item gridCatalog 2", "tap imgBanner 1", "screen"));
+
+        Assert.Contains("txtName TextView \"Recipes\"", replies[3]);
+        Assert.Contains("txtTitle TextView \"Apple Crumble\"", replies[3]);
+        var meat = replies[7];
+        Assert.Contains("txtName TextView \"Meat\"", meat);
+        Assert.Contains(GridRow + "\"Beef Brisket\"", meat);
+        Assert.DoesNotContain("sent to another app", replies[6]);
+    }
+
+    [Fact]
+    public void BackKeyLeavesTheWeeklySpecials()
+    {
+        var replies = Replies(Run(_shop.Url, "tap btnSpecials", "screen", "back", "screen"));
+
+        Assert.Contains(GridRow + "\"Chocolate Babka\"", replies[2]);
+        Assert.DoesNotContain(GridRow + "\"Challah\"", replies[2]);
+        Assert.Contains("txtCategoryName TextView \"Dairy\"", replies[4]);
+    }
+
+    [Fact]
+    public void BackButtonLeavesTheCustomersFavorites()
+    {
+        var replies = Replies(Run(_shop.Url, AsCustomer("tap btnFavorites", "screen", "tap btnBack", "screen")));
+
+        Assert.Contains(GridRow + "\"Whole Milk Gallon\"", replies[7]);
+        Assert.DoesNotContain(GridRow + "\"Almond Milk\"", replies[7]);
+        Assert.Contains("txtCategoryName TextView \"Dairy\"", replies[9]);
+    }
+
+    [Fact]
+    public void DrawerStartsAtHomeAndItsBackGoesUpOneLevel()
+    {
+        var replies = Replies(Run(_shop.Url, "item gridCatalog 2", "item gridCatalog 2", "tap btnMenu", "screen", "tap btnParentCategory", "screen"));
+
+        var drawer = replies[4];
+        Assert.Contains("txtMenu TextView \"Home\"", drawer);
+        Assert.DoesNotContain("txtMenu TextView \"Produce\"", drawer);
+        Assert.Contains("txtParentCategory TextView \"Cheese\"", drawer);
+        Assert.Contains("txtCategoryName TextView \"Milk\"", replies[6]);
+    }
+
+    [Fact]
+    public void PassoverModeListsOnlyCategoriesWithPassoverProducts()
+    {
+        var replies = Replies(Run(_shop.Url, "tap BtnPassover", "screen", "item gridCatalog 2", "screen"));
+
+        Assert.DoesNotContain("\"Bakery\"", replies[2]);
+        Assert.Contains("txtCategoryName TextView \"Milk\"", replies[4]);
+        Assert.DoesNotContain("\"Cheese\"", replies[4]);
+    }
+
+    [Fact]
+    public void BakeryShowsItsPreOrderNoticeAndTheDeliCategoryOpensTheDeliMenu()
+    {
+        var replies = Replies(Run(_shop.Url, "item gridCatalog 3", "screen", "tap btnHome", "item gridCatalog 5", "screen"));
+
+        Assert.Contains("txtSiteMessage TextView \"Bakery items require pre-order 2 days in advance", replies[2]);
+        Assert.Contains("txtName TextView \"Shabbos Menu\"", replies[5]);
+    }
+
+    [Fact]
+    public void ProductPageDrawsItsTemplateAndClosesWhenTheCatalogGoesHome()
+    {
+        var replies = Replies(Run(_shop.Url, "item gridCatalog 3", "item gridCatalog 1", "check chbBtn 1", "tap btnPlus", "screen", "tap btnHome", "screen"));
+
+        var challah = replies[5];
+        Assert.Contains("TextView \"Topping\"", challah);
+        Assert.Contains("chbBtn CheckBox \"Sesame [+$0.50]\" [x]", challah);
+        Assert.Contains("txtPrice TextView \"$6.49\"", challah);
+        Assert.Contains("txtQuantity TextView \"2\"", challah);
+        Assert.DoesNotContain("detailsLayout", replies[7]);
+    }
+
+    [Fact]
+    public void CustomerAddsTheChosenToppingAndQuantityAndIsToldWhatIsOutOfStock()
+    {
+        var replies = Replies(Run(_shop.Url, AsCustomer(
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave",
+            "tap btnHome", "item gridCatalog 3", "screen", "tap btnAddToCart 0", "check chbBtn 1", "tap btnPlus", "tap btnAddToCart 4", "screen",
+            "tap btnCart", "screen", "back", "tap btnHome", "item gridCatalog 1", "item gridCatalog 2", "tap btnAddToCart 3")));
+
+        Assert.Contains("btnAddToCart Button \"Select\"", replies[14]);
+        var added = replies[19];
+        Assert.Contains("txtInCart TextView \"2 in cart\"", added);
+        Assert.Contains("chbBtn CheckBox \"Sesame [+$0.50]\" [x]", added);
+        Assert.Contains("txt_total_price TextView \"$12.98\"", replies[21]);
+        Assert.Contains("dialog: Organic Baby Spinach is out of stock.", replies[26]);
+    }
+
+    [Fact]
+    public void RecipeListsItsIngredientsAndATappedOneShowsItsProducts()
+    {
+        var replies = Replies(Run(_shop.Url, "tap btnRecipes", "item gridCatalog 3", "screen", "tap txtIngredient 1", "screen"));
+
+        Assert.Contains("txtIngredient TextView \"Tomatoes\"", replies[3]);
+        Assert.Contains("txtIngredient TextView \"Baby spinach\"", replies[3]);
+        var tomatoes = replies[5];
+        Assert.Contains("txtName TextView \"Tomatoes\"", tomatoes);
+        Assert.Contains(GridRow + "\"Tomatoes on the Vine\"", tomatoes);
+        Assert.DoesNotContain(GridRow + "\"Romaine Lettuce\"", tomatoes);
+    }
+
+    [Fact]
+    public void ScannedBarcodeOpensItsProductOrTellsWhyNot()
+    {
+        var replies = Replies(Run(_shop.Url, "tap btnSearch", "tap btnScan", "scan SKU-1009", "screen",
+            "tap btnSearch", "tap btnScan", "scan SKU-1008", "dialog OK", "tap btnSearch", "tap btnScan", "scan 0123456789"));
+
+        Assert.Contains("detailPager NonSwipeableViewPager page 0 of 1\n        imgProduct ImageView\n        txtProductName TextView \"Whole Milk Gallon\"", replies[4]);
+        Assert.Contains("dialog: Product is out of stock", replies[7]);
+        Assert.Contains("dialog: Product not found", replies[11]);
+    }
+}
