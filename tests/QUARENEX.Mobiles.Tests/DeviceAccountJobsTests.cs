@@ -20,7 +20,7 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
         {
             var replies = Replies(Run(shop.Url, AsCustomer(
                 "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave",
-                "tap btnAddToCart 0", "tap btnHome", "item gridCatalog 3", "tap btnAddToCart 0", "tap btnHome", "item gridCatalog 2", "item gridCatalog 1",
+                "tap btnAddToCart 0", "tap btnHome", "item gridCatalog 3", "tap btnAddToCart 1", "tap btnHome", "item gridCatalog 2", "item gridCatalog 1",
                 "tap btnAddToCart 1", "tap btnCart", "tap btn_checkout", "tap btn_continue",
                 "tap btnContinue", "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1", "tap ConfirmOrderBtnPlaceOrder", "screen",
                 "dialog No, Thanks", "tap btnDetail", "tap btn_cancel", "dialog YES")));

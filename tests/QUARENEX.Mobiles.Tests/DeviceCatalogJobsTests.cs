@@ -44,12 +44,13 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
     }
 
     [Fact]
-    public void DrawerStartsAtHomeAndItsBackGoesUpOneLevel()
+    public void DrawerStartsAtTheStoreAndItsBackGoesUpOneLevel()
     {
         var replies = Replies(Run(_shop.Url, "item gridCatalog 2", "item gridCatalog 2", "tap btnMenu", "screen", "tap btnParentCategory", "screen"));
 
         var drawer = replies[4];
-        Assert.Contains("txtMenu TextView \"Home\"", drawer);
+        // With two stores the root entry is the store's name.
+        Assert.Contains("txtMenu TextView \"GREENFIELD\"", drawer);
         Assert.DoesNotContain("txtMenu TextView \"Produce\"", drawer);
         Assert.Contains("txtParentCategory TextView \"Cheese\"", drawer);
         Assert.Contains("txtCategoryName TextView \"Milk\"", replies[6]);
