@@ -261,9 +261,6 @@ namespace QUARENEX.Mobiles.Android.Activities
             StartActivityForResult(new Intent(this, typeof(DeliverOnActivity)), DELIVERON_REQUEST_CODE);
         }
 
-        /// <summary>
-        /// A position outside the list (e.g. -1 from a failed search) opens the nearest product.
-        /// </summary>
         public void OpenProductDetail(ObservableCollection<ProductItemHolder> products, int position)
         {
             if (products == null || products.Count == 0)
@@ -275,7 +272,7 @@ namespace QUARENEX.Mobiles.Android.Activities
             {
                 _ocProductItemHolder = products,
                 _productDetailType = ProductDetailType.Catalog,
-                _currentHolderPosition = Math.Min(Math.Max(position, 0), products.Count - 1)
+                _currentHolderPosition = position
             });
         }
 
@@ -290,7 +287,7 @@ namespace QUARENEX.Mobiles.Android.Activities
             {
                 _recipeCatalogViewModel = recipeCatalogViewModel,
                 _productDetailType = ProductDetailType.Recipe,
-                _currentHolderPosition = Math.Max(position, 0)
+                _currentHolderPosition = position
             });
         }
 

@@ -37,7 +37,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
             _layoutResourceId = layoutResourceId;
             _productHolders = productHolders;
             _listener = listener;
-            _mode = Math.Max(mode, 1);
+            _mode = mode;
         }
 
         /// <summary>
