@@ -25,6 +25,9 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
                 "tap btnContinue", "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1", "tap ConfirmOrderBtnPlaceOrder", "screen",
                 "dialog No, Thanks", "tap btnDetail", "tap btn_cancel", "dialog YES")));
 
+            Assert.Contains("finished LoginActivity", replies[5]);
+            Assert.Contains("started DeliverOnActivity", replies[8]);
+            Assert.Contains("finished DeliverOnActivity", replies[11]);
             Assert.Contains("started CheckoutActivity", replies[21]);
             Assert.Contains("started ShippingMethodActivity", replies[22]);
             Assert.Contains("started PaymentInformationActivity", replies[23]);

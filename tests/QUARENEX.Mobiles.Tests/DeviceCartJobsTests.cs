@@ -37,15 +37,21 @@ public class DeviceCartJobsTests : IClassFixture<ShopServerFixture>
     }
 
     [Fact]
-    public void ACouponUnderItsMinimumIsRefusedWithTheReasonShown()
+    public void ACouponUnderItsMinimumIsRefusedWithTheReasonShownAndAnItemOpensItsProduct()
     {
         var replies = Replies(Run(_shop.Url, AsCustomer(
             "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave",
-            "tap btnAddToCart 0", "tap btnCart", "type et_coupon FIVEOFF", "tap btn_apply", "screen")));
+            "tap btnAddToCart 0", "tap btnCart", "type et_coupon FIVEOFF", "tap btn_apply", "screen", "tap txtProductName 0", "screen")));
 
         var cart = replies[16];
+        Assert.Contains("txt_deliver_on_value TextView \"", cart);
+        Assert.Contains("txtProductName TextView \"Whole Milk Gallon\"", cart);
         Assert.Contains("txt_coupon_status TextView \"Coupon FIVEOFF needs a subtotal of $40.00.\"", cart);
         Assert.DoesNotContain("btn_remove", cart);
+        Assert.Contains("finished CartActivity", replies[17]);
+        var product = replies[18];
+        Assert.Contains("txtName TextView \"Milk\"", product);
+        Assert.Contains("txtDescription TextView \"Fresh whole milk, one gallon.\"", product);
     }
 
     [Fact]

@@ -55,25 +55,4 @@ public class DeviceJobsTests : IClassFixture<ShopServerFixture>
             Assert.Contains(GridRow + $"\"{product}\"", replies[5]);
         Assert.DoesNotContain("category_item_layout", replies[5]);
     }
-
-    [Fact]
-    public void SignedInCustomerBooksASlotAddsAProductSeesItInTheCartAndOpensItsProduct()
-    {
-        var replies = Replies(Run(_shop.Url, AsCustomer(
-            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0",
-            "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave", "tap btnAddToCart 0", "tap btnCart", "screen",
-            "tap txtProductName 0", "screen")));
-
-        Assert.Contains("finished LoginActivity", replies[5]);
-        Assert.Contains("started DeliverOnActivity", replies[8]);
-        Assert.Contains("finished DeliverOnActivity", replies[11]);
-        var cart = replies[14];
-        Assert.StartsWith("screen\nCartActivity", cart);
-        Assert.Contains("txt_deliver_on_value TextView \"", cart);
-        Assert.Contains("txtProductName TextView \"Whole Milk Gallon\"", cart);
-        Assert.Contains("finished CartActivity", replies[15]);
-        var product = replies[16];
-        Assert.Contains("txtName TextView \"Milk\"", product);
-        Assert.Contains("txtDescription TextView \"Fresh whole milk, one gallon.\"", product);
-    }
 }

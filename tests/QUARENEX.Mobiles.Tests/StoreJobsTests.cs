@@ -6,7 +6,6 @@ using QUARENEX.Mobiles.Services.Authorization;
 using QUARENEX.Mobiles.Services.Contexts;
 using QUARENEX.Mobiles.Store;
 using Xunit;
-using static QUARENEX.Mobiles.Models.CheckoutViewModel;
 
 namespace QUARENEX.Mobiles.Tests;
 
@@ -68,20 +67,6 @@ public class StoreJobsTests
     }
 
     [Fact]
-    public async Task CatalogListsACategoryAndASearch()
-    {
-        var pager = new sPagingModel { PageNumber = 1 };
-        var milk = new AjaxFilterParameters { new AjaxFilterParameterModel { Type = AjaxFilterParameterType.Category, Value1 = 21 } };
-
-        var category = await StoreClient.Instance.GetProductListAsync(pager, milk);
-        var search = await StoreClient.Instance.GetProductListAsync(pager, null, "cheddar");
-
-        Assert.Contains(category.productsList, p => p.N == "Whole Milk Gallon");
-        Assert.DoesNotContain(category.productsList, p => p.N == "Challah");
-        Assert.Equal("Cheddar Cheese 8 oz", Assert.Single(search.productsList).N);
-    }
-
-    [Fact]
     public async Task AddedProductsComeBackInTheCart()
     {
         await SignIn();
@@ -114,47 +99,5 @@ public class StoreJobsTests
         Assert.Equal(string.Empty, DeliveryViewModel.Instance.DeliverySettingsModel.DeliveryDate);
         await DeliveryViewModel.Instance.GetDeliverySettings();
         Assert.True(DeliveryViewModel.Instance.DeliverySettingsModel.selectedTimeSlotId <= 0);
-    }
-
-    [Fact]
-    public async Task CheckoutStepsPlaceAnOrderThatCanBeReordered()
-    {
-        await SignIn();
-        await FillCart(1012, 3);
-        var (day, slot) = await ChooseDelivery();
-        var checkout = new CheckoutViewModel();
-        await checkout.GetShippingForm();
-
-        Assert.True(await checkout.SaveShipping(new SaveShippingInfoModel
-        {
-            shippingAddressId = DeliveryViewModel.Instance.SelectedAddressId,
-            weekNumber = day.weekNumber,
-            dayOfWeek = day.dayOfWeek,
-            timeSlotId = slot.TimeSlot.Id,
-            customerDeliveryType = (int)CustomerDeliveryType.Delivery,
-            serviceAreaId = DeliveryViewModel.Instance.SelectedServiceAreaId
-        }));
-        Assert.Equal(ActiveStepType.ShippingMethod, checkout.CurrentStep);
-        var method = checkout.ShippingMethodModel.ShippingMethods.First();
-        Assert.True(await checkout.SaveShippingMethod($"{method.Name}___{method.ShippingRateComputationMethodSystemName}"));
-        Assert.Equal(ActiveStepType.PaymentInfo, checkout.CurrentStep);
-        Assert.True(await checkout.SavePaymentInformation(new CheckoutPaymentModel
-        {
-            creditCardId = checkout.CustomerCardListModel.CCList.First().Id,
-            billingAddressId = checkout.PaymentInfoModel.BilingAddresses.First().Id
-        }));
-        Assert.Equal(ActiveStepType.ConfirmOrder, checkout.CurrentStep);
-        Assert.True(await checkout.ConfirmOrder("", "", "", "Cheese night", "", "", checkout.paymentInfoJSON, "Android", ""));
-        Assert.Equal(ActiveStepType.OrderPlaced, checkout.CurrentStep);
-
-        var order = (await StoreClient.Instance.GetOrdersAsync()).Orders.Single(o => o.OrderName == "Cheese night");
-        var detail = await StoreClient.Instance.GetOrderDetailAsync(order.Id);
-        Assert.Equal(3, detail.ProductItems.Single(i => i.ProductName == "Cheddar Cheese 8 oz").Quantity);
-
-        await ClientShoppingCartViewModel.Instance.UpdateData();
-        Assert.Empty(ClientShoppingCartViewModel.Instance.CartRenderModel.cart.cartItems);
-        Assert.True(await StoreClient.Instance.Reorder(order.Id));
-        await ClientShoppingCartViewModel.Instance.UpdateData();
-        Assert.Equal(3, ClientShoppingCartViewModel.Instance.CartRenderModel.cart.cartItems.Single(x => x.storeProductId == 1012).quantity);
     }
 }
