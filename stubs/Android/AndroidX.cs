@@ -47,8 +47,6 @@ namespace AndroidX.Fragment.App
 
         public int Id => ContainerId;
 
-        public Fragment ParentFragment => Manager?.Parent;
-
         public FragmentManager FragmentManager => Manager;
 
         public FragmentManager ChildFragmentManager => children ??= new FragmentManager(Activity, this);
@@ -218,8 +216,6 @@ namespace AndroidX.Fragment.App
             return null;
         }
 
-        public bool ExecutePendingTransactions() => true;
-
         internal View HostView => Parent != null ? Parent.View : Activity.ContentFrame;
 
         internal void MoveTo(int state)
@@ -302,8 +298,6 @@ namespace AndroidX.Fragment.App
             Phone.Post(CommitNow);
             return 0;
         }
-
-        public int CommitAllowingStateLoss() => Commit();
 
         public void CommitNow()
         {
@@ -499,10 +493,6 @@ namespace AndroidX.RecyclerView.Widget
 
         public void SetLayoutManager(LayoutManager layout) => Manager = layout;
 
-        public void ScrollToPosition(int position)
-        {
-        }
-
         internal override void Layout()
         {
             foreach (var h in holders)
@@ -533,8 +523,6 @@ namespace AndroidX.RecyclerView.Widget
             public abstract void OnBindViewHolder(ViewHolder holder, int position);
 
             public void NotifyDataSetChanged() => Changed?.Invoke();
-
-            public void NotifyItemChanged(int position) => Changed?.Invoke();
         }
 
         public abstract class ViewHolder : Java.Lang.Object
@@ -547,8 +535,6 @@ namespace AndroidX.RecyclerView.Widget
             public View ItemView { get; }
 
             public int AdapterPosition { get; internal set; } = -1;
-
-            public int LayoutPosition => AdapterPosition;
         }
 
         public abstract class LayoutManager : Java.Lang.Object

@@ -421,12 +421,6 @@ namespace Android.App
                 return this;
             }
 
-            public Builder SetView(View view)
-            {
-                dialog.SetContentView(view);
-                return this;
-            }
-
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
             {
                 dialog.SetButton(-1, text, handler);
@@ -436,12 +430,6 @@ namespace Android.App
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler)
             {
                 dialog.SetButton(-2, text, handler);
-                return this;
-            }
-
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler)
-            {
-                dialog.SetButton(-3, text, handler);
                 return this;
             }
 

@@ -182,10 +182,7 @@ namespace Android.Content
         public bool GetBooleanExtra(string name, bool defaultValue) => extras?.Get(name, defaultValue) ?? defaultValue;
         public int GetIntExtra(string name, int defaultValue) => extras?.Get(name, defaultValue) ?? defaultValue;
         public long GetLongExtra(string name, long defaultValue) => extras?.Get(name, defaultValue) ?? defaultValue;
-        public double GetDoubleExtra(string name, double defaultValue) => extras?.Get(name, defaultValue) ?? defaultValue;
         public string GetStringExtra(string name) => extras?.GetString(name);
-
-        public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
 
         public override string ToString() => Component != null ? Component.Name : (Action + " " + Data).Trim();
     }
@@ -411,10 +408,6 @@ namespace Android.Content.Res
         public ScreenLayout ScreenLayout { get; set; } = ScreenLayout.SizeNormal;
 
         public int SmallestScreenWidthDp { get; set; } = 360;
-
-        public int ScreenWidthDp { get; set; } = 360;
-
-        public int ScreenHeightDp { get; set; } = 640;
     }
 
     public class Resources : Java.Lang.Object
@@ -428,8 +421,6 @@ namespace Android.Content.Res
         public string GetString(int id) => AppResources.GetString(id);
 
         public float GetDimension(int id) => AppResources.GetDimension(id) * DisplayMetrics.Density;
-
-        public int GetDimensionPixelSize(int id) => (int)GetDimension(id);
 
         public Drawable GetDrawable(int id) => new ResourceDrawable(id);
 

@@ -51,13 +51,10 @@ namespace Android.Graphics
         public byte G => (byte)(argb >> 8);
         public byte B => (byte)argb;
 
-        public static Color Black => new Color(unchecked((int)0xFF000000));
         public static Color Gray => new Color(unchecked((int)0xFF888888));
         public static Color Red => new Color(unchecked((int)0xFFFF0000));
         public static Color White => new Color(-1);
         public static Color Transparent => new Color(0);
-
-        public int ToArgb() => argb;
 
         public static implicit operator int(Color color) => color.argb;
 
@@ -409,7 +406,6 @@ namespace Android.Util
     {
         public float Density = 2;
         public float ScaledDensity = 2;
-        public int DensityDpi = 320;
         public int WidthPixels = 720;
         public int HeightPixels = 1280;
     }
@@ -417,7 +413,6 @@ namespace Android.Util
     public class TypedValue : Java.Lang.Object
     {
         public int Data;
-        public int ResourceId;
     }
 
     public interface IAttributeSet : Android.Runtime.IJavaObject
@@ -574,18 +569,13 @@ namespace Android.Locations
     public class LocationManager : Java.Lang.Object
     {
         public const string GpsProvider = "gps";
-        public const string NetworkProvider = "network";
 
         internal static readonly LocationManager Instance = new LocationManager();
         readonly List<ILocationListener> listeners = new List<ILocationListener>();
 
         public void RequestLocationUpdates(string provider, long minTime, float minDistance, ILocationListener listener) => listeners.Add(listener);
 
-        public void RemoveUpdates(ILocationListener listener) => listeners.Remove(listener);
-
         internal void Fix(Location location) => new List<ILocationListener>(listeners).ForEach(l => l.OnLocationChanged(location));
-
-        public Location GetLastKnownLocation(string provider) => null;
     }
 }
 

@@ -66,8 +66,6 @@ namespace Android.Views
 
         public bool FocusableInTouchMode { get; set; }
 
-        public bool Clickable { get; set; }
-
         public bool Selected { get; set; }
 
         public bool NestedScrollingEnabled { get; set; }
@@ -136,12 +134,6 @@ namespace Android.Views
             return true;
         }
 
-        public void ClearFocus()
-        {
-            if (Root.Host is Android.App.Activity activity && activity.CurrentFocus == this)
-                activity.CurrentFocus = null;
-        }
-
         public void GetHitRect(Rect outRect) => outRect.Set(0, 0, 0, 0);
 
         public void GetLocationInWindow(int[] outLocation)
@@ -196,8 +188,6 @@ namespace Android.Views
             public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & 0x3FFFFFFF) | (int)mode;
 
             public static int GetSize(int measureSpec) => measureSpec & 0x3FFFFFFF;
-
-            public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & unchecked((int)0xC0000000));
         }
 
         public void SetBackgroundColor(Color color) => BackgroundColor = color;
@@ -205,10 +195,6 @@ namespace Android.Views
         public void SetBackgroundResource(int resid) => BackgroundResource = resid;
 
         public void StartAnimation(Android.Views.Animations.Animation animation)
-        {
-        }
-
-        public void ClearAnimation()
         {
         }
 
@@ -315,9 +301,6 @@ namespace Android.Views
 
         public class LayoutParams : Java.Lang.Object
         {
-            public const int MatchParent = -1;
-            public const int WrapContent = -2;
-
             public LayoutParams(int width, int height)
             {
                 Width = width;

@@ -76,8 +76,6 @@ namespace Android.Widget
             this.filters = filters ?? new IInputFilter[0];
         }
 
-        public IInputFilter[] GetFilters() => filters;
-
         public void SetTextColor(Color color) => TextColor = color;
 
         public void SetTextSize(ComplexUnitType unit, float size) => TextSize = unit == ComplexUnitType.Px ? size : size * Resources.DisplayMetrics.ScaledDensity;
@@ -451,8 +449,6 @@ namespace Android.Widget
 
         public View SelectedView => SelectedItemPosition >= 0 && SelectedItemPosition < Rows.Count ? Rows[SelectedItemPosition] : null;
 
-        public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 && SelectedItemPosition < RowCount ? Core?.GetItem(SelectedItemPosition) : null;
-
         public event EventHandler<ItemClickEventArgs> ItemClick;
 
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
@@ -631,8 +627,6 @@ namespace Android.Widget
             ScheduleLayout();
         }
 
-        public IExpandableListAdapter ExpandableListAdapter => expandable;
-
         public bool ExpandGroup(int groupPos)
         {
             var added = expanded.Add(groupPos);
@@ -646,8 +640,6 @@ namespace Android.Widget
             ScheduleLayout();
             return removed;
         }
-
-        public bool IsGroupExpanded(int groupPosition) => expanded.Contains(groupPosition);
 
         internal override int RowCount => expandable == null ? base.RowCount : flat.Count;
 

@@ -1,5 +1,4 @@
-// Stand-in for the Xamarin.Firebase.Analytics binding (not served): records the events it is given.
-using System.Collections.Generic;
+// Stand-in for the Xamarin.Firebase.Analytics binding (not served): there is no analytics service here, so events go nowhere.
 using Android.Content;
 using Android.OS;
 
@@ -9,21 +8,18 @@ namespace Firebase.Analytics
     {
         static readonly FirebaseAnalytics Instance = new FirebaseAnalytics();
 
-        public static List<string> LoggedEvents { get; } = new List<string>();
-
-        public bool CollectionEnabled { get; private set; }
-        public long SessionTimeout { get; private set; }
-
         public static FirebaseAnalytics GetInstance(Context context) => Instance;
 
-        public void SetAnalyticsCollectionEnabled(bool enabled) => CollectionEnabled = enabled;
+        public void SetAnalyticsCollectionEnabled(bool enabled)
+        {
+        }
 
-        public void SetSessionTimeoutDuration(long milliseconds) => SessionTimeout = milliseconds;
+        public void SetSessionTimeoutDuration(long milliseconds)
+        {
+        }
 
         public void LogEvent(string name, Bundle parameters)
         {
-            if (CollectionEnabled)
-                LoggedEvents.Add(name);
         }
     }
 }

@@ -66,7 +66,6 @@ namespace Com.Bumptech.Glide.Load
 
     public sealed class DataSource : Java.Lang.Object
     {
-        public static DataSource Remote { get; } = new DataSource();
     }
 }
 

@@ -1,20 +1,12 @@
-// Stand-in for Microsoft.AppCenter (with .Analytics and .Crashes): Start records the app secret and services.
+// Stand-in for Microsoft.AppCenter (with .Analytics and .Crashes): no telemetry service here, so Start does nothing.
 using System;
-using System.Collections.Generic;
 
 namespace Microsoft.AppCenter
 {
     public class AppCenter
     {
-        internal static string AppSecret;
-        internal static readonly List<Type> Services = new List<Type>();
-
-        public static bool Configured => AppSecret != null;
-
         public static void Start(string appSecret, params Type[] services)
         {
-            AppSecret = appSecret;
-            Services.AddRange(services);
         }
     }
 }

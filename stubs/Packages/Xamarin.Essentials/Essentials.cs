@@ -6,9 +6,9 @@ namespace Xamarin.Essentials
 {
     public static class Platform
     {
-        internal static Activity CurrentActivity;
-
-        public static void Init(Activity activity, Bundle bundle) => CurrentActivity = activity;
+        public static void Init(Activity activity, Bundle bundle)
+        {
+        }
     }
 
     public static class AppInfo

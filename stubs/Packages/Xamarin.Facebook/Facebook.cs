@@ -10,9 +10,9 @@ namespace Xamarin.Facebook
     {
         public static string ApplicationId { get; set; }
 
-        public static bool IsInitialized { get; private set; }
-
-        public static void SdkInitialize(Context context) => IsInitialized = true;
+        public static void SdkInitialize(Context context)
+        {
+        }
     }
 
     public class FacebookException : Java.Lang.RuntimeException
@@ -88,9 +88,9 @@ namespace Xamarin.Facebook.Login.Widget
         {
         }
 
-        internal IList<string> ReadPermissions { get; private set; }
-
-        public void SetReadPermissions(IList<string> permissions) => ReadPermissions = permissions;
+        public void SetReadPermissions(IList<string> permissions)
+        {
+        }
 
         public override bool PerformClick()
         {
