@@ -225,7 +225,7 @@ namespace ShopServer
             {
                 var a = _st.AddressOf(r.C, r.Int("addressId", Int(G(r.Json, "Address"), "Id")));
                 if (a == null) return AddressEdit(r.C, null, "Address not found.");
-                var copy = new Address { Id = a.Id, FirstName = a.FirstName, LastName = a.LastName, Email = a.Email, Company = a.Company, Address1 = a.Address1, Address2 = a.Address2, City = a.City, ZipPostalCode = a.ZipPostalCode, PhoneNumber = a.PhoneNumber, CountryId = a.CountryId, StateProvinceId = a.StateProvinceId };
+                var copy = new Address { Id = a.Id, FirstName = a.FirstName, LastName = a.LastName, Email = a.Email, Address1 = a.Address1, Address2 = a.Address2, City = a.City, ZipPostalCode = a.ZipPostalCode, PhoneNumber = a.PhoneNumber, CountryId = a.CountryId, StateProvinceId = a.StateProvinceId };
                 var error = ReadAddress(k => Str(G(r.Json, "Address"), k), copy);
                 if (error != null) return AddressEdit(r.C, copy, error);
                 r.C.Addresses[r.C.Addresses.IndexOf(a)] = copy;

@@ -242,14 +242,11 @@ namespace ShopServer
                 var f = ReadFilter(r);
                 var p = f.Product != null ? _st.Product(f.Product.Value) : null;
                 if (p == null) return Fail("Product not found.");
-                var picture = new { ImageUrl = r.BaseUrl + p.Picture, FullSizeImageUrl = r.BaseUrl + p.Picture, Title = p.Name, AlternateText = p.Name };
                 var inCart = r.C.Cart.Where(l => l.ProductId == p.Id).Sum(l => l.Qty);
                 return Ok(new
                 {
                     p.Id, Name = p.Name, ShortDescription = p.Description, FullDescription = p.Description, SeName = $"p/{p.Id}",
                     ProductTemplate = p.Attributes.Count > 0 ? 6 : p.CaseQty > 0 ? 4 : p.ByWeight ? 3 : 1,
-                    DefaultPictureModel = picture, PictureModels = new[] { picture },
-                    ProductSpecifications = S.SpecAttributes.SelectMany(a => a.Options.Where(o => p.Options.Contains(o.Id)).Select(o => new { SpecificationAttributeId = a.Id, SpecificationAttributeName = a.Name, SpecificationAttributeOption = o.Name })).ToList(),
                     Breadcrumb = new { CategoryBreadcrumb = _st.Path(p.CategoryId).Select(c => new { c.Id, c.Name, SeName = $"c/{c.Id}", c.Description }).ToList() },
                     ProductVariantModels = new[]
                     {
@@ -355,7 +352,6 @@ namespace ShopServer
                     RecipeDetails = detail == null ? null : new
                     {
                         Id = (long)detail.Id, detail.Title, detail.Description, detail.Instructions, detail.Servings, CookingTimeInMinutes = detail.CookingTime, PictureUrl = detail.Picture,
-                        Author = S.Chefs.Where(x => x.Id == detail.ChefId).Select(x => Nav(x.Id, x.Name, "ChefId", x.Picture)).FirstOrDefault(),
                         Ingredients = new[] { new { Name = "Ingredients", Ingredients = detail.Ingredients.Select(i => new { Id = (long)i.Id, IngredientName = i.Name, ProductIds = i.ProductIds }).ToList() } }
                     },
                     Navigation = new { Parent = Nav(0, "Recipes", "CategoryId"), Items = S.RecipeCategories.Select(x => Nav(x.Id, x.Name, "CategoryId", x.Picture, x.Id == categoryId)).ToList() },

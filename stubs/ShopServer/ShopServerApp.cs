@@ -204,7 +204,7 @@ namespace ShopServer
             var country = S.Countries.FirstOrDefault(x => x.Id == a.CountryId);
             return new
             {
-                a.Id, a.FirstName, a.LastName, a.Email, a.Company, a.Address1, a.Address2, a.City, a.ZipPostalCode, a.PhoneNumber,
+                a.Id, a.FirstName, a.LastName, a.Email, a.Address1, a.Address2, a.City, a.ZipPostalCode, a.PhoneNumber,
                 a.CountryId, CountryName = country?.Name, a.StateProvinceId, StateProvinceName = country?.States.FirstOrDefault(s => s.Id == a.StateProvinceId)?.Name,
                 a.ServiceAreaId, IsSelected = selected,
                 AvailableCountries = lists ? Countries(a.CountryId) : null,
@@ -218,7 +218,6 @@ namespace ShopServer
             a.FirstName = get("FirstName") ?? a.FirstName;
             a.LastName = get("LastName") ?? a.LastName;
             a.Email = get("Email") ?? a.Email;
-            a.Company = get("Company") ?? a.Company;
             a.Address1 = get("Address1") ?? a.Address1;
             a.Address2 = get("Address2") ?? a.Address2;
             a.City = get("City") ?? a.City;

@@ -49,7 +49,7 @@ namespace ShopServer
     public class Address
     {
         public int Id, CountryId, StateProvinceId, ServiceAreaId;
-        public string FirstName, LastName, Email, Company, Address1, Address2, City, ZipPostalCode, PhoneNumber;
+        public string FirstName, LastName, Email, Address1, Address2, City, ZipPostalCode, PhoneNumber;
     }
 
     public class Card

@@ -8,7 +8,6 @@ namespace QUARENEX.Mobiles.Models.DTO
         public string FirstName { get; set; }
         public string LastName { get; set; }
         public string Email { get; set; }
-        public string Company { get; set; }
         public int? CountryId { get; set; }
         public string CountryName { get; set; }
         public int? StateProvinceId { get; set; }
