@@ -21,21 +21,6 @@ public class DeviceCartJobsTests : IClassFixture<ShopServerFixture>
         "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1", "tap ConfirmOrderBtnPlaceOrder", "dialog No, Thanks", "tap btnContinue",
     }.Concat(commands).ToArray());
 
-    /// <summary>Runs the commands against a server of their own, so the order made leaves the class's server as seeded.</summary>
-    static async Task<string[]> OnAServerOfTheirOwn(string[] commands)
-    {
-        var shop = new ShopServerFixture();
-        await shop.InitializeAsync();
-        try
-        {
-            return Replies(Run(shop.Url, commands));
-        }
-        finally
-        {
-            await shop.DisposeAsync();
-        }
-    }
-
     [Fact]
     public void ACouponUnderItsMinimumIsRefusedWithTheReasonShownAndAnItemOpensItsProduct()
     {

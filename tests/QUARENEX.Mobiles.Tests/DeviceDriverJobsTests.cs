@@ -7,23 +7,11 @@ namespace QUARENEX.Mobiles.Tests;
 public class DeviceDriverJobsTests
 {
     /// <summary>The driver signs in and opens the trip from the user menu (replies 1 to 7), then the commands follow.</summary>
-    static async Task<string[]> AsDriver(params string[] commands)
+    static Task<string[]> AsDriver(params string[] commands) => OnAServerOfTheirOwn(new[]
     {
-        var shop = new ShopServerFixture();
-        await shop.InitializeAsync();
-        try
-        {
-            return Replies(Run(shop.Url, new[]
-            {
-                "tap btnUserMenu", "item lstUserMenu 0", "type etTxtEmail driver@example.com", "type etPassword driver123", "tap btnLogin",
-                "tap btnUserMenu", "item lstUserMenu 1",
-            }.Concat(commands).ToArray()));
-        }
-        finally
-        {
-            await shop.DisposeAsync();
-        }
-    }
+        "tap btnUserMenu", "item lstUserMenu 0", "type etTxtEmail driver@example.com", "type etPassword driver123", "tap btnLogin",
+        "tap btnUserMenu", "item lstUserMenu 1",
+    }.Concat(commands).ToArray());
 
     [Fact]
     public async Task TheStartedTripFiltersItsDeliveriesAndShowsTheStatusOfOneNavigatedToAndDelivered()

@@ -31,6 +31,21 @@ static class DeviceRunner
         "tap btnUserMenu", "item lstUserMenu 0", "type etTxtEmail customer@example.com", "type etPassword customer123", "tap btnLogin",
     }.Concat(commands).ToArray();
 
+    /// <summary>Runs the commands against a ShopServer of their own, so what they change leaves the other tests' server as seeded.</summary>
+    public static async Task<string[]> OnAServerOfTheirOwn(params string[] commands)
+    {
+        var shop = new ShopServerFixture();
+        await shop.InitializeAsync();
+        try
+        {
+            return Replies(Run(shop.Url, commands));
+        }
+        finally
+        {
+            await shop.DisposeAsync();
+        }
+    }
+
     public static string Run(string server, params string[] commands)
     {
         var data = Directory.CreateTempSubdirectory("device-").FullName;
