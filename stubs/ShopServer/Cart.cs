@@ -81,27 +81,28 @@ namespace ShopServer
             var selected = _st.AddressOf(c, c.AddressId) ?? c.Addresses.FirstOrDefault();
             return new
             {
-                ExistingAddresses = c.DeliveryType == 1 ? new List<object> { PickupLocation() } : c.Addresses.Select(a => AddressJson(c, a, a == selected)).ToList(),
+                ExistingAddresses = c.DeliveryType == 1 ? new List<object> { PickupLocation(c) } : c.Addresses.Select(a => AddressJson(c, a, a == selected)).ToList(),
                 NewAddress = AddressJson(c, null, false, true),
                 NewAddressPreselected = c.DeliveryType == 0 && c.Addresses.Count == 0,
                 defaultShippingAddressId = selected?.Id ?? 0,
                 changeSectionModel = ChangeSection(c),
-                DeliveryDescription = c.DeliveryType == 1 ? $"Pick up at {S.Store["StoreAddress"]}" : selected != null ? $"Deliver to {selected.Address1}, {selected.City}" : "Add a delivery address",
+                DeliveryDescription = c.DeliveryType == 1 ? $"Pick up at {_st.StoreOf(c)["StoreAddress"]}" : selected != null ? $"Deliver to {selected.Address1}, {selected.City}" : "Add a delivery address",
                 IsInStorePickup = c.DeliveryType == 1,
                 isDeliverOnSpecified = _st.HasSlot(c)
             };
         }
 
-        /// <summary>The store, as the one place to pick up from.</summary>
-        object PickupLocation()
+        /// <summary>The customer's store, as the one place to pick up from.</summary>
+        object PickupLocation(Customer c)
         {
+            var store = _st.StoreOf(c);
             // "City, ST 12345"
-            var location = ((string)S.Store["StoreLocation"]).Split(", ");
+            var location = ((string)store["StoreLocation"]).Split(", ");
             var stateZip = location[^1].Split(' ');
             return new
             {
-                Id = (int)S.Store["Id"], FirstName = (string)S.Store["StoreName"], Address1 = (string)S.Store["StoreAddress"], City = location[0],
-                StateProvinceName = stateZip[0], ZipPostalCode = stateZip[^1], PhoneNumber = (string)S.Store["StorePhone"], ServiceAreaId = S.ServiceAreas[0].Id, IsSelected = true
+                Id = (int)store["Id"], FirstName = (string)store["StoreName"], Address1 = (string)store["StoreAddress"], City = location[0],
+                StateProvinceName = stateZip[0], ZipPostalCode = stateZip[^1], PhoneNumber = (string)store["StorePhone"], ServiceAreaId = S.ServiceAreas[0].Id, IsSelected = true
             };
         }
 
@@ -178,7 +179,7 @@ namespace ShopServer
                 IsDeliveryToday = has && slotDate == DateTime.Today, IsDeliveryTomorrow = has && slotDate == DateTime.Today.AddDays(1),
                 DeliveryDescription = c.DeliveryType == 1 ? "In-store pickup" : area?.Name, Today = DateTime.Today.ToString("ddd, MMM d", Inv), Tomorrow = DateTime.Today.AddDays(1).ToString("ddd, MMM d", Inv),
                 SelectedPeriodWeek = (has ? c.Week : 0).ToString(), DeliverAction = c.DeliveryType == 1 ? "Pick Up" : "Deliver",
-                IsWeeklyDelivery = true, IsInStorePickup = c.DeliveryType == 1, InStorePickupAddress = (string)S.Store["StoreAddress"], IsShowSpecials = true,
+                IsWeeklyDelivery = true, IsInStorePickup = c.DeliveryType == 1, InStorePickupAddress = (string)_st.StoreOf(c)["StoreAddress"], IsShowSpecials = true,
                 IsAvailable = presets.Count > 0 && !notServiced
             };
         }

@@ -93,7 +93,7 @@ namespace ShopServer
                     OrderReviewData = new
                     {
                         BillingAddress = AddressJson(c, _st.AddressOf(c, c.BillAddressId)), ShippingAddress = c.DeliveryType == 1 ? null : AddressJson(c, _st.AddressOf(c, c.ShipAddressId)),
-                        PickupAddress = c.DeliveryType == 1 ? PickupLocation() : null, PaymentMethod = card != null ? $"{card.Type} {card.Masked}" : "Store account", ShippingMethod = c.ShippingMethod,
+                        PickupAddress = c.DeliveryType == 1 ? PickupLocation(c) : null, PaymentMethod = card != null ? $"{card.Type} {card.Masked}" : "Store account", ShippingMethod = c.ShippingMethod,
                         DeliveryOnDate = _st.HasSlot(c) ? _st.SlotDate(c.Week, c.Day).ToString("ddd, MMM d", Inv) : null, DeliveryOnTime = SlotLabel(c.SlotId), CustomerDeliveryType = c.DeliveryType
                     }
                 },
@@ -106,7 +106,7 @@ namespace ShopServer
                     SubscriptionMode = _st.HasActiveSubscription(c) ? 2 : c.SubscriptionChoice > 0 ? 1 : 0, RequiresShipping = c.DeliveryType == 0
                 },
                 OutOfStockProductOptions = SelectList(S.OutOfStockOptions.Select((o, i) => (o, i)), x => x.o, x => (x.i + 1).ToString(), "1"),
-                IsOnlyPickUpAllowed = !(bool)S.Store["IsAllowedDelivery"]
+                IsOnlyPickUpAllowed = !(bool)_st.StoreOf(c)["IsAllowedDelivery"]
             };
         }
 
@@ -126,7 +126,7 @@ namespace ShopServer
                 CustomerDeliveryType = o.DeliveryType, OrderStatusId = o.Status, OrderStatus = ((OrderStatusName)o.Status).ToString(),
                 BillingAddress = o.BillingAddress == null ? null : AddressJson(_st.FindCustomer(o.CustomerId), o.BillingAddress),
                 ShippingAddress = o.ShippingAddress == null ? null : AddressJson(_st.FindCustomer(o.CustomerId), o.ShippingAddress),
-                PickupAddress = o.DeliveryType == 1 ? PickupLocation() : null,
+                PickupAddress = o.DeliveryType == 1 ? PickupLocation(_st.FindCustomer(o.CustomerId)) : null,
                 ProductItems = o.Items.Select(i => new
                 {
                     i.ProductId, ProductCategories = i.Category, ProductName = i.Name, AttributeInfo = i.Attr ?? "", UnitPrice = Money(i.UnitPrice), Quantity = i.Qty, SubTotal = i.SubTotal,

@@ -221,7 +221,8 @@ namespace ShopServer
         public Customer FindCustomer(int id) => S.Customers.FirstOrDefault(c => c.Id == id);
 
         public IEnumerable<JObject> Stores => S.OtherStores.Prepend(S.Store);
-        public bool Carries(Customer c, Product p) => !(Stores.FirstOrDefault(s => (int)s["Id"] == c.StoreId)?["NotCarried"]?.Values<int>().Contains(p.Id) ?? false);
+        public JObject StoreOf(Customer c) => Stores.First(s => (int)s["Id"] == c.StoreId);
+        public bool Carries(Customer c, Product p) => !(StoreOf(c)["NotCarried"]?.Values<int>().Contains(p.Id) ?? false);
 
         public string IssueToken(Customer c)
         {
