@@ -23,7 +23,7 @@ namespace ShopServer
                 Attr = l.Attr, customerNote = l.Note, CategoriesPath = string.Join(",", path.Select(x => x.Id)), CategoriesNamePath = string.Join(" / ", path.Select(x => x.Name)),
                 ProductId = p.Id, stockQty = (int?)p.Stock,
                 itemCalculationModel = new { HasSpecialPrice = special, IsSpecialPriceApplied = special, RegularPrice = regular, SpecialPrice = special ? unit : 0m, Subtotal = unit * l.Qty, WeightPrice = p.ByWeight ? unit : 0m },
-                AvailableByCutoff = true
+                AvailableByCutoff = InTimeFor(c, p.CutoffHours)
             };
         }).ToList();
 
@@ -102,7 +102,7 @@ namespace ShopServer
             return new
             {
                 Id = (int)store["Id"], FirstName = (string)store["StoreName"], Address1 = (string)store["StoreAddress"], City = location[0],
-                StateProvinceName = stateZip[0], ZipPostalCode = stateZip[^1], PhoneNumber = (string)store["StorePhone"], ServiceAreaId = S.ServiceAreas[0].Id, IsSelected = true
+                StateProvinceName = stateZip[0], ZipPostalCode = stateZip[^1], PhoneNumber = (string)store["StorePhone"], ServiceAreaId = S.ServiceAreas.First(a => a.Name == (string)store["SA"]).Id, IsSelected = true
             };
         }
 

@@ -117,6 +117,9 @@ namespace ShopServer
             bannerGroup = new { Id = 1, Name = group, Priority = 0, IsActive = true, BannerWith = 1080f, BannerHeight = 400f }
         };
 
+        /// <summary>Whether the customer's slot, if one is chosen, starts at least cutoffHours from now.</summary>
+        bool InTimeFor(Customer c, int cutoffHours) => !_st.HasSlot(c) || _st.SlotTimes(c.Week, c.Day, c.SlotId).from >= DateTime.Now.AddHours(cutoffHours);
+
         /// <summary>The first open delivery slot that starts at or after the given time, as "Monday 12/15 9am-12pm".</summary>
         string FirstSlotFrom(DateTime earliest) => (from w in Enumerable.Range(0, 3) from d in Enumerable.Range(0, 7) from t in S.TimeSlots
             let start = _st.SlotTimes(w, d, t.Id).Item1 where start >= earliest && _st.SlotOpen(w, d, t.Id) orderby start
@@ -158,7 +161,7 @@ namespace ShopServer
                     isOutOfStock = outOfStock,
                     CurrentCutoffTime = cutoff,
                     DeliveryOnSet = _st.HasSlot(r.C),
-                    CutoffTimeEnough = !_st.HasSlot(r.C) || _st.SlotTimes(r.C.Week, r.C.Day, r.C.SlotId).from >= DateTime.Now.AddHours(cutoff),
+                    CutoffTimeEnough = InTimeFor(r.C, cutoff),
                     MaxAvailableTime = cutoff > 0 ? FirstSlotFrom(DateTime.Now.AddHours(cutoff)) : null
                 };
             });

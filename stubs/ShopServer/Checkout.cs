@@ -303,7 +303,7 @@ namespace ShopServer
             {
                 var o = MyOrder(r, "orderid");
                 if (o == null) return Fail("Order not found.");
-                var html = new StringBuilder($"<h2>{WebUtility.HtmlEncode((string)S.Store["StoreName"])}</h2><p>Order #{o.Id} &middot; {o.CreatedOn:MM/dd/yyyy}</p><table>");
+                var html = new StringBuilder($"<h2>{WebUtility.HtmlEncode((string)_st.StoreOf(_st.FindCustomer(o.CustomerId))["StoreName"])}</h2><p>Order #{o.Id} &middot; {o.CreatedOn:MM/dd/yyyy}</p><table>");
                 foreach (var i in o.Items) html.Append($"<tr><td>{WebUtility.HtmlEncode(i.Name)}</td><td>{i.Qty} x {Money(i.UnitPrice)}</td><td>{Money(i.SubTotal)}</td></tr>");
                 html.Append($"</table><p>Subtotal {Money(o.Subtotal)}<br/>Discount {Money(o.Discount)}<br/>Shipping {Money(o.Shipping)}<br/>Tax {Money(o.Tax)}<br/>Tips {Money(o.ShopperTip + o.DriverTip)}<br/><b>Total {Money(o.Total)}</b></p>");
                 return Ok(new { Body = html.ToString() });
