@@ -155,10 +155,9 @@ namespace QUARENEX.Mobiles.Models
         /// Books week, day and slot for the current address and area. The day the server confirms
         /// becomes DeliverySettingsModel.DeliveryDate, which stays empty when it refuses; the
         /// settings are then reloaded for the booked day. All -1 clears the booking, except for a
-        /// COOP delivery, whose fixed date the server books for -1. Returns null, or the server's
-        /// reason when it refuses.
+        /// COOP delivery, whose fixed date the server books for -1.
         /// </summary>
-        public async Task<string> SetDeliveryDate(int weekNumber, int dayOfWeek, int timeSlotId)
+        public async Task SetDeliveryDate(int weekNumber, int dayOfWeek, int timeSlotId)
         {
             var settings = DeliverySettingsModel;
             var isCoop = settings != null && settings.IsCOOP;
@@ -170,7 +169,7 @@ namespace QUARENEX.Mobiles.Models
                 {
                     settings.DeliveryDate = string.Empty;
                 }
-                return null;
+                return;
             }
 
             var content = await StoreClient.Instance.SetDeliveryDateAsync(weekNumber, dayOfWeek, timeSlotId, SelectedAddressId, SelectedServiceAreaId, (int)SelectedCustomerDeliveryType, settings != null && settings.isShipping);
@@ -189,9 +188,7 @@ namespace QUARENEX.Mobiles.Models
                     WorkContext.Instance.Customer.CustomerDeliveryType = SelectedCustomerDeliveryType;
                 }
                 await GetDeliverySettings();
-                return null;
             }
-            return result?.Message ?? "The time slot could not be booked. Please try again.";
         }
 
         public void DeliveryChange()

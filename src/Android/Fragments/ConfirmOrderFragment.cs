@@ -822,7 +822,6 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 foreach (var orderInstruction in _checkoutViewModel.OrderInstructionList)
                 {
                     CheckBox orderCheckbox = new CheckBox(ParentActivity);
-                    orderCheckbox.Id = Resource.Id.cbOrderInstruction;
 
                     // Clears the red "required" marker set by confirmOrder once the user ticks the
                     // box.

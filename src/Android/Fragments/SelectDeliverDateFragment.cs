@@ -433,12 +433,8 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
                     ((TimeSlotAdapter)gridTimeSlot.Adapter).NotifyDataSetChanged();
 
-                    var refusal = await _deliveryViewModel.SetDeliveryDate(_deliverySettingsModel.selectedWeekNumber, _deliverySettingsModel.selectedDayOfWeek, _deliverySettingsModel.selectedTimeSlotId);
+                    await _deliveryViewModel.SetDeliveryDate(_deliverySettingsModel.selectedWeekNumber, _deliverySettingsModel.selectedDayOfWeek, _deliverySettingsModel.selectedTimeSlotId);
                     updateDeliverySettings();
-                    if (refusal != null)
-                    {
-                        DialogHelper.ShowNormalDialog(ParentActivity, refusal);
-                    }
                 }
             }
             catch (Exception ex)

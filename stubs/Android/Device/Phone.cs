@@ -225,7 +225,7 @@ namespace Android.Device
 
         public string Check(string id, int n = 0) => Do(() =>
         {
-            var view = Find(id, n) as CompoundButton ?? throw new DeviceException(id + " is not a check box, switch or radio button");
+            var view = Find(id, n) as CompoundButton ?? throw new DeviceException(id + " is not a check box or radio button");
             NeedEnabled(view, id);
             view.PerformClick();
         });
@@ -280,12 +280,11 @@ namespace Android.Device
                 n = int.Parse(id.Substring(hash + 1));
                 id = id.Substring(0, hash);
             }
+            // A view without an id goes by the type name that the screen prints for it.
             var idValue = AppResources.Id("Id", id);
-            if (idValue == 0)
-                throw new DeviceException("unknown id " + id);
             var dialog = dialogs.LastOrDefault();
             var root = dialog != null ? dialog.ContentFrame : stack.LastOrDefault()?.ContentFrame ?? throw new DeviceException("no activity");
-            var found = Shown(root).Where(v => v.Id == idValue).ToList();
+            var found = Shown(root).Where(v => idValue != 0 ? v.Id == idValue : v.Id == 0 && v.GetType().Name == id).ToList();
             if (n < found.Count)
                 return found[n];
             throw new DeviceException(found.Count == 0 ? "no " + id + " on the " + (dialog != null ? "open dialog" : "screen") : "only " + found.Count + " views " + id);
