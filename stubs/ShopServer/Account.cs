@@ -32,22 +32,6 @@ namespace ShopServer
 
         static Reply TokenError(string error, string description) => new(400, new { error, error_description = description });
 
-        /// <summary>Signs in through an outside identity (Facebook token, Apple user id); the first sign-in makes the account.</summary>
-        object External(Req r, string provider, string id, string email)
-        {
-            if (string.IsNullOrWhiteSpace(id)) return TokenError("invalid_grant", $"The {provider} sign-in was not completed.");
-            var key = provider + ":" + id;
-            var c = S.Customers.FirstOrDefault(x => x.ExternalIds.Contains(key)) ?? (ValidEmail(email) ? ByEmail(email) : null);
-            if (c == null)
-            {
-                if (provider == "apple" && !ValidEmail(email)) return TokenError("invalid_grant", "Please share your email address to create an account.");
-                c = new Customer { Id = _st.NextId(), Email = ValidEmail(email) ? email.Trim() : $"{provider}-{_st.NextId()}@users.example", FirstName = provider == "apple" ? "Apple" : "Facebook", LastName = "User" };
-                S.Customers.Add(c);
-            }
-            if (!c.ExternalIds.Contains(key)) c.ExternalIds.Add(key);
-            return TokenReply(r, c);
-        }
-
         object CustomerInfo(Customer c) => new
         {
             c.FirstName, c.LastName, c.Email, c.Address1, c.Address2, c.City, c.ZipPostalCode, PhoneNumber = c.Phone, c.CountryId, c.StateProvinceId, c.MobileCarrierId, TimeZoneId = c.TimeZone.ToString(),
@@ -121,10 +105,6 @@ namespace ShopServer
                     case "password":
                         var c = ByEmail(r["username"]);
                         return c != null && c.Password == r["password"] ? TokenReply(r, c) : TokenError("invalid_grant", "The user name or password is incorrect.");
-                    case "facebook":
-                        return External(r, "facebook", r["token"], null);
-                    case "apple":
-                        return External(r, "apple", r["userid"], r["email"]);
                     default:
                         return TokenError("unsupported_grant_type", $"Grant type \"{r["grant_type"]}\" is not supported.");
                 }
@@ -187,7 +167,6 @@ namespace ShopServer
             {
                 var c = ByEmail(r["Email"]);
                 if (c == null) return Fail("Email not found.");
-                c.RecoveryToken = Guid.NewGuid().ToString("N");
                 return Ok(null, "Email with instructions has been sent to you.");
             });
 
@@ -242,7 +221,7 @@ namespace ShopServer
                 return "true";
             });
 
-            On("POST", "customer/CardsJSON", r => new { CCList = r.C.Cards.Select(k => CardJson(r.C, k)).ToList(), StoreCreditCardData = true });
+            On("POST", "customer/CardsJSON", r => new { CCList = r.C.Cards.Select(k => CardJson(r.C, k)).ToList() });
             On("GET", "customer/CardAddJSON", r => PaymentInfoModel(null));
             On("POST", "customer/CardsGetJSON", r =>
             {
@@ -362,22 +341,6 @@ namespace ShopServer
             });
 
             On("GET", "MobileApplication/GetWebGitInfo", r => Ok(new { S.GitInfo }));
-
-            On("POST", "Common/GetCandleLighting", r =>
-            {
-                var cl = S.CandleLighting;
-                var friday = DateTime.Today.AddDays(((int)DayOfWeek.Friday - (int)DateTime.Today.DayOfWeek + 7) % 7);
-                if (DateTime.Today.DayOfWeek == DayOfWeek.Saturday) friday = DateTime.Today.AddDays(-1);
-                var time = friday + TimeSpan.Parse((string)cl["Time"], Inv);
-                var end = friday.AddDays(1) + TimeSpan.Parse((string)cl["EndTime"], Inv);
-                var closed = (bool)cl["DisablesSite"] && DateTime.Now >= time && DateTime.Now < end;
-                return Ok(new
-                {
-                    Date = friday, DayofWeek = friday.DayOfWeek.ToString(), Time = time, ZipCode = (int)cl["ZipCode"], City = (string)cl["City"], State = (string)cl["State"],
-                    Title = $"Candle lighting: {time.ToString("h:mm tt", Inv)}", IvriTitle = (string)cl["IvriTitle"], IsSiteDisable = closed,
-                    TimeToOpenMessage = closed ? $"We are closed for Shabbos and reopen at {end.ToString("h:mm tt", Inv)}." : null
-                });
-            });
 
             On("GET", "common/ContactUsSendJSON", r => Ok(new { FullName = r.C.IsGuest ? "" : r.C.FullName, Email = r.C.Email ?? "", Phone = r.C.Phone ?? "", OrderId = "", Enquiry = "" }));
             On("POST", "common/ContactUsSendJSON", r =>

@@ -159,7 +159,7 @@ namespace ShopServer
             {
                 ServiceAreaId = area?.Id ?? 0, ServiceAreaName = area?.Name,
                 ServiceAreaList = S.ServiceAreas.Select(a => new { Selected = a == area, Text = a.Name, Value = a.Id.ToString() }).ToList(),
-                StartOn = DateTime.Today, ExpireOn = DateTime.Today.AddDays(14), IsNeverExpire = true, ExpiryText = "", ShortDescription = area?.Name,
+                StartOn = DateTime.Today, ExpireOn = DateTime.Today.AddDays(14), ExpiryText = "", ShortDescription = area?.Name,
                 UpdatedByUserId = c.Id, UpdatedOn = DateTime.Now, UpdtedByText = "",
                 TimeSlotsPresets = presets,
                 TimeSlotsList = S.TimeSlots.Select(t => new
@@ -179,7 +179,7 @@ namespace ShopServer
                 IsDeliveryToday = has && slotDate == DateTime.Today, IsDeliveryTomorrow = has && slotDate == DateTime.Today.AddDays(1),
                 DeliveryDescription = c.DeliveryType == 1 ? "In-store pickup" : area?.Name, Today = DateTime.Today.ToString("ddd, MMM d", Inv), Tomorrow = DateTime.Today.AddDays(1).ToString("ddd, MMM d", Inv),
                 SelectedPeriodWeek = (has ? c.Week : 0).ToString(), DeliverAction = c.DeliveryType == 1 ? "Pick Up" : "Deliver",
-                IsWeeklyDelivery = true, IsInStorePickup = c.DeliveryType == 1, InStorePickupAddress = (string)_st.StoreOf(c)["StoreAddress"], IsShowSpecials = true,
+                IsWeeklyDelivery = true, IsInStorePickup = c.DeliveryType == 1, InStorePickupAddress = (string)_st.StoreOf(c)["StoreAddress"],
                 IsAvailable = presets.Count > 0 && !notServiced
             };
         }
@@ -245,13 +245,6 @@ namespace ShopServer
                 return CartRender(r.C, l == null ? new[] { "Cart item not found." } : null);
             });
 
-            On("POST", "ClientShoppingCart/DeleteAllCartItems", r =>
-            {
-                r.C.Cart.Clear();
-                r.C.Coupon = null;
-                return CartRender(r.C);
-            });
-
             On("POST", "ShoppingCart/ApplyDiscountCouponJSON", r =>
             {
                 var code = (r["discountcouponcode"] ?? "").Trim();
@@ -299,12 +292,6 @@ namespace ShopServer
                 if (!_st.SlotOpen(week, day, slot)) return Fail("This time slot is not available. Please choose another one.");
                 (r.C.Week, r.C.Day, r.C.SlotId, r.C.IsShipping) = (week, day, slot, r.Bool("isShipping"));
                 return Ok($"{_st.SlotDate(week, day).ToString("ddd, MMM d", Inv)}   {SlotLabel(slot)}");
-            });
-
-            On("POST", "DeliveryTimeSlots/ValidateZipCode", r =>
-            {
-                var area = _st.AreaForZip(r["zipCode"]);
-                return area != null ? Ok(area.Id, area.Name) : new { Success = false, Message = $"Sorry, we do not deliver to {r["zipCode"]} yet.", Data = 0 };
             });
 
             On("POST", "Order/OrderUpdateJSON", r => StartOrderUpdate(r.C, _st.Order(r.Int("orderId")), false));

@@ -9,13 +9,13 @@ namespace ShopServer
         /// <summary>The filter parameters of one catalog request (JSON array of {FilterType, Value1, Value2, categoryId}) plus q and filterMode.</summary>
         class Filter
         {
-            public int? Category, Product, Recipe, Ingredient, DeliMenu, Circular, CircularOffer;
+            public int? Category, Product, Recipe, Ingredient, DeliMenu;
             public List<int> Brands = new(), Options = new();
             public bool Specials, Favorites, Passover;
             public decimal? PriceFrom, PriceTo;
             public string Search;
             public bool Narrowed => Brands.Count > 0 || Options.Count > 0 || Specials || Favorites || Product != null || Recipe != null || Ingredient != null
-                || DeliMenu != null || Circular != null || CircularOffer != null || PriceFrom != null || !string.IsNullOrWhiteSpace(Search);
+                || DeliMenu != null || PriceFrom != null || !string.IsNullOrWhiteSpace(Search);
         }
 
         Filter ReadFilter(Req r)
@@ -35,8 +35,6 @@ namespace ShopServer
                     case 8: f.Recipe = v1; break;
                     case 9: f.Ingredient = v1; break;
                     case 10: case 11: f.DeliMenu = v1; break;
-                    case 12: f.Circular = v1; break;
-                    case 13: f.CircularOffer = v1; break;
                 }
             }
             return f;
@@ -49,14 +47,12 @@ namespace ShopServer
             return search.Split(' ', StringSplitOptions.RemoveEmptyEntries).All(w => text.Contains(w, StringComparison.OrdinalIgnoreCase));
         }
 
-        IEnumerable<Product> Products(Req r, Filter f, bool skipBrands = false, bool skipOptions = false, bool skipPrice = false)
+        IEnumerable<Product> Products(Req r, Filter f, bool skipBrands = false, bool skipOptions = false)
         {
             IEnumerable<int> only = null;
             if (f.Recipe != null) only = S.Recipes.Where(x => x.Id == f.Recipe).SelectMany(x => x.Ingredients).SelectMany(i => i.ProductIds);
             if (f.Ingredient != null) only = S.Recipes.SelectMany(x => x.Ingredients).Where(i => i.Id == f.Ingredient).SelectMany(i => i.ProductIds);
             if (f.DeliMenu != null) only = S.DeliMenus.Where(m => m.Id == f.DeliMenu || m.Sections.Any(s => s.Id == f.DeliMenu)).SelectMany(m => m.Sections).SelectMany(s => s.ProductIds);
-            if (f.Circular != null) only = S.Circular.Where(pg => pg.PageNumber == f.Circular).SelectMany(pg => pg.Offers).SelectMany(o => o.ProductIds);
-            if (f.CircularOffer != null) only = S.Circular.SelectMany(pg => pg.Offers).Where(o => o.Id == f.CircularOffer).SelectMany(o => o.ProductIds);
             var set = only?.ToHashSet();
             var optionGroups = f.Options.GroupBy(o => S.SpecAttributes.FirstOrDefault(a => a.Options.Any(x => x.Id == o))?.Id ?? 0).ToList();
             return S.Products.Where(p =>
@@ -65,7 +61,7 @@ namespace ShopServer
                 (f.Category == null || f.Category == 0 || _st.InCategory(p, f.Category.Value)) &&
                 (skipBrands || f.Brands.Count == 0 || f.Brands.Contains(p.BrandId)) &&
                 (skipOptions || optionGroups.All(g => g.Any(o => p.Options.Contains(o)))) &&
-                (skipPrice || f.PriceFrom == null || (p.UnitPrice >= f.PriceFrom && p.UnitPrice <= f.PriceTo)) &&
+                (f.PriceFrom == null || (p.UnitPrice >= f.PriceFrom && p.UnitPrice <= f.PriceTo)) &&
                 (!f.Specials || p.SpecialPrice.HasValue) &&
                 (!f.Favorites || r.C.Favorites.Contains(p.Id)) &&
                 (!f.Passover || p.Passover) &&
@@ -218,15 +214,6 @@ namespace ShopServer
                 return new { Model = new { List = list }, Templates = new { holder = "", container = "", item = "" }, HasSelected = f.Options.Count > 0 };
             });
 
-            On("POST", "AjaxFilter/PriceRangesJSON", r =>
-            {
-                var f = ReadFilter(r);
-                var products = Products(r, f, skipPrice: true).ToList();
-                var bounds = new[] { 0, 2, 5, 10, 20, 1000 };
-                return bounds.Zip(bounds.Skip(1)).Select(b => new { From = b.First, To = b.Second, Count = products.Count(p => p.UnitPrice >= b.First && p.UnitPrice <= b.Second), IsSelected = f.PriceFrom == b.First })
-                    .Where(x => x.Count > 0).ToList();
-            });
-
             On("POST", "AjaxFilter/ParamsListJSON", r =>
             {
                 // Resolves the categories, brands and specification options that the parameters of a banner link name.
@@ -245,19 +232,13 @@ namespace ShopServer
                 var f = ReadFilter(r);
                 var p = f.Product != null ? _st.Product(f.Product.Value) : null;
                 if (p == null) return Fail("Product not found.");
-                var inCart = r.C.Cart.Where(l => l.ProductId == p.Id).Sum(l => l.Qty);
                 return Ok(new
                 {
-                    p.Id, Name = p.Name, ShortDescription = p.Description, FullDescription = p.Description, SeName = $"p/{p.Id}",
                     ProductTemplate = p.Attributes.Count > 0 ? 6 : p.CaseQty > 0 ? 4 : p.ByWeight ? 3 : 1,
-                    Breadcrumb = new { CategoryBreadcrumb = _st.Path(p.CategoryId).Select(c => new { c.Id, c.Name, SeName = $"c/{c.Id}", c.Description }).ToList() },
                     ProductVariantModels = new[]
                     {
                         new
                         {
-                            Id = p.SPId, p.Name, p.Sku, StockQuantity = p.Stock, IsByWeight = p.ByWeight, CaseQty = p.CaseQty,
-                            ProductVariantPrice = new { OldPrice = p.SpecialPrice.HasValue ? Money(p.Price) : null, Price = Money(p.UnitPrice), PriceValue = p.UnitPrice, CartQuantity = inCart },
-                            AddToCart = new { ProductVariantId = p.SPId, EnteredQuantity = 1, CartQuantity = inCart },
                             ProductVariantAttributes = p.Attributes.Select(a => new { a.Name, Values = a.Values.Select(v => new { v.Name, PriceAdjustmentValue = v.PriceAdjustment }).ToList() }).ToList()
                         }
                     }
@@ -295,43 +276,9 @@ namespace ShopServer
             On("POST", "Catalog/BannersJSON", r => Banners(r["bannerGroup"], r.Int("bannersCount")));
             On("GET", "Catalog/GroupSliderImagesJson", r => new { model = Banners(r["groupName"], 0) });
 
-            On("POST", "Catalog/IsAvailableZipCode", r =>
-            {
-                var area = _st.AreaForZip(r["zipCode"]);
-                return area != null ? Ok(area.Name, $"We deliver to {r["zipCode"]} ({area.Name}).") : Fail($"Sorry, we do not deliver to {r["zipCode"]} yet.");
-            });
-
             On("GET", "faqservice/getfaqmodel", r => Ok(S.Faq));
 
             On("GET", "DeliMenu/MenuListJSON", r => Ok(S.DeliMenus.Select(DeliMenuJson).ToList()));
-            On("POST", "Delimenu/GetDeliMenuJSON", r =>
-            {
-                var m = S.DeliMenus.FirstOrDefault(x => x.Id == r.Int("menuid"));
-                if (m == null) return Fail("Menu not found.");
-                return Ok(new
-                {
-                    Menu = DeliMenuJson(m),
-                    Sections = m.Sections.Select((s, i) => new
-                    {
-                        s.Id, DeliMenuId = m.Id, s.Name, Position = i,
-                        Products = s.ProductIds.Select((id, k) => new { DeliMenuSectionId = s.Id, ProductId = id, ProductName = _st.Product(id)?.Name, PictureId = id, Position = k, PictureUrl = _st.Product(id)?.Picture }).ToList(),
-                        productsList = s.ProductIds.Select(_st.Product).Where(p => p != null).Select(p => Spm(r, p)).ToList()
-                    }).ToList(),
-                    TImgUrl = r.BaseUrl, TUrl = r.BaseUrl
-                });
-            });
-
-            On("POST", "circular/getcircularviewjson", r => Ok(new
-            {
-                IsClose = S.Circular.Count == 0,
-                ImageWidth = 1000,
-                CircularPages = S.Circular.Select(pg => new
-                {
-                    pg.PageNumber, PictureId = pg.PageNumber, PictureUrl = pg.Picture, PictureWidth = 1000, PictureHeight = 1400,
-                    Offers = pg.Offers.Select(o => new { o.Id, o.Title, o.X, o.Y, o.Width, o.Height, Products = o.ProductIds.Select(_st.Product).Where(p => p != null).Select(p => Spm(r, p)).ToList() }).ToList()
-                }).ToList()
-            }));
-
             On("POST", "RecipesService/Recipes/GetByNavigationContext", r =>
             {
                 long? categoryId = long.TryParse(r["CategoryId"], out var c) ? c : null, recipeId = long.TryParse(r["RecipeId"], out var rid) ? rid : null, chefId = long.TryParse(r["ChefId"], out var ch) ? ch : null;
@@ -374,7 +321,6 @@ namespace ShopServer
             On("POST", "common/KashrusJSON", r => Quoted((string)S.Pages["Kashrus"]));
             On("POST", "topic/DeliveryJSON", r => Quoted((string)S.Pages["DeliveryInformation"]));
             On("POST", "ServiceArea/GetSpecialsMessage", r => Quoted(S.Products.Any(p => p.SpecialPrice.HasValue) ? (string)S.Pages["SpecialsMessage"] : (string)S.Pages["NoSpecialsMessage"]));
-            On("POST", "subscriptions", r => (string)S.Pages["SubscriptionTerms"]);
         }
 
         object DeliMenuJson(DeliMenuSeed m) => new

@@ -151,7 +151,6 @@ namespace ShopServer
         void CheckoutRoutes()
         {
             On("GET", "checkout/OpcShippingFormJSON", r => ShippingAddressModel(r.C));
-            On("GET", "checkout/OpcBillingFormJSON", r => PaymentInfo(r.C));
 
             On("POST", "checkout/OpcSaveShippingJSON", r =>
             {
@@ -200,12 +199,6 @@ namespace ShopServer
                 c.ShippingMethod = m.Name;
                 c.Step = 2;
                 return Step("payment_info", PaymentInfo(c));
-            });
-
-            On("POST", "checkout/OpcSavePaymentMethodJSON", r =>
-            {
-                if (r.C.Step < 2) return StepFail("Please choose a shipping method first.");
-                return Step("payment_info", PaymentInfo(r.C));
             });
 
             On("POST", "checkout/OpcSavePaymentInfoJSON", r =>

@@ -60,7 +60,7 @@ namespace ShopServer
                 DeliveryDate = t.CreatedOn.ToString("MM/dd/yyyy", Inv), LoadedOn = t.LoadedOn?.ToString("g", Inv), LoadedOnMiliseconds = Ms(t.LoadedOn),
                 LoadedOnUtcOffsetMiliseconds = (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMilliseconds, StartedOn = t.StartedOn?.ToString("g", Inv), StartedOnMiliseconds = Ms(t.StartedOn),
                 StartedOnUtcOffsetMiliseconds = (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMilliseconds, FinishedOn = t.FinishedOn?.ToString("g", Inv), FinishedOnMiliseconds = Ms(t.FinishedOn),
-                WayBackDistance = back, WayBackDuration = DriveMs(back), LastDeliveryManPosition = t.LastPosition, AvoidTolls = true,
+                WayBackDistance = back, WayBackDuration = DriveMs(back), LastDeliveryManPosition = t.LastPosition,
                 Deliveries = t.Deliveries.Select(d => StopJson(t, d)).ToList(),
                 EstimatedDuration = DriveMs(legs) + t.Deliveries.Count * 5 * 60000, EstimatedReturn = DriveMs(back)
             };

@@ -43,8 +43,6 @@ namespace ShopServer
     public class Country { public int Id; public string Name; public List<State> States = new(); }
     public class DeliMenuSeed { public int Id; public string Name, Description, Picture; public List<DeliSection> Sections = new(); }
     public class DeliSection { public int Id; public string Name; public List<int> ProductIds = new(); }
-    public class CircularOffer { public int Id; public string Title; public int X, Y, Width, Height; public List<int> ProductIds = new(); }
-    public class CircularPage { public int PageNumber; public string Picture; public List<CircularOffer> Offers = new(); }
 
     public class Address
     {
@@ -74,8 +72,7 @@ namespace ShopServer
         public List<CartLine> Cart = new();
         public List<int> Favorites = new();
         public List<Txn> Transactions = new();
-        public List<string> ExternalIds = new();
-        public string Coupon, RecoveryToken;
+        public string Coupon;
         public int StoreId = 1;
         // delivery selection
         public int DeliveryType, AddressId, ServiceAreaId, Week = -1, Day = -1, SlotId = -1;
@@ -83,7 +80,6 @@ namespace ShopServer
         // checkout progress: 0 none, 1 shipping saved, 2 method saved, 3 payment saved
         public int Step, ShipAddressId, BillAddressId, CardId, SubscriptionChoice = -1;
         public string ShippingMethod;
-        public Card PendingCard;
         // subscription
         public int SubscriptionId;
         public DateTime SubscriptionStart, SubscriptionExpire;
@@ -135,7 +131,7 @@ namespace ShopServer
     /// <summary>Everything the server knows; one instance per running app, guarded by its own lock.</summary>
     public class Seed
     {
-        public JObject Store, WorkContext, Pages, AppVersions, Tips, CandleLighting;
+        public JObject Store, WorkContext, Pages, AppVersions, Tips;
         /// <summary>The stores besides Store, each with the product ids it does not carry (NotCarried).</summary>
         public List<JObject> OtherStores = new();
         public string GitInfo;
@@ -158,7 +154,6 @@ namespace ShopServer
         public List<string> CardTypes = new(), MobileCarriers = new(), OutOfStockOptions = new();
         public List<JObject> Faq = new(), OrderInstructions = new(), Subscriptions = new();
         public List<DeliMenuSeed> DeliMenus = new();
-        public List<CircularPage> Circular = new();
         public List<Customer> Customers = new();
         public List<Trip> Trips = new();
         public List<JObject> Orders = new();
@@ -385,7 +380,7 @@ namespace ShopServer
             order.Shipping = ShippingFee(c);
             order.ShippingAddress = c.DeliveryType == 1 ? null : AddressOf(c, c.ShipAddressId) ?? c.Addresses.FirstOrDefault();
             order.BillingAddress = AddressOf(c, c.BillAddressId) ?? order.ShippingAddress;
-            var card = c.Cards.FirstOrDefault(x => x.Id == c.CardId) ?? c.PendingCard ?? c.Cards.FirstOrDefault();
+            var card = c.Cards.FirstOrDefault(x => x.Id == c.CardId) ?? c.Cards.FirstOrDefault();
             order.PaymentMethod = card != null ? $"Credit Card<br />{card.Type} {card.Masked}" : "Store account";
             if (HasSlot(c))
             {
@@ -414,7 +409,6 @@ namespace ShopServer
             c.Coupon = null;
             c.UpdatingOrderId = null;
             c.Step = 0;
-            c.PendingCard = null;
             c.SubscriptionChoice = -1;
             return order;
         }

@@ -19,9 +19,9 @@ public class StoreJobsTests
         Assert.NotNull(result.Account);
     }
 
+    /// <summary>The customer's cart on the collection's server, started fresh from the seed, is empty: nothing else here fills it.</summary>
     static async Task FillCart(int storeProductId, int qty)
     {
-        await StoreClient.Instance.DeleteAllCartItemsInCartAsync();
         await StoreClient.Instance.AddStoreProductToCartAsync(storeProductId, qty, false, "");
         await ClientShoppingCartViewModel.Instance.UpdateData();
     }
