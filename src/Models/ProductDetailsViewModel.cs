@@ -24,9 +24,7 @@ namespace QUARENEX.Mobiles.Models
         {
             public decimal EstimatedInCart { get; set; }
             public AddToCartModel AddToCart { get; set; }
-            public ProductVariantPriceModel ProductVariantPrice { get; set; }
             public IList<ProductVariantAttributeModel> ProductVariantAttributes { get; set; }
-            public IList<TierPriceModel> TierPrices { get; set; }
 
             public class AddToCartModel
             {

@@ -221,17 +221,6 @@ namespace Android.Widget
         }
     }
 
-    public class Switch : CompoundButton
-    {
-        public Switch(Context context) : base(context)
-        {
-        }
-
-        public Switch(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
     public class ImageView : View
     {
         public ImageView(Context context) : base(context)

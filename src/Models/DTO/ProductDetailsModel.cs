@@ -18,9 +18,7 @@ namespace QUARENEX.Mobiles.Models.DTO
         public class ProductVariantModel
         {
             public AddToCartModel AddToCart { get; set; }
-            public ProductVariantPriceModel ProductVariantPrice { get; set; }
             public IList<ProductVariantAttributeModel> ProductVariantAttributes { get; set; }
-            public IList<TierPriceModel> TierPrices { get; set; }
 
             public class AddToCartModel
             {
@@ -50,22 +48,10 @@ namespace QUARENEX.Mobiles.Models.DTO
 
     public class CategoryModel
     {
-        public int Id { get; set; }
-        public string Name { get; set; }
-        public string Description { get; set; }
-        public string MetaKeywords { get; set; }
-        public string MetaDescription { get; set; }
-        public string MetaTitle { get; set; }
-        public string SeName { get; set; }
-        public string CategoryBrowserTitle { get; set; }
     }
 
     public class PictureModel
     {
-        public string ImageUrl { get; set; }
-        public string FullSizeImageUrl { get; set; }
-        public string Title { get; set; }
-        public string AlternateText { get; set; }
     }
 
     public class MeasureWeight

@@ -99,27 +99,12 @@ namespace Com.Bumptech.Glide.Request
     public abstract class BaseRequestOptions : Java.Lang.Object
     {
         internal int Placeholder;
-        internal bool SkipsMemoryCache;
-        internal ITransformation Transformation;
-        internal DiskCacheStrategy CacheStrategy;
 
-        public BaseRequestOptions Transform(ITransformation transformation)
-        {
-            Transformation = transformation;
-            return this;
-        }
+        public BaseRequestOptions Transform(ITransformation transformation) => this;
 
-        public BaseRequestOptions SkipMemoryCache(bool skip)
-        {
-            SkipsMemoryCache = skip;
-            return this;
-        }
+        public BaseRequestOptions SkipMemoryCache(bool skip) => this;
 
-        public BaseRequestOptions InvokeDiskCacheStrategy(DiskCacheStrategy strategy)
-        {
-            CacheStrategy = strategy;
-            return this;
-        }
+        public BaseRequestOptions InvokeDiskCacheStrategy(DiskCacheStrategy strategy) => this;
     }
 
     public class RequestOptions : BaseRequestOptions
