@@ -101,6 +101,8 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
         Assert.Contains("txtInCart TextView \"2 in cart\"", added);
         Assert.Contains("chbBtn CheckBox \"Sesame [+$0.50]\" [x]", added);
         Assert.Contains("txt_total_price TextView \"$12.98\"", replies[21]);
+        // Challah needs two days' notice, so with tomorrow's slot it carries the clock of an item not available by its cut-off.
+        Assert.Contains("imgClock ImageView\n                txtProductName TextView \"Challah\"", replies[21]);
         Assert.Contains("dialog: Organic Baby Spinach is out of stock.", replies[26]);
     }
 
