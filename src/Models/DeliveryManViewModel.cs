@@ -113,9 +113,9 @@ namespace QUARENEX.Mobiles.Models
             }
         }
 
-        public async void StopDelivery()
+        public async Task StopDelivery()
         {
-            await _storeClient.StopDelivery(DeliveryTripId);
+            DeliveryTripDetailsModel = await _storeClient.StopDelivery(DeliveryTripId);
         }
 
         public async Task NavigateToDeliveryAddress(int deliveryId)

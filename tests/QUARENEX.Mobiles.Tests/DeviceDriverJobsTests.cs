@@ -18,7 +18,7 @@ public class DeviceDriverJobsTests
     {
         var replies = await AsDriver(
             "screen", "tap btnStart", "item lstDeliveries 1", "tap btnNavigate", "screen", "item lstBoxes 0", "tap btnDelivered", "back",
-            "tap btnFilterLoaded", "screen", "tap btnFilterAll", "screen");
+            "tap btnFilterLoaded", "screen", "tap btnFilterAll", "screen", "tap btnStop", "screen");
 
         Assert.Contains("started DeliveryManOrdersActivity", replies[7]);
         Assert.Contains("txtTrip TextView \"Trip #301 Loaded: 3 total, 3 in transit\"", replies[8]);
@@ -30,6 +30,8 @@ public class DeviceDriverJobsTests
         Assert.Contains("[1] LinearLayout\n        txtOrderId TextView \"3. Order #2003 Rivka Stern\"", loaded);
         Assert.DoesNotContain("Sam Green", loaded);
         Assert.Contains("txtOrderId TextView \"2. Order #2002 Sam Green\"\n        txtAddress TextView \"300 E 20th St, New York, NY 10003\"\n        txtTime TextView \"DELIVERED ", replies[19]);
+        Assert.Contains("txtTrip TextView \"Trip #301 Done: 3 total, 1 delivered, 2 in transit\"", replies[21]);
+        Assert.Contains("btnReturnToStore Button", replies[21]);
     }
 
     [Fact]

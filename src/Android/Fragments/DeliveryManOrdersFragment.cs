@@ -177,11 +177,23 @@ namespace QUARENEX.Mobiles.Android.Fragments
         /// <summary>
         /// Ends the trip; the way back is still tracked until the driver is at the store.
         /// </summary>
-        void BtnStop_Click(object sender, EventArgs e)
+        async void BtnStop_Click(object sender, EventArgs e)
         {
-            _viewModel.StopDelivery();
-            _viewModel.DeliveryTripTrackFinished = true;
-            showTrip();
+            try
+            {
+                ShowLoadingOverlay();
+                await _viewModel.StopDelivery();
+                _viewModel.DeliveryTripTrackFinished = true;
+                showTrip();
+            }
+            catch (Exception ex)
+            {
+                DialogHelper.ShowErrorDialog(ParentActivity, ParentActivity, ex, "DeliveryManOrdersFragment.BtnStop_Click");
+            }
+            finally
+            {
+                HideLoadingOverlay();
+            }
         }
 
         void BtnLastDelivery_Click(object sender, EventArgs e)
