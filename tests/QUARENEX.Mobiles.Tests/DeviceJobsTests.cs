@@ -39,10 +39,16 @@ public class DeviceJobsTests : IClassFixture<ShopServerFixture>
     [Fact]
     public void UnreachableServerShowsTheAppsErrorDialog()
     {
-        var output = Run("http://127.0.0.1:1/", "screen");
+        var output = Run("http://127.0.0.1:1/", "screen", "dialog OK", "dialog OK", "tap btnUserMenu", "item lstUserMenu 5", "screen");
 
         Assert.Contains("We Are Sorry", output);
         Assert.Contains("Please check internet connection", output);
+        // Settings still opens, for a guest, so the server can be corrected there.
+        var replies = Replies(output);
+        Assert.Contains("started SettingsActivity", replies[5]);
+        Assert.DoesNotContain("error:", replies[5]);
+        Assert.Contains("edtCustomServerUrl EditText \"http://127.0.0.1:1/\"", replies[6]);
+        Assert.DoesNotContain("edtCurrentVersion", replies[6]);
     }
 
     [Fact]

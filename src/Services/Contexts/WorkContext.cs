@@ -12,7 +12,7 @@ namespace QUARENEX.Mobiles.Services.Contexts
     /// <summary>
     /// The session as the server describes it: the selected store, the customer and the store's
     /// feature switches, loaded from MobileApplication/GetWorkContext. Until the first load every
-    /// value reads as empty, zero or false.
+    /// value reads as empty, zero or false, and the customer is a guest.
     /// </summary>
     public class WorkContext : BaseContext
     {
@@ -20,6 +20,7 @@ namespace QUARENEX.Mobiles.Services.Contexts
 
         static WorkContext _instance;
         Models.WorkContextModel _model;
+        readonly Models.CustomerModel _guest = new Models.CustomerModel { IsGuest = true };
 
         #endregion
 
@@ -27,7 +28,7 @@ namespace QUARENEX.Mobiles.Services.Contexts
 
         public static WorkContext Instance => _instance ?? (_instance = new WorkContext());
 
-        public Models.CustomerModel Customer => _model?.Customer;
+        public Models.CustomerModel Customer => _model?.Customer ?? _guest;
 
         public bool IsAuthenticated => Customer != null && !Customer.IsGuest;
 
