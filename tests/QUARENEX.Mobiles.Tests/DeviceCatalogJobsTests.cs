@@ -69,10 +69,16 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
     [Fact]
     public void BakeryShowsItsPreOrderNoticeAndTheDeliCategoryOpensTheDeliMenu()
     {
-        var replies = Replies(Run(_shop.Url, "item gridCatalog 3", "screen", "tap btnHome", "item gridCatalog 5", "screen"));
+        var replies = Replies(Run(_shop.Url, "item gridCatalog 3", "screen", "tap btnHome", "item gridCatalog 5", "screen",
+            "tap btnHome", "item gridCatalog 3", "tap btnUserMenu", "item lstUserMenu 4", "item lstDeliMenu 0", "screen"));
 
         Assert.Contains("txtSiteMessage TextView \"Bakery items require pre-order 2 days in advance", replies[2]);
         Assert.Contains("txtName TextView \"Shabbos Menu\"", replies[5]);
+        // Picked from the user menu over Bakery, the menu lists all its products, not only the bakery's.
+        var menu = replies[11];
+        Assert.Contains("recSelected RecyclerView\n        [0] LinearLayout\n          txtName TextView \"Shabbos Menu\"\n      btnFilter", menu);
+        foreach (var product in new[] { "Challah", "Chocolate Babka", "Chicken Breast", "Beef Brisket" })
+            Assert.Contains(GridRow + $"\"{product}\"", menu);
     }
 
     [Fact]

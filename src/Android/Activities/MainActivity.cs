@@ -110,6 +110,8 @@ namespace QUARENEX.Mobiles.Android.Activities
                 lstDeliMenu.ItemClick += (sender, e) =>
                 {
                     leavePage();
+                    // The menu replaces the open trail, as when it is picked from the Home tile.
+                    ProductCatalogViewModel.Instance.ClearSpecialsAndFavoritesParams();
                     _catalogFragment.AddParameter(DeliCatalogViewModel.Instance.Items[e.Position]);
                 };
                 DeliCatalogViewModel.Instance.OnDeliCatalogUpdated += DeliCatalogViewModel_OnDeliCatalogUpdated;
