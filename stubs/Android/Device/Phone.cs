@@ -190,6 +190,8 @@ namespace Android.Device
             var submit = text.EndsWith("\\n");
             view.RequestFocus();
             Android.Views.InputMethods.InputMethodManager.Focused();
+            // As on Android, typing clears the field's error; one the app sets on the change stays.
+            view.Error = null;
             view.Text = submit ? text.Substring(0, text.Length - 2) : text;
             if (submit)
                 view.OnEditorAction(view.ImeOptions == 0 ? Android.Views.InputMethods.ImeAction.Done : view.ImeOptions);
