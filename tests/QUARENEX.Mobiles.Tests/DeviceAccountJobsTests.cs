@@ -88,16 +88,22 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
     }
 
     [Fact]
-    public void FaqExpandsAQuestionToItsAnswerAndAboutUsShowsThePage()
+    public void FaqExpandsAQuestionToItsAnswerAndAboutUsKashrusAndDeliveryInformationShowTheirPages()
     {
         var replies = Replies(Run(_shop.Url,
             "tap btnUserMenu", "item lstUserMenu 9", "item lstFaq 0", "item lstFaq 1", "screen",
-            "back", "tap btnUserMenu", "item lstUserMenu 5", "screen"));
+            "back", "tap btnUserMenu", "item lstUserMenu 5", "screen",
+            "back", "tap btnUserMenu", "item lstUserMenu 8", "screen",
+            "back", "tap btnUserMenu", "item lstUserMenu 7", "screen"));
 
         Assert.StartsWith("screen\nFaqActivity", replies[5]);
         Assert.Contains("[1] TextView \"Can I change my order?\\nYes, until two hours before your delivery window.\"", replies[5]);
         Assert.StartsWith("screen\nAboutUsActivity", replies[9]);
         Assert.Contains("A family run kosher grocery serving the neighbourhood since 1987.", replies[9]);
+        Assert.StartsWith("screen\nKashrusActivity", replies[13]);
+        Assert.Contains("txt_content TextView \"Kashrus\\nAll products are under strict supervision.", replies[13]);
+        Assert.StartsWith("screen\nDeliveryInformationActivity", replies[17]);
+        Assert.Contains("txtContent WebView html=\"Delivery information\\nWe deliver Sunday to Friday in three hour windows.", replies[17]);
     }
 
     [Fact]
@@ -108,5 +114,19 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
         Assert.StartsWith("screen\nSettingsActivity", replies[3]);
         Assert.Contains("*[5] TextView \"Custom\"", replies[3]);
         Assert.Contains($"edtCustomServerUrl EditText \"{_shop.Url}\"", replies[3]);
+    }
+
+    [Fact]
+    public void ContactFormRefusesEmptyFieldsThenSendsTheMessage()
+    {
+        var replies = Replies(Run(_shop.Url,
+            "tap btnUserMenu", "item lstUserMenu 6", "tap btnSubmit", "screen",
+            "type etEmail guest@example.com", "type etMessage Do you sell kosher gelatin?", "tap btnSubmit", "dialog OK"));
+
+        Assert.Contains("started ContactUsActivity", replies[2]);
+        Assert.Contains("etEmail EditText hint=\"Email\" error=\"Enter email\"", replies[4]);
+        Assert.Contains("etMessage EditText hint=\"Message\" error=\"Enter enquiry\"", replies[4]);
+        Assert.Contains("dialog: Thank you for contacting GREENFIELD MARKET. We will get back to you as soon as possible.", replies[7]);
+        Assert.Contains("finished ContactUsActivity", replies[8]);
     }
 }
