@@ -1,10 +1,11 @@
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Xunit;
 using static QUARENEX.Mobiles.Tests.DeviceRunner;
 
 namespace QUARENEX.Mobiles.Tests;
 
-/// <summary>Registering, the account's cards, the store choice and the admin's settings, on the device.</summary>
+/// <summary>Registering, password recovery, the profile, the account's cards and subscription, the store choice, the admin's settings and the diagnostics, on the device.</summary>
 public class DeviceAccountSettingsJobsTests : IClassFixture<ShopServerFixture>
 {
     readonly ShopServerFixture _shop;
@@ -78,5 +79,75 @@ public class DeviceAccountSettingsJobsTests : IClassFixture<ShopServerFixture>
         {
             await shop.DisposeAsync();
         }
+    }
+
+    [Fact]
+    public void PasswordRecoveryRefusesAnUnknownEmailAndSendsToAKnownOne()
+    {
+        var replies = Replies(Run(_shop.Url, "tap btnUserMenu", "item lstUserMenu 0", "tap btnResetPassword",
+            "type etEmail nobody@example.com", "tap btnRecover", "dialog OK", "type etEmail customer@example.com", "tap btnRecover"));
+
+        Assert.Contains("started PasswordRecoveryActivity", replies[3]);
+        Assert.Contains("dialog: Email not found. [OK]", replies[5]);
+        Assert.Contains("dialog: Email with instructions has been sent to you. [OK]", replies[8]);
+    }
+
+    [Fact]
+    public async Task ProfileRefusesAnEmptyLastNameSavesTheNameAndADeletedAccountCannotSignIn()
+    {
+        var replies = await OnAServerOfTheirOwn(AsCustomer(
+            "tap btnUserMenu", "item lstUserMenu 0", "type etLastName ", "tap btnSave", "screen",
+            "type etFirstName Janet", "type etLastName Doerr", "tap btnSave", "dialog OK", "back", "tap btnUserMenu", "item lstUserMenu 0", "screen",
+            "tap btnDeleteAccount", "dialog CONFIRM", "tap btnUserMenu", "item lstUserMenu 0",
+            "type etTxtEmail customer@example.com", "type etPassword customer123", "tap btnLogin", "screen"));
+
+        Assert.Contains("etLastName EditText hint=\"Last name\" error=\"Enter your lastname\"", replies[10]);
+        Assert.Contains("dialog: Saved [OK]", replies[13]);
+        Assert.Contains("etFirstName EditText \"Janet\"", replies[18]);
+        Assert.Contains("etLastName EditText \"Doerr\"", replies[18]);
+        Assert.Contains("finished MyAccountActivity", replies[20]);
+        Assert.Contains("started LoginActivity", replies[22]);
+        Assert.Contains("txtError TextView \"The user name or password is incorrect.\"", replies[26]);
+    }
+
+    [Fact]
+    public async Task SubscriptionBoughtAtCheckoutIsCancelledAndRenewed()
+    {
+        // Tomorrow, or Sunday when tomorrow is the seed's closed Saturday; from Friday and Saturday that Sunday is next week,
+        // which the slot's Save and the checkout's Continue each ask to confirm.
+        var today = DateTime.Today.DayOfWeek;
+        var nextWeek = today is DayOfWeek.Friday or DayOfWeek.Saturday ? new[] { "dialog YES" } : Array.Empty<string>();
+        var replies = await OnAServerOfTheirOwn(AsCustomer(new[]
+            {
+                "tap btnUserMenu", "item lstUserMenu 0", "tap btnViewSubscription", "screen", "back", "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0",
+                "item recDeliverDate " + (today == DayOfWeek.Friday ? 2 : 1), "item gridTimeSlot 0", "tap btnSave",
+            }.Concat(nextWeek).Concat(new[]
+            {
+                "tap btnAddToCart 0", "tap btnAddToCart 0", "tap btnAddToCart 0", "tap btnCart", "tap btn_checkout", "check rbSubscription 0", "tap btn_continue",
+            }).Concat(nextWeek).Concat(new[]
+            {
+                "tap btnContinue", "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1", "tap ConfirmOrderBtnPlaceOrder", "dialog No, Thanks", "tap btnContinue",
+                "tap btnUserMenu", "item lstUserMenu 0", "tap btnViewSubscription", "screen", "tap btnUpdateSubscription", "screen", "tap btnUpdateSubscription", "screen",
+            }).ToArray()));
+
+        Assert.Contains("txtNoSubscriptions TextView \"You have no subscriptions.\"", replies[9]);
+        var bought = replies[^6];
+        Assert.Contains("txtSubscriptionTypeValue TextView \"Free Delivery Monthly\"", bought);
+        Assert.Contains("txtSubscriptionStatusValue TextView \"Active\"", bought);
+        Assert.Contains($"txtSubscriptionExpireOnValue TextView \"{DateTime.Today.AddMonths(1).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)}\"", bought);
+        Assert.Contains("btnUpdateSubscription Button \"Cancel Subscription\"", bought);
+        Assert.Contains("txtSubscriptionStatusValue TextView \"Active, will not renew\"", replies[^4]);
+        Assert.Contains("btnUpdateSubscription Button \"Renew Subscription\"", replies[^4]);
+        Assert.Contains("txtSubscriptionStatusValue TextView \"Active\"", replies[^2]);
+        Assert.Contains("btnUpdateSubscription Button \"Cancel Subscription\"", replies[^2]);
+    }
+
+    [Fact]
+    public void DiagnosticsTestErrorIsShownAndRecordedByTheServer()
+    {
+        var replies = Replies(Run(_shop.Url, "tap btnUserMenu", "item lstUserMenu 10", "tap btnSendTestError", "screen"));
+
+        Assert.Contains("dialog: Error | Test error in app settings page! [OK]", replies[3]);
+        Assert.Matches("txtErrorResult TextView \"\\{\"Success\":true,\"Message\":\"Error #[0-9]+ recorded.\"", replies[4]);
     }
 }
