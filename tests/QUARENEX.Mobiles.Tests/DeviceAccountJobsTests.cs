@@ -14,26 +14,26 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
     public async Task CheckoutFromTheCartPlacesTheOrderWhichTheCustomerThenCancels()
     {
         var replies = await OnAServerOfTheirOwn(AsCustomer(
-            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave",
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", BookFirstOpenDay(),
             "tap btnAddToCart 0", "tap btnHome", "item gridCatalog 3", "tap btnAddToCart 1", "tap btnHome", "item gridCatalog 2", "item gridCatalog 1",
-            "tap btnAddToCart 1", "tap btnCart", "tap btn_checkout", "tap btn_continue",
+            "tap btnAddToCart 1", "tap btnCart", "tap btn_checkout", CheckoutContinue,
             "tap btnContinue", "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1", "tap ConfirmOrderBtnPlaceOrder", "screen",
             "dialog No, Thanks", "tap btnDetail", "tap btn_cancel", "dialog YES"));
 
         Assert.Contains("finished LoginActivity", replies[5]);
         Assert.Contains("started DeliverOnActivity", replies[8]);
-        Assert.Contains("finished DeliverOnActivity", replies[11]);
-        Assert.Contains("started CheckoutActivity", replies[21]);
-        Assert.Contains("started ShippingMethodActivity", replies[22]);
-        Assert.Contains("started PaymentInformationActivity", replies[23]);
-        Assert.Contains("started ConfirmOrderActivity", replies[24]);
-        var placed = replies[27];
+        Assert.Contains("finished DeliverOnActivity", replies[11] + replies[12]);
+        Assert.Contains("started CheckoutActivity", replies[22]);
+        Assert.Contains("started ShippingMethodActivity", replies[23] + replies[24]);
+        Assert.Contains("started PaymentInformationActivity", replies[25]);
+        Assert.Contains("started ConfirmOrderActivity", replies[26]);
+        var placed = replies[29];
         Assert.StartsWith("screen\nOrderPlacedActivity", placed);
         Assert.Contains("Thank you! Your order #1003 has been placed for ", placed);
         Assert.Contains("btnDetail Button \"View Order\"", placed);
-        Assert.Contains("started OrderDetailActivity", replies[29]);
-        Assert.Contains("Are you sure you would like to cancel your order?", replies[30]);
-        Assert.Contains("Order #1003 has been cancelled.", replies[31]);
+        Assert.Contains("started OrderDetailActivity", replies[31]);
+        Assert.Contains("Are you sure you would like to cancel your order?", replies[32]);
+        Assert.Contains("Order #1003 has been cancelled.", replies[33]);
     }
 
     [Fact]

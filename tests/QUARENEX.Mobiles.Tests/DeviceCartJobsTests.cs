@@ -11,13 +11,13 @@ public class DeviceCartJobsTests : IClassFixture<ShopServerFixture>
     public DeviceCartJobsTests(ShopServerFixture shop) => _shop = shop;
 
     /// <summary>
-    /// The customer signs in and orders three Almond Milk for delivery tomorrow, 9am-12pm, as order #1003 (replies 1 to
-    /// 23), then the commands follow on the main screen.
+    /// The customer signs in and orders three Almond Milk for delivery on the first open day, 9am-12pm, as order #1003
+    /// (replies 1 to 25), then the commands follow on the main screen.
     /// </summary>
     static string[] AfterAnOrder(params string[] commands) => AsCustomer(new[]
     {
-        "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 2", "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave",
-        "tap btnAddToCart 2", "tap btnAddToCart 2", "tap btnAddToCart 2", "tap btnCart", "tap btn_checkout", "tap btn_continue", "tap btnContinue",
+        "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 2", BookFirstOpenDay(),
+        "tap btnAddToCart 2", "tap btnAddToCart 2", "tap btnAddToCart 2", "tap btnCart", "tap btn_checkout", CheckoutContinue, "tap btnContinue",
         "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1", "tap ConfirmOrderBtnPlaceOrder", "dialog No, Thanks", "tap btnContinue",
     }.Concat(commands).ToArray());
 
@@ -25,16 +25,16 @@ public class DeviceCartJobsTests : IClassFixture<ShopServerFixture>
     public void ACouponUnderItsMinimumIsRefusedWithTheReasonShownAndAnItemOpensItsProduct()
     {
         var replies = Replies(Run(_shop.Url, AsCustomer(
-            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave",
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", BookFirstOpenDay(),
             "tap btnAddToCart 0", "tap btnCart", "type et_coupon FIVEOFF", "tap btn_apply", "screen", "tap txtProductName 0", "screen")));
 
-        var cart = replies[16];
+        var cart = replies[17];
         Assert.Contains("txt_deliver_on_value TextView \"", cart);
         Assert.Contains("txtProductName TextView \"Whole Milk Gallon\"", cart);
         Assert.Contains("txt_coupon_status TextView \"Coupon FIVEOFF needs a subtotal of $40.00.\"", cart);
         Assert.DoesNotContain("btn_remove", cart);
-        Assert.Contains("finished CartActivity", replies[17]);
-        var product = replies[18];
+        Assert.Contains("finished CartActivity", replies[18]);
+        var product = replies[19];
         Assert.Contains("txtName TextView \"Milk\"", product);
         Assert.Contains("txtDescription TextView \"Fresh whole milk, one gallon.\"", product);
     }
@@ -43,11 +43,11 @@ public class DeviceCartJobsTests : IClassFixture<ShopServerFixture>
     public async Task AddingTheCartToTheLastOrderPutsItsProductsInThatOrderAtItsTime()
     {
         var replies = await OnAServerOfTheirOwn(AfterAnOrder(
-            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 1", "item recDeliverDate 1", "item gridTimeSlot 1", "tap btnSave",
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 1", BookFirstOpenDay(1),
             "tap btnAddToCart 1", "tap btnCart", "tap btn_add_to_last_order", "tap btnDetail", "screen"));
 
-        Assert.Contains("started OrderUpdatedActivity", replies[32]);
-        var detail = replies[34];
+        Assert.Contains("started OrderUpdatedActivity", replies[35]);
+        var detail = replies[37];
         Assert.Contains("txt_orderId TextView \"1003\"", detail);
         Assert.Contains("order_cell_name TextView \"2% Milk Half Gallon\"", detail);
         Assert.Contains("order_cell_name TextView \"Almond Milk\"", detail);
@@ -60,14 +60,14 @@ public class DeviceCartJobsTests : IClassFixture<ShopServerFixture>
     public async Task UpdatingADeliveryOrderAfterBookingAPickupSaysDeliverAndSavesTheOrder()
     {
         var replies = await OnAServerOfTheirOwn(AfterAnOrder(
-            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 2", "tap btnPickupAddress", "item recDeliverDate 1", "item gridTimeSlot 0",
-            "tap btnSave", "tap btnUserMenu", "item lstUserMenu 0", "tap btnYourOrders", "item lstOrders 0", "tap btn_update", "screen",
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 2", "tap btnPickupAddress", BookFirstOpenDay(),
+            "tap btnUserMenu", "item lstUserMenu 0", "tap btnYourOrders", "item lstOrders 0", "tap btn_update", "screen",
             "tap btn_update_order"));
 
-        Assert.Contains("started CartActivity", replies[35]);
-        var cart = replies[36];
-        Assert.Contains("txt_deliver_title TextView \"Deliver Tomorrow:\"", cart);
+        Assert.Contains("started CartActivity", replies[38]);
+        var cart = replies[39];
+        Assert.Contains($"txt_deliver_title TextView \"{(FirstOpenDay == DateTime.Today.AddDays(1) ? "Deliver Tomorrow:" : "Deliver on:")}\"", cart);
         Assert.Contains("btn_update_order Button \"Update Order\"\n", cart);
-        Assert.Contains("started OrderUpdatedActivity", replies[37]);
+        Assert.Contains("started OrderUpdatedActivity", replies[40]);
     }
 }

@@ -92,16 +92,16 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
     public void CustomerAddsTheChosenToppingAndQuantityAndIsToldWhatIsOutOfStock()
     {
         var replies = Replies(Run(_shop.Url, AsCustomer(
-            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave",
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", BookFirstOpenDay(),
             "tap btnHome", "item gridCatalog 3", "screen", "tap btnAddToCart 0", "check chbBtn 1", "tap btnPlus", "tap btnAddToCart 4", "screen",
             "tap btnCart", "screen", "back", "tap btnHome", "item gridCatalog 1", "item gridCatalog 2", "tap btnAddToCart 3")));
 
-        Assert.Contains("btnAddToCart Button \"Select\"", replies[14]);
-        var added = replies[19];
+        Assert.Contains("btnAddToCart Button \"Select\"", replies[15]);
+        var added = replies[20];
         Assert.Contains("txtInCart TextView \"2 in cart\"", added);
         Assert.Contains("chbBtn CheckBox \"Sesame [+$0.50]\" [x]", added);
-        Assert.Contains("txt_total_price TextView \"$12.98\"", replies[21]);
-        Assert.Contains("dialog: Organic Baby Spinach is out of stock.", replies[26]);
+        Assert.Contains("txt_total_price TextView \"$12.98\"", replies[22]);
+        Assert.Contains("dialog: Organic Baby Spinach is out of stock.", replies[27]);
     }
 
     [Fact]

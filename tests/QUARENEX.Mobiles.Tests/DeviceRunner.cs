@@ -31,6 +31,20 @@ static class DeviceRunner
         "tap btnUserMenu", "item lstUserMenu 0", "type etTxtEmail customer@example.com", "type etPassword customer123", "tap btnLogin",
     }.Concat(commands).ToArray();
 
+    /// <summary>Tomorrow, or the day after when tomorrow is the seed's closed Saturday.</summary>
+    public static DateTime FirstOpenDay => DateTime.Today.AddDays(DateTime.Today.AddDays(1).DayOfWeek == DayOfWeek.Saturday ? 2 : 1);
+
+    /// <summary>
+    /// Four commands, one a line, so four replies, on the delivery date screen: the time slot of the first open day and
+    /// Save, then YES to the app's question for a day in the next week (on Friday and Saturday; on other days no dialog
+    /// is open and it does nothing).
+    /// </summary>
+    public static string BookFirstOpenDay(int slot = 0) =>
+        $"item recDeliverDate {(FirstOpenDay - DateTime.Today).Days}\nitem gridTimeSlot {slot}\ntap btnSave\ndialog YES";
+
+    /// <summary>Two commands: Continue on the checkout's first step, then YES to the same question.</summary>
+    public const string CheckoutContinue = "tap btn_continue\ndialog YES";
+
     /// <summary>Runs the commands against a ShopServer of their own, so what they change leaves the other tests' server as seeded.</summary>
     public static async Task<string[]> OnAServerOfTheirOwn(params string[] commands)
     {
