@@ -24,23 +24,16 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
     }
 
     [Fact]
-    public void BackKeyLeavesTheWeeklySpecials()
+    public void BackKeyLeavesTheWeeklySpecialsAndBackButtonTheCustomersFavorites()
     {
-        var replies = Replies(Run(_shop.Url, "tap btnSpecials", "screen", "back", "screen"));
+        var replies = Replies(Run(_shop.Url, AsCustomer("tap btnSpecials", "screen", "back", "screen", "tap btnFavorites", "screen", "tap btnBack", "screen")));
 
-        Assert.Contains(GridRow + "\"Chocolate Babka\"", replies[2]);
-        Assert.DoesNotContain(GridRow + "\"Challah\"", replies[2]);
-        Assert.Contains("txtCategoryName TextView \"Dairy\"", replies[4]);
-    }
-
-    [Fact]
-    public void BackButtonLeavesTheCustomersFavorites()
-    {
-        var replies = Replies(Run(_shop.Url, AsCustomer("tap btnFavorites", "screen", "tap btnBack", "screen")));
-
-        Assert.Contains(GridRow + "\"Whole Milk Gallon\"", replies[7]);
-        Assert.DoesNotContain(GridRow + "\"Almond Milk\"", replies[7]);
+        Assert.Contains(GridRow + "\"Chocolate Babka\"", replies[7]);
+        Assert.DoesNotContain(GridRow + "\"Challah\"", replies[7]);
         Assert.Contains("txtCategoryName TextView \"Dairy\"", replies[9]);
+        Assert.Contains(GridRow + "\"Whole Milk Gallon\"", replies[11]);
+        Assert.DoesNotContain(GridRow + "\"Almond Milk\"", replies[11]);
+        Assert.Contains("txtCategoryName TextView \"Dairy\"", replies[13]);
     }
 
     [Fact]
