@@ -57,6 +57,21 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
     }
 
     [Fact]
+    public async Task OrderNameIsSavedIntoTheListAndTheReceiptTotalsTheOrder()
+    {
+        var replies = await OnAServerOfTheirOwn(AsCustomer(
+            "tap btnUserMenu", "item lstUserMenu 0", "tap btnYourOrders", "item lstOrders 1", "type et_name Sunday roast", "tap btn_SetName", "back", "screen",
+            "item lstOrders 1", "tap btn_viewReceipt", "screen"));
+
+        Assert.Contains("[1] TextView \"Order #1001 Sunday roast, ", replies[13]);
+        var receipt = replies[16];
+        Assert.StartsWith("screen\nReceiptActivity", receipt);
+        Assert.Contains("Challah2 x $5.99$11.98", receipt);
+        Assert.Contains("\\nSubtotal $21.26", receipt);
+        Assert.Contains("\\nTotal $21.26", receipt);
+    }
+
+    [Fact]
     public void ChatAboutAnOrderListsTheSentMessageWhenOpenedAgain()
     {
         var replies = Replies(Run(_shop.Url, AsCustomer(

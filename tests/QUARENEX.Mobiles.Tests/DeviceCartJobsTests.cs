@@ -3,7 +3,7 @@ using static QUARENEX.Mobiles.Tests.DeviceRunner;
 
 namespace QUARENEX.Mobiles.Tests;
 
-/// <summary>The cart's coupon and the changes to a placed order, on the device.</summary>
+/// <summary>The cart's coupon, the changes to a placed order, the rating prompt and the store account, on the device.</summary>
 public class DeviceCartJobsTests : IClassFixture<ShopServerFixture>
 {
     readonly ShopServerFixture _shop;
@@ -69,5 +69,42 @@ public class DeviceCartJobsTests : IClassFixture<ShopServerFixture>
         Assert.Contains($"txt_deliver_title TextView \"{(FirstOpenDay == DateTime.Today.AddDays(1) ? "Deliver Tomorrow:" : "Deliver on:")}\"", cart);
         Assert.Contains("btn_update_order Button \"Update Order\"\n", cart);
         Assert.Contains("started OrderUpdatedActivity", replies[40]);
+    }
+
+    [Fact]
+    public async Task ThirdOrderAsksForARatingThatOpensTheStorePageAndIsNotAskedAgain()
+    {
+        var order = new[]
+        {
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 2", BookFirstOpenDay(), "tap btnAddToCart 2", "tap btnAddToCart 2", "tap btnAddToCart 2",
+            "tap btnCart", "tap btn_checkout", CheckoutContinue, "tap btnContinue", "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1",
+            "tap ConfirmOrderBtnPlaceOrder",
+        };
+        // With order #1003 in the cart's last order, the cart checks out through its second button.
+        var replies = await OnAServerOfTheirOwn(AsCustomer(order.Append("dialog Rate Now").Append("tap btnContinue")
+            .Concat(order.Select(command => command == "tap btn_checkout" ? "tap btn_checkout2" : command)).ToArray()));
+
+        Assert.Contains("started OrderPlacedActivity\ndialog", replies[23]);
+        Assert.Contains("sent to another app: android.intent.action.VIEW market://details?id=", replies[24]);
+        Assert.Contains("started OrderPlacedActivity", replies[43]);
+        Assert.DoesNotContain("dialog", replies[43]);
+    }
+
+    [Fact]
+    public async Task AdminsOrderIsChargedToTheStoreAccountWhoseBalanceShowsIt()
+    {
+        var replies = await OnAServerOfTheirOwn(
+            "tap btnUserMenu", "item lstUserMenu 0", "type etTxtEmail admin@example.com", "type etPassword admin123", "tap btnLogin",
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 2", BookFirstOpenDay(), "tap btnAddToCart 2", "tap btnAddToCart 2", "tap btnAddToCart 2",
+            "tap btnCart", "tap btn_checkout", CheckoutContinue, "tap btnContinue", "type etCardNumber 4111111111111111", "type etCardHolderName Adam Admin",
+            "item spnExpireMonth 12", "item spnExpireYear 5", "type etSecurityCode 123", "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1",
+            "tap ConfirmOrderBtnPlaceOrder", "tap btnContinue", "tap btnUserMenu", "item lstUserMenu 0", "tap btnStoreAccount", "screen");
+
+        // The admin's first order: no rating prompt before the third.
+        Assert.DoesNotContain("dialog", replies[28]);
+        var account = replies[33];
+        Assert.Contains("txtBalance TextView \"Balance: -$15.46\"", account);
+        Assert.Contains("txtCreditLimit TextView \"Credit limit: $500.00 (since ", account);
+        Assert.Contains(" Order charge -$15.46, order #1003\"", account);
     }
 }

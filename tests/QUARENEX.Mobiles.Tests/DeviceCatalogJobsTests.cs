@@ -37,6 +37,22 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
     }
 
     [Fact]
+    public void BrandOrAttributeChosenInFilterNarrowsTheCategorysProducts()
+    {
+        var replies = Replies(Run(_shop.Url, "item gridCatalog 2", "item gridCatalog 1", "tap btnFilter", "item filterlist 3", "screen", "item filterlist 4", "screen",
+            "tap btnHome", "item gridCatalog 2", "item gridCatalog 1", "tap btnFilter", "item filterlist 0", "item filterlist 2", "screen"));
+
+        Assert.Contains("[4] TextView \"Dairy Delight (2)\"", replies[5]);
+        var brand = replies[7];
+        Assert.Contains("txtName TextView \"Dairy Delight\"", brand);
+        Assert.Contains(GridRow + "\"Whole Milk Gallon\"", brand);
+        Assert.Contains(GridRow + "\"2% Milk Half Gallon\"", brand);
+        Assert.DoesNotContain(GridRow + "\"Almond Milk\"", brand);
+        // Vegan leaves one product, which opens at once.
+        Assert.Contains("detailPager NonSwipeableViewPager page 0 of 1\n        imgProduct ImageView\n        txtProductName TextView \"Almond Milk\"", replies[14]);
+    }
+
+    [Fact]
     public void DrawerStartsAtTheStoreAndItsBackGoesUpOneLevel()
     {
         var replies = Replies(Run(_shop.Url, "item gridCatalog 2", "item gridCatalog 2", "tap btnMenu", "screen", "tap btnParentCategory", "screen"));
@@ -108,6 +124,24 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
         Assert.Contains("txtName TextView \"Tomatoes\"", tomatoes);
         Assert.Contains(GridRow + "\"Tomatoes on the Vine\"", tomatoes);
         Assert.DoesNotContain(GridRow + "\"Romaine Lettuce\"", tomatoes);
+    }
+
+    [Fact]
+    public void RecipesListByCategoryAndASearchFindsARecipeOrSaysItIsNotFound()
+    {
+        const string Tile = "\n        txtTitle TextView ";
+        var replies = Replies(Run(_shop.Url, "tap btnRecipes", "tap btnMenu", "item lstMenu 2", "screen",
+            "tap btnSearch", "type etSearch crumble\\n", "screen", "tap btnSearch", "type etSearch pizza\\n"));
+
+        var mains = replies[4];
+        Assert.Contains("txtName TextView \"Main Dishes\"", mains);
+        Assert.Contains(Tile + "\"Slow Cooked Brisket\"", mains);
+        Assert.Contains(Tile + "\"Grilled Cheese\"", mains);
+        Assert.DoesNotContain(Tile + "\"Apple Crumble\"", mains);
+        var found = replies[7];
+        Assert.Contains(Tile + "\"Apple Crumble\"", found);
+        Assert.DoesNotContain(Tile + "\"Slow Cooked Brisket\"", found);
+        Assert.Contains("dialog: Recipe not found", replies[9]);
     }
 
     [Fact]
