@@ -14,28 +14,28 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
     public async Task CheckoutFromTheCartPlacesTheOrderWhichTheCustomerThenCancels()
     {
         var replies = await OnAServerOfTheirOwn(AsCustomer(
-            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave",
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", BookFirstOpenDay(),
             "tap btnAddToCart 0", "tap btnHome", "item gridCatalog 3", "tap btnAddToCart 1", "tap btnHome", "item gridCatalog 2", "item gridCatalog 1",
-            "tap btnAddToCart 1", "tap btnCart", "tap btn_checkout", "tap btn_change", "item spnAddress 2", "tap btn_continue",
+            "tap btnAddToCart 1", "tap btnCart", "tap btn_checkout", "tap btn_change", "item spnAddress 2", CheckoutContinue,
             "tap btnContinue", "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1", "tap ConfirmOrderBtnPlaceOrder", "screen",
             "dialog No, Thanks", "tap btnDetail", "tap btn_cancel", "dialog YES", "screen"));
 
         Assert.Contains("finished LoginActivity", replies[5]);
         Assert.Contains("started DeliverOnActivity", replies[8]);
-        Assert.Contains("finished DeliverOnActivity", replies[11]);
-        Assert.Contains("started CheckoutActivity", replies[21]);
-        Assert.Contains("started ShippingMethodActivity", replies[24]);
-        Assert.Contains("started PaymentInformationActivity", replies[25]);
-        Assert.Contains("started ConfirmOrderActivity", replies[26]);
-        var placed = replies[29];
+        Assert.Contains("finished DeliverOnActivity", replies[11] + replies[12]);
+        Assert.Contains("started CheckoutActivity", replies[22]);
+        Assert.Contains("started ShippingMethodActivity", replies[25] + replies[26]);
+        Assert.Contains("started PaymentInformationActivity", replies[27]);
+        Assert.Contains("started ConfirmOrderActivity", replies[28]);
+        var placed = replies[31];
         Assert.StartsWith("screen\nOrderPlacedActivity", placed);
         Assert.Contains("Thank you! Your order #1003 has been placed for ", placed);
         Assert.Contains("btnDetail Button \"View Order\"", placed);
-        Assert.Contains("started OrderDetailActivity", replies[31]);
-        Assert.Contains("Are you sure you would like to cancel your order?", replies[32]);
-        Assert.Contains("Order #1003 has been cancelled.", replies[33]);
+        Assert.Contains("started OrderDetailActivity", replies[33]);
+        Assert.Contains("Are you sure you would like to cancel your order?", replies[34]);
+        Assert.Contains("Order #1003 has been cancelled.", replies[35]);
         // Changed at checkout to the other saved address, the order goes there.
-        Assert.Contains("txt_shippingStreet TextView \"400 W 86th St \"", replies[34]);
+        Assert.Contains("txt_shippingStreet TextView \"400 W 86th St \"", replies[36]);
     }
 
     [Fact]
@@ -56,6 +56,21 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
         Assert.StartsWith("screen\nCartActivity", cart);
         foreach (var product in new[] { "Challah", "Cheddar Cheese 8 oz", "Whole Milk Gallon" })
             Assert.Contains($"txtProductName TextView \"{product}\"", cart);
+    }
+
+    [Fact]
+    public async Task OrderNameIsSavedIntoTheListAndTheReceiptTotalsTheOrder()
+    {
+        var replies = await OnAServerOfTheirOwn(AsCustomer(
+            "tap btnUserMenu", "item lstUserMenu 0", "tap btnYourOrders", "item lstOrders 1", "type et_name Sunday roast", "tap btn_SetName", "back", "screen",
+            "item lstOrders 1", "tap btn_viewReceipt", "screen"));
+
+        Assert.Contains("[1] TextView \"Order #1001 Sunday roast, ", replies[13]);
+        var receipt = replies[16];
+        Assert.StartsWith("screen\nReceiptActivity", receipt);
+        Assert.Contains("Challah2 x $5.99$11.98", receipt);
+        Assert.Contains("\\nSubtotal $21.26", receipt);
+        Assert.Contains("\\nTotal $21.26", receipt);
     }
 
     [Fact]

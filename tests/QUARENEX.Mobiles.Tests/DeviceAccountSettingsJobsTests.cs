@@ -113,22 +113,12 @@ public class DeviceAccountSettingsJobsTests : IClassFixture<ShopServerFixture>
     [Fact]
     public async Task SubscriptionBoughtAtCheckoutIsCancelledAndRenewed()
     {
-        // Tomorrow, or Sunday when tomorrow is the seed's closed Saturday; from Friday and Saturday that Sunday is next week,
-        // which the slot's Save and the checkout's Continue each ask to confirm.
-        var today = DateTime.Today.DayOfWeek;
-        var nextWeek = today is DayOfWeek.Friday or DayOfWeek.Saturday ? new[] { "dialog YES" } : Array.Empty<string>();
-        var replies = await OnAServerOfTheirOwn(AsCustomer(new[]
-            {
-                "tap btnUserMenu", "item lstUserMenu 0", "tap btnViewSubscription", "screen", "back", "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0",
-                "item recDeliverDate " + (today == DayOfWeek.Friday ? 2 : 1), "item gridTimeSlot 0", "tap btnSave",
-            }.Concat(nextWeek).Concat(new[]
-            {
-                "tap btnAddToCart 0", "tap btnAddToCart 0", "tap btnAddToCart 0", "tap btnCart", "tap btn_checkout", "check rbSubscription 0", "tap btn_continue",
-            }).Concat(nextWeek).Concat(new[]
-            {
-                "tap btnContinue", "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1", "tap ConfirmOrderBtnPlaceOrder", "dialog No, Thanks", "tap btnContinue",
-                "tap btnUserMenu", "item lstUserMenu 0", "tap btnViewSubscription", "screen", "tap btnUpdateSubscription", "screen", "tap btnUpdateSubscription", "screen",
-            }).ToArray()));
+        var replies = await OnAServerOfTheirOwn(AsCustomer(
+            "tap btnUserMenu", "item lstUserMenu 0", "tap btnViewSubscription", "screen", "back", "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0",
+            BookFirstOpenDay(), "tap btnAddToCart 0", "tap btnAddToCart 0", "tap btnAddToCart 0", "tap btnCart", "tap btn_checkout", "check rbSubscription 0",
+            CheckoutContinue, "tap btnContinue", "tap btnSavePaymentInformation", "item ConfirmOrderSpnOption 1", "tap ConfirmOrderBtnPlaceOrder", "dialog No, Thanks",
+            "tap btnContinue", "tap btnUserMenu", "item lstUserMenu 0", "tap btnViewSubscription", "screen", "tap btnUpdateSubscription", "screen",
+            "tap btnUpdateSubscription", "screen"));
 
         Assert.Contains("txtNoSubscriptions TextView \"You have no subscriptions.\"", replies[9]);
         var bought = replies[^6];

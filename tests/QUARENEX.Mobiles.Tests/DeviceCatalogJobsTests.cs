@@ -24,23 +24,32 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
     }
 
     [Fact]
-    public void BackKeyLeavesTheWeeklySpecials()
+    public void BackKeyLeavesTheWeeklySpecialsAndBackButtonTheCustomersFavorites()
     {
-        var replies = Replies(Run(_shop.Url, "tap btnSpecials", "screen", "back", "screen"));
+        var replies = Replies(Run(_shop.Url, AsCustomer("tap btnSpecials", "screen", "back", "screen", "tap btnFavorites", "screen", "tap btnBack", "screen")));
 
-        Assert.Contains(GridRow + "\"Chocolate Babka\"", replies[2]);
-        Assert.DoesNotContain(GridRow + "\"Challah\"", replies[2]);
-        Assert.Contains("txtCategoryName TextView \"Dairy\"", replies[4]);
+        Assert.Contains(GridRow + "\"Chocolate Babka\"", replies[7]);
+        Assert.DoesNotContain(GridRow + "\"Challah\"", replies[7]);
+        Assert.Contains("txtCategoryName TextView \"Dairy\"", replies[9]);
+        Assert.Contains(GridRow + "\"Whole Milk Gallon\"", replies[11]);
+        Assert.DoesNotContain(GridRow + "\"Almond Milk\"", replies[11]);
+        Assert.Contains("txtCategoryName TextView \"Dairy\"", replies[13]);
     }
 
     [Fact]
-    public void BackButtonLeavesTheCustomersFavorites()
+    public void BrandOrAttributeChosenInFilterNarrowsTheCategorysProducts()
     {
-        var replies = Replies(Run(_shop.Url, AsCustomer("tap btnFavorites", "screen", "tap btnBack", "screen")));
+        var replies = Replies(Run(_shop.Url, "item gridCatalog 2", "item gridCatalog 1", "tap btnFilter", "item filterlist 3", "screen", "item filterlist 4", "screen",
+            "tap btnHome", "item gridCatalog 2", "item gridCatalog 1", "tap btnFilter", "item filterlist 0", "item filterlist 2", "screen"));
 
-        Assert.Contains(GridRow + "\"Whole Milk Gallon\"", replies[7]);
-        Assert.DoesNotContain(GridRow + "\"Almond Milk\"", replies[7]);
-        Assert.Contains("txtCategoryName TextView \"Dairy\"", replies[9]);
+        Assert.Contains("[4] TextView \"Dairy Delight (2)\"", replies[5]);
+        var brand = replies[7];
+        Assert.Contains("txtName TextView \"Dairy Delight\"", brand);
+        Assert.Contains(GridRow + "\"Whole Milk Gallon\"", brand);
+        Assert.Contains(GridRow + "\"2% Milk Half Gallon\"", brand);
+        Assert.DoesNotContain(GridRow + "\"Almond Milk\"", brand);
+        // Vegan leaves one product, which opens at once.
+        Assert.Contains("detailPager NonSwipeableViewPager page 0 of 1\n        imgProduct ImageView\n        txtProductName TextView \"Almond Milk\"", replies[14]);
     }
 
     [Fact]
@@ -98,18 +107,20 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
     public void CustomerAddsTheChosenToppingAndQuantityAndIsToldWhatIsOutOfStock()
     {
         var replies = Replies(Run(_shop.Url, AsCustomer(
-            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", "item recDeliverDate 1", "item gridTimeSlot 0", "tap btnSave",
+            "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", BookFirstOpenDay(),
             "tap btnHome", "item gridCatalog 3", "screen", "tap btnAddToCart 0", "check chbBtn 1", "tap btnPlus", "tap btnAddToCart 4", "screen",
             "tap btnCart", "screen", "back", "tap btnHome", "item gridCatalog 1", "item gridCatalog 2", "tap btnAddToCart 3")));
 
-        Assert.Contains("btnAddToCart Button \"Select\"", replies[14]);
-        var added = replies[19];
+        Assert.Contains("btnAddToCart Button \"Select\"", replies[15]);
+        var added = replies[20];
         Assert.Contains("txtInCart TextView \"2 in cart\"", added);
         Assert.Contains("chbBtn CheckBox \"Sesame [+$0.50]\" [x]", added);
-        Assert.Contains("txt_total_price TextView \"$12.98\"", replies[21]);
-        // Challah needs two days' notice, so with tomorrow's slot it carries the clock of an item not available by its cut-off.
-        Assert.Contains("imgClock ImageView\n                txtProductName TextView \"Challah\"", replies[21]);
-        Assert.Contains("dialog: Organic Baby Spinach is out of stock.", replies[26]);
+        Assert.Contains("txt_total_price TextView \"$12.98\"", replies[22]);
+        // Challah needs two days' notice, so with a 9am slot less than two days away it carries the clock of an item not
+        // available by its cut-off.
+        if (FirstOpenDay.AddHours(9) < DateTime.Now.AddHours(48))
+            Assert.Contains("imgClock ImageView\n                txtProductName TextView \"Challah\"", replies[22]);
+        Assert.Contains("dialog: Organic Baby Spinach is out of stock.", replies[27]);
     }
 
     [Fact]
@@ -123,6 +134,24 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
         Assert.Contains("txtName TextView \"Tomatoes\"", tomatoes);
         Assert.Contains(GridRow + "\"Tomatoes on the Vine\"", tomatoes);
         Assert.DoesNotContain(GridRow + "\"Romaine Lettuce\"", tomatoes);
+    }
+
+    [Fact]
+    public void RecipesListByCategoryAndASearchFindsARecipeOrSaysItIsNotFound()
+    {
+        const string Tile = "\n        txtTitle TextView ";
+        var replies = Replies(Run(_shop.Url, "tap btnRecipes", "tap btnMenu", "item lstMenu 2", "screen",
+            "tap btnSearch", "type etSearch crumble\\n", "screen", "tap btnSearch", "type etSearch pizza\\n"));
+
+        var mains = replies[4];
+        Assert.Contains("txtName TextView \"Main Dishes\"", mains);
+        Assert.Contains(Tile + "\"Slow Cooked Brisket\"", mains);
+        Assert.Contains(Tile + "\"Grilled Cheese\"", mains);
+        Assert.DoesNotContain(Tile + "\"Apple Crumble\"", mains);
+        var found = replies[7];
+        Assert.Contains(Tile + "\"Apple Crumble\"", found);
+        Assert.DoesNotContain(Tile + "\"Slow Cooked Brisket\"", found);
+        Assert.Contains("dialog: Recipe not found", replies[9]);
     }
 
     [Fact]
