@@ -1,4 +1,6 @@
 // Stand-in for the store's web service (cart, coupons, delivery selection and time slots, order update mode).
+using Newtonsoft.Json.Linq;
+
 namespace ShopServer
 {
     public partial class Shop
@@ -81,7 +83,7 @@ namespace ShopServer
             var selected = _st.AddressOf(c, c.AddressId) ?? c.Addresses.FirstOrDefault();
             return new
             {
-                ExistingAddresses = c.DeliveryType == 1 ? new List<object> { PickupLocation(c) } : c.Addresses.Select(a => AddressJson(c, a, a == selected)).ToList(),
+                ExistingAddresses = c.DeliveryType == 1 ? new List<object> { PickupLocation(_st.StoreOf(c)) } : c.Addresses.Select(a => AddressJson(c, a, a == selected)).ToList(),
                 NewAddress = AddressJson(c, null, false, true),
                 NewAddressPreselected = c.DeliveryType == 0 && c.Addresses.Count == 0,
                 defaultShippingAddressId = selected?.Id ?? 0,
@@ -92,10 +94,9 @@ namespace ShopServer
             };
         }
 
-        /// <summary>The customer's store, as the one place to pick up from.</summary>
-        object PickupLocation(Customer c)
+        /// <summary>A store, as the one place to pick up from.</summary>
+        object PickupLocation(JObject store)
         {
-            var store = _st.StoreOf(c);
             // "City, ST 12345"
             var location = ((string)store["StoreLocation"]).Split(", ");
             var stateZip = location[^1].Split(' ');

@@ -77,7 +77,7 @@ namespace ShopServer
                 p.Id, p.SPId, N = p.Name, D = p.Description, nU = $"p/{p.Id}", iU = p.Picture ?? "", riU = special ? "images/ribbons/special.png" : null, riD = special ? "special" : null,
                 iS = p.Stock > 0 ? 1 : 0, P = Money(p.UnitPrice), O = special ? Money(p.Price) : p.OldPrice.HasValue ? Money(p.OldPrice.Value) : null,
                 iW = p.ByWeight, SP = special, CQ = inCart > 0 ? inCart : (int?)null, hPO = p.Attributes.Count > 0, COTM = p.CutoffHours > 0 ? p.CutoffHours : (int?)null,
-                SPR = special ? 1 : 0, P_v = p.UnitPrice, CN = _st.Category(p.CategoryId)?.Name, CC = p.CaseQty > 0 ? p.CaseQty : (int?)null,
+                SPR = special ? 1 : 0, P_v = p.UnitPrice, O_v = special ? p.Price : p.OldPrice, CN = _st.Category(p.CategoryId)?.Name, CC = p.CaseQty > 0 ? p.CaseQty : (int?)null,
                 StcQ = p.Stock, Active = p.Stock > 0
             };
         }

@@ -93,7 +93,7 @@ namespace ShopServer
                     OrderReviewData = new
                     {
                         BillingAddress = AddressJson(c, _st.AddressOf(c, c.BillAddressId)), ShippingAddress = c.DeliveryType == 1 ? null : AddressJson(c, _st.AddressOf(c, c.ShipAddressId)),
-                        PickupAddress = c.DeliveryType == 1 ? PickupLocation(c) : null, PaymentMethod = card != null ? $"{card.Type} {card.Masked}" : "Store account", ShippingMethod = c.ShippingMethod,
+                        PickupAddress = c.DeliveryType == 1 ? PickupLocation(_st.StoreOf(c)) : null, PaymentMethod = card != null ? $"{card.Type} {card.Masked}" : "Store account", ShippingMethod = c.ShippingMethod,
                         DeliveryOnDate = _st.HasSlot(c) ? _st.SlotDate(c.Week, c.Day).ToString("ddd, MMM d", Inv) : null, DeliveryOnTime = SlotLabel(c.SlotId), CustomerDeliveryType = c.DeliveryType
                     }
                 },
@@ -126,7 +126,7 @@ namespace ShopServer
                 CustomerDeliveryType = o.DeliveryType, OrderStatusId = o.Status, OrderStatus = ((OrderStatusName)o.Status).ToString(),
                 BillingAddress = o.BillingAddress == null ? null : AddressJson(_st.FindCustomer(o.CustomerId), o.BillingAddress),
                 ShippingAddress = o.ShippingAddress == null ? null : AddressJson(_st.FindCustomer(o.CustomerId), o.ShippingAddress),
-                PickupAddress = o.DeliveryType == 1 ? PickupLocation(_st.FindCustomer(o.CustomerId)) : null,
+                PickupAddress = o.DeliveryType == 1 ? PickupLocation(_st.Store(o.StoreId)) : null,
                 ProductItems = o.Items.Select(i => new
                 {
                     i.ProductId, ProductCategories = i.Category, ProductName = i.Name, AttributeInfo = i.Attr ?? "", UnitPrice = Money(i.UnitPrice), Quantity = i.Qty, SubTotal = i.SubTotal,
@@ -296,7 +296,7 @@ namespace ShopServer
             {
                 var o = MyOrder(r, "orderid");
                 if (o == null) return Fail("Order not found.");
-                var html = new StringBuilder($"<h2>{WebUtility.HtmlEncode((string)_st.StoreOf(_st.FindCustomer(o.CustomerId))["StoreName"])}</h2><p>Order #{o.Id} &middot; {o.CreatedOn:MM/dd/yyyy}</p><table>");
+                var html = new StringBuilder($"<h2>{WebUtility.HtmlEncode((string)_st.Store(o.StoreId)["StoreName"])}</h2><p>Order #{o.Id} &middot; {o.CreatedOn:MM/dd/yyyy}</p><table>");
                 foreach (var i in o.Items) html.Append($"<tr><td>{WebUtility.HtmlEncode(i.Name)}</td><td>{i.Qty} x {Money(i.UnitPrice)}</td><td>{Money(i.SubTotal)}</td></tr>");
                 html.Append($"</table><p>Subtotal {Money(o.Subtotal)}<br/>Discount {Money(o.Discount)}<br/>Shipping {Money(o.Shipping)}<br/>Tax {Money(o.Tax)}<br/>Tips {Money(o.ShopperTip + o.DriverTip)}<br/><b>Total {Money(o.Total)}</b></p>");
                 return Ok(new { Body = html.ToString() });

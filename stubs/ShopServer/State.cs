@@ -99,7 +99,7 @@ namespace ShopServer
 
     public class Order
     {
-        public int Id, CustomerId, Status = 10, DeliveryType, SlotId;
+        public int Id, CustomerId, StoreId, Status = 10, DeliveryType, SlotId;
         public DateTime CreatedOn, SlotFrom, SlotTo;
         public string Name, ShippingMethod, PaymentMethod, Coupon, SpecialInstruction, DeliveryInstructions, CashierInstructions, OutOfStockOption, OrderInstructions;
         public decimal Subtotal, Discount, Shipping, Tax, ShopperTip, DriverTip, StoreAccountTotal, SubscriptionFee;
@@ -216,7 +216,8 @@ namespace ShopServer
         public Customer FindCustomer(int id) => S.Customers.FirstOrDefault(c => c.Id == id);
 
         public IEnumerable<JObject> Stores => S.OtherStores.Prepend(S.Store);
-        public JObject StoreOf(Customer c) => Stores.First(s => (int)s["Id"] == c.StoreId);
+        public JObject Store(int id) => Stores.First(s => (int)s["Id"] == id);
+        public JObject StoreOf(Customer c) => Store(c.StoreId);
         public bool Carries(Customer c, Product p) => !(StoreOf(c)["NotCarried"]?.Values<int>().Contains(p.Id) ?? false);
 
         public string IssueToken(Customer c)
@@ -353,7 +354,7 @@ namespace ShopServer
             var order = Order(c.UpdatingOrderId);
             if (order == null)
             {
-                order = new Order { Id = 1000 + Orders.Count + 1, CustomerId = c.Id, CreatedOn = DateTime.Now };
+                order = new Order { Id = 1000 + Orders.Count + 1, CustomerId = c.Id, StoreId = c.StoreId, CreatedOn = DateTime.Now };
                 Orders.Add(order);
             }
             else
@@ -368,7 +369,7 @@ namespace ShopServer
                 return new OrderItem
                 {
                     ProductId = p.Id, SPId = p.SPId, Qty = l.Qty, Name = p.Name, Category = Category(p.CategoryId)?.Name ?? "Other", Sku = p.Sku,
-                    Attr = l.Attr, Note = l.Note, UnitPrice = unit, RegularPrice = p.Price * CaseFactor(l.ByCase, p),
+                    Attr = l.Attr, Note = l.Note, UnitPrice = unit, RegularPrice = (p.Price + AttrPrice(p, l.Attr)) * CaseFactor(l.ByCase, p),
                     SubTotal = unit * l.Qty, IsSpecial = p.SpecialPrice.HasValue, ByCase = l.ByCase
                 };
             }).ToList();

@@ -74,6 +74,23 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
     }
 
     [Fact]
+    public async Task APickupOrderCountsItsToppingsInTheSubtotalAndKeepsItsStoreAfterTheCustomerChangesStores()
+    {
+        var replies = await OnAServerOfTheirOwn(AsCustomer(
+            "item gridCatalog 3", "tap btnAddToCart 0", "tap btnPickupAddress", BookFirstOpenDay(), "tap btnAddToCart 0", "check chbBtn 2", "tap btnPlus",
+            "tap btnAddToCart 4", "tap btnCart", "tap btn_checkout", CheckoutContinue, "tap btnContinue", "tap btnSavePaymentInformation",
+            "item ConfirmOrderSpnOption 1", "tap ConfirmOrderBtnPlaceOrder", "dialog No, Thanks", "tap btnContinue", "tap btnUserMenu", "item lstUserMenu 2",
+            "tap btnStoreName 1", "tap btnUserMenu", "item lstUserMenu 0", "tap btnYourOrders", "item lstOrders 0", "screen", "tap btn_viewReceipt", "screen"));
+
+        Assert.Contains("finished SelectStoreActivity", replies[29]);
+        var detail = replies[34];
+        Assert.Contains("order_cell_total TextView \"$13.98\"", detail);
+        Assert.Contains("txt_cart_sub_total TextView \"$13.98\"", detail);
+        Assert.Contains("txt_shippingStreet TextView \"250 Park Avenue South\"", detail);
+        Assert.Contains("wvReceipt WebView html=\"Greenfield Market\\nOrder #1003 ", replies[36]);
+    }
+
+    [Fact]
     public void ChatAboutAnOrderListsTheSentMessageWhenOpenedAgain()
     {
         var replies = Replies(Run(_shop.Url, AsCustomer(
