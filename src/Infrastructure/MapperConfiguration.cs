@@ -37,6 +37,7 @@ namespace QUARENEX.Mobiles.Infrastructure
                     .Member(x => x.IsCaseSpecial, y => y.iCS)
                     .Member(x => x.Name, y => y.N)
                     .Member(x => x.OldPrice, y => y.O)
+                    .Member(x => x.OldPriceValue, y => y.O_v)
                     .Member(x => x.PageNumber, y => y.PN)
                     .Member(x => x.Price, y => y.P)
                     .Member(x => x.PriceQuantity, y => y.PQ)

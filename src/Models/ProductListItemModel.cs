@@ -16,6 +16,7 @@ namespace QUARENEX.Mobiles.Models
         public string Price { get; set; }
         public decimal PriceValue { get; set; }
         public string OldPrice { get; set; }
+        public decimal? OldPriceValue { get; set; }
         public int? Rating { get; set; }
         public bool IsByWeight { get; set; }
         public int? PriceQuantity { get; set; }

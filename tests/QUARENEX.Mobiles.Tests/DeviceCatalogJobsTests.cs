@@ -93,7 +93,8 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
     [Fact]
     public void ProductPageDrawsItsTemplateAndClosesWhenTheCatalogGoesHome()
     {
-        var replies = Replies(Run(_shop.Url, "item gridCatalog 3", "item gridCatalog 1", "check chbBtn 1", "tap btnPlus", "screen", "tap btnHome", "screen"));
+        var replies = Replies(Run(_shop.Url, "item gridCatalog 3", "item gridCatalog 1", "check chbBtn 1", "tap btnPlus", "screen", "tap btnHome", "screen",
+            "item gridCatalog 2", "item gridCatalog 1", "item gridCatalog 2", "check chkByCase", "screen"));
 
         var challah = replies[5];
         Assert.Contains("TextView \"Topping\"", challah);
@@ -101,6 +102,8 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
         Assert.Contains("txtPrice TextView \"$6.49\"", challah);
         Assert.Contains("txtQuantity TextView \"2\"", challah);
         Assert.DoesNotContain("detailsLayout", replies[7]);
+        // By the case, both the special price and the struck regular one are the case's.
+        Assert.Contains("txtPrice TextView \"$13.74\"\n        txtOriginalPrice TextView \"$16.74\"", replies[12]);
     }
 
     [Fact]

@@ -157,10 +157,9 @@ namespace QUARENEX.Mobiles.Android.Fragments
         {
             ProductListItemModel item = _productItemHolder.Item.Catalog;
             decimal price = item.PriceValue + getAttributes().Sum(a => a.SelectedIndexes.Sum(i => a.Values[i].PriceAdjustmentValue));
-            if (chkByCase.Checked)
-            {
-                price *= item.CaseQty ?? 1;
-            }
+            int factor = chkByCase.Checked ? item.CaseQty ?? 1 : 1;
+            price *= factor;
+            txtOriginalPrice.Text = string.Format("{0:$0.00}", item.OldPriceValue * factor);
             string unit = item.IsByWeight ? " lb" : string.Empty;
             txtPrice.Text = string.Format("{0:$0.00}", price) + (item.IsByWeight ? " /" + unit : string.Empty);
             txtQuantity.Text = quantity + unit;

@@ -101,6 +101,7 @@ namespace QUARENEX.Mobiles.Models.DTO
 		/// Numeric price kept alongside the display string P.
 		/// </summary>
 		public decimal P_v { get; set; }
+		public decimal? O_v { get; set; }
 		public string CN { get; set; }
 		public int? CC { get; set; }
 		public int StcQ { get; set; }
