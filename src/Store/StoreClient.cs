@@ -1971,8 +1971,8 @@ namespace QUARENEX.Mobiles.Store
         }
 
         /// <summary>
-        /// Uses a separate base URL and the same shared client, so any Authorization default header
-        /// set by sign-in is also present on this request.
+        /// Uses a separate base URL and a client of its own on the same transport, so the
+        /// Authorization default header set by sign-in is not sent to the payment host.
         /// </summary>
         public async Task<DTO.IFieldsTokenResponseModel> RequestTokenFromIFieldsAsync(string requestPayload)
         {
@@ -1986,7 +1986,7 @@ namespace QUARENEX.Mobiles.Store
 
                 request.AddParameter("application/json", Encoding.UTF8.GetBytes(requestPayload), ParameterType.RequestBody);
 
-                var responce = await _client.ExecuteTaskAsync(request);
+                var responce = await new QUARENEXRestClient(_handler ?? new HttpClientHandler()).ExecuteTaskAsync(request);
 
                 if (!responce.IsError && responce.Content != null)
                 {

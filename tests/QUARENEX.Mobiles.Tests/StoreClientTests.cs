@@ -51,6 +51,23 @@ public class StoreClientTests
     }
 
     [Fact]
+    public async Task CardTokenRequestToThePaymentHostCarriesNoSignInHeader()
+    {
+        string sent = "none yet";
+        var handler = new StubHandler(r =>
+        {
+            if (r.RequestUri.Host == new Uri(ApiUrl.iFieldsBaseUrl).Host) sent = r.Headers.Authorization?.ToString();
+            return "{\"access_token\":\"t1\"}";
+        });
+        var client = new StoreClient(handler);
+
+        await client.SignIn("customer@example.com", "customer123");
+        await client.RequestTokenFromIFieldsAsync("{}");
+
+        Assert.Null(sent);
+    }
+
+    [Fact]
     public async Task FailureRaisesOnErrorAndReturnsNull()
     {
         var handler = new StubHandler(r => "{}");
