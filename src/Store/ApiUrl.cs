@@ -18,9 +18,9 @@ namespace QUARENEX.Mobiles.Store
                 {
                     if (!string.IsNullOrEmpty(LocalStorage.Instance.ServerBackendPort))
                     {
-                        // A saved port overwrites the theme default, so it stays in effect even
-                        // after the saved port is later cleared.
-                        StoreTheme.DefaultBackendPort = LocalStorage.Instance.ServerBackendPort;
+                        // A saved port is used in place of the theme default, which stays as it
+                        // is, so a cleared port falls back to the default.
+                        return ServerUrl + LocalStorage.Instance.ServerBackendPort;
                     }
                     return ServerUrl + StoreTheme.DefaultBackendPort;
                 }
