@@ -182,17 +182,17 @@ namespace QUARENEX.Mobiles.Models
                 IsDetailsLoaded = true;
                 IsBusy = false;
 
-                if (value.Ingredients != null)
+                if (value.Ingredients != null && value.Ingredients.Count > 0)
                 {
                     // Only the first ingredient group becomes holders. Each holder is an
                     // Ingredient filter keyed by the ingredient id, cast to int.
-                    _ingredients = new List<RecipeIngredientItemHolder>(value.Ingredients[0].Ingredients.Select(x => {
+                    Ingredients = new List<RecipeIngredientItemHolder>(value.Ingredients[0].Ingredients.Select(x => {
                         return new RecipeIngredientItemHolder(new AjaxFilterParameterModel { Type = AjaxFilterParameterType.Ingredient, Value1 = (int)x.Id, categoryId = 0 }, x);
                     }));
                 }
                 else
                 {
-                    _ingredients = new List<RecipeIngredientItemHolder>();
+                    Ingredients = new List<RecipeIngredientItemHolder>();
                 }
             }
         }

@@ -49,7 +49,7 @@ namespace QUARENEX.Mobiles.Models
 		{
 			get
 			{
-				if (InitialLoad && model!=null && model.Success && model.imageBanners.Count == 0)
+				if (InitialLoad && model!=null && model.Success && (model.imageBanners == null || model.imageBanners.Count == 0))
 				{
 					return false;
 				}

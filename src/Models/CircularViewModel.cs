@@ -107,8 +107,9 @@ namespace QUARENEX.Mobiles.Models
             OfferId = offerId;
             AjaxFilterParameterModel pageItem = new AjaxFilterParameterModel();
             AjaxFilterParameterModel offerItem = new AjaxFilterParameterModel();
-            // Parameters must be empty on entry: the two items are appended, but indices 0 and 1
-            // are the ones that get set.
+            // Emptied first, so the two items appended are at indices 0 and 1, the ones that get
+            // set.
+            Parameters.Clear();
             Parameters.Add(pageItem);
             Parameters.Add(offerItem);
             Parameters[0].FilterType = 12;

@@ -94,7 +94,7 @@ namespace QUARENEX.Mobiles.Models
                 }
                 if (_parameters.Any(it => it == null))
                 {
-                    Parameters.RemoveAll(item => item == null);
+                    _parameters.RemoveAll(item => item == null);
                 }
                 return _parameters;
             }
@@ -316,8 +316,8 @@ namespace QUARENEX.Mobiles.Models
                         int lastCategoryIndex = Parameters.IndexOf(lastCategoryParam);
                         Parameters.RemoveRange(lastCategoryIndex, Parameters.Count - lastCategoryIndex);
                         // int.Parse throws on a non-numeric Value, and FindLastIndex gives -1 when
-                        // nothing matches. Either exception lands in the empty catch below: the
-                        // lists may already be partly changed, and UpdateData is not called.
+                        // nothing matches. Either exception lands in the catch below, which puts
+                        // back the snapshot of both lists; UpdateData is not called.
                         int lastSelectedCategoryIndex = _selectedItems.FindLastIndex(x => int.Parse(x.Value) == lastCategoryParam.Value1);
                         _selectedItems.RemoveRange(lastSelectedCategoryIndex, _selectedItems.Count - lastSelectedCategoryIndex);
                     }
@@ -414,6 +414,7 @@ namespace QUARENEX.Mobiles.Models
             }
             catch (Exception ex)
             {
+                ReturnParamsFromTemp();
             }
         }
 
