@@ -129,9 +129,9 @@ namespace QUARENEX.Mobiles.Models
         }
 
         /// <summary>
-        /// Positions queue up locally. Each call sends the whole backlog and clears it only after
-        /// the server accepts it, so unsent points go out again with the next position. Exceptions
-        /// do not reach the caller.
+        /// Positions queue up locally. Each call sends the whole backlog and removes the points it
+        /// sent only after the server accepts them, so unsent points go out again with the next
+        /// position. Exceptions do not reach the caller.
         /// </summary>
         public async void SetDeliveryManPositionByDriverId(string latlong, string err)
         {
@@ -148,12 +148,12 @@ namespace QUARENEX.Mobiles.Models
 
                 DeliveryManPositions.Add(dMan);
 
-                var value = new ParentROdata<List<DeliveryManPosition>>(DeliveryManPositions);
+                var value = new ParentROdata<List<DeliveryManPosition>>(DeliveryManPositions.ToList());
                 var json = JsonHelper.Serialize(value);
                 var result = await _storeClient.SetDeliveryManPositions(json);
                 if (result)
                 {
-                    DeliveryManPositions.Clear();
+                    DeliveryManPositions.RemoveAll(value.ROdata.Contains);
                 }
             }
             catch (Exception ex)
@@ -166,9 +166,9 @@ namespace QUARENEX.Mobiles.Models
             var delivery = await _storeClient.SetDeliveryItemStatus(deliveryItem.Id, status);
             if (delivery != null)
             {
-                // IndexOf matches by the list's equality, so deliveryItem must be an element of
-                // the current Deliveries for the server copy to replace it.
-                var index = _deliveryTripDetailsModel.Deliveries.IndexOf(deliveryItem);
+                // Matched by id, so the server copy replaces the delivery even when the trip was
+                // read again and deliveryItem is no longer an element of the current Deliveries.
+                var index = _deliveryTripDetailsModel.Deliveries.FindIndex(x => x.Id == deliveryItem.Id);
                 _deliveryTripDetailsModel.Deliveries[index] = delivery;
                 return true;
             }
