@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using QUARENEX.Mobiles.Helpers;
 using QUARENEX.Mobiles.Models.DTO;
@@ -227,11 +228,11 @@ namespace QUARENEX.Mobiles.Models
 
         /// <summary>
         /// Builds a form-style body whose keys match the server's field names. StateProvinceId goes
-        /// out under two keys, and the state name under a third. Values are inserted as they are.
+        /// out under two keys, and the state name under a third. Text values are form-encoded.
         /// </summary>
         public async Task<bool> ValidateAddress(AddressModel newAddress)
         {
-            var request = $"ShippingNewAddress.Id={newAddress.Id}&ShippingNewAddress.FirstName={newAddress.FirstName}&ShippingNewAddress.LastName={newAddress.LastName}&ShippingNewAddress.Address1={newAddress.Address1}&ShippingNewAddress.Address2={newAddress.Address2}&ShippingNewAddress.City={newAddress.City}&ShippingNewAddress.StateProvinceId={newAddress.StateProvinceId}&state-select-add-address={newAddress.StateProvinceName}&state-select-add-address-md={newAddress.StateProvinceId}&ShippingNewAddress.ZipPostalCode={newAddress.ZipPostalCode}&ShippingNewAddress.Email={newAddress.Email}&ShippingNewAddress.PhoneNumber={newAddress.PhoneNumber}&ShippingNewAddress.CountryId={newAddress.CountryId}";
+            var request = $"ShippingNewAddress.Id={newAddress.Id}&ShippingNewAddress.FirstName={WebUtility.UrlEncode(newAddress.FirstName)}&ShippingNewAddress.LastName={WebUtility.UrlEncode(newAddress.LastName)}&ShippingNewAddress.Address1={WebUtility.UrlEncode(newAddress.Address1)}&ShippingNewAddress.Address2={WebUtility.UrlEncode(newAddress.Address2)}&ShippingNewAddress.City={WebUtility.UrlEncode(newAddress.City)}&ShippingNewAddress.StateProvinceId={newAddress.StateProvinceId}&state-select-add-address={WebUtility.UrlEncode(newAddress.StateProvinceName)}&state-select-add-address-md={newAddress.StateProvinceId}&ShippingNewAddress.ZipPostalCode={WebUtility.UrlEncode(newAddress.ZipPostalCode)}&ShippingNewAddress.Email={WebUtility.UrlEncode(newAddress.Email)}&ShippingNewAddress.PhoneNumber={WebUtility.UrlEncode(newAddress.PhoneNumber)}&ShippingNewAddress.CountryId={newAddress.CountryId}";
 
             var result = await _storeClient.ValidateAddressAsync(request);
             return result;
@@ -366,9 +367,10 @@ namespace QUARENEX.Mobiles.Models
             return paymentInfoModel;
         }
         /// <summary>
-        /// The option lists are removed before sending and put back only when the server answers.
+        /// The option lists are removed before sending and put back once the request returns.
         /// The card number and security code are swapped for gateway tokens when the payment config
-        /// allows it. Returns the server's error text, or an empty string for success or no reply.
+        /// allows it. Returns the server's error text or the failure's, or an empty string for
+        /// success.
         /// </summary>
         public async Task<string> AddCard(PaymentInfoModel paymentInfo)
         {
@@ -449,12 +451,11 @@ namespace QUARENEX.Mobiles.Models
                 }
 
                 var result = await _storeClient.AddCardAsync(JsonHelper.Serialize(paymentInfo));
+                paymentInfo.CreditCardTypes.AddRange(creditCardTypes);
+                paymentInfo.ExpireYears.AddRange(expireYears);
+                paymentInfo.ExpireMonths.AddRange(expireMonths);
                 if (result != null)
                 {
-                    paymentInfo.CreditCardTypes.AddRange(creditCardTypes);
-                    paymentInfo.ExpireYears.AddRange(expireYears);
-                    paymentInfo.ExpireMonths.AddRange(expireMonths);
-
                     // The server replies "true" on success, since true.ToString().ToLower() gives
                     // "true". Any other text is treated as an error message for the caller.
                     if (result != true.ToString().ToLower())
@@ -467,10 +468,11 @@ namespace QUARENEX.Mobiles.Models
                     return string.Empty;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                return ex.Message;
             }
-            return string.Empty;
+            return "The card could not be saved. Please try again.";
         }
 
         public async Task<PaymentInfoModel> GetEditCard(CreditCardModels card)
@@ -481,8 +483,8 @@ namespace QUARENEX.Mobiles.Models
         }
 
         /// <summary>
-        /// Unlike AddCard, this sends the card fields without tokenizing them. The option lists are
-        /// handled the same way, put back only when a reply arrives.
+        /// Unlike AddCard, this sends the card fields without tokenizing them. The option lists and
+        /// the result are handled the same way.
         /// </summary>
         public async Task<string> SaveEditCard(PaymentInfoModel paymentInfo)
         {
@@ -502,12 +504,11 @@ namespace QUARENEX.Mobiles.Models
                 paymentInfo.ExpireMonths.Clear();
 
                 var result = await _storeClient.SaveEditCardAsync(JsonHelper.Serialize(paymentInfo));
+                paymentInfo.CreditCardTypes.AddRange(creditCardTypes);
+                paymentInfo.ExpireYears.AddRange(expireYears);
+                paymentInfo.ExpireMonths.AddRange(expireMonths);
                 if (result != null)
                 {
-                    paymentInfo.CreditCardTypes.AddRange(creditCardTypes);
-                    paymentInfo.ExpireYears.AddRange(expireYears);
-                    paymentInfo.ExpireMonths.AddRange(expireMonths);
-
                     if (result != true.ToString().ToLower())
                     {
                         return result;
@@ -516,10 +517,11 @@ namespace QUARENEX.Mobiles.Models
                     return string.Empty;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                return ex.Message;
             }
-            return string.Empty;
+            return "The card could not be saved. Please try again.";
         }
 
         /// <summary>
