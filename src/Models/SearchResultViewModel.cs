@@ -61,6 +61,7 @@ namespace QUARENEX.Mobiles.Models
             }
 
             var result = await _storeClient.SearchTermAutoCompleteAsync(term);
+            IsBusy = false;
             if (result != null)
             {
 

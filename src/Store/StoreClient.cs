@@ -326,8 +326,8 @@ namespace QUARENEX.Mobiles.Store
 
         /// <summary>
         /// Returns a product list, either from the in-memory cache or from the server. Every
-        /// failure, including a failed cache lookup or a parse error, returns null without raising
-        /// OnError.
+        /// failure, including a failed cache lookup or a parse error, raises OnError and returns
+        /// null.
         /// </summary>
         public async Task<DTO.sFilterResult> GetProductListAsync(DTO.sPagingModel pager, AjaxFilterParameters parameters = null, string searchQuery = null, bool isScan = false, bool isCatalogSearch = false, bool isKeepParams = false)
         {
@@ -338,13 +338,14 @@ namespace QUARENEX.Mobiles.Store
 
                 bool have_filters = false;
                 // Example key for search "milk" with one filter parameter:
-                // "ProductList_SQ:milk_FT:<type>_V1:<value>_V2:_C:". With ShowPassover on,
+                // "ProductList_SQ:milk_FT:<type>_V1:<value>_V2:_C:", with "_SC" after the term
+                // for a scan. With ShowPassover on,
                 // "PO:True" or "PO:False" is appended with no separator. Two requests share a
                 // cached result only if every one of these parts matches.
                 string cache_key = CACHE_PRODUCT_LIST_KEY;
                 if (!string.IsNullOrEmpty(searchQuery))
                 {
-                    cache_key = cache_key + "_SQ:" + searchQuery;
+                    cache_key = cache_key + "_SQ:" + searchQuery + (isScan ? "_SC" : "");
                     // A scan, or a search outside the catalog, starts from empty filter parameters
                     // unless isKeepParams is set. The key keeps only the search part in that case,
                     // because an empty parameter set adds nothing to it.
@@ -385,11 +386,10 @@ namespace QUARENEX.Mobiles.Store
                         // in a different order produce a different key and a separate cache entry.
                         cache_key = cache_key + "_FT:" + string.Join("_", parameters.Select(it => it.FilterType));//FilterType
                         cache_key = cache_key + "_V1:" + string.Join("_", parameters.Select(it => it.Value1)); //Value1
-                        // Value2 and categoryId contribute only their non-null values. Parameters
-                        // lacking them leave no placeholder, so the positions in these parts do
-                        // not line up with those in _FT and _V1.
-                        cache_key = cache_key + "_V2:" + string.Join("_", parameters.Where(it => it.Value2.HasValue).Select(it => it.Value2));//Value2
-                        cache_key = cache_key + "_C:" + string.Join("_", parameters.Where(it => it.categoryId.HasValue).Select(it => it.categoryId));//categoryId
+                        // Value2 and categoryId leave an empty place for a parameter lacking them,
+                        // so the positions in these parts line up with those in _FT and _V1.
+                        cache_key = cache_key + "_V2:" + string.Join("_", parameters.Select(it => it.Value2));//Value2
+                        cache_key = cache_key + "_C:" + string.Join("_", parameters.Select(it => it.categoryId));//categoryId
                     }
                 }
 
@@ -485,8 +485,9 @@ namespace QUARENEX.Mobiles.Store
                     return obj;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                OnError?.Invoke(ex, "StoreClient.GetProductListAsync");
             }
 
             return null;
@@ -3989,9 +3990,7 @@ namespace QUARENEX.Mobiles.Store
             {
 
                 var request = new QUARENEXRestClientRequest(ApiUrl.BaseUrl);
-                // The term is concatenated into the URL unescaped, so a term containing "&" or "#"
-                // changes the query.
-                var resource = ApiUrl.Catalog_SearchTermAutoComplete + "?term=" + term + "&filterMode=" + filterMode;
+                var resource = ApiUrl.Catalog_SearchTermAutoComplete + "?term=" + Uri.EscapeDataString(term) + "&filterMode=" + filterMode;
                 request.Resource = resource;
 
                 request.Parameters.Clear();
