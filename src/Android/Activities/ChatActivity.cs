@@ -62,13 +62,20 @@ namespace QUARENEX.Mobiles.Android.Activities
         {
             OrderId = Intent.GetIntExtra("OrderId", 0);
             chatView = FindViewById<ChatView>(Resource.Id.chatView);
-            // Exceptions from SendNewMessage are not caught in this async lambda.
+            // An async void handler, so its exceptions are caught here as in SyncData.
             chatView.OnNewMessageSent += async (s, text) =>
             {
-                var model = await StoreClient.Instance.SendNewMessage(OrderId, text);
+                try
+                {
+                    var model = await StoreClient.Instance.SendNewMessage(OrderId, text);
 
-                // Replaces the optimistically shown last message with the server's copy.
-                chatView.updateLastMessage(model);
+                    // Replaces the optimistically shown last message with the server's copy.
+                    chatView.updateLastMessage(model);
+                }
+                catch (Exception ex)
+                {
+                    DialogHelper.ShowErrorDialog(this, this, ex, "ChatActivity.OnNewMessageSent");
+                }
             };
 
             btnBack = FindViewById<ImageButton>(Resource.Id.btnBack);
