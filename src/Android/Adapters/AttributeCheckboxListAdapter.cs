@@ -55,17 +55,13 @@ namespace QUARENEX.Mobiles.Android.Adapters
 
             btnRadio.Text = textWithPriceAdjustment;
 
-            // A checkbox is only ever set to checked here, never cleared, so a recycled row can
-            // keep a stale check.
-            if (selectedIndexes.Contains(position))
-            {
-                btnRadio.Checked = true;
-            }
+            // Removing before adding keeps a recycled view to one handler; otherwise each rebind
+            // would add another. The handler is off while the row is bound, so setting the check
+            // of a recycled row reports nothing.
+            btnRadio.CheckedChange -= CheckBox_CheckedChange;
+            btnRadio.Checked = selectedIndexes.Contains(position);
             // The position is kept in Tag so the shared handler knows which value changed.
             btnRadio.Tag = position;
-            // Removing before adding keeps a recycled view to one handler; otherwise each rebind
-            // would add another.
-            btnRadio.CheckedChange -= CheckBox_CheckedChange;
             btnRadio.CheckedChange += CheckBox_CheckedChange;
 
             return convertView;
