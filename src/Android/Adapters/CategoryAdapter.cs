@@ -132,6 +132,11 @@ namespace QUARENEX.Mobiles.Android.Adapters
                                .Apply(RequestOptions.PlaceholderOf(CustomThemes.Instance.PlaceHolder))
                                .Into(holder.imgCategory);
                     }
+                    else
+                    {
+                        // A recycled cell drops the picture of the category it showed before.
+                        Glide.With(Application.Context).Clear(holder.imgCategory);
+                    }
 
                     // Category images are dimmed only for a signed-in user whose delivery is set
                     // and whose cutoff time is no longer enough; otherwise full opacity is

@@ -17,6 +17,9 @@ namespace Com.Bumptech.Glide
     public class RequestManager : Java.Lang.Object
     {
         public RequestBuilder Load(string @string) => new RequestBuilder(@string);
+
+        // Nothing is loading on this device; the view's image is cleared.
+        public void Clear(Android.Views.View view) => (view as ImageView)?.SetImageResource(0);
     }
 
     public class RequestBuilder : BaseRequestOptions
