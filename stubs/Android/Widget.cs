@@ -61,6 +61,8 @@ namespace Android.Widget
 
         internal Color TextColor { get; private set; }
 
+        public int CurrentTextColor => TextColor;
+
         public event EventHandler<TextChangedEventArgs> TextChanged;
 
         public event EventHandler<EditorActionEventArgs> EditorAction;

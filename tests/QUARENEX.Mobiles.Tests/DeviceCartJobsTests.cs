@@ -26,15 +26,18 @@ public class DeviceCartJobsTests : IClassFixture<ShopServerFixture>
     {
         var replies = Replies(Run(_shop.Url, AsCustomer(
             "item gridCatalog 2", "item gridCatalog 1", "tap btnAddToCart 0", BookFirstOpenDay(),
-            "tap btnAddToCart 0", "tap btnCart", "type et_coupon FIVEOFF", "tap btn_apply", "screen", "tap txtProductName 0", "screen")));
+            "tap btnAddToCart 0", "tap btnCart", "type et_coupon FIVEOFF", "tap btn_apply", "screen", "tap btnAddQty 0", "tap btnAddQty 0",
+            "screen", "tap txtProductName 0", "screen")));
 
         var cart = replies[17];
         Assert.Contains("txt_deliver_on_value TextView \"", cart);
         Assert.Contains("txtProductName TextView \"Whole Milk Gallon\"", cart);
         Assert.Contains("txt_coupon_status TextView \"Coupon FIVEOFF needs a subtotal of $40.00.\"", cart);
         Assert.DoesNotContain("btn_remove", cart);
-        Assert.Contains("finished CartActivity", replies[18]);
-        var product = replies[19];
+        // Three gallons' quantity is sent from the UI thread, and the cart it brings back passes the minimum.
+        Assert.Contains("txt_total_price TextView \"$12.87\"\n        btn_checkout Button \"Checkout\"\n", replies[20]);
+        Assert.Contains("finished CartActivity", replies[21]);
+        var product = replies[22];
         Assert.Contains("txtName TextView \"Milk\"", product);
         Assert.Contains("txtDescription TextView \"Fresh whole milk, one gallon.\"", product);
     }

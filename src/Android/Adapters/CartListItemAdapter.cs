@@ -76,6 +76,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
 					holder.imgClock = convertView.FindViewById<ImageView>(Resource.Id.imgClock);
 					holder.btnDelete = convertView.FindViewById<ImageButton>(Resource.Id.btnDelete);
 					holder.txtProductName = convertView.FindViewById<TextView>(Resource.Id.txtProductName);
+					holder.productNameColor = new Color(holder.txtProductName.CurrentTextColor);
 					holder.txtQty = convertView.FindViewById<TextView>(Resource.Id.txtQty);
 					holder.btnAddQty = convertView.FindViewById<RelativeLayout>(Resource.Id.btnAddQty);
 					holder.btnRemoveQty = convertView.FindViewById<RelativeLayout>(Resource.Id.btnRemoveQty);
@@ -152,13 +153,15 @@ namespace QUARENEX.Mobiles.Android.Adapters
 					};
 					// Touching anywhere on the cart list saves an open note. This handler is
 					// attached once for every inflated row, and each one saves only its own row,
-					// only while that row's editor is open.
+					// only while that row's editor is open. The touch is left to the list, which
+					// still scrolls and takes row taps.
 					var lvCart = parent.FindViewById<ExpandableGridView>(Resource.Id.gvCartList);
 					if (lvCart != null)
 					{
 						lvCart.Touch += (object sender, View.TouchEventArgs ea) =>
 						{
 							NoteSave();
+							ea.Handled = false;
 						};
 					}
 					holder.txtNoteSave.Click += (sender, ea) =>
@@ -173,16 +176,16 @@ namespace QUARENEX.Mobiles.Android.Adapters
 						}
 					};
 
-					// Subscribed once per inflated row, so the handler can run several times per
-					// catalog update. _isProductDetailsOpen makes only the first run navigate.
-					_productCatalogViewModel.OnCatalogUpdated += _productCatalogViewModel_OnCatalogUpdated;
-
 					// actions
+					// Opening product details subscribes to the catalog update that follows, once
+					// per adapter; the handler unsubscribes, so the singleton keeps no closed cart.
 					holder.imgProduct.Click += (sender, ea) =>
 					{
 						_updateListener.ShowLoadingOverlay();
 						ClientShoppingCartItem cartItem = this[holder.position];
 						_isProductDetailsOpen = true;
+						_productCatalogViewModel.OnCatalogUpdated -= _productCatalogViewModel_OnCatalogUpdated;
+						_productCatalogViewModel.OnCatalogUpdated += _productCatalogViewModel_OnCatalogUpdated;
 						_productCatalogViewModel.OpenProductDetail(cartItem);
 					};
 
@@ -191,6 +194,8 @@ namespace QUARENEX.Mobiles.Android.Adapters
 						_updateListener.ShowLoadingOverlay();
 						ClientShoppingCartItem cartItem = this[holder.position];
 						_isProductDetailsOpen = true;
+						_productCatalogViewModel.OnCatalogUpdated -= _productCatalogViewModel_OnCatalogUpdated;
+						_productCatalogViewModel.OnCatalogUpdated += _productCatalogViewModel_OnCatalogUpdated;
 						_productCatalogViewModel.OpenProductDetail(cartItem);
 					};
 
@@ -211,10 +216,10 @@ namespace QUARENEX.Mobiles.Android.Adapters
 
 					// Each inflated row gets its own timer, registered in _holders so OnCountDown
 					// can find the row that owns it. Rows that are only recycled reuse their
-					// timer.
+					// timer. Its ticks are handed to the UI thread, which owns the rows.
 					holder.CountDownTimer = new Timer();
 					holder.CountDownTimer.Interval = COUNTDOWN_INTERVAL;
-					holder.CountDownTimer.Elapsed += OnCountDown;
+					holder.CountDownTimer.Elapsed += (sender, ea) => ((Activity)_context).RunOnUiThread(() => OnCountDown(sender, ea));
 					_holders.Add(holder.CountDownTimer, holder);
 
 					convertView.Tag = holder;
@@ -227,6 +232,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
 				ClientShoppingCartItem item = this[position];
 
 				holder.txtQty.Text = item.quantity.ToString();
+				holder.txtIsSpecial.Visibility = ViewStates.Gone;
 
 				if (item.itemCalculationModel.HasSpecialPrice)
 				{
@@ -306,13 +312,18 @@ namespace QUARENEX.Mobiles.Android.Adapters
 
 				holder.txtPrice.Text = string.Format("{0:$0.00}", item.itemCalculationModel.Subtotal);
 
-				// The note is only written when present. A recycled row bound to an item without a
-				// note keeps the previous item's note text.
+				// A recycled row bound to an item without a note is cleared of the previous
+				// item's note.
 				if (!string.IsNullOrEmpty(item.customerNote))
 				{
 					_note = item.customerNote;
 					holder.txtNoteTitle.Text = _note;
 					holder.etNotes.Text = _note;
+				}
+				else
+				{
+					holder.txtNoteTitle.SetText(Resource.String.CartNotesAdd);
+					holder.etNotes.Text = string.Empty;
 				}
 
 				var imageUrl = item.PictureUrl.Get300SizeImage();
@@ -333,15 +344,17 @@ namespace QUARENEX.Mobiles.Android.Adapters
 				// i need this for access to correct item in event callbacks
 				holder.position = position;
 
-				if (holder.txtNote != null && !string.IsNullOrEmpty(item.customerNote))
+				if (holder.txtNote != null)
 					holder.txtNote.Text = item.customerNote;
 
 				// Items not available by the cutoff are greyed out, struck through and marked with
-				// the clock icon. The available branch does not reset the color or strike-through,
-				// so a recycled row can keep them.
+				// the clock icon. The available branch restores the name's color and drops the
+				// strike-through, which a recycled row may carry.
 				if (item.AvailableByCutoff)
 				{
 					holder.txtProductName.TextFormatted = item.productName.GetHtml();
+					holder.txtProductName.SetTextColor(holder.productNameColor);
+					holder.txtProductName.PaintFlags = PaintFlags.AntiAlias;
 					holder.imgClock.Visibility = ViewStates.Gone;
 					holder.imgProduct.Alpha = 1f;
 				}
@@ -456,6 +469,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
 			// The flag is set when a row's picture or name opens product details. The catalog
 			// update that follows then returns to MainActivity, reusing the existing instance
 			// because of ClearTop and SingleTop.
+			_productCatalogViewModel.OnCatalogUpdated -= _productCatalogViewModel_OnCatalogUpdated;
 			if (_isProductDetailsOpen)
 			{
 				_isProductDetailsOpen = false;
@@ -539,6 +553,13 @@ namespace QUARENEX.Mobiles.Android.Adapters
 				// back, and only one update goes out, with the final quantity, about 500 ms after
 				// the last tap.
 				holder.TimeCount = QTY_CHANGE_DELAY;
+				// The tapped item is kept for the send, as the row may be recycled for another
+				// item before it; a change still waiting for another item goes out at once.
+				if (holder.CountDownTimer.Enabled && holder.updateItem != item)
+				{
+					updateCart(holder.updateItem);
+				}
+				holder.updateItem = item;
 				// The timer is started only when idle. Calling Start again while it runs would not
 				// reset the countdown; resetting TimeCount above already does that.
 				if (!holder.CountDownTimer.Enabled)
@@ -553,7 +574,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
 		}
 
 		/// <summary>
-		/// This runs on a System.Timers thread pool thread, not the UI thread, every
+		/// Runs on the UI thread, posted there from the System.Timers thread pool thread every
 		/// COUNTDOWN_INTERVAL ms. The holder is found by the timer that raised the event. Example:
 		/// 500 / 50 gives ten ticks before the send.
 		/// </summary>
@@ -570,10 +591,9 @@ namespace QUARENEX.Mobiles.Android.Adapters
 				if (holder.TimeCount <= 0)
 				{
 					holder.CountDownTimer.Stop();
-					// The item is read through holder.position at send time. If the recycled row
-					// was rebound to another position during the countdown, the quantity sent is
-					// the one of the item now shown in that row.
-					updateCart(_cartItems[holder.position]);
+					// The item is the one tapped, even if the recycled row was rebound to another
+					// position during the countdown.
+					updateCart(holder.updateItem);
 				}
 			}
 			catch (Exception ex)
@@ -600,6 +620,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
 			public ImageView imgProduct { get; set; }
 			public ImageView imgClock { get; set; }
 			public TextView txtProductName { get; set; }
+			public Color productNameColor { get; set; }
 			public TextView txtQty { get; set; }
 			public RelativeLayout btnAddQty { get; set; }
 			public RelativeLayout btnRemoveQty { get; set; }
@@ -612,6 +633,7 @@ namespace QUARENEX.Mobiles.Android.Adapters
 			public bool isRunning { get; set; }
 			public int TimeCount { get; set; }
 			public int position { get; set; }
+			public ClientShoppingCartItem updateItem { get; set; }
 
 			// Add n Notes
 			public RelativeLayout addNotesLayout;
