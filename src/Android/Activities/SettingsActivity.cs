@@ -62,6 +62,13 @@ namespace QUARENEX.Mobiles.Android.Activities
             initControls();
         }
 
+        protected override void OnDestroy()
+        {
+            // The StoreClient singleton would otherwise keep this finished screen.
+            StoreClient.Instance.OnTrackError -= Instance_OnTrackError;
+            base.OnDestroy();
+        }
+
         /// <summary>
         /// Async void: everything after the await on app versions runs later, so the version fields
         /// and the error hook are set up after OnCreate returns.
@@ -242,7 +249,7 @@ namespace QUARENEX.Mobiles.Android.Activities
             // both are Android fields.
             if (!int.TryParse(edtCurrentVersion.Text, out var android))
             {
-                errorMessage.Append("Latest app store version must be a number. \\n");
+                errorMessage.Append("Latest app store version must be a number. \n");
             }
             if (!int.TryParse(edtMinVersion.Text, out var ios))
             {
