@@ -13,7 +13,7 @@ namespace QUARENEX.Mobiles.Android.Custom
             string name = Path.GetFileNameWithoutExtension(source);
             // Blocks the calling thread until the store returns the stream, since the interface
             // needs a drawable returned synchronously.
-            var stream = Task.Run(() => { return StoreClient.Instance.GetStream(source); }).Result;
+            using var stream = Task.Run(() => { return StoreClient.Instance.GetStream(source); }).Result;
 
             Drawable drawable = Drawable.CreateFromStream(stream, name);
             // A null drawable, from unreadable data, is returned as is and left unbounded.

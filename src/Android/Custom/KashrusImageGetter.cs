@@ -13,7 +13,7 @@ namespace QUARENEX.Mobiles.Android.Custom
         {
             string name = Path.GetFileNameWithoutExtension(source);
             // Waits on the store result because the drawable must be returned immediately.
-            var stream = Task.Run(() => { return StoreClient.Instance.GetStream(source); }).Result;
+            using var stream = Task.Run(() => { return StoreClient.Instance.GetStream(source); }).Result;
 
             Drawable drawable = Drawable.CreateFromStream(stream, name);
             // Every picture is drawn at 1000 by 1200 whatever its natural size or aspect ratio.
