@@ -310,9 +310,15 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
                     CheckoutShippingAddressModel addrModel = _deliveryViewModel.DeliveryAddressModel;
                     DeliverySettingsModel model = _deliveryViewModel.DeliverySettingsModel;
-                    // If settings are still null after fetching, the method ends silently with the
-                    // overlay still shown.
-                    if (model != null)
+                    // If settings are still null after fetching, the overlay is hidden and an
+                    // error is shown instead of continuing.
+                    if (model == null)
+                    {
+                        HideLoadingOverlay();
+
+                        DialogHelper.ShowNormalDialog(this.ParentActivity, "Error");
+                    }
+                    else
                     {
                         // Non-weekly settings send -1 for week, day and time slot.
                         int weekNumber = !model.IsWeeklyDelivery ? -1 : model.weekNumber;
@@ -598,7 +604,9 @@ namespace QUARENEX.Mobiles.Android.Fragments
 			checkDeliveryCalendarVisible (e);
 
             this.HideLoadingOverlay();
-            this.txtError.Text = e;
+            // An empty message keeps the shipping description checkDeliveryCalendarVisible wrote.
+            if (!string.IsNullOrEmpty(e))
+                this.txtError.Text = e;
         }
 
         private void OnDeliverDateUpdated(object sender, bool isDeliverDateSet)

@@ -289,7 +289,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
         /// <summary>
         /// On success, the discount row is hidden locally without reloading the totals. On failure,
-        /// only the error text is set. Its visibility is left as it is.
+        /// the error text is set and shown.
         /// </summary>
         private async void removeDiscountCoupon()
         {
@@ -306,6 +306,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
             else
             {
                 txtPlaceOrderError.Text = "you can't remove the discount coupon now. please try again later";
+                txtPlaceOrderError.Visibility = ViewStates.Visible;
             }
         }
 
@@ -335,10 +336,6 @@ namespace QUARENEX.Mobiles.Android.Fragments
         Dictionary<string, List<OrderDetailsModel.OrderItems>> getSortedItemSections(IList<ShoppingCartItemModel> scItems)
         {
             Dictionary<string, List<OrderDetailsModel.OrderItems>> sections = new Dictionary<string, List<OrderDetailsModel.OrderItems>>();
-            // j is one counter shared across all items and categories. It points into the
-            // category's section list and cycles back to 0 after its last entry. With 3 entries,
-            // successive items read indexes 0, 1, 2, 0, and so on.
-            var j = 0;
             foreach (var item in scItems)
             {
                 var category = item.ProductCategory ?? "Other";
@@ -348,9 +345,12 @@ namespace QUARENEX.Mobiles.Android.Fragments
                     sections.Add(category, new List<OrderDetailsModel.OrderItems>());
                 }
 
-                // The section list is looked up by the raw ProductCategory, not by the "Other"
-                // fallback key.
-                var subList = ClientShoppingCartViewModel.Instance.Sections[item.ProductCategory];
+                // The section list is looked up by the same "Other" fallback key as the cart's
+                // sections.
+                var subList = ClientShoppingCartViewModel.Instance.Sections[category];
+                // j counts this category's items so far, so it points at the item's own entry in
+                // the category's section list.
+                var j = sections[category].Count;
 
                 OrderDetailsModel.OrderItems orderItem = new OrderDetailsModel.OrderItems
                 {
@@ -360,23 +360,13 @@ namespace QUARENEX.Mobiles.Android.Fragments
                     OldPrice = item.OldPrice,
                     UnitPrice = item.UnitPrice,
                     LimitPerOrder = item.LimitPerOrder,
-                    AttributeInfo = subList.Count > 0? subList[j].productName : item.AttributeInfo,
+                    AttributeInfo = subList.Count > j? subList[j].productName : item.AttributeInfo,
                     Sku = item.Sku,
                     ProductCategories = item.ProductCategory,
                     CustomerNote = item.CustomerNote,
                     IsSpecial = item.IsSpecial,
                     SpecialPrice = item.SpecialPrice
                 };
-
-                // The counter wraps once it reaches the last index of this list.
-                if (subList.Count == j + 1)
-                {
-                    j = 0;
-                }
-                else
-                {
-                    j++;
-                }
 
                 sections[category].Add(orderItem);
             }
@@ -850,12 +840,13 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
         /// <summary>
         /// Inserts the placeholder into the caller's list, changing the model's list itself.
-        /// confirmOrder depends on this offset. Calling it twice on the same list would insert a
-        /// second placeholder.
+        /// confirmOrder depends on this offset. A list that already starts with it, from an
+        /// earlier bind of the same model, gets no second one.
         /// </summary>
         void showProductOptions(SelectList items)
         {
-            items.Insert(0, new SelectListItem { Text = "Select option" });
+            if (items.Count == 0 || items[0].Text != "Select option")
+                items.Insert(0, new SelectListItem { Text = "Select option" });
 
             DeliverOnDropdownListAdapter orderAdapter = new DeliverOnDropdownListAdapter(this.Activity, items);
             spnOption.Adapter = orderAdapter;

@@ -169,7 +169,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
             // A new adapter, with its own delete handler, is built on every refresh, so one
             // handler is attached per adapter.
-            cardAdapter = new CardAdapter(ParentActivity, Resource.Layout.cell_card, _accountViewModel.CustomerCardListModel.CCList);
+            cardAdapter = new CardAdapter(ParentActivity, Resource.Layout.cell_card, _accountViewModel.CustomerCardListModel?.CCList);
             cardAdapter.OnCardDelete += DeleteCard;
             gridCards.Adapter = cardAdapter;
         }
@@ -202,10 +202,20 @@ namespace QUARENEX.Mobiles.Android.Fragments
         /// </summary>
         async void AsyncDeleteCard(QUARENEX.Mobiles.Models.DTO.CreditCardModels card)
         {
-            ShowLoadingOverlay();
-            await _accountViewModel.DeleteCard(card);
-            updateCards();
-            HideLoadingOverlay();
+            try
+            {
+                ShowLoadingOverlay();
+                await _accountViewModel.DeleteCard(card);
+                updateCards();
+            }
+            catch (Exception ex)
+            {
+                DialogHelper.ShowErrorDialog(ParentActivity, ParentActivity, ex, "CreditDebitCardsFragment.AsyncDeleteCard");
+            }
+            finally
+            {
+                HideLoadingOverlay();
+            }
         }
 
         async void BtnAddNew_Click(object sender, EventArgs e)

@@ -437,9 +437,9 @@ namespace QUARENEX.Mobiles.Android.Fragments
 				}
 				
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-				
+				DialogHelper.ShowErrorDialog(ParentActivity, ParentActivity, ex, "CustomerInformationFragment.BtnSave_Click");
 			}
 			finally
 			{

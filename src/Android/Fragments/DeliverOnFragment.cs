@@ -281,9 +281,10 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
             updateLoadStatus();
 
-            // Overwrites whatever checkDeliveryCalendarVisible placed in txtError, including the
-            // shipping description, with the loader's message; null or empty clears it.
-            txtError.Text = e;
+            // Only a message from the loader replaces what checkDeliveryCalendarVisible placed in
+            // txtError; null or empty keeps the shipping description.
+            if (!string.IsNullOrEmpty(e))
+                txtError.Text = e;
         }
 
         void OnDeliverDateUpdated(object sender, bool isDeliverDateSet)

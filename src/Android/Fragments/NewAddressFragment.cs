@@ -105,7 +105,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
             string txt = new String(e.Text.ToArray());
             // The guard stops the nested TextChanged from reformatting again; that nested call
-            // takes the else branch and forwards the text it sees.
+            // forwards nothing, since the outer call forwards the formatted text.
             if (maxLengthOfZip == 7 && !isZipFormatting)
             {
                 isZipFormatting = true;
@@ -125,7 +125,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 // be formatted.
                 isZipFormatting = false;
             }
-            else
+            else if (!isZipFormatting)
             {
                 OnZipCodeChanged?.Invoke(sender, txt);
             }
@@ -198,6 +198,9 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 // Awaited on the UI thread; the region spinner keeps the old adapter until
                 // showStates runs.
                 var newStates = await _accountViewModel.GetStates(_addressDetail.AvailableCountries[e.Position].Value);
+                // A later country choice has taken over the list; its own call fills it.
+                if (spnCountry.SelectedItemPosition != e.Position)
+                    return;
                 _addressDetail.AvailableStates.AddRange(newStates);
                 // Rebinding the adapter is what shows the new list and reselects the saved region
                 // if it is there.
@@ -271,9 +274,9 @@ namespace QUARENEX.Mobiles.Android.Fragments
                     }
                     showCountries();
                     showStates();
-                    // Set only when absent; the Add and Edit loaders assign _address themselves
-                    // before calling here.
-                    if (_address == null)
+                    // Set when absent or holding another model; the Add and Edit loaders assign
+                    // _address themselves before calling here with its own Address.
+                    if (_address == null || _address.Address != address)
                     {
                         _address = new CustomerAddressEditModel
                         {

@@ -142,8 +142,6 @@ namespace QUARENEX.Mobiles.Android.Fragments
             btnDeliveryAddress.SetBackgroundColor(Color.ParseColor("#5CB85C"));
             btnPickupAddress.SetBackgroundColor(Color.ParseColor("#808080"));
 
-            this.OnCustomerDeliveryTypeChanged?.Invoke(null, Enums.CustomerDeliveryType.Delivery);
-
             //Prevent multiple click
             btnPickupAddress.Enabled = false;
             btnDeliveryAddress.Enabled = false;
@@ -161,8 +159,6 @@ namespace QUARENEX.Mobiles.Android.Fragments
             btnDeliveryAddress.SetBackgroundColor(Color.ParseColor("#808080"));
             btnPickupAddress.SetBackgroundColor(Color.ParseColor("#5CB85C"));
 
-            this.OnCustomerDeliveryTypeChanged?.Invoke(null, Enums.CustomerDeliveryType.Pickup);
-           
             //Prevent multiple click
             btnPickupAddress.Enabled = false;
             btnDeliveryAddress.Enabled = false;
@@ -190,9 +186,8 @@ namespace QUARENEX.Mobiles.Android.Fragments
             {
                 spnAddress.Visibility = ViewStates.Visible;
 
-                // This is raised again here, so the host hears the type on every sync, including
-                // syncs started by SetDefaultSelect callers and by button clicks. A click
-                // therefore reports the type twice.
+                // This is raised here, so the host hears the type on every sync, including syncs
+                // started by SetDefaultSelect callers and by button clicks, once for each.
                 this.OnCustomerDeliveryTypeChanged?.Invoke(null, selectedCustomerDeliveryType);
 
                 _deliveryViewModel = DeliveryViewModel.Instance;
@@ -218,14 +213,16 @@ namespace QUARENEX.Mobiles.Android.Fragments
                         }
                 }
                 showAddresses();
-
-                //Prevent multiple click
-                btnPickupAddress.Enabled = true;
-                btnDeliveryAddress.Enabled = true;
             }
             catch (Exception ex)
             {
                 DialogHelper.ShowErrorDialog(ParentActivity, ParentActivity, ex, "SelectAddressFragment.SyncData");
+            }
+            finally
+            {
+                //Prevent multiple click
+                btnPickupAddress.Enabled = true;
+                btnDeliveryAddress.Enabled = true;
             }
         }
 

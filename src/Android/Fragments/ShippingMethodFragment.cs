@@ -95,6 +95,10 @@ namespace QUARENEX.Mobiles.Android.Fragments
                         // shows on its own line.
                         txtError.TextFormatted = Helpers.StringHelper.GetHtml(string.Join("<br/>", _checkoutViewModel.ShippingMethodModel.Warnings));
                     }
+                    else
+                    {
+                        txtError.Text = "";
+                    }
 
                     showCards();
                 }
