@@ -97,17 +97,19 @@ public class DeviceAccountSettingsJobsTests : IClassFixture<ShopServerFixture>
     {
         var replies = await OnAServerOfTheirOwn(AsCustomer(
             "tap btnUserMenu", "item lstUserMenu 0", "type etLastName ", "tap btnSave", "screen",
-            "type etFirstName Janet", "type etLastName Doerr", "tap btnSave", "dialog OK", "back", "tap btnUserMenu", "item lstUserMenu 0", "screen",
+            "type etFirstName Janet", "type etLastName Doerr", "type etCity Brooklyn", "tap btnSave", "dialog OK", "back", "tap btnUserMenu", "item lstUserMenu 0", "screen",
             "tap btnDeleteAccount", "dialog CONFIRM", "tap btnUserMenu", "item lstUserMenu 0",
             "type etTxtEmail customer@example.com", "type etPassword customer123", "tap btnLogin", "screen"));
 
         Assert.Contains("etLastName EditText hint=\"Last name\" error=\"Enter your lastname\"", replies[10]);
-        Assert.Contains("dialog: Saved [OK]", replies[13]);
-        Assert.Contains("etFirstName EditText \"Janet\"", replies[18]);
-        Assert.Contains("etLastName EditText \"Doerr\"", replies[18]);
-        Assert.Contains("finished MyAccountActivity", replies[20]);
-        Assert.Contains("started LoginActivity", replies[22]);
-        Assert.Contains("txtError TextView \"The user name or password is incorrect.\"", replies[26]);
+        Assert.Contains("dialog: Saved [OK]", replies[14]);
+        Assert.Contains("etFirstName EditText \"Janet\"", replies[19]);
+        Assert.Contains("etLastName EditText \"Doerr\"", replies[19]);
+        Assert.Contains("etCity EditText \"Brooklyn\"", replies[19]);
+        Assert.Contains("spnCountry Spinner selected=0\n            *[0] TextView \"United States\"", replies[19]);
+        Assert.Contains("finished MyAccountActivity", replies[21]);
+        Assert.Contains("started LoginActivity", replies[23]);
+        Assert.Contains("txtError TextView \"The user name or password is incorrect.\"", replies[27]);
     }
 
     [Fact]

@@ -266,8 +266,10 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
 					// The spinners are filled only after the model is loaded, so the stored ids
 					// can be matched to list positions.
+					showCountries();
 					showStates();
 					showContacts();
+					detailLayout.Visibility = ViewStates.Visible;
 				}
 			}
 			catch (Exception ex)
@@ -413,6 +415,11 @@ namespace QUARENEX.Mobiles.Android.Fragments
 				_customerInfoModel.FirstName = etFirstName.Text;
 				_customerInfoModel.LastName = etLastName.Text;
 				_customerInfoModel.Email = etEmail.Text;
+				_customerInfoModel.PhoneNumber = etPhone.Text;
+				_customerInfoModel.Address1 = etStreet1.Text;
+				_customerInfoModel.Address2 = etStreet2.Text;
+				_customerInfoModel.City = etCity.Text;
+				_customerInfoModel.ZipPostalCode = etZip.Text;
 
 				ShowLoadingOverlay();
 
