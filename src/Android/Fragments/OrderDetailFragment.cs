@@ -154,9 +154,9 @@ namespace QUARENEX.Mobiles.Android.Fragments
         }
 
         /// <summary>
-        /// Runs the last-minute change of an order. On every path, including success and failure,
-        /// the finally block hides the overlay and finishes the host activity, so this screen never
-        /// stays open after the update is attempted.
+        /// Runs the last-minute change of an order. The host activity is finished once the server
+        /// has taken the update; after a refusal or an error this screen stays open with its buttons
+        /// enabled, so the shopper can try again. The finally block hides the overlay.
         /// </summary>
         private async Task LastMinuteOrderUpdate()
         {
@@ -197,6 +197,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
                         Intent intent = new Intent(ParentActivity, typeof(CartActivity));
                         ParentActivity.StartActivity(intent);
+                        ParentActivity.Finish();
                     }
                     else
                     {
@@ -209,15 +210,14 @@ namespace QUARENEX.Mobiles.Android.Fragments
                         HideLoadingOverlay();
 
                         btnUpdate.SetBackgroundResource(Resource.Drawable.shr_button_gray);
-                        // This early return skips re-enabling the buttons. The finally block still
-                        // runs and closes the activity.
+                        // This early return skips re-enabling the buttons, and the activity closes.
+                        ParentActivity.Finish();
                         return;
                     }
                 }
                 else
                 {
-                    // The server refused the change. The dialog is shown, but the finally block
-                    // then finishes the activity right after it.
+                    // The server refused the change. The dialog is shown and the screen stays.
                     DialogHelper.ShowNormalDialog(Context, "Can't update this order.");
                 }
 
@@ -234,10 +234,6 @@ namespace QUARENEX.Mobiles.Android.Fragments
             finally
             {
                 HideLoadingOverlay();
-
-                // The activity is finished even after an error or a refused update, so any dialog
-                // shown above belongs to an activity that is closing.
-                ParentActivity.Finish();
             }
         }
 
@@ -816,7 +812,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
                                 txtCustomerNote.Visibility = ViewStates.Visible;
                                 txtCustomerNote.Text = orderItems.CustomerNote;
                             }
-                            else
+                            else if (txtCustomerNote != null)
                             {
                                 txtCustomerNote.Visibility = ViewStates.Gone;
                             }
