@@ -82,12 +82,15 @@ public class DeviceCartJobsTests : IClassFixture<ShopServerFixture>
         };
         // With order #1003 in the cart's last order, the cart checks out through its second button.
         var replies = await OnAServerOfTheirOwn(AsCustomer(order.Append("dialog Rate Now").Append("tap btnContinue")
-            .Concat(order.Select(command => command == "tap btn_checkout" ? "tap btn_checkout2" : command)).ToArray()));
+            .Concat(order.Select(command => command == "tap btn_checkout" ? "tap btn_checkout2" : command))
+            .Concat(new[] { "tap btnContinue", "tap btnSearch", "tap btnScan", "scan 0123456789" }).ToArray()));
 
         Assert.Contains("started OrderPlacedActivity\ndialog", replies[23]);
         Assert.Contains("sent to another app: android.intent.action.VIEW market://details?id=", replies[24]);
         Assert.Contains("started OrderPlacedActivity", replies[43]);
         Assert.DoesNotContain("dialog", replies[43]);
+        // The catalog, made anew after each order, still answers a scan.
+        Assert.Contains("dialog: Product not found", replies[^2]);
     }
 
     [Fact]

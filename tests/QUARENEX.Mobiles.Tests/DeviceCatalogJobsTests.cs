@@ -68,11 +68,14 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
     [Fact]
     public void PassoverModeListsOnlyCategoriesWithPassoverProducts()
     {
-        var replies = Replies(Run(_shop.Url, "tap BtnPassover", "screen", "item gridCatalog 2", "screen"));
+        var replies = Replies(Run(_shop.Url, "tap BtnRegular", "screen", "tap BtnPassover", "screen", "tap BtnPassover", "screen", "item gridCatalog 2", "screen"));
 
-        Assert.DoesNotContain("\"Bakery\"", replies[2]);
-        Assert.Contains("txtCategoryName TextView \"Milk\"", replies[4]);
-        Assert.DoesNotContain("\"Cheese\"", replies[4]);
+        // The button of the mode already shown changes nothing.
+        Assert.Contains("\"Bakery\"", replies[2]);
+        Assert.DoesNotContain("\"Bakery\"", replies[4]);
+        Assert.DoesNotContain("\"Bakery\"", replies[6]);
+        Assert.Contains("txtCategoryName TextView \"Milk\"", replies[8]);
+        Assert.DoesNotContain("\"Cheese\"", replies[8]);
     }
 
     [Fact]
@@ -143,18 +146,20 @@ public class DeviceCatalogJobsTests : IClassFixture<ShopServerFixture>
     public void RecipesListByCategoryAndASearchFindsARecipeOrSaysItIsNotFound()
     {
         const string Tile = "\n        txtTitle TextView ";
-        var replies = Replies(Run(_shop.Url, "tap btnRecipes", "tap btnMenu", "item lstMenu 2", "screen",
+        // First Bakery in the Passover mode, which has no products, hides the grid.
+        var replies = Replies(Run(_shop.Url, "item gridCatalog 3", "tap BtnPassover", "tap btnRecipes", "tap btnMenu", "item lstMenu 2", "screen",
             "tap btnSearch", "type etSearch crumble\\n", "screen", "tap btnSearch", "type etSearch pizza\\n"));
 
-        var mains = replies[4];
+        var mains = replies[6];
         Assert.Contains("txtName TextView \"Main Dishes\"", mains);
         Assert.Contains(Tile + "\"Slow Cooked Brisket\"", mains);
         Assert.Contains(Tile + "\"Grilled Cheese\"", mains);
         Assert.DoesNotContain(Tile + "\"Apple Crumble\"", mains);
-        var found = replies[7];
+        Assert.DoesNotContain("txtNoProducts", mains);
+        var found = replies[9];
         Assert.Contains(Tile + "\"Apple Crumble\"", found);
         Assert.DoesNotContain(Tile + "\"Slow Cooked Brisket\"", found);
-        Assert.Contains("dialog: Recipe not found", replies[9]);
+        Assert.Contains("dialog: Recipe not found", replies[11]);
     }
 
     [Fact]

@@ -25,7 +25,7 @@ public class DeviceJobsTests : IClassFixture<ShopServerFixture>
     [Fact]
     public void TappingACategoryListsItsSubCategoriesThenItsProducts()
     {
-        var replies = Replies(Run(_shop.Url, "item gridCatalog 2", "screen", "item gridCatalog 1", "screen"));
+        var replies = Replies(Run(_shop.Url, "item gridCatalog 2", "screen", "item gridCatalog 1", "screen", "item gridCatalog 4", "tap btnPrevDetail", "screen"));
 
         var subcategories = replies[2];
         Assert.Contains("\"Milk\"", subcategories);
@@ -34,6 +34,8 @@ public class DeviceJobsTests : IClassFixture<ShopServerFixture>
         var products = replies[4];
         Assert.Contains(GridRow + "\"Whole Milk Gallon\"", products);
         Assert.DoesNotContain(GridRow + "\"Cheddar Cheese 8 oz\"", products);
+        // The footer's cell past the last product opens that last product, so Previous shows the one before it.
+        Assert.Contains("page 1 of 3\n        imgProduct ImageView\n        txtProductName TextView \"2% Milk Half Gallon\"", replies[7]);
     }
 
     [Fact]

@@ -90,6 +90,20 @@ namespace QUARENEX.Mobiles.Android.Fragments
             base.OnResume();
         }
 
+        public override void OnDestroyView()
+        {
+            // The view models are shared singletons, so the handlers syncData attached go with
+            // this view.
+            _productCatalogViewModel.OnCatalogUpdated -= _productCatalogViewModel_OnCatalogUpdated;
+            _productCatalogViewModel.OnFilterMenuUpdated -= _productCatalogViewModel_OnFilterMenuUpdated;
+            _productCatalogViewModel.OnBrandFilterUpdated -= _productCatalogViewModel_OnBrandFilterUpdated;
+            _productCatalogViewModel.OnPriceRangeFilterUpdated -= _productCatalogViewModel_OnPriceRangeFilterUpdated;
+            _productCatalogViewModel.OnSpecialAttributeFilterUpdated -= _productCatalogViewModel_OnSpecialAttributeFilterUpdated;
+            _recipeProductCatalogViewModel.OnRecipesUpdated -= _recipeProductCatalogViewModel_OnRecipesUpdated;
+            _recipeProductCatalogViewModel.OnRecipeChefFilterUpdated -= _recipeProductCatalogViewModel_OnRecipeChefFilterUpdated;
+            base.OnDestroyView();
+        }
+
         View headerView, footerView;
 
         private void initControls(View view, LayoutInflater layoutInflater)
@@ -214,6 +228,12 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
         private void LayoutPassover_Click(object sender, EventArgs e)
         {
+            // The button of the mode already shown changes nothing.
+            if ((sender == btnPassover) == ProductCatalogViewModel.Instance.IsPassover)
+            {
+                return;
+            }
+
             updatePassoverButtons();
 
             // The catalog reload starts after the flag flips, so it uses the new mode.
@@ -305,7 +325,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
                 _productCatalogViewModel.OnPriceRangeFilterUpdated += _productCatalogViewModel_OnPriceRangeFilterUpdated;
                 _productCatalogViewModel.OnSpecialAttributeFilterUpdated += _productCatalogViewModel_OnSpecialAttributeFilterUpdated;
                 // The view models are shared singletons. Handlers are attached on each view
-                // creation, and nothing here removes them.
+                // creation, and OnDestroyView removes them.
                 _productCatalogViewModel.UpdateData(false, false);
 
                 _recipeProductCatalogViewModel = RecipeProductCatalogViewModel.Instance;
@@ -718,14 +738,15 @@ namespace QUARENEX.Mobiles.Android.Fragments
                             try
                             {
                                 // An index past the end is clamped to the last item rather than
-                                // rejected.
+                                // rejected, and the detail opens at that clamped index.
                                 if (position < _catalogViewModel.Products.Count)
                                 {
                                     AjaxFilterItemHolder = _catalogViewModel.Products[position];
                                 }
                                 else
                                 {
-                                    AjaxFilterItemHolder = _catalogViewModel.Products[_catalogViewModel.Products.Count - 1];
+                                    position = _catalogViewModel.Products.Count - 1;
+                                    AjaxFilterItemHolder = _catalogViewModel.Products[position];
                                 }
                             }
                             catch (Exception productIndexEx)
@@ -793,11 +814,6 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
                                 ShowLoadingOverlay();
                                 _productCatalogViewModel.AddParameter(AjaxFilterItemHolder);
-
-                                if (categoryHolder != null)
-                                {
-                                    AnalyticsHelper.Instance.TrackCategoryClick(categoryHolder.Item.N);
-                                }
                             }
                         }
                     }
@@ -1397,8 +1413,9 @@ namespace QUARENEX.Mobiles.Android.Fragments
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    DialogHelper.ShowErrorDialog(ParentActivity, ParentActivity, ex, "CatalogFragment._productCatalogViewModel_OnCatalogUpdated");
                 }
                 finally
                 {
@@ -1483,6 +1500,8 @@ namespace QUARENEX.Mobiles.Android.Fragments
                         BtnMoveTop.Visibility = ViewStates.Invisible;
 
                         renderSelectedFilter();
+                        // An empty catalog result may have hidden the grid.
+                        gridCatalog.Visibility = ViewStates.Visible;
 
                         if (_recipeCatalogViewModel == null)
                         {
@@ -1494,6 +1513,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
                             productAdapter = null;
                             gridCatalog.Adapter = new RecipeProductAdapter(ParentActivity, Resource.Layout.tile_recipe_product, _recipeCatalogViewModel.RecipeProducts);
+                            txtNoProducts.Visibility = ViewStates.Gone;
                         }
                         else
                         {
