@@ -162,5 +162,12 @@ public class DeviceAccountJobsTests : IClassFixture<ShopServerFixture>
         Assert.Contains("etMessage EditText hint=\"Message\" error=\"Enter enquiry\"", replies[4]);
         Assert.Contains("dialog: Thank you for contacting GREENFIELD MARKET. We will get back to you as soon as possible.", replies[7]);
         Assert.Contains("finished ContactUsActivity", replies[8]);
+
+        // A message that cannot be sent gets no thank-you, and the form stays.
+        var unsent = Replies(Run("http://127.0.0.1:1/", "dialog OK", "dialog OK", "dialog OK", "tap btnUserMenu", "item lstUserMenu 3",
+            "type etName Guest", "type etEmail guest@example.com", "type etMessage Do you sell kosher gelatin?", "tap btnSubmit"));
+        Assert.Contains("started ContactUsActivity", unsent[5]);
+        Assert.Contains("Please check internet connection", unsent[9]);
+        Assert.DoesNotContain("Thank you", unsent[9]);
     }
 }

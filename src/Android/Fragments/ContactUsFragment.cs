@@ -13,7 +13,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
 {
     /// <summary>
     /// Enquiry form screen. The customer's known details are prefilled, the input is checked on
-    /// submit, a thank-you dialog is shown, and the message is sent to the store.
+    /// submit, the message is sent to the store, and a thank-you dialog is shown once it is sent.
     /// </summary>
     public class ContactUsFragment : BaseFragment
     {
@@ -168,12 +168,6 @@ namespace QUARENEX.Mobiles.Android.Fragments
 
             var test = "Thank you for contacting " + storeName + ". We will get back to you as soon as possible.";
 
-            // Just show the msg out before validating as success
-            DialogHelper.ShowConfirmDialogWithOK(ParentActivity, test, (sdr, obj) =>
-            {
-                ParentActivity.Finish();
-            });
-
             var contactUs = new ContactUsModel();
             contactUs.FullName = fullName;
             contactUs.Email = email;
@@ -181,15 +175,22 @@ namespace QUARENEX.Mobiles.Android.Fragments
             contactUs.OrderId = orderId;
             contactUs.Enquiry = enquiry;
 
-            // Any send failure is swallowed and the result is not inspected, so the customer sees
-            // the same thank-you either way.
+            // The thank-you is shown only for a sent message. A failed send is told by the client's
+            // error dialog, and the form stays so the customer can send it again.
             try
             {
                 var result = await StoreClient.Instance.SendContactMessage(JsonHelper.Serialize(contactUs));
+                if (result)
+                {
+                    DialogHelper.ShowConfirmDialogWithOK(ParentActivity, test, (sdr, obj) =>
+                    {
+                        ParentActivity.Finish();
+                    });
+                }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                DialogHelper.ShowErrorDialog(ParentActivity, ParentActivity, ex, "ContactUsFragment.BtnSubmit_Click");
             }
         }
     }
