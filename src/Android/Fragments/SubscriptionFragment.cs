@@ -39,6 +39,13 @@ namespace QUARENEX.Mobiles.Android.Fragments
             return view;
         }
 
+        public override void OnDestroyView()
+        {
+            // The view model is shared, so the handler initControls attached goes with this view.
+            _checkoutViewModel.OnSubscriptionCheckChanged -= _checkoutViewModel_OnSubscriptionCheckChanged;
+            base.OnDestroyView();
+        }
+
         void initControls(View view)
         {
             _checkoutViewModel = CheckoutViewModel.Instance;
