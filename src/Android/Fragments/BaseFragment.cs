@@ -90,7 +90,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
             if (SclContent == null) return;
             SclContent.Focusable = true;
             SclContent.FocusableInTouchMode = true;
-            SclContent.DescendantFocusability = DescendantFocusability.AfterDescendants;
+            SclContent.DescendantFocusability = DescendantFocusability.BeforeDescendants;
             SclContent.Touch += SclContent_Touch;
         }
 

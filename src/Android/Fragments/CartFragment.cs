@@ -384,6 +384,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
             if (_cart.CartRenderModel != null && _cart.CartRenderModel.cart != null && _cart.CartRenderModel.cart.IsOrderUpdateMode)
             {
                 await lastMinuteOrderUpdate();
+                btnUpdateOrder.Enabled = true;
             }
             else
             {
@@ -392,7 +393,6 @@ namespace QUARENEX.Mobiles.Android.Fragments
             }
 
             HideLoadingOverlay();
-            btnUpdateOrder.Enabled = true;
         }
 
         private void setLayoutUpdateTimer()
@@ -407,13 +407,16 @@ namespace QUARENEX.Mobiles.Android.Fragments
         }
         private void OnCountDown(Object sender, ElapsedEventArgs e)
         {
-            // Elapsed is raised on a thread-pool thread rather than the UI thread. It only sets
-            // the loaded flag and removes the layout handler.
+            // Elapsed is raised on a thread-pool thread rather than the UI thread, so the loaded
+            // flag and the layout handler are changed on the UI thread.
             countDownTimer.Elapsed -= OnCountDown;
             countDownTimer.Stop();
 
-            isCartLoaded = true;
-            rootView.ViewTreeObserver.GlobalLayout -= Vto_GlobalLayout;
+            ParentActivity.RunOnUiThread(() =>
+            {
+                isCartLoaded = true;
+                rootView.ViewTreeObserver.GlobalLayout -= Vto_GlobalLayout;
+            });
         }
 
         void checkButtonsVisibility()

@@ -110,6 +110,7 @@ namespace QUARENEX.Mobiles.Android.Fragments
             if (string.IsNullOrEmpty(_details.Description))
             {
                 txtDescription.Text = "";
+                txtDescription.Visibility = ViewStates.Gone;
             }
             else
             {
